@@ -339,7 +339,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                 // appended.
                 if (!string.IsNullOrEmpty(iDocument.OuterXml))
                 {
-                    sRetVal = objSearch.DoSearch(iDocument.OuterXml, out sOutputXML2);
+                    sRetVal = objSearch.DoSearch(iDocument.OuterXml, ref sOutputXML2);
                     if (string.IsNullOrEmpty(sRetVal) && !string.IsNullOrEmpty(sOutputXML2))
                     {
                         // oSecurityPolicyList must be non-null on entry, otherwise this throws.

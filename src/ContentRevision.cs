@@ -261,7 +261,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                     objDAM.Timeout = this.GetWebServiceTimeout();
                 }
 
-                strOutputXmlAfterExec = objDAM.DynmaicRendering(FilePath, TargetHeight, TargetWidth, TargetDPI, TargetFormat, UseLongest, ActionListXML,out RenderedFilePath);
+                strOutputXmlAfterExec = objDAM.DynamicRendering(FilePath, TargetHeight, TargetWidth, TargetDPI, TargetFormat, UseLongest, ActionListXML,out RenderedFilePath);
 
                 return strOutputXmlAfterExec;
 

@@ -271,12 +271,12 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                 ObjDamService.ALServiceHeaderValue.TenantName = TenantName;
                 ObjDamService.ALServiceHeaderValue.SessionID = Convert.ToUInt64(SessionID);
                 ObjDamService.ALServiceHeaderValue.Language = CurrentLanguage;
-                ErrorXML = ObjDamService.ExecuteSearch(SearchConfigXML, SearchConfigurationXML, out str_SearchOutputXML);
+                ErrorXML = ObjDamService.ExecuteSearch(SearchConfigXML, SearchConfigurationXML, ref str_SearchOutputXML);
             }
             else
             {
                 SearchObj = new SearchConfiguration(SessionID, UserID, TenantName, CurrentLanguage);
-                ErrorXML = SearchObj.GetHierarchialData(SearchConfigXML, out str_SearchOutputXML);
+                ErrorXML = SearchObj.GetHierarchialData(SearchConfigXML, ref str_SearchOutputXML);
             }
             return ErrorXML;
             #endregion Creating and executing search in NSearchConfiguration.xml.
@@ -457,7 +457,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                 // The XSLT output replaces ErrorString, and ErrorCode is cleared afterwards. The
                 // final XML therefore carries the rendered message instead of the raw code, which
                 // keeps the code from being localized a second time by the caller.
-                DAMHelper.ApplyXSLT(XSLTPath.ToString(), null, XMLString.ToString(), out ErrorString);
+                DAMHelper.ApplyXSLT(XSLTPath.ToString(), null, XMLString.ToString(), ref ErrorString);
                 ErrorCode = string.Empty;
             }
             // Status is the only field inserted without escaping. Callers pass an empty string or

@@ -164,7 +164,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                 GetSeparatedIDList(InputDocument, PageSize, CurrentPage, ref sb_SectionIDList, ref sb_CollectionIDList, ref sb_DigitalAssetIDList);
 
                 //Get all collection IDs in array
-                GetSeparatedIDArrays(sb_SectionIDList, sb_CollectionIDList, sb_DigitalAssetIDList, out SectionIDArray, out CollectionIDArray, out DAIDArray);
+                GetSeparatedIDArrays(sb_SectionIDList, sb_CollectionIDList, sb_DigitalAssetIDList, ref SectionIDArray, ref CollectionIDArray, ref DAIDArray);
 
 
                 //Get the File path 
@@ -303,7 +303,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 
             Search objSearch;
 
-            String ReturnXML;
+            String ReturnXML = null;
 
             StringBuilder sb_SearchInputXML = null;
 
@@ -556,7 +556,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 
                     objSearch.Url = WebServiceUrl;
 
-                    ErrorXML = objSearch.DoSearch(sb_SearchInputXML.ToString(), out ReturnXML);
+                    ErrorXML = objSearch.DoSearch(sb_SearchInputXML.ToString(), ref ReturnXML);
 
                     if (string.IsNullOrEmpty(ErrorXML) && !string.IsNullOrEmpty(ReturnXML))
                     {
@@ -607,7 +607,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 
             Search objSearch;
 
-            String ReturnXML;
+            String ReturnXML = null;
 
             StringBuilder sb_SearchInputXML = null;
 
@@ -869,7 +869,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                     objSearch = new Search();
                     objSearch.Url = WebServiceUrl;
                     ALCommon.WriteLog(TenantName, "DAM", "DAMmainpage.cs", SessionID, "Begin DoSearch GetItemDescription");
-                    ErrorXML = objSearch.GetHierarchialDataEx(sb_SearchInputXML.ToString(), out ReturnXML);
+                    ErrorXML = objSearch.GetHierarchialDataEx(sb_SearchInputXML.ToString(), ref ReturnXML);
                     ALCommon.WriteLog(TenantName, "DAM", "DAMmainpage.cs", SessionID, "End DoSearch GetItemDescription");
                     if (string.IsNullOrEmpty(ErrorXML) && !string.IsNullOrEmpty(ReturnXML))
                     {

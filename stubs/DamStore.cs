@@ -1,0 +1,623 @@
+// Stand-in for the platform's DAM server and its database: one in-process store shared by every service proxy
+// in stubs/ for the life of the process. It holds entities by type (each a set of fields, ids assigned on create),
+// the named relationships between them, a file area, and evaluates the search requests that src/ and config/
+// send. Seed data that no job creates (users, tenant settings, asset processes) comes from DamStoreSeed.xml.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Security;
+using System.Text;
+using System.Xml;
+
+namespace Welbeza.WebServices
+{
+    /// <summary>The in-process DAM store behind the service stand-ins.</summary>
+    public class DamStore
+    {
+        private class Relation
+        {
+            public string Name, ParentType, ChildType;
+            public ulong ParentID, ChildID;
+        }
+
+        /// <summary>One filter of a search: a field, an operator and a value, reached through a relationship path.</summary>
+        private class Filter
+        {
+            public string[] Path;
+            public string Field, Operator, Value;
+        }
+
+        /// <summary>One level of a search: what it selects, filters and sorts, and the relationships it nests.</summary>
+        private class QueryNode
+        {
+            public string Relationship;
+            public List<KeyValuePair<string, string>> Select;
+            public List<Filter> Filters = new List<Filter>();
+            public List<string> SearchTerms = new List<string>();
+            public List<KeyValuePair<string, bool>> Sort = new List<KeyValuePair<string, bool>>();
+            public List<QueryNode> Children = new List<QueryNode>();
+        }
+
+        private static DamStore obj_Instance;
+        private static readonly object obj_InstanceLock = new object();
+
+        private readonly Dictionary<string, SortedDictionary<ulong, Dictionary<string, string>>> dic_Entities =
+            new Dictionary<string, SortedDictionary<ulong, Dictionary<string, string>>>(StringComparer.OrdinalIgnoreCase);
+        private readonly List<Relation> lst_Relations = new List<Relation>();
+        private ulong ul_NextID = 1000;
+
+        /// <summary>The store of this process, loaded with the seed data on first use.</summary>
+        public static DamStore Instance
+        {
+            get
+            {
+                lock (obj_InstanceLock)
+                {
+                    if (obj_Instance == null)
+                    {
+                        obj_Instance = new DamStore();
+                        obj_Instance.LoadSeed(Welbeza.Solutions.ALSolutionCommon.GetInstallationDir() + "stubs/DamStoreSeed.xml");
+                    }
+                    return obj_Instance;
+                }
+            }
+        }
+
+        /// <summary>The folder where the store keeps the files of renditions.</summary>
+        public string FileArea
+        {
+            get
+            {
+                string str_Dir = Welbeza.Solutions.ALSolutionCommon.GetInstallationDir() + "store/files/";
+                Directory.CreateDirectory(str_Dir);
+                return str_Dir;
+            }
+        }
+
+        private void LoadSeed(string str_Path)
+        {
+            if (!File.Exists(str_Path))
+                return;
+            XmlDocument obj_Doc = new XmlDocument();
+            obj_Doc.Load(str_Path);
+            foreach (XmlElement obj_Entity in obj_Doc.DocumentElement.SelectNodes("*"))
+            {
+                if (obj_Entity.Name == "RELATIONSHIP")
+                {
+                    Relate(obj_Entity.GetAttribute("Name"), obj_Entity.GetAttribute("ParentType"), ulong.Parse(obj_Entity.GetAttribute("ParentID")),
+                        obj_Entity.GetAttribute("ChildType"), ulong.Parse(obj_Entity.GetAttribute("ChildID")));
+                    continue;
+                }
+                Dictionary<string, string> dic_Fields = FieldsOf(obj_Entity);
+                string str_IdValue;
+                if (dic_Fields.TryGetValue(obj_Entity.Name + "ID", out str_IdValue))
+                {
+                    ulong ul_Id = ulong.Parse(str_IdValue);
+                    Table(obj_Entity.Name)[ul_Id] = dic_Fields;
+                    ul_NextID = Math.Max(ul_NextID, ul_Id + 1);
+                }
+                else
+                    Create(obj_Entity.Name, dic_Fields);
+            }
+        }
+
+        #region Entities
+
+        /// <summary>The fields of an XML element's children: text, or inner XML for a child that holds elements.</summary>
+        public static Dictionary<string, string> FieldsOf(XmlNode obj_Element)
+        {
+            Dictionary<string, string> dic_Fields = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+            foreach (XmlNode obj_Child in obj_Element.ChildNodes)
+            {
+                if (obj_Child.NodeType != XmlNodeType.Element)
+                    continue;
+                dic_Fields[obj_Child.Name] = obj_Child.SelectSingleNode("*") != null ? obj_Child.InnerXml : obj_Child.InnerText;
+            }
+            return dic_Fields;
+        }
+
+        private SortedDictionary<ulong, Dictionary<string, string>> Table(string str_Type)
+        {
+            SortedDictionary<ulong, Dictionary<string, string>> dic_Table;
+            if (!dic_Entities.TryGetValue(str_Type, out dic_Table))
+                dic_Entities[str_Type] = dic_Table = new SortedDictionary<ulong, Dictionary<string, string>>();
+            return dic_Table;
+        }
+
+        /// <summary>Whether the store knows entities of this type.</summary>
+        public bool IsType(string str_Type)
+        {
+            lock (this) return dic_Entities.ContainsKey(str_Type);
+        }
+
+        /// <summary>Creates an entity; its id field ({TYPE}ID) is set to a new id, which is returned.</summary>
+        public ulong Create(string str_Type, Dictionary<string, string> dic_Fields)
+        {
+            lock (this)
+            {
+                ulong ul_Id = ul_NextID++;
+                Dictionary<string, string> dic_Entity = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+                dic_Entity[str_Type + "ID"] = ul_Id.ToString();
+                foreach (KeyValuePair<string, string> obj_Field in dic_Fields)
+                    if (!string.Equals(obj_Field.Key, str_Type + "ID", StringComparison.OrdinalIgnoreCase))
+                        dic_Entity[obj_Field.Key] = obj_Field.Value;
+                Table(str_Type)[ul_Id] = dic_Entity;
+                return ul_Id;
+            }
+        }
+
+        /// <summary>The fields of an entity, or null when there is none with this id.</summary>
+        public Dictionary<string, string> Get(string str_Type, ulong ul_Id)
+        {
+            lock (this)
+            {
+                Dictionary<string, string> dic_Entity;
+                return Table(str_Type).TryGetValue(ul_Id, out dic_Entity) ? dic_Entity : null;
+            }
+        }
+
+        /// <summary>The ids of the entities of a type that match a condition (all when it is null).</summary>
+        public List<ulong> Find(string str_Type, Func<Dictionary<string, string>, bool> fn_Match)
+        {
+            lock (this)
+                return Table(str_Type).Where(e => fn_Match == null || fn_Match(e.Value)).Select(e => e.Key).ToList();
+        }
+
+        /// <summary>Sets fields of an entity; false when there is none with this id.</summary>
+        public bool Update(string str_Type, ulong ul_Id, Dictionary<string, string> dic_Fields)
+        {
+            lock (this)
+            {
+                Dictionary<string, string> dic_Entity = Get(str_Type, ul_Id);
+                if (dic_Entity == null)
+                    return false;
+                foreach (KeyValuePair<string, string> obj_Field in dic_Fields)
+                    if (!string.Equals(obj_Field.Key, str_Type + "ID", StringComparison.OrdinalIgnoreCase))
+                        dic_Entity[obj_Field.Key] = obj_Field.Value;
+                return true;
+            }
+        }
+
+        /// <summary>Removes an entity and every relationship it takes part in; false when there is none.</summary>
+        public bool Delete(string str_Type, ulong ul_Id)
+        {
+            lock (this)
+            {
+                lst_Relations.RemoveAll(r => (r.ParentID == ul_Id && r.ParentType == str_Type) || (r.ChildID == ul_Id && r.ChildType == str_Type));
+                return Table(str_Type).Remove(ul_Id);
+            }
+        }
+
+        #endregion Entities
+
+        #region Relationships
+
+        /// <summary>Relates a parent to a child under a relationship name, once.</summary>
+        public void Relate(string str_Name, string str_ParentType, ulong ul_ParentID, string str_ChildType, ulong ul_ChildID)
+        {
+            lock (this)
+            {
+                if (!lst_Relations.Any(r => r.Name == str_Name && r.ParentID == ul_ParentID && r.ChildID == ul_ChildID))
+                    lst_Relations.Add(new Relation { Name = str_Name, ParentType = str_ParentType, ParentID = ul_ParentID, ChildType = str_ChildType, ChildID = ul_ChildID });
+            }
+        }
+
+        /// <summary>Removes relationships of a name; a null parent or child id matches any.</summary>
+        public void Unrelate(string str_Name, ulong? ul_ParentID, ulong? ul_ChildID)
+        {
+            lock (this)
+                lst_Relations.RemoveAll(r => r.Name == str_Name && (ul_ParentID == null || r.ParentID == ul_ParentID) && (ul_ChildID == null || r.ChildID == ul_ChildID));
+        }
+
+        /// <summary>Ids of the children of a parent under a relationship name.</summary>
+        public List<ulong> Children(string str_Name, ulong ul_ParentID)
+        {
+            lock (this)
+                return lst_Relations.Where(r => r.Name == str_Name && r.ParentID == ul_ParentID).Select(r => r.ChildID).ToList();
+        }
+
+        /// <summary>Ids of the parents of a child under a relationship name.</summary>
+        public List<ulong> Parents(string str_Name, ulong ul_ChildID)
+        {
+            lock (this)
+                return lst_Relations.Where(r => r.Name == str_Name && r.ChildID == ul_ChildID).Select(r => r.ParentID).ToList();
+        }
+
+        /// <summary>
+        /// The entities related to one through a relationship: its children when the name starts with its own type
+        /// (SECTION_SUBSECTION from a SECTION), else its parents (SECTION_DIGITALASSET from a DIGITALASSET). From a
+        /// type the store does not hold (RECYCLEBIN), {TYPE}_{OTHER} reaches every entity of the other type.
+        /// </summary>
+        private List<KeyValuePair<string, ulong>> Navigate(string str_Type, ulong ul_Id, string str_Name)
+        {
+            if (!dic_Entities.ContainsKey(str_Type) && str_Name.StartsWith(str_Type + "_", StringComparison.OrdinalIgnoreCase))
+            {
+                string str_Other = str_Name.Substring(str_Type.Length + 1);
+                return Table(str_Other).Keys.Select(k => new KeyValuePair<string, ulong>(str_Other, k)).ToList();
+            }
+            bool b_Forward = str_Name.StartsWith(str_Type + "_", StringComparison.OrdinalIgnoreCase);
+            IEnumerable<KeyValuePair<string, ulong>> obj_Forward = lst_Relations.Where(r => r.Name == str_Name && r.ParentID == ul_Id && r.ParentType == str_Type)
+                .Select(r => new KeyValuePair<string, ulong>(r.ChildType, r.ChildID));
+            IEnumerable<KeyValuePair<string, ulong>> obj_Backward = lst_Relations.Where(r => r.Name == str_Name && r.ChildID == ul_Id && r.ChildType == str_Type)
+                .Select(r => new KeyValuePair<string, ulong>(r.ParentType, r.ParentID));
+            return (b_Forward ? obj_Forward : obj_Backward).Where(e => Get(e.Key, e.Value) != null).ToList();
+        }
+
+        #endregion Relationships
+
+        #region Search
+
+        /// <summary>
+        /// Evaluates a search request: a SEARCHCOLLECTION (or any wrapper) of SEARCH elements, or one SEARCH, in
+        /// either request form (TARGETENTITY with SELECTLIST, FILTERLIST, SORTLIST and RELATIONSHIP; or FILTERLIST of
+        /// FIELDNAME/FIELDVALUE/NAVIGATIONPATH filters with a FIELDCOLLECTION). The output is SEARCHOUTPUTXML holding
+        /// a {TYPE}COLLECTION per search, or with Single the first search's {TYPE}COLLECTION alone. Null on success.
+        /// </summary>
+        public string Search(string str_InputXml, string str_UserID, bool b_Single, ref string str_OutputXml)
+        {
+            try
+            {
+                XmlDocument obj_Doc = new XmlDocument();
+                obj_Doc.LoadXml(str_InputXml);
+                List<XmlElement> lst_Searches = new List<XmlElement>();
+                if (obj_Doc.DocumentElement.Name == "SEARCH")
+                    lst_Searches.Add(obj_Doc.DocumentElement);
+                else
+                    foreach (XmlElement obj_Search in obj_Doc.SelectNodes("//SEARCH[not(ancestor::SEARCH)]"))
+                        lst_Searches.Add(obj_Search);
+                StringBuilder sb_Output = new StringBuilder();
+                lock (this)
+                {
+                    foreach (XmlElement obj_Search in lst_Searches)
+                    {
+                        sb_Output.Append(RunSearch(obj_Search));
+                        if (b_Single)
+                            break;
+                    }
+                }
+                str_OutputXml = b_Single && lst_Searches.Count > 0 ? sb_Output.ToString() : "<SEARCHOUTPUTXML>" + sb_Output + "</SEARCHOUTPUTXML>";
+                return null;
+            }
+            catch (Exception ex)
+            {
+                return Welbeza.Solutions.ALSolutionCommon.PrepareErrorXML("SEARCHFAILED", ex.Message);
+            }
+        }
+
+        private string RunSearch(XmlElement obj_Search)
+        {
+            string str_Target = Text(obj_Search, "TARGETOBJECT");
+            QueryNode obj_Root;
+            XmlElement obj_TargetEntity = (XmlElement)obj_Search.SelectSingleNode("TARGETENTITY");
+            if (obj_TargetEntity != null)
+                obj_Root = ParseNSearchNode(obj_TargetEntity, null);
+            else
+                obj_Root = ParseFieldSearch(obj_Search);
+            foreach (XmlNode obj_String in obj_Search.SelectNodes("SEARCHSTRING"))
+                AddSearchTerms(obj_Root, obj_String.InnerText);
+            List<KeyValuePair<string, ulong>> lst_Entities;
+            if (dic_Entities.ContainsKey(str_Target))
+                lst_Entities = Table(str_Target).Keys.Select(k => new KeyValuePair<string, ulong>(str_Target, k)).ToList();
+            else
+                lst_Entities = new List<KeyValuePair<string, ulong>> { new KeyValuePair<string, ulong>(str_Target, 0) };
+            StringBuilder sb_Out = new StringBuilder();
+            sb_Out.Append('<').Append(str_Target).Append("COLLECTION>");
+            foreach (KeyValuePair<string, ulong> obj_Entity in Apply(obj_Root, lst_Entities))
+                WriteEntity(sb_Out, obj_Root, obj_Entity);
+            sb_Out.Append("</").Append(str_Target).Append("COLLECTION>");
+            return sb_Out.ToString();
+        }
+
+        private static string Text(XmlNode obj_Node, string str_XPath)
+        {
+            XmlNode obj_Found = obj_Node.SelectSingleNode(str_XPath);
+            return obj_Found == null ? "" : obj_Found.InnerText.Trim();
+        }
+
+        private static void AddSearchTerms(QueryNode obj_Node, string str_SearchString)
+        {
+            if (str_SearchString == null || str_SearchString.Trim().Length == 0 || str_SearchString.Contains("$SEARCHSTRING$"))
+                return;
+            foreach (string str_Term in str_SearchString.Split(new[] { "$AL$" }, StringSplitOptions.RemoveEmptyEntries))
+                if (str_Term.Trim().Length > 0)
+                    obj_Node.SearchTerms.Add(SecurityDecode(str_Term.Trim()));
+        }
+
+        private static string SecurityDecode(string str_Value)
+        {
+            return str_Value.Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "\"").Replace("&apos;", "'").Replace("&amp;", "&");
+        }
+
+        private QueryNode ParseNSearchNode(XmlElement obj_Element, string str_Relationship)
+        {
+            QueryNode obj_Node = new QueryNode { Relationship = str_Relationship };
+            XmlNodeList lst_Select = obj_Element.SelectNodes("SELECTLIST/EXPRESSION");
+            if (lst_Select.Count > 0)
+            {
+                obj_Node.Select = new List<KeyValuePair<string, string>>();
+                foreach (XmlNode obj_Expression in lst_Select)
+                {
+                    string str_Field = Text(obj_Expression, "FIELDNAME");
+                    string str_Alias = Text(obj_Expression, "ALIAS");
+                    if (str_Field.Length > 0)
+                        obj_Node.Select.Add(new KeyValuePair<string, string>(str_Field, str_Alias.Length > 0 ? str_Alias : str_Field));
+                }
+            }
+            foreach (XmlNode obj_Filter in obj_Element.SelectNodes("FILTERLIST/FILTER"))
+            {
+                string str_RelName = Text(obj_Filter, "RELATIONSHIPNAME");
+                obj_Node.Filters.Add(new Filter
+                {
+                    Path = str_RelName.Length == 0 || str_RelName == str_Relationship ? new string[0] : SplitPath(str_RelName),
+                    Field = Text(obj_Filter, "EXPRESSION"),
+                    Operator = Text(obj_Filter, "OPERATOR"),
+                    Value = Text(obj_Filter, "EXPRESSIONVALUE")
+                });
+            }
+            foreach (XmlNode obj_String in obj_Element.SelectNodes("SEARCHSTRING"))
+                AddSearchTerms(obj_Node, obj_String.InnerText);
+            foreach (XmlNode obj_Sort in obj_Element.SelectNodes("SORTLIST/SORTEXPRESSION"))
+                AddSort(obj_Node, Text(obj_Sort, "COLUMNNAME"), Text(obj_Sort, "SORTORDER"));
+            foreach (XmlElement obj_Child in obj_Element.SelectNodes("RELATIONSHIP"))
+                obj_Node.Children.Add(ParseNSearchNode(obj_Child, obj_Child.GetAttribute("NAME")));
+            return obj_Node;
+        }
+
+        private QueryNode ParseFieldSearch(XmlElement obj_Search)
+        {
+            QueryNode obj_Root = new QueryNode();
+            foreach (XmlNode obj_Filter in obj_Search.SelectNodes("FILTERLIST/FILTER"))
+                obj_Root.Filters.Add(new Filter
+                {
+                    Path = SplitPath(Text(obj_Filter, "NAVIGATIONPATH")),
+                    Field = Text(obj_Filter, "FIELDNAME"),
+                    Operator = Text(obj_Filter, "OPERATOR"),
+                    Value = Text(obj_Filter, "FIELDVALUE")
+                });
+            XmlNodeList lst_Fields = obj_Search.SelectNodes("FIELDCOLLECTION/TARGETENTITYFIELDS/FIELD");
+            if (lst_Fields.Count > 0)
+                obj_Root.Select = lst_Fields.Cast<XmlNode>().Select(f => new KeyValuePair<string, string>(f.InnerText.Trim(), f.InnerText.Trim())).ToList();
+            foreach (XmlElement obj_Related in obj_Search.SelectNodes("FIELDCOLLECTION/RELATEDENTITYFIELDS"))
+            {
+                QueryNode obj_Level = obj_Root;
+                foreach (string str_Rel in SplitPath(obj_Related.GetAttribute("NavigationPath")))
+                {
+                    QueryNode obj_Next = obj_Level.Children.FirstOrDefault(c => c.Relationship == str_Rel);
+                    if (obj_Next == null)
+                        obj_Level.Children.Add(obj_Next = new QueryNode { Relationship = str_Rel });
+                    obj_Level = obj_Next;
+                }
+                if (obj_Level == obj_Root)
+                    continue;
+                if (obj_Level.Select == null)
+                    obj_Level.Select = new List<KeyValuePair<string, string>>();
+                foreach (XmlNode obj_Field in obj_Related.SelectNodes("FIELD"))
+                    obj_Level.Select.Add(new KeyValuePair<string, string>(obj_Field.InnerText.Trim(), obj_Field.InnerText.Trim()));
+            }
+            AddSort(obj_Root, Text(obj_Search, "SORTCOLUMN"), Text(obj_Search, "SORTORDER"));
+            return obj_Root;
+        }
+
+        private static string[] SplitPath(string str_Path)
+        {
+            return (str_Path ?? "").Split(new[] { '/', '.', ',' }, StringSplitOptions.RemoveEmptyEntries).Select(p => p.Trim()).ToArray();
+        }
+
+        private static void AddSort(QueryNode obj_Node, string str_Column, string str_Order)
+        {
+            if (str_Column.Length == 0 || str_Column.Contains("$"))
+                return;
+            obj_Node.Sort.Add(new KeyValuePair<string, bool>(str_Column, str_Order.StartsWith("DESC", StringComparison.OrdinalIgnoreCase)));
+        }
+
+        private List<KeyValuePair<string, ulong>> Apply(QueryNode obj_Node, List<KeyValuePair<string, ulong>> lst_Entities)
+        {
+            IEnumerable<KeyValuePair<string, ulong>> obj_Result = lst_Entities.Where(e => Matches(obj_Node, e));
+            IOrderedEnumerable<KeyValuePair<string, ulong>> obj_Sorted = null;
+            foreach (KeyValuePair<string, bool> obj_Sort in obj_Node.Sort)
+            {
+                string str_Column = obj_Sort.Key;
+                Func<KeyValuePair<string, ulong>, string> fn_Key = e => FieldValue(e, str_Column) ?? "";
+                IComparer<string> obj_Comparer = Comparer<string>.Create(CompareValues);
+                if (obj_Sorted == null)
+                    obj_Sorted = obj_Sort.Value ? obj_Result.OrderByDescending(fn_Key, obj_Comparer) : obj_Result.OrderBy(fn_Key, obj_Comparer);
+                else
+                    obj_Sorted = obj_Sort.Value ? obj_Sorted.ThenByDescending(fn_Key, obj_Comparer) : obj_Sorted.ThenBy(fn_Key, obj_Comparer);
+            }
+            return (obj_Sorted ?? obj_Result).ToList();
+        }
+
+        private static int CompareValues(string str_A, string str_B)
+        {
+            double d_A, d_B;
+            if (double.TryParse(str_A, NumberStyles.Float, CultureInfo.InvariantCulture, out d_A) && double.TryParse(str_B, NumberStyles.Float, CultureInfo.InvariantCulture, out d_B))
+                return d_A.CompareTo(d_B);
+            return string.Compare(str_A, str_B, StringComparison.OrdinalIgnoreCase);
+        }
+
+        private string FieldValue(KeyValuePair<string, ulong> obj_Entity, string str_Field)
+        {
+            Dictionary<string, string> dic_Fields = Get(obj_Entity.Key, obj_Entity.Value);
+            string str_Value;
+            return dic_Fields != null && dic_Fields.TryGetValue(str_Field, out str_Value) ? str_Value : null;
+        }
+
+        private bool Matches(QueryNode obj_Node, KeyValuePair<string, ulong> obj_Entity)
+        {
+            foreach (Filter obj_Filter in obj_Node.Filters)
+            {
+                if (obj_Filter.Field.Length == 0 || obj_Filter.Value.Contains("$"))
+                    continue;
+                if (!MatchesPath(obj_Entity, obj_Filter, 0))
+                    return false;
+            }
+            Dictionary<string, string> dic_Fields = Get(obj_Entity.Key, obj_Entity.Value);
+            foreach (string str_Term in obj_Node.SearchTerms)
+                if (dic_Fields == null || !dic_Fields.Values.Any(v => v != null && v.IndexOf(str_Term, StringComparison.OrdinalIgnoreCase) >= 0))
+                    return false;
+            return true;
+        }
+
+        private bool MatchesPath(KeyValuePair<string, ulong> obj_Entity, Filter obj_Filter, int i_Step)
+        {
+            if (i_Step < obj_Filter.Path.Length)
+            {
+                List<KeyValuePair<string, ulong>> lst_Related = Navigate(obj_Entity.Key, obj_Entity.Value, obj_Filter.Path[i_Step]);
+                if (obj_Filter.Operator.StartsWith("NOT", StringComparison.OrdinalIgnoreCase))
+                    return lst_Related.All(r => MatchesPath(r, obj_Filter, i_Step + 1));
+                return lst_Related.Any(r => MatchesPath(r, obj_Filter, i_Step + 1));
+            }
+            string str_Value = FieldValue(obj_Entity, obj_Filter.Field);
+            if (str_Value == null && obj_Filter.Field.EndsWith("ID", StringComparison.OrdinalIgnoreCase))
+            {
+                // {TYPE}ID of an entity related through any relationship, e.g. SECTIONID on an asset.
+                string str_OtherType = obj_Filter.Field.Substring(0, obj_Filter.Field.Length - 2);
+                List<string> lst_Ids = lst_Relations
+                    .Where(r => (r.ParentType == obj_Entity.Key && r.ParentID == obj_Entity.Value && r.ChildType == str_OtherType)
+                             || (r.ChildType == obj_Entity.Key && r.ChildID == obj_Entity.Value && r.ParentType == str_OtherType))
+                    .Select(r => (r.ParentID == obj_Entity.Value ? r.ChildID : r.ParentID).ToString()).ToList();
+                if (lst_Ids.Count > 0)
+                    return obj_Filter.Operator.StartsWith("NOT", StringComparison.OrdinalIgnoreCase)
+                        ? lst_Ids.All(i => Compare(i, obj_Filter.Operator, obj_Filter.Value))
+                        : lst_Ids.Any(i => Compare(i, obj_Filter.Operator, obj_Filter.Value));
+            }
+            return Compare(str_Value ?? "", obj_Filter.Operator, obj_Filter.Value);
+        }
+
+        /// <summary>Compares a field's value with a filter value under a search operator.</summary>
+        public static bool Compare(string str_Field, string str_Operator, string str_Value)
+        {
+            str_Value = SecurityDecode(str_Value ?? "");
+            switch ((str_Operator ?? "").ToUpperInvariant().Replace("_", ""))
+            {
+                case "IN":
+                    return ListValues(str_Value).Contains(str_Field, StringComparer.OrdinalIgnoreCase);
+                case "NOTIN":
+                    return !ListValues(str_Value).Contains(str_Field, StringComparer.OrdinalIgnoreCase);
+                case "LIKE":
+                case "CONTAINS":
+                    return Like(str_Field, str_Value);
+                case "NOTLIKE":
+                    return !Like(str_Field, str_Value);
+                case "STARTSWITH":
+                    return str_Field.StartsWith(str_Value, StringComparison.OrdinalIgnoreCase);
+                case "NOTEQUALTO":
+                case "NOTEQUAL":
+                    return CompareValues(str_Field, str_Value) != 0;
+                case "GREATERTHAN":
+                    return CompareValues(str_Field, str_Value) > 0;
+                case "GREATERTHANEQUALTO":
+                case "GREATERTHANOREQUALTO":
+                    return CompareValues(str_Field, str_Value) >= 0;
+                case "LESSTHAN":
+                    return CompareValues(str_Field, str_Value) < 0;
+                case "LESSTHANEQUALTO":
+                case "LESSTHANOREQUALTO":
+                    return CompareValues(str_Field, str_Value) <= 0;
+                case "ISNULL":
+                    return str_Field.Length == 0;
+                case "ISNOTNULL":
+                    return str_Field.Length > 0;
+                default:
+                    return CompareValues(str_Field, str_Value) == 0;
+            }
+        }
+
+        private static List<string> ListValues(string str_Value)
+        {
+            return str_Value.Trim().TrimStart('(').TrimEnd(')').Split(',').Select(v => v.Trim().Trim('\'', '"')).Where(v => v.Length > 0).ToList();
+        }
+
+        private static bool Like(string str_Field, string str_Pattern)
+        {
+            string str_Plain = str_Pattern.Replace("%", "").Replace("*", "");
+            if (str_Pattern.StartsWith("%") || str_Pattern.StartsWith("*"))
+                return str_Pattern.EndsWith("%") || str_Pattern.EndsWith("*")
+                    ? str_Field.IndexOf(str_Plain, StringComparison.OrdinalIgnoreCase) >= 0
+                    : str_Field.EndsWith(str_Plain, StringComparison.OrdinalIgnoreCase);
+            if (str_Pattern.EndsWith("%") || str_Pattern.EndsWith("*"))
+                return str_Field.StartsWith(str_Plain, StringComparison.OrdinalIgnoreCase);
+            return str_Field.IndexOf(str_Plain, StringComparison.OrdinalIgnoreCase) >= 0;
+        }
+
+        private void WriteEntity(StringBuilder sb_Out, QueryNode obj_Node, KeyValuePair<string, ulong> obj_Entity)
+        {
+            sb_Out.Append('<').Append(obj_Entity.Key).Append('>');
+            Dictionary<string, string> dic_Fields = Get(obj_Entity.Key, obj_Entity.Value) ?? new Dictionary<string, string>();
+            IEnumerable<KeyValuePair<string, string>> obj_Fields = obj_Node.Select == null
+                ? dic_Fields.Keys.Select(k => new KeyValuePair<string, string>(k, k))
+                : obj_Node.Select.GroupBy(s => s.Value).Select(g => g.First());
+            foreach (KeyValuePair<string, string> obj_Field in obj_Fields)
+            {
+                string str_Value;
+                dic_Fields.TryGetValue(obj_Field.Key, out str_Value);
+                sb_Out.Append('<').Append(obj_Field.Value).Append('>');
+                sb_Out.Append(IsXml(str_Value) ? str_Value : SecurityElement.Escape(str_Value ?? ""));
+                sb_Out.Append("</").Append(obj_Field.Value).Append('>');
+            }
+            foreach (QueryNode obj_Child in obj_Node.Children)
+            {
+                sb_Out.Append('<').Append(obj_Child.Relationship).Append('>');
+                foreach (KeyValuePair<string, ulong> obj_Related in Apply(obj_Child, Navigate(obj_Entity.Key, obj_Entity.Value, obj_Child.Relationship)))
+                    WriteEntity(sb_Out, obj_Child, obj_Related);
+                sb_Out.Append("</").Append(obj_Child.Relationship).Append('>');
+            }
+            sb_Out.Append("</").Append(obj_Entity.Key).Append('>');
+        }
+
+        private static bool IsXml(string str_Value)
+        {
+            if (string.IsNullOrEmpty(str_Value) || str_Value.TrimStart()[0] != '<')
+                return false;
+            try
+            {
+                XmlDocument obj_Doc = new XmlDocument();
+                obj_Doc.LoadXml("<R>" + str_Value + "</R>");
+                return true;
+            }
+            catch (XmlException)
+            {
+                return false;
+            }
+        }
+
+        #endregion Search
+
+        #region Files
+
+        /// <summary>
+        /// Fills each FILE of the XML (found by OBJECTID, the id of an ASSETRENDITION) with PATH, NAME and
+        /// ONMEDIASERVER. Null on success, else error XML.
+        /// </summary>
+        public string ResolveFiles(ref string str_FileSystemXml)
+        {
+            XmlDocument obj_Doc = new XmlDocument();
+            obj_Doc.LoadXml(str_FileSystemXml);
+            foreach (XmlElement obj_File in obj_Doc.SelectNodes("//FILE"))
+            {
+                ulong ul_Id;
+                XmlNode obj_ObjectID = obj_File.SelectSingleNode("OBJECTID");
+                if (obj_ObjectID == null || !ulong.TryParse(obj_ObjectID.InnerText.Trim(), out ul_Id))
+                    continue;
+                Dictionary<string, string> dic_Rendition = Get("ASSETRENDITION", ul_Id);
+                if (dic_Rendition == null)
+                    return Welbeza.Solutions.ALSolutionCommon.PrepareErrorXML("FILENOTFOUND", "No file for object " + ul_Id);
+                SetChild(obj_File, "PATH", dic_Rendition.ContainsKey("FILEPATH") ? dic_Rendition["FILEPATH"] : "");
+                SetChild(obj_File, "NAME", dic_Rendition.ContainsKey("NAME") ? dic_Rendition["NAME"] : "");
+                SetChild(obj_File, "ONMEDIASERVER", "0");
+            }
+            str_FileSystemXml = obj_Doc.OuterXml;
+            return null;
+        }
+
+        private static void SetChild(XmlElement obj_Parent, string str_Name, string str_Value)
+        {
+            XmlNode obj_Child = obj_Parent.SelectSingleNode(str_Name) ?? obj_Parent.AppendChild(obj_Parent.OwnerDocument.CreateElement(str_Name));
+            obj_Child.InnerText = str_Value;
+        }
+
+        #endregion Files
+    }
+}
