@@ -1,5 +1,8 @@
 // Stand-in for the platform's ALDAMWS SOAP service proxy: every call works on the in-process DAM store
 // (DamStore) as the caller set its session header; nothing goes over a network. Success is null, a failure error XML.
+using System.Collections.Generic;
+using System.Xml;
+
 namespace Welbeza.WebServices.ALDAMWS
 {
     /// <summary>Session header the DAM service reads the caller from.</summary>
@@ -52,13 +55,13 @@ namespace Welbeza.WebServices.ALDAMWS
         /// <summary>TODO</summary>
         public string CreateCollection(ref string InputXml)
         {
-            throw new System.NotImplementedException();
+            return CreateAll("COLLECTION", ref InputXml);
         }
 
         /// <summary>TODO</summary>
         public string CreateDigitalAsset(bool EnableVersioning, ref string InputXml)
         {
-            throw new System.NotImplementedException();
+            return CreateAll("DIGITALASSET", ref InputXml);
         }
 
         /// <summary>TODO</summary>
@@ -70,7 +73,7 @@ namespace Welbeza.WebServices.ALDAMWS
         /// <summary>TODO</summary>
         public string CreateSection(ref string InputXml)
         {
-            throw new System.NotImplementedException();
+            return CreateAll("SECTION", ref InputXml);
         }
 
         /// <summary>TODO</summary>
@@ -100,7 +103,7 @@ namespace Welbeza.WebServices.ALDAMWS
         /// <summary>TODO</summary>
         public string DeleteCollection(string InputXml)
         {
-            throw new System.NotImplementedException();
+            return DeleteAll("COLLECTION", InputXml);
         }
 
         /// <summary>TODO</summary>
@@ -112,7 +115,7 @@ namespace Welbeza.WebServices.ALDAMWS
         /// <summary>TODO</summary>
         public string DeleteDigitalAsset(string InputXml, string OutputXml)
         {
-            throw new System.NotImplementedException();
+            return DeleteAll("DIGITALASSET", InputXml);
         }
 
         /// <summary>TODO</summary>
@@ -130,7 +133,7 @@ namespace Welbeza.WebServices.ALDAMWS
         /// <summary>TODO</summary>
         public string DeleteSections(string InputXml, string OutputXml)
         {
-            throw new System.NotImplementedException();
+            return DeleteAll("SECTION", InputXml);
         }
 
         /// <summary>TODO</summary>
@@ -166,13 +169,13 @@ namespace Welbeza.WebServices.ALDAMWS
         /// <summary>TODO</summary>
         public string ExecuteSearch(string InputXml, string SearchConfigurationXml, ref string OutputXml)
         {
-            throw new System.NotImplementedException();
+            return DamStore.Instance.Search(InputXml, CallerID, false, ref OutputXml);
         }
 
         /// <summary>TODO</summary>
         public string Freeze(string InputXml)
         {
-            throw new System.NotImplementedException();
+            return SetField("DIGITALASSET", InputXml, "ISFROZEN", "1");
         }
 
         /// <summary>TODO</summary>
@@ -238,7 +241,7 @@ namespace Welbeza.WebServices.ALDAMWS
         /// <summary>TODO</summary>
         public string Lock(string InputXml)
         {
-            throw new System.NotImplementedException();
+            return SetField("DIGITALASSET", InputXml, "ISLOCKED", "1");
         }
 
         /// <summary>TODO</summary>
@@ -256,13 +259,13 @@ namespace Welbeza.WebServices.ALDAMWS
         /// <summary>TODO</summary>
         public string MarkCollectionForDelete(string InputXml)
         {
-            throw new System.NotImplementedException();
+            return SetField("COLLECTION", InputXml, "MARKEDASDELETED", "1");
         }
 
         /// <summary>TODO</summary>
         public string MarkDigitalAssetForDelete(string InputXml)
         {
-            throw new System.NotImplementedException();
+            return SetField("DIGITALASSET", InputXml, "MARKEDASDELETED", "1");
         }
 
         /// <summary>TODO</summary>
@@ -274,7 +277,7 @@ namespace Welbeza.WebServices.ALDAMWS
         /// <summary>TODO</summary>
         public string MarkSectionForDelete(string InputXml)
         {
-            throw new System.NotImplementedException();
+            return SetField("SECTION", InputXml, "MARKEDASDELETED", "1");
         }
 
         /// <summary>TODO</summary>
@@ -322,7 +325,7 @@ namespace Welbeza.WebServices.ALDAMWS
         /// <summary>TODO</summary>
         public string RestoreCollections(string InputXml)
         {
-            throw new System.NotImplementedException();
+            return SetField("COLLECTION", InputXml, "MARKEDASDELETED", "0");
         }
 
         /// <summary>TODO</summary>
@@ -334,13 +337,13 @@ namespace Welbeza.WebServices.ALDAMWS
         /// <summary>TODO</summary>
         public string RestoreDigitalAssets(string InputXml)
         {
-            throw new System.NotImplementedException();
+            return SetField("DIGITALASSET", InputXml, "MARKEDASDELETED", "0");
         }
 
         /// <summary>TODO</summary>
         public string RestoreSections(string InputXml)
         {
-            throw new System.NotImplementedException();
+            return SetField("SECTION", InputXml, "MARKEDASDELETED", "0");
         }
 
         /// <summary>TODO</summary>
@@ -376,7 +379,7 @@ namespace Welbeza.WebServices.ALDAMWS
         /// <summary>TODO</summary>
         public string UnFreeze(string InputXml)
         {
-            throw new System.NotImplementedException();
+            return SetField("DIGITALASSET", InputXml, "ISFROZEN", "0");
         }
 
         /// <summary>TODO</summary>
@@ -388,7 +391,7 @@ namespace Welbeza.WebServices.ALDAMWS
         /// <summary>TODO</summary>
         public string UnLock(string InputXml)
         {
-            throw new System.NotImplementedException();
+            return SetField("DIGITALASSET", InputXml, "ISLOCKED", "0");
         }
 
         /// <summary>TODO</summary>
@@ -406,13 +409,13 @@ namespace Welbeza.WebServices.ALDAMWS
         /// <summary>TODO</summary>
         public string UpdateCollection(string InputXml)
         {
-            throw new System.NotImplementedException();
+            return UpdateAll("COLLECTION", InputXml);
         }
 
         /// <summary>TODO</summary>
         public string UpdateDigitalAsset(string InputXml)
         {
-            throw new System.NotImplementedException();
+            return UpdateAll("DIGITALASSET", InputXml);
         }
 
         /// <summary>TODO</summary>
@@ -424,7 +427,7 @@ namespace Welbeza.WebServices.ALDAMWS
         /// <summary>TODO</summary>
         public string UpdateSection(string InputXml)
         {
-            throw new System.NotImplementedException();
+            return UpdateAll("SECTION", InputXml);
         }
 
         /// <summary>TODO</summary>
@@ -444,5 +447,120 @@ namespace Welbeza.WebServices.ALDAMWS
         {
             throw new System.NotImplementedException();
         }
+        #region Store helpers
+
+        /// <summary>The calling user's id, from the session header.</summary>
+        private string CallerID
+        {
+            get { return ALServiceHeaderValue == null ? null : ALServiceHeaderValue.UserID.ToString(); }
+        }
+
+        private static string Fail(string str_Code, string str_Message)
+        {
+            return Welbeza.Solutions.ALSolutionCommon.PrepareErrorXML(str_Code, str_Message);
+        }
+
+        /// <summary>The ids named by the {Type}ID elements of an XML, or by a plain comma-separated list.</summary>
+        private static List<ulong> Ids(string str_Xml, string str_Type)
+        {
+            List<ulong> lst_Ids = new List<ulong>();
+            ulong ul_Id;
+            if (string.IsNullOrEmpty(str_Xml))
+                return lst_Ids;
+            if (!str_Xml.TrimStart().StartsWith("<"))
+            {
+                foreach (string str_Part in str_Xml.Split(','))
+                    if (ulong.TryParse(str_Part.Trim(), out ul_Id))
+                        lst_Ids.Add(ul_Id);
+                return lst_Ids;
+            }
+            XmlDocument obj_Doc = new XmlDocument();
+            obj_Doc.LoadXml(str_Xml);
+            foreach (XmlNode obj_Id in obj_Doc.SelectNodes("//" + str_Type + "ID"))
+                if (ulong.TryParse(obj_Id.InnerText.Trim(), out ul_Id) && !lst_Ids.Contains(ul_Id))
+                    lst_Ids.Add(ul_Id);
+            return lst_Ids;
+        }
+
+        private static List<XmlElement> Items(XmlDocument obj_Doc, string str_Type)
+        {
+            List<XmlElement> lst_Items = new List<XmlElement>();
+            foreach (XmlElement obj_Item in obj_Doc.SelectNodes("descendant-or-self::" + str_Type))
+                lst_Items.Add(obj_Item);
+            return lst_Items;
+        }
+
+        /// <summary>
+        /// Creates one entity for each {Type} element of the XML from its child elements, relates it as its fields
+        /// say (SECTIONID, PARENTSECTIONID, VAULTID, FILEPATH) and writes the new id back into the element.
+        /// </summary>
+        private string CreateAll(string str_Type, ref string InputXml)
+        {
+            XmlDocument obj_Doc = new XmlDocument();
+            obj_Doc.LoadXml(InputXml);
+            List<XmlElement> lst_Items = Items(obj_Doc, str_Type);
+            if (lst_Items.Count == 0)
+                return Fail("INVALIDINPUT", "No " + str_Type + " to create.");
+            foreach (XmlElement obj_Item in lst_Items)
+            {
+                Dictionary<string, string> dic_Fields = DamStore.FieldsOf(obj_Item);
+                string str_Error = DamStore.Instance.CreateEntity(str_Type, dic_Fields, CallerID);
+                if (str_Error != null)
+                    return Fail(str_Type + "_CREATEFAILED", str_Error);
+                XmlNode obj_IdNode = obj_Item.SelectSingleNode(str_Type + "ID") ?? obj_Item.PrependChild(obj_Doc.CreateElement(str_Type + "ID"));
+                obj_IdNode.InnerText = dic_Fields[str_Type + "ID"];
+            }
+            InputXml = obj_Doc.OuterXml;
+            return null;
+        }
+
+        /// <summary>Sets the fields given in each {Type} element of the XML on the entity its {Type}ID names.</summary>
+        private string UpdateAll(string str_Type, string InputXml)
+        {
+            XmlDocument obj_Doc = new XmlDocument();
+            obj_Doc.LoadXml(InputXml);
+            List<XmlElement> lst_Items = Items(obj_Doc, str_Type);
+            if (lst_Items.Count == 0)
+                return Fail("INVALIDINPUT", "No " + str_Type + " to update.");
+            foreach (XmlElement obj_Item in lst_Items)
+            {
+                Dictionary<string, string> dic_Fields = DamStore.FieldsOf(obj_Item);
+                ulong ul_Id;
+                string str_Id;
+                if (!dic_Fields.TryGetValue(str_Type + "ID", out str_Id) || !ulong.TryParse(str_Id, out ul_Id) || DamStore.Instance.Get(str_Type, ul_Id) == null)
+                    return Fail(str_Type + "_NOTFOUND", str_Type + " " + str_Id + " does not exist.");
+                string str_Error = DamStore.Instance.UpdateEntity(str_Type, ul_Id, dic_Fields, CallerID);
+                if (str_Error != null)
+                    return Fail(str_Type + "_UPDATEFAILED", str_Error);
+            }
+            return null;
+        }
+
+        /// <summary>Sets one field on every entity the XML names; an error when it names none or an unknown one.</summary>
+        private string SetField(string str_Type, string InputXml, string str_Field, string str_Value)
+        {
+            List<ulong> lst_Ids = Ids(InputXml, str_Type);
+            if (lst_Ids.Count == 0)
+                return Fail("INVALIDINPUT", "No " + str_Type + " given.");
+            foreach (ulong ul_Id in lst_Ids)
+                if (DamStore.Instance.Get(str_Type, ul_Id) == null)
+                    return Fail(str_Type + "_NOTFOUND", str_Type + " " + ul_Id + " does not exist.");
+            foreach (ulong ul_Id in lst_Ids)
+                DamStore.Instance.Update(str_Type, ul_Id, new Dictionary<string, string> { { str_Field, str_Value } });
+            return null;
+        }
+
+        /// <summary>Removes every entity the XML names, with what it holds; an error when it names none.</summary>
+        private string DeleteAll(string str_Type, string InputXml)
+        {
+            List<ulong> lst_Ids = Ids(InputXml, str_Type);
+            if (lst_Ids.Count == 0)
+                return Fail("INVALIDINPUT", "No " + str_Type + " given.");
+            foreach (ulong ul_Id in lst_Ids)
+                DamStore.Instance.DeleteTree(str_Type, ul_Id);
+            return null;
+        }
+
+        #endregion Store helpers
     }
 }

@@ -585,6 +585,177 @@ namespace Welbeza.WebServices
 
         #endregion Search
 
+        #region DAM rules
+
+        /// <summary>
+        /// Creates a DAM object with the defaults the platform gives it and the relationships its fields name:
+        /// PARENTSECTIONID (SECTION_SUBSECTION), VAULTID (SECTION_VAULT, VAULT_ROOTSECTION), SECTIONID
+        /// (SECTION_DIGITALASSET, SECTION_COLLECTION), FILEPATH (the asset's first content revision and its original,
+        /// preview and thumbnail renditions, copied into the file area). Sets {TYPE}ID in the fields; null or an error.
+        /// </summary>
+        public string CreateEntity(string str_Type, Dictionary<string, string> dic_Fields, string str_UserID)
+        {
+            lock (this)
+            {
+                string str_Value;
+                ulong ul_Parent = 0, ul_Vault = 0, ul_Section = 0;
+                if (dic_Fields.TryGetValue("PARENTSECTIONID", out str_Value) && str_Value.Length > 0
+                    && (!ulong.TryParse(str_Value, out ul_Parent) || Get("SECTION", ul_Parent) == null))
+                    return "Section " + str_Value + " does not exist.";
+                if (dic_Fields.TryGetValue("VAULTID", out str_Value) && str_Value.Length > 0
+                    && (!ulong.TryParse(str_Value, out ul_Vault) || Get("VAULT", ul_Vault) == null))
+                    return "Vault " + str_Value + " does not exist.";
+                if (str_Type != "SECTION" && dic_Fields.TryGetValue("SECTIONID", out str_Value)
+                    && (!ulong.TryParse(str_Value, out ul_Section) || Get("SECTION", ul_Section) == null))
+                    return "Section " + str_Value + " does not exist.";
+                string str_FilePath = dic_Fields.TryGetValue("FILEPATH", out str_Value) ? str_Value : null;
+                if (str_FilePath != null && !File.Exists(str_FilePath))
+                    return "File " + str_FilePath + " does not exist.";
+                Dictionary<string, string> dic_Entity = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+                foreach (KeyValuePair<string, string> obj_Field in dic_Fields)
+                    if (obj_Field.Key != "PARENTSECTIONID" && obj_Field.Key != "FILEPATH" && !(obj_Field.Key == "VAULTID" && str_Type == "SECTION")
+                        && !(obj_Field.Key == "SECTIONID" && str_Type != "SECTION"))
+                        dic_Entity[obj_Field.Key] = obj_Field.Value;
+                dic_Entity["MARKEDASDELETED"] = "0";
+                dic_Entity["CREATEDBY"] = str_UserID ?? "";
+                dic_Entity["CREATEDON"] = DateTime.Now.ToString("s");
+                if (str_Type == "DIGITALASSET")
+                {
+                    foreach (string str_Flag in new[] { "ISLOCKED", "ISFROZEN", "ASSETEXPIRED", "DOWNLOADCOUNT" })
+                        if (!dic_Entity.ContainsKey(str_Flag))
+                            dic_Entity[str_Flag] = "0";
+                    if (str_FilePath != null && !dic_Entity.ContainsKey("FILEFORMAT"))
+                        dic_Entity["FILEFORMAT"] = Path.GetExtension(str_FilePath).TrimStart('.').ToUpperInvariant();
+                }
+                if (str_Type == "SECTION")
+                {
+                    string str_Name = dic_Entity.TryGetValue("NAME", out str_Value) ? str_Value : "";
+                    dic_Entity["PATH"] = ul_Parent == 0 ? str_Name : Get("SECTION", ul_Parent)["PATH"] + "\\" + str_Name;
+                    if (!dic_Entity.ContainsKey("SORTORDER"))
+                        dic_Entity["SORTORDER"] = ((ul_Parent == 0 ? Find("SECTION", null).Count(s => Parents("SECTION_SUBSECTION", s).Count == 0) : Children("SECTION_SUBSECTION", ul_Parent).Count) + 1).ToString();
+                }
+                ulong ul_Id = Create(str_Type, dic_Entity);
+                dic_Fields[str_Type + "ID"] = ul_Id.ToString();
+                if (str_Type == "SECTION")
+                {
+                    if (ul_Parent != 0)
+                    {
+                        Relate("SECTION_SUBSECTION", "SECTION", ul_Parent, "SECTION", ul_Id);
+                        if (ul_Vault == 0)
+                            ul_Vault = Children("SECTION_VAULT", ul_Parent).FirstOrDefault();
+                    }
+                    else if (ul_Vault != 0)
+                        Relate("VAULT_ROOTSECTION", "VAULT", ul_Vault, "SECTION", ul_Id);
+                    if (ul_Vault != 0)
+                        Relate("SECTION_VAULT", "SECTION", ul_Id, "VAULT", ul_Vault);
+                }
+                if (ul_Section != 0)
+                    Relate("SECTION_" + str_Type, "SECTION", ul_Section, str_Type, ul_Id);
+                if (str_Type == "DIGITALASSET" && str_FilePath != null)
+                    AddContentRevision(ul_Id, str_FilePath, str_UserID);
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Adds a content revision holding the file to an asset, with its original, preview and thumbnail renditions
+        /// (copies of the file: the renderer is not part of this store), and makes it the current revision.
+        /// </summary>
+        public ulong AddContentRevision(ulong ul_AssetID, string str_FilePath, string str_UserID)
+        {
+            lock (this)
+            {
+                int i_Version = Children("DIGITALASSET_CONTENTREVISION", ul_AssetID).Count + 1;
+                ulong ul_Revision = Create("CONTENTREVISION", new Dictionary<string, string>
+                {
+                    { "VERSIONNUMBER", i_Version.ToString() }, { "CREATEDBY", str_UserID ?? "" }, { "CREATEDON", DateTime.Now.ToString("s") }
+                });
+                Relate("DIGITALASSET_CONTENTREVISION", "DIGITALASSET", ul_AssetID, "CONTENTREVISION", ul_Revision);
+                Unrelate("DIGITALASSET_CURRENTREVISION", ul_AssetID, null);
+                Relate("DIGITALASSET_CURRENTREVISION", "DIGITALASSET", ul_AssetID, "CONTENTREVISION", ul_Revision);
+                foreach (string str_Kind in new[] { "ORIGINAL", "PREVIEW", "THUMBNAIL" })
+                {
+                    ulong ul_Rendition = AddRendition(ul_Revision, str_Kind, str_FilePath);
+                    Unrelate("DIGITALASSET_CURRENT" + str_Kind + "RENDITION", ul_AssetID, null);
+                    Relate("DIGITALASSET_CURRENT" + str_Kind + "RENDITION", "DIGITALASSET", ul_AssetID, "ASSETRENDITION", ul_Rendition);
+                }
+                return ul_Revision;
+            }
+        }
+
+        /// <summary>Copies a file into the file area as a rendition of a content revision.</summary>
+        public ulong AddRendition(ulong ul_RevisionID, string str_Kind, string str_FilePath)
+        {
+            lock (this)
+            {
+                string str_Name = Path.GetFileName(str_FilePath);
+                ulong ul_Rendition = Create("ASSETRENDITION", new Dictionary<string, string>
+                {
+                    { "NAME", str_Name }, { "RENDITIONTYPE", str_Kind.Substring(0, 1) + str_Kind.Substring(1).ToLowerInvariant() },
+                    { "FILEFORMAT", Path.GetExtension(str_FilePath).TrimStart('.').ToUpperInvariant() },
+                    { "FILESIZE", new FileInfo(str_FilePath).Length.ToString() }
+                });
+                string str_Stored = FileArea + ul_Rendition + "/" + str_Name;
+                Directory.CreateDirectory(Path.GetDirectoryName(str_Stored));
+                File.Copy(str_FilePath, str_Stored, true);
+                Update("ASSETRENDITION", ul_Rendition, new Dictionary<string, string>
+                {
+                    { "FILEPATH", str_Stored },
+                    { "FILESYSTEM", "<FILE><OBJECTID>" + ul_Rendition + "</OBJECTID><PATH>" + SecurityElement.Escape(str_Stored) + "</PATH><NAME>" + SecurityElement.Escape(str_Name) + "</NAME><ONMEDIASERVER>0</ONMEDIASERVER></FILE>" }
+                });
+                Relate("CONTENTREVISION_RENDITION", "CONTENTREVISION", ul_RevisionID, "ASSETRENDITION", ul_Rendition);
+                return ul_Rendition;
+            }
+        }
+
+        /// <summary>Sets fields on a DAM object; a new NAME of a section renews its PATH and its sub-sections'.</summary>
+        public string UpdateEntity(string str_Type, ulong ul_Id, Dictionary<string, string> dic_Fields, string str_UserID)
+        {
+            lock (this)
+            {
+                dic_Fields.Remove("PATH");
+                dic_Fields["MODIFIEDBY"] = str_UserID ?? "";
+                dic_Fields["MODIFIEDON"] = DateTime.Now.ToString("s");
+                Update(str_Type, ul_Id, dic_Fields);
+                if (str_Type == "SECTION" && dic_Fields.ContainsKey("NAME"))
+                    RenewPath(ul_Id);
+                return null;
+            }
+        }
+
+        /// <summary>Recomputes the PATH of a section and of the sections under it.</summary>
+        public void RenewPath(ulong ul_SectionID)
+        {
+            lock (this)
+            {
+                ulong ul_Parent = Parents("SECTION_SUBSECTION", ul_SectionID).FirstOrDefault();
+                Dictionary<string, string> dic_Section = Get("SECTION", ul_SectionID);
+                dic_Section["PATH"] = (ul_Parent == 0 ? "" : Get("SECTION", ul_Parent)["PATH"] + "\\") + dic_Section["NAME"];
+                foreach (ulong ul_Child in Children("SECTION_SUBSECTION", ul_SectionID))
+                    RenewPath(ul_Child);
+            }
+        }
+
+        /// <summary>Removes a DAM object for good: a section with its sub-sections, assets and collections.</summary>
+        public void DeleteTree(string str_Type, ulong ul_Id)
+        {
+            lock (this)
+            {
+                if (str_Type == "SECTION")
+                {
+                    foreach (ulong ul_Child in Children("SECTION_SUBSECTION", ul_Id))
+                        DeleteTree("SECTION", ul_Child);
+                    foreach (ulong ul_Asset in Children("SECTION_DIGITALASSET", ul_Id))
+                        DeleteTree("DIGITALASSET", ul_Asset);
+                    foreach (ulong ul_Collection in Children("SECTION_COLLECTION", ul_Id))
+                        DeleteTree("COLLECTION", ul_Collection);
+                }
+                Delete(str_Type, ul_Id);
+            }
+        }
+
+        #endregion DAM rules
+
         #region Files
 
         /// <summary>
