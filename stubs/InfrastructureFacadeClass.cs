@@ -1,4 +1,7 @@
 // Stand-in for the platform's infrastructure facade: tenant settings from the in-process store's seed data.
+using System.Linq;
+using Welbeza.WebServices;
+
 namespace Welbeza.Solutions.Facade.InfrastructureFacade
 {
     /// <summary>Infrastructure look-ups.</summary>
@@ -8,10 +11,16 @@ namespace Welbeza.Solutions.Facade.InfrastructureFacade
         public InfrastructureFacadeClass(string SessionID, string UserID, string TenantName, string CurrentLanguage)
             : base(SessionID, UserID, TenantName, CurrentLanguage) { }
 
-        /// <summary>TODO</summary>
+        /// <summary>
+        /// The value of a tenant setting (a TENANTSETTING of the store, found by its NAME, e.g. CATALOGER/MOUNTPOINT);
+        /// empty when the tenant has no such setting. Null on success.
+        /// </summary>
         public string GetTenantSetting(string SettingPath, ref string Value)
         {
-            throw new System.NotImplementedException();
+            DamStore obj_Store = DamStore.Instance;
+            ulong ul_Setting = obj_Store.Find("TENANTSETTING", s => string.Equals(s["NAME"], SettingPath, System.StringComparison.OrdinalIgnoreCase)).FirstOrDefault();
+            Value = ul_Setting == 0 ? "" : obj_Store.Get("TENANTSETTING", ul_Setting)["VALUE"];
+            return null;
         }
     }
 }
