@@ -446,11 +446,14 @@ namespace Welbeza.WebServices
 
         private bool Matches(QueryNode obj_Node, KeyValuePair<string, ulong> obj_Entity)
         {
-            foreach (Filter obj_Filter in obj_Node.Filters)
+            // Filters on the same field through the same path are alternatives (RENDITIONTYPE Thumbnail, Preview or
+            // Original; PATH of each ancestor); negative ones all hold. Different fields must all match.
+            var obj_Groups = obj_Node.Filters.Where(f => f.Field.Length > 0 && !f.Value.Contains("$"))
+                .GroupBy(f => string.Join("/", f.Path) + "|" + f.Field.ToUpperInvariant());
+            foreach (var obj_Group in obj_Groups)
             {
-                if (obj_Filter.Field.Length == 0 || obj_Filter.Value.Contains("$"))
-                    continue;
-                if (!MatchesPath(obj_Entity, obj_Filter, 0))
+                bool b_Negative = obj_Group.Any(f => f.Operator.StartsWith("NOT", StringComparison.OrdinalIgnoreCase));
+                if (b_Negative ? !obj_Group.All(f => MatchesPath(obj_Entity, f, 0)) : !obj_Group.Any(f => MatchesPath(obj_Entity, f, 0)))
                     return false;
             }
             Dictionary<string, string> dic_Fields = Get(obj_Entity.Key, obj_Entity.Value);
