@@ -19,9 +19,8 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             try
             {
                 StateFilePath = FilePath;
-                // The folder is whatever precedes the last backslash, so FilePath must contain at
-                // least one "\"; with none, LastIndexOf gives -1 and Substring throws.
-                indexLastSlash = StateFilePath.LastIndexOf(@"\");
+                // The folder is whatever precedes the last backslash or slash.
+                indexLastSlash = StateFilePath.LastIndexOfAny(new char[] { '\\', '/' });
                 objDirInfo = new DirectoryInfo(StateFilePath.Substring(0, indexLastSlash));
 
                 if (!objDirInfo.Exists) 

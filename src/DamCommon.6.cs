@@ -723,7 +723,9 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 
         public String GetTenantSettings(String Key)
         {
-            return ErrorXML;
+            string strValue = "";
+            ErrorXML = new Welbeza.Solutions.Facade.InfrastructureFacade.InfrastructureFacadeClass(SessionID, UserID, TenantName, CurrentLanguage).GetTenantSetting(Key, ref strValue);
+            return string.IsNullOrEmpty(ErrorXML) ? strValue : ErrorXML;
         }
 
         /// <summary>

@@ -76,22 +76,115 @@ namespace Welbeza.WebServices.ALDAMWS
             return CreateAll("SECTION", ref InputXml);
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>
+        /// Creates a SECURITYPOLICY for each such element of the XML (POLICYNAME, DESCRIPTION, ACCESSLIST of
+        /// ACCESS{USERID, ACCESSRIGHT}) and writes its new SECURITYPOLICYID back. Null on success, else error XML.
+        /// </summary>
         public string CreateSecurityPolicy(ref string InputXml)
         {
-            throw new System.NotImplementedException();
+            string str_Error = CheckSecurityPolicies(InputXml, true);
+            return str_Error ?? CreateAll("SECURITYPOLICY", ref InputXml);
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>
+        /// Checks the SECURITYPOLICY elements of a create or update request: a POLICYNAME that no other policy
+        /// has (required on create), and an ACCESSLIST of ACCESS entries naming a known USERID and an ACCESSRIGHT
+        /// of READ, WRITE, DELETE or FULLCONTROL. Null when they are right, else error XML.
+        /// </summary>
+        private static string CheckSecurityPolicies(string InputXml, bool b_Create)
+        {
+            XmlDocument obj_Doc = new XmlDocument();
+            obj_Doc.LoadXml(InputXml);
+            foreach (XmlElement obj_Policy in Items(obj_Doc, "SECURITYPOLICY"))
+            {
+                XmlNode obj_Name = obj_Policy.SelectSingleNode("POLICYNAME");
+                string str_Id = obj_Policy.SelectSingleNode("SECURITYPOLICYID") == null ? "" : obj_Policy.SelectSingleNode("SECURITYPOLICYID").InnerText.Trim();
+                if (obj_Name == null ? b_Create : obj_Name.InnerText.Trim().Length == 0)
+                    return Fail("SECURITYPOLICY_NAMEREQUIRED", "A security policy needs a POLICYNAME.");
+                if (obj_Name != null && DamStore.Instance.Find("SECURITYPOLICY", p => p.ContainsKey("POLICYNAME") && string.Equals(p["POLICYNAME"], obj_Name.InnerText.Trim(), System.StringComparison.OrdinalIgnoreCase) && p["SECURITYPOLICYID"] != str_Id).Count > 0)
+                    return Fail("SECURITYPOLICY_NAMEEXISTS", "A security policy named " + obj_Name.InnerText.Trim() + " exists already.");
+                foreach (XmlNode obj_Access in obj_Policy.SelectNodes("ACCESSLIST/ACCESS"))
+                {
+                    ulong ul_User;
+                    string str_Right = obj_Access.SelectSingleNode("ACCESSRIGHT") == null ? "" : obj_Access.SelectSingleNode("ACCESSRIGHT").InnerText.Trim().ToUpperInvariant();
+                    if (obj_Access.SelectSingleNode("USERID") == null || !ulong.TryParse(obj_Access.SelectSingleNode("USERID").InnerText.Trim(), out ul_User) || DamStore.Instance.Get("USER", ul_User) == null)
+                        return Fail("SECURITYPOLICY_UNKNOWNUSER", "An ACCESS entry names no known USERID.");
+                    if (System.Array.IndexOf(new[] { "READ", "WRITE", "DELETE", "FULLCONTROL" }, str_Right) < 0)
+                        return Fail("SECURITYPOLICY_INVALIDACCESSRIGHT", "Access right '" + str_Right + "' is not READ, WRITE, DELETE or FULLCONTROL.");
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Gives the calling user a work area once: a SECTION named after the user's LOGINNAME, related to the
+        /// user as USER_WORKAREA. Null on success (also when the user has one already), else error XML.
+        /// </summary>
         public string CreateUserWorkArea()
         {
-            throw new System.NotImplementedException();
+            ulong ul_User = ALServiceHeaderValue == null ? 0 : ALServiceHeaderValue.UserID;
+            Dictionary<string, string> dic_User = DamStore.Instance.Get("USER", ul_User);
+            if (dic_User == null)
+                return Fail("USER_NOTFOUND", "User " + ul_User + " does not exist.");
+            if (DamStore.Instance.Children("USER_WORKAREA", ul_User).Count > 0)
+                return null;
+            string str_Name;
+            Dictionary<string, string> dic_Section = new Dictionary<string, string>
+            {
+                { "NAME", dic_User.TryGetValue("LOGINNAME", out str_Name) ? str_Name : ul_User.ToString() }, { "SECTIONTYPE", "WORKAREA" }
+            };
+            string str_Error = DamStore.Instance.CreateEntity("SECTION", dic_Section, CallerID);
+            if (str_Error != null)
+                return Fail("WORKAREA_CREATEFAILED", str_Error);
+            DamStore.Instance.Relate("USER_WORKAREA", "USER", ul_User, "SECTION", ulong.Parse(dic_Section["SECTIONID"]));
+            return null;
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>
+        /// Creates a VAULT for each such element of the XML (NAME, which no other vault has, DESCRIPTION,
+        /// MOUNTPOINT, MAXALLOWEDDISKSPACE, VAULTTYPE, TERMSANDCONDITIONSTYPE, [SECURITYPOLICYID]) with its root
+        /// section of the same name under that policy, and writes its new VAULTID back. Null on success, else error XML.
+        /// </summary>
         public string CreateVault(ref string InputXml)
         {
-            throw new System.NotImplementedException();
+            XmlDocument obj_Doc = new XmlDocument();
+            obj_Doc.LoadXml(InputXml);
+            foreach (XmlElement obj_Vault in Items(obj_Doc, "VAULT"))
+            {
+                XmlNode obj_Name = obj_Vault.SelectSingleNode("NAME");
+                if (obj_Name == null || obj_Name.InnerText.Trim().Length == 0)
+                    return Fail("VAULT_NAMEREQUIRED", "A vault needs a NAME.");
+                if (DamStore.Instance.Find("VAULT", v => v.ContainsKey("NAME") && string.Equals(v["NAME"], obj_Name.InnerText.Trim(), System.StringComparison.OrdinalIgnoreCase)).Count > 0)
+                    return Fail("VAULT_NAMEEXISTS", "A vault named " + obj_Name.InnerText.Trim() + " exists already.");
+            }
+            string str_Error = CreateAll("VAULT", ref InputXml);
+            if (str_Error != null)
+                return str_Error;
+            obj_Doc.LoadXml(InputXml);
+            foreach (XmlElement obj_Vault in Items(obj_Doc, "VAULT"))
+            {
+                Dictionary<string, string> dic_Section = new Dictionary<string, string>
+                {
+                    { "NAME", obj_Vault.SelectSingleNode("NAME").InnerText.Trim() }, { "VAULTID", obj_Vault.SelectSingleNode("VAULTID").InnerText }
+                };
+                DamStore.Instance.CreateEntity("SECTION", dic_Section, CallerID);
+                SetVaultPolicy(ulong.Parse(dic_Section["VAULTID"]), obj_Vault);
+            }
+            return null;
+        }
+
+        /// <summary>Relates the root sections of a vault to the SECURITYPOLICYID the vault element names, if any.</summary>
+        private static void SetVaultPolicy(ulong ul_Vault, XmlElement obj_Vault)
+        {
+            ulong ul_Policy;
+            XmlNode obj_Policy = obj_Vault.SelectSingleNode("SECURITYPOLICYID");
+            if (obj_Policy == null || !ulong.TryParse(obj_Policy.InnerText.Trim(), out ul_Policy) || DamStore.Instance.Get("SECURITYPOLICY", ul_Policy) == null)
+                return;
+            foreach (ulong ul_Section in DamStore.Instance.Children("VAULT_ROOTSECTION", ul_Vault))
+            {
+                DamStore.Instance.Unrelate("SECTION_SECURITYPOLICY", ul_Section, null);
+                DamStore.Instance.Relate("SECTION_SECURITYPOLICY", "SECTION", ul_Section, "SECURITYPOLICY", ul_Policy);
+            }
         }
 
         /// <summary>TODO</summary>
@@ -136,16 +229,27 @@ namespace Welbeza.WebServices.ALDAMWS
             return DeleteAll("SECTION", InputXml);
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>
+        /// Removes the security policies the XML names by SECURITYPOLICYID (or a comma list), with their
+        /// relationships. Null on success, else error XML.
+        /// </summary>
         public string DeleteSecurityPolicy(string InputXml)
         {
-            throw new System.NotImplementedException();
+            foreach (ulong ul_Policy in Ids(InputXml, "SECURITYPOLICY"))
+                if (DamStore.Instance.Get("SECURITYPOLICY", ul_Policy) == null)
+                    return Fail("SECURITYPOLICY_NOTFOUND", "Security policy " + ul_Policy + " does not exist.");
+            return DeleteAll("SECURITYPOLICY", InputXml);
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>Removes a vault with its root sections and all they hold. Null on success, else error XML.</summary>
         public string DeleteVault(ulong VaultID, string OutputXml)
         {
-            throw new System.NotImplementedException();
+            if (DamStore.Instance.Get("VAULT", VaultID) == null)
+                return Fail("VAULT_NOTFOUND", "Vault " + VaultID + " does not exist.");
+            foreach (ulong ul_Section in DamStore.Instance.Children("VAULT_ROOTSECTION", VaultID))
+                DamStore.Instance.DeleteTree("SECTION", ul_Section);
+            DamStore.Instance.Delete("VAULT", VaultID);
+            return null;
         }
 
         /// <summary>TODO</summary>
@@ -430,10 +534,14 @@ namespace Welbeza.WebServices.ALDAMWS
             return UpdateAll("SECTION", InputXml);
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>
+        /// Sets the fields given (POLICYNAME, DESCRIPTION, ACCESSLIST) on each SECURITYPOLICY the XML names by
+        /// SECURITYPOLICYID, checked as on create. Null on success, else error XML.
+        /// </summary>
         public string UpdateSecurityPolicy(string InputXml)
         {
-            throw new System.NotImplementedException();
+            string str_Error = CheckSecurityPolicies(InputXml, false);
+            return str_Error ?? UpdateAll("SECURITYPOLICY", InputXml);
         }
 
         /// <summary>TODO</summary>
@@ -442,10 +550,26 @@ namespace Welbeza.WebServices.ALDAMWS
             throw new System.NotImplementedException();
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>
+        /// Sets the fields given on each VAULT the XML names by VAULTID; a new NAME renames its root sections, a
+        /// SECURITYPOLICYID puts them under that policy. Null on success, else error XML.
+        /// </summary>
         public string UpdateVault(string InputXml)
         {
-            throw new System.NotImplementedException();
+            string str_Error = UpdateAll("VAULT", InputXml);
+            if (str_Error != null)
+                return str_Error;
+            XmlDocument obj_Doc = new XmlDocument();
+            obj_Doc.LoadXml(InputXml);
+            foreach (XmlElement obj_Vault in Items(obj_Doc, "VAULT"))
+            {
+                ulong ul_Vault = ulong.Parse(obj_Vault.SelectSingleNode("VAULTID").InnerText.Trim());
+                SetVaultPolicy(ul_Vault, obj_Vault);
+                if (obj_Vault.SelectSingleNode("NAME") != null)
+                    foreach (ulong ul_Section in DamStore.Instance.Children("VAULT_ROOTSECTION", ul_Vault))
+                        DamStore.Instance.UpdateEntity("SECTION", ul_Section, new Dictionary<string, string> { { "NAME", obj_Vault.SelectSingleNode("NAME").InnerText.Trim() } }, CallerID);
+            }
+            return null;
         }
         #region Store helpers
 

@@ -1,5 +1,9 @@
 // Stand-in for the platform's user and group management SOAP service proxy (ALUGMWS): updates users in the
 // in-process DAM store; nothing goes over a network.
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml;
+
 namespace Welbeza.WebServices.ALUserGroupManagementWS
 {
     /// <summary>Session header of the user-management service.</summary>
@@ -23,10 +27,39 @@ namespace Welbeza.WebServices.ALUserGroupManagementWS
         /// <summary>The caller's session header.</summary>
         public ALServiceHeader ALServiceHeaderValue { get; set; }
 
-        /// <summary>TODO</summary>
+        /// <summary>
+        /// Updates a user from a UserDetails (or USER) element: the user its USERID child names, else the caller.
+        /// A DAMPERSONALIZATION child sets the fields (e.g. CONFIGURATIONXML) of the user's personalisation,
+        /// related as USER_DAMPERSONALISATION and created on first use; every other child sets a USER field.
+        /// Null on success, else error XML.
+        /// </summary>
         public string updateUser(ref string InputXml)
         {
-            throw new System.NotImplementedException();
+            DamStore obj_Store = DamStore.Instance;
+            XmlDocument obj_Doc = new XmlDocument();
+            obj_Doc.LoadXml(InputXml);
+            ulong ul_User = ALServiceHeaderValue == null ? 0 : ALServiceHeaderValue.UserID;
+            XmlNode obj_UserID = obj_Doc.DocumentElement.SelectSingleNode("USERID");
+            if (obj_UserID != null && !ulong.TryParse(obj_UserID.InnerText.Trim(), out ul_User))
+                ul_User = 0;
+            if (obj_Store.Get("USER", ul_User) == null)
+                return Welbeza.Solutions.ALSolutionCommon.PrepareErrorXML("USER_NOTFOUND", "User " + ul_User + " does not exist.");
+            Dictionary<string, string> dic_Fields = DamStore.FieldsOf(obj_Doc.DocumentElement);
+            dic_Fields.Remove("USERID");
+            dic_Fields.Remove("DAMPERSONALIZATION");
+            obj_Store.Update("USER", ul_User, dic_Fields);
+            XmlNode obj_Personalization = obj_Doc.DocumentElement.SelectSingleNode("DAMPERSONALIZATION");
+            if (obj_Personalization != null)
+            {
+                ulong ul_Personalization = obj_Store.Children("USER_DAMPERSONALISATION", ul_User).FirstOrDefault();
+                if (ul_Personalization == 0)
+                {
+                    ul_Personalization = obj_Store.Create("DAMPERSONALIZATION", new Dictionary<string, string>());
+                    obj_Store.Relate("USER_DAMPERSONALISATION", "USER", ul_User, "DAMPERSONALIZATION", ul_Personalization);
+                }
+                obj_Store.Update("DAMPERSONALIZATION", ul_Personalization, DamStore.FieldsOf(obj_Personalization));
+            }
+            return null;
         }
     }
 }
