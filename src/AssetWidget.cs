@@ -1780,7 +1780,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                             if (!string.IsNullOrEmpty(ContentRevisionID))
                             {
                                 // Rev filter
-                                string str_ContRevisionFilter = "<FILTER>\r\n\t\t\t\t\t\t                            <FILTERID>2</FILTERID>\r\n\t\t\t\t\t\t                            <EXPRESSION>CONTENTREVISIONID</EXPRESSION>\r\n\t\t\t\t\t\t                            <OPERATOR>NOTEQUALTO</OPERATOR>\r\n\t\t\t\t\t\t                            <EXPRESSIONVALUE>" + ContentRevisionID + "</EXPRESSIONVALUE>\r\n\t\t\t\t\t\t                            <ISCASESENSITIVE>False</ISCASESENSITIVE>\r\n\t\t\t\t\t                            </FILTER";
+                                string str_ContRevisionFilter = "<FILTER>\r\n\t\t\t\t\t\t                            <FILTERID>2</FILTERID>\r\n\t\t\t\t\t\t                            <EXPRESSION>CONTENTREVISIONID</EXPRESSION>\r\n\t\t\t\t\t\t                            <OPERATOR>NOTEQUALTO</OPERATOR>\r\n\t\t\t\t\t\t                            <EXPRESSIONVALUE>" + ContentRevisionID + "</EXPRESSIONVALUE>\r\n\t\t\t\t\t\t                            <ISCASESENSITIVE>False</ISCASESENSITIVE>\r\n\t\t\t\t\t                            </FILTER>";
                                 str_Input = str_Input.Replace("$AL$CONTENTREVISIONIDFILTER$AL$", str_ContRevisionFilter);
                             }
                             else

@@ -1,6 +1,8 @@
 // Stand-in for the platform's ALDAMWS SOAP service proxy: every call works on the in-process DAM store
 // (DamStore) as the caller set its session header; nothing goes over a network. Success is null, a failure error XML.
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using System.Xml;
 
 namespace Welbeza.WebServices.ALDAMWS
@@ -40,16 +42,82 @@ namespace Welbeza.WebServices.ALDAMWS
             throw new System.NotImplementedException();
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>
+        /// "Converts" the current original of a presentation asset (PPT, PPTX, PPS, PPSX) to PDF: a plain stand-in
+        /// for the converter that writes the output file, {asset name}.pdf in the store's outbox folder, from the
+        /// input's bytes without converting them. Sets OutputFilePath to that file; null, or error XML.
+        /// </summary>
         public string ConvertPPTToPDF(ulong DigitalAssetID, ref string OutputFilePath)
         {
-            throw new System.NotImplementedException();
+            Dictionary<string, string> dic_Asset = DamStore.Instance.Get("DIGITALASSET", DigitalAssetID);
+            if (dic_Asset == null)
+                return Fail("DIGITALASSET_NOTFOUND", "DIGITALASSET " + DigitalAssetID + " does not exist.");
+            ulong ul_Original = DamStore.Instance.Children("DIGITALASSET_CURRENTORIGINALRENDITION", DigitalAssetID).FirstOrDefault();
+            Dictionary<string, string> dic_Original = ul_Original == 0 ? null : DamStore.Instance.Get("ASSETRENDITION", ul_Original);
+            string str_Source;
+            if (dic_Original == null || !dic_Original.TryGetValue("FILEPATH", out str_Source) || !File.Exists(str_Source))
+                return Fail("FILENOTFOUND", "DIGITALASSET " + DigitalAssetID + " has no original file.");
+            string str_Format = Path.GetExtension(str_Source).TrimStart('.').ToUpperInvariant();
+            if (str_Format != "PPT" && str_Format != "PPTX" && str_Format != "PPS" && str_Format != "PPSX")
+                return Fail("INVALIDFORMAT", "DIGITALASSET " + DigitalAssetID + " is not a presentation (" + str_Format + ").");
+            string str_Name;
+            if (!dic_Asset.TryGetValue("NAME", out str_Name) || string.IsNullOrEmpty(str_Name))
+                str_Name = Path.GetFileName(str_Source);
+            string str_Folder = DamStore.Instance.FileArea + "outbox/" + DigitalAssetID + "/";
+            Directory.CreateDirectory(str_Folder);
+            OutputFilePath = str_Folder + Path.GetFileNameWithoutExtension(str_Name) + ".pdf";
+            File.Copy(str_Source, OutputFilePath, true);
+            return null;
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>
+        /// Creates one rendition for each ASSETRENDITION element of the XML on the content revision its
+        /// CONTENTREVISIONID names (or the current revision of its DIGITALASSETID), copying the file its FILEPATH names
+        /// into the store; its other children become fields (RENDITIONTYPE as given). An Original, Preview or Thumbnail
+        /// rendition of the current revision becomes the asset's current one of that kind. Writes ASSETRENDITIONID
+        /// back into each element; null, or error XML.
+        /// </summary>
         public string CreateAssetRendition(ref string InputXml)
         {
-            throw new System.NotImplementedException();
+            XmlDocument obj_Doc = new XmlDocument();
+            obj_Doc.LoadXml(InputXml);
+            List<XmlElement> lst_Items = Items(obj_Doc, "ASSETRENDITION");
+            if (lst_Items.Count == 0)
+                return Fail("INVALIDINPUT", "No ASSETRENDITION to create.");
+            foreach (XmlElement obj_Item in lst_Items)
+            {
+                Dictionary<string, string> dic_Fields = DamStore.FieldsOf(obj_Item);
+                ulong ul_Asset = 0, ul_Revision = 0;
+                string str_Value;
+                if (dic_Fields.TryGetValue("CONTENTREVISIONID", out str_Value))
+                    ulong.TryParse(str_Value, out ul_Revision);
+                else if (dic_Fields.TryGetValue("DIGITALASSETID", out str_Value) && ulong.TryParse(str_Value, out ul_Asset))
+                    ul_Revision = DamStore.Instance.Children("DIGITALASSET_CURRENTREVISION", ul_Asset).FirstOrDefault();
+                if (ul_Revision == 0 || DamStore.Instance.Get("CONTENTREVISION", ul_Revision) == null)
+                    return Fail("CONTENTREVISION_NOTFOUND", "No content revision for the rendition.");
+                if (ul_Asset == 0)
+                    ul_Asset = DamStore.Instance.Parents("DIGITALASSET_CONTENTREVISION", ul_Revision).FirstOrDefault();
+                string str_Kind = dic_Fields.TryGetValue("RENDITIONTYPE", out str_Value) && str_Value.Length > 0 ? str_Value : "Original";
+                string str_File;
+                if (!dic_Fields.TryGetValue("FILEPATH", out str_File) || !File.Exists(str_File))
+                    return Fail("FILENOTFOUND", "File " + str_File + " does not exist.");
+                ulong ul_Rendition = DamStore.Instance.AddRendition(ul_Revision, str_Kind, str_File);
+                foreach (string str_Key in new[] { "FILEPATH", "CONTENTREVISIONID", "DIGITALASSETID", "ASSETRENDITIONID" })
+                    dic_Fields.Remove(str_Key);
+                dic_Fields["RENDITIONTYPE"] = str_Kind;
+                DamStore.Instance.Update("ASSETRENDITION", ul_Rendition, dic_Fields);
+                string str_Upper = str_Kind.ToUpperInvariant();
+                if ((str_Upper == "ORIGINAL" || str_Upper == "PREVIEW" || str_Upper == "THUMBNAIL")
+                    && DamStore.Instance.Children("DIGITALASSET_CURRENTREVISION", ul_Asset).Contains(ul_Revision))
+                {
+                    DamStore.Instance.Unrelate("DIGITALASSET_CURRENT" + str_Upper + "RENDITION", ul_Asset, null);
+                    DamStore.Instance.Relate("DIGITALASSET_CURRENT" + str_Upper + "RENDITION", "DIGITALASSET", ul_Asset, "ASSETRENDITION", ul_Rendition);
+                }
+                XmlNode obj_IdNode = obj_Item.SelectSingleNode("ASSETRENDITIONID") ?? obj_Item.PrependChild(obj_Doc.CreateElement("ASSETRENDITIONID"));
+                obj_IdNode.InnerText = ul_Rendition.ToString();
+            }
+            InputXml = obj_Doc.OuterXml;
+            return null;
         }
 
         /// <summary>TODO</summary>
@@ -58,10 +126,58 @@ namespace Welbeza.WebServices.ALDAMWS
             return CreateAll("COLLECTION", ref InputXml);
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>
+        /// Creates one asset for each DIGITALASSET element of the XML. With EnableVersioning, an element whose
+        /// FILEPATH names a file and whose NAME an asset of its SECTIONID already has (not marked for deletion) adds
+        /// that file as a new content revision of the existing asset, which becomes its current one. Writes the id
+        /// back into each element; null, or error XML.
+        /// </summary>
         public string CreateDigitalAsset(bool EnableVersioning, ref string InputXml)
         {
-            return CreateAll("DIGITALASSET", ref InputXml);
+            if (!EnableVersioning)
+                return CreateAll("DIGITALASSET", ref InputXml);
+            XmlDocument obj_Doc = new XmlDocument();
+            obj_Doc.LoadXml(InputXml);
+            foreach (XmlElement obj_Item in Items(obj_Doc, "DIGITALASSET"))
+            {
+                Dictionary<string, string> dic_Fields = DamStore.FieldsOf(obj_Item);
+                string str_Name, str_Section, str_File;
+                ulong ul_Section;
+                if (!dic_Fields.TryGetValue("NAME", out str_Name) || !dic_Fields.TryGetValue("SECTIONID", out str_Section)
+                    || !dic_Fields.TryGetValue("FILEPATH", out str_File) || !ulong.TryParse(str_Section, out ul_Section))
+                    continue;
+                ulong ul_Existing = DamStore.Instance.Children("SECTION_DIGITALASSET", ul_Section).FirstOrDefault(a =>
+                {
+                    Dictionary<string, string> dic_Asset = DamStore.Instance.Get("DIGITALASSET", a);
+                    return dic_Asset != null && dic_Asset["MARKEDASDELETED"] == "0" && string.Equals(dic_Asset["NAME"], str_Name, System.StringComparison.OrdinalIgnoreCase);
+                });
+                if (ul_Existing == 0)
+                    continue;
+                if (!File.Exists(str_File))
+                    return Fail("DIGITALASSET_CREATEFAILED", "File " + str_File + " does not exist.");
+                DamStore.Instance.AddContentRevision(ul_Existing, str_File, CallerID);
+                foreach (string str_Key in new[] { "SECTIONID", "FILEPATH", "DIGITALASSETID" })
+                    dic_Fields.Remove(str_Key);
+                DamStore.Instance.UpdateEntity("DIGITALASSET", ul_Existing, dic_Fields, CallerID);
+                XmlNode obj_IdNode = obj_Item.SelectSingleNode("DIGITALASSETID") ?? obj_Item.PrependChild(obj_Doc.CreateElement("DIGITALASSETID"));
+                obj_IdNode.InnerText = ul_Existing.ToString();
+                obj_Item.SetAttribute("NEWVERSION", "TRUE");
+            }
+            foreach (XmlElement obj_Item in Items(obj_Doc, "DIGITALASSET"))
+                if (obj_Item.GetAttribute("NEWVERSION") != "TRUE")
+                {
+                    string str_One = obj_Item.OuterXml;
+                    string str_Error = CreateAll("DIGITALASSET", ref str_One);
+                    if (str_Error != null)
+                        return str_Error;
+                    XmlDocument obj_One = new XmlDocument();
+                    obj_One.LoadXml(str_One);
+                    obj_Item.ParentNode.ReplaceChild(obj_Doc.ImportNode(obj_One.DocumentElement, true), obj_Item);
+                }
+                else
+                    obj_Item.RemoveAttribute("NEWVERSION");
+            InputXml = obj_Doc.OuterXml;
+            return null;
         }
 
         /// <summary>TODO</summary>
@@ -106,10 +222,35 @@ namespace Welbeza.WebServices.ALDAMWS
             return DeleteAll("COLLECTION", InputXml);
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>
+        /// Removes every content revision the XML names (CONTENTREVISIONID elements) with its renditions and their
+        /// files. An asset's current revision cannot be removed. Null, or error XML.
+        /// </summary>
         public string DeleteContentRevision(string InputXml)
         {
-            throw new System.NotImplementedException();
+            List<ulong> lst_Ids = Ids(InputXml, "CONTENTREVISION");
+            if (lst_Ids.Count == 0)
+                return Fail("INVALIDINPUT", "No CONTENTREVISION given.");
+            foreach (ulong ul_Id in lst_Ids)
+            {
+                if (DamStore.Instance.Get("CONTENTREVISION", ul_Id) == null)
+                    return Fail("CONTENTREVISION_NOTFOUND", "CONTENTREVISION " + ul_Id + " does not exist.");
+                if (DamStore.Instance.Parents("DIGITALASSET_CURRENTREVISION", ul_Id).Count > 0)
+                    return Fail("CONTENTREVISION_ISCURRENT", "CONTENTREVISION " + ul_Id + " is the current revision of its asset.");
+            }
+            foreach (ulong ul_Id in lst_Ids)
+            {
+                foreach (ulong ul_Rendition in DamStore.Instance.Children("CONTENTREVISION_RENDITION", ul_Id))
+                {
+                    string str_File;
+                    Dictionary<string, string> dic_Rendition = DamStore.Instance.Get("ASSETRENDITION", ul_Rendition);
+                    if (dic_Rendition != null && dic_Rendition.TryGetValue("FILEPATH", out str_File) && File.Exists(str_File))
+                        File.Delete(str_File);
+                    DamStore.Instance.Delete("ASSETRENDITION", ul_Rendition);
+                }
+                DamStore.Instance.Delete("CONTENTREVISION", ul_Id);
+            }
+            return null;
         }
 
         /// <summary>TODO</summary>
@@ -148,22 +289,70 @@ namespace Welbeza.WebServices.ALDAMWS
             throw new System.NotImplementedException();
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>
+        /// Takes the child assets the XML names (DIGITALASSETID elements) out of a compound asset: ParentID is the
+        /// parent asset (its revisions lose them) or one of its content revisions (relationship
+        /// CONTENTREVISION_CHILDASSET). Null, or error XML when the parent is unknown or a child is not its child.
+        /// </summary>
         public string DisAssociateParentChild(ulong ParentID, string InputXml)
         {
-            throw new System.NotImplementedException();
+            List<ulong> lst_Revisions;
+            if (DamStore.Instance.Get("DIGITALASSET", ParentID) != null)
+                lst_Revisions = DamStore.Instance.Children("DIGITALASSET_CONTENTREVISION", ParentID);
+            else if (DamStore.Instance.Get("CONTENTREVISION", ParentID) != null)
+                lst_Revisions = new List<ulong> { ParentID };
+            else
+                return Fail("DIGITALASSET_NOTFOUND", "DIGITALASSET " + ParentID + " does not exist.");
+            List<ulong> lst_Children = Ids(InputXml, "DIGITALASSET");
+            if (lst_Children.Count == 0)
+                return Fail("INVALIDINPUT", "No DIGITALASSET given.");
+            foreach (ulong ul_Child in lst_Children)
+                if (!lst_Revisions.Any(r => DamStore.Instance.Children("CONTENTREVISION_CHILDASSET", r).Contains(ul_Child)))
+                    return Fail("DIGITALASSET_NOTCHILD", "DIGITALASSET " + ul_Child + " is not a child of " + ParentID + ".");
+            foreach (ulong ul_Child in lst_Children)
+                foreach (ulong ul_Revision in lst_Revisions)
+                    DamStore.Instance.Unrelate("CONTENTREVISION_CHILDASSET", ul_Revision, ul_Child);
+            return null;
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>
+        /// Renders the file of a rendition to the target size and format: a plain stand-in for the renderer that
+        /// writes the output file ({rendition id}_{width}x{height}.{format} in the store's rendered folder) from the
+        /// input's bytes without rendering them. Null, or error XML when the rendition or its file is unknown.
+        /// </summary>
         public string DynamicRendering(ulong AssetRenditionID, int TargetHeight, int TargetWidth, int TargetDPI, string TargetFormat, bool UseLongest, out string RenderedFilePath)
         {
-            throw new System.NotImplementedException();
+            RenderedFilePath = null;
+            Dictionary<string, string> dic_Rendition = DamStore.Instance.Get("ASSETRENDITION", AssetRenditionID);
+            string str_File;
+            if (dic_Rendition == null || !dic_Rendition.TryGetValue("FILEPATH", out str_File))
+                return Fail("ASSETRENDITION_NOTFOUND", "ASSETRENDITION " + AssetRenditionID + " does not exist.");
+            return Render(str_File, AssetRenditionID.ToString(), TargetHeight, TargetWidth, TargetFormat, out RenderedFilePath);
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>
+        /// Renders a file to the target size and format: a plain stand-in for the renderer that writes the output
+        /// file from the input's bytes without rendering them; the action list is not applied. Null, or error XML
+        /// when the file does not exist.
+        /// </summary>
         public string DynamicRendering(string FilePath, int TargetHeight, int TargetWidth, int TargetDPI, string TargetFormat, bool UseLongest, string ActionListXML, out string RenderedFilePath)
         {
-            throw new System.NotImplementedException();
+            RenderedFilePath = null;
+            return Render(FilePath, Path.GetFileNameWithoutExtension(FilePath ?? ""), TargetHeight, TargetWidth, TargetFormat, out RenderedFilePath);
+        }
+
+        private static string Render(string str_Source, string str_Stem, int i_Height, int i_Width, string str_Format, out string str_Rendered)
+        {
+            str_Rendered = null;
+            if (string.IsNullOrEmpty(str_Source) || !File.Exists(str_Source))
+                return Fail("FILENOTFOUND", "File " + str_Source + " does not exist.");
+            if (string.IsNullOrEmpty(str_Format))
+                str_Format = Path.GetExtension(str_Source).TrimStart('.');
+            string str_Folder = DamStore.Instance.FileArea + "rendered/";
+            Directory.CreateDirectory(str_Folder);
+            str_Rendered = str_Folder + str_Stem + "_" + i_Width + "x" + i_Height + "." + str_Format.ToLowerInvariant();
+            File.Copy(str_Source, str_Rendered, true);
+            return null;
         }
 
         /// <summary>TODO</summary>
@@ -196,10 +385,13 @@ namespace Welbeza.WebServices.ALDAMWS
             throw new System.NotImplementedException();
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>
+        /// Runs the SEARCH of the asset whose linked assets (relationship DIGITALASSET_LINKASSET) are wanted; the
+        /// output's root is its DIGITALASSETCOLLECTION. Null, or error XML.
+        /// </summary>
         public string GetLinkedAssets(string InputXml, ref string OutputXml)
         {
-            throw new System.NotImplementedException();
+            return DamStore.Instance.Search(InputXml, CallerID, true, ref OutputXml);
         }
 
         /// <summary>TODO</summary>
@@ -220,10 +412,24 @@ namespace Welbeza.WebServices.ALDAMWS
             throw new System.NotImplementedException();
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>Adds one to the DOWNLOADCOUNT of every asset the XML names; null, or error XML.</summary>
         public string IncrementDownloadCounts(string InputXml)
         {
-            throw new System.NotImplementedException();
+            List<ulong> lst_Ids = Ids(InputXml, "DIGITALASSET");
+            if (lst_Ids.Count == 0)
+                return Fail("INVALIDINPUT", "No DIGITALASSET given.");
+            foreach (ulong ul_Id in lst_Ids)
+                if (DamStore.Instance.Get("DIGITALASSET", ul_Id) == null)
+                    return Fail("DIGITALASSET_NOTFOUND", "DIGITALASSET " + ul_Id + " does not exist.");
+            foreach (ulong ul_Id in lst_Ids)
+            {
+                string str_Count;
+                int i_Count;
+                DamStore.Instance.Get("DIGITALASSET", ul_Id).TryGetValue("DOWNLOADCOUNT", out str_Count);
+                int.TryParse(str_Count, out i_Count);
+                DamStore.Instance.Update("DIGITALASSET", ul_Id, new Dictionary<string, string> { { "DOWNLOADCOUNT", (i_Count + 1).ToString() } });
+            }
+            return null;
         }
 
         /// <summary>TODO</summary>
@@ -232,10 +438,45 @@ namespace Welbeza.WebServices.ALDAMWS
             throw new System.NotImplementedException();
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>
+        /// Links assets to a source asset, both ways (relationship DIGITALASSET_LINKASSET). The source is the named
+        /// asset marked with MarkAsSourceAssetForLink, else the one the caller marked, else the first asset the XML
+        /// names; the other named assets are linked to it. Null, or error XML.
+        /// </summary>
         public string LinkAssets(string InputXml)
         {
-            throw new System.NotImplementedException();
+            return Link(InputXml, true);
+        }
+
+        /// <summary>Links (or unlinks) the assets the XML names to their source asset, both ways.</summary>
+        private string Link(string InputXml, bool b_Link)
+        {
+            List<ulong> lst_Ids = Ids(InputXml, "DIGITALASSET");
+            foreach (ulong ul_Id in lst_Ids)
+                if (DamStore.Instance.Get("DIGITALASSET", ul_Id) == null)
+                    return Fail("DIGITALASSET_NOTFOUND", "DIGITALASSET " + ul_Id + " does not exist.");
+            ulong ul_Source = lst_Ids.FirstOrDefault(i => DamStore.Instance.Get("DIGITALASSET", i).ContainsKey("ISLINKSOURCE") && DamStore.Instance.Get("DIGITALASSET", i)["ISLINKSOURCE"] == "1");
+            if (ul_Source == 0)
+                ul_Source = DamStore.Instance.Find("DIGITALASSET", a => a.ContainsKey("ISLINKSOURCE") && a["ISLINKSOURCE"] == "1" && a["LINKSOURCEBY"] == CallerID).FirstOrDefault();
+            if (ul_Source == 0)
+                ul_Source = lst_Ids.FirstOrDefault();
+            lst_Ids.Remove(ul_Source);
+            if (lst_Ids.Count == 0)
+                return Fail("INVALIDINPUT", "No DIGITALASSET to " + (b_Link ? "link" : "unlink") + ".");
+            foreach (ulong ul_Id in lst_Ids)
+            {
+                if (b_Link)
+                {
+                    DamStore.Instance.Relate("DIGITALASSET_LINKASSET", "DIGITALASSET", ul_Source, "DIGITALASSET", ul_Id);
+                    DamStore.Instance.Relate("DIGITALASSET_LINKASSET", "DIGITALASSET", ul_Id, "DIGITALASSET", ul_Source);
+                }
+                else
+                {
+                    DamStore.Instance.Unrelate("DIGITALASSET_LINKASSET", ul_Source, ul_Id);
+                    DamStore.Instance.Unrelate("DIGITALASSET_LINKASSET", ul_Id, ul_Source);
+                }
+            }
+            return null;
         }
 
         /// <summary>TODO</summary>
@@ -250,10 +491,21 @@ namespace Welbeza.WebServices.ALDAMWS
             throw new System.NotImplementedException();
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>
+        /// Marks an asset as the caller's source for linking (ISLINKSOURCE 1, LINKSOURCEBY the caller); the caller's
+        /// earlier source loses the mark. Null, or error XML.
+        /// </summary>
         public string MarkAsSourceAssetForLink(string DigitalAssetID)
         {
-            throw new System.NotImplementedException();
+            List<ulong> lst_Ids = Ids(DigitalAssetID, "DIGITALASSET");
+            if (lst_Ids.Count != 1)
+                return Fail("INVALIDINPUT", "One DIGITALASSET must be given.");
+            if (DamStore.Instance.Get("DIGITALASSET", lst_Ids[0]) == null)
+                return Fail("DIGITALASSET_NOTFOUND", "DIGITALASSET " + lst_Ids[0] + " does not exist.");
+            foreach (ulong ul_Earlier in DamStore.Instance.Find("DIGITALASSET", a => a.ContainsKey("LINKSOURCEBY") && a["LINKSOURCEBY"] == CallerID))
+                DamStore.Instance.Update("DIGITALASSET", ul_Earlier, new Dictionary<string, string> { { "ISLINKSOURCE", "0" }, { "LINKSOURCEBY", "" } });
+            DamStore.Instance.Update("DIGITALASSET", lst_Ids[0], new Dictionary<string, string> { { "ISLINKSOURCE", "1" }, { "LINKSOURCEBY", CallerID ?? "" } });
+            return null;
         }
 
         /// <summary>TODO</summary>
@@ -346,10 +598,26 @@ namespace Welbeza.WebServices.ALDAMWS
             return SetField("SECTION", InputXml, "MARKEDASDELETED", "0");
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>
+        /// Brings expired assets back: every asset the XML names gets ASSETEXPIRED 0 and, when its DIGITALASSET
+        /// element has one, a new EXPIRYDATE. Null, or error XML.
+        /// </summary>
         public string ReviveAssets(string InputXml)
         {
-            throw new System.NotImplementedException();
+            List<ulong> lst_Ids = Ids(InputXml, "DIGITALASSET");
+            string str_Error = SetField("DIGITALASSET", InputXml, "ASSETEXPIRED", "0");
+            if (str_Error != null || !InputXml.TrimStart().StartsWith("<"))
+                return str_Error;
+            XmlDocument obj_Doc = new XmlDocument();
+            obj_Doc.LoadXml(InputXml);
+            foreach (XmlElement obj_Item in Items(obj_Doc, "DIGITALASSET"))
+            {
+                XmlNode obj_Id = obj_Item.SelectSingleNode("DIGITALASSETID"), obj_Expiry = obj_Item.SelectSingleNode("EXPIRYDATE");
+                ulong ul_Id;
+                if (obj_Id != null && obj_Expiry != null && ulong.TryParse(obj_Id.InnerText.Trim(), out ul_Id) && lst_Ids.Contains(ul_Id))
+                    DamStore.Instance.Update("DIGITALASSET", ul_Id, new Dictionary<string, string> { { "EXPIRYDATE", obj_Expiry.InnerText } });
+            }
+            return null;
         }
 
         /// <summary>TODO</summary>
@@ -364,10 +632,30 @@ namespace Welbeza.WebServices.ALDAMWS
             throw new System.NotImplementedException();
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>
+        /// Makes one of an asset's content revisions its current one, with that revision's original, preview and
+        /// thumbnail renditions as the asset's current ones. Null, or error XML when the revision is not the asset's.
+        /// </summary>
         public string SetAsCurrentContentRevision(ulong DigitalAssetID, ulong ContentRevisionID)
         {
-            throw new System.NotImplementedException();
+            if (DamStore.Instance.Get("DIGITALASSET", DigitalAssetID) == null)
+                return Fail("DIGITALASSET_NOTFOUND", "DIGITALASSET " + DigitalAssetID + " does not exist.");
+            if (!DamStore.Instance.Children("DIGITALASSET_CONTENTREVISION", DigitalAssetID).Contains(ContentRevisionID))
+                return Fail("CONTENTREVISION_NOTFOUND", "CONTENTREVISION " + ContentRevisionID + " is not a revision of DIGITALASSET " + DigitalAssetID + ".");
+            DamStore.Instance.Unrelate("DIGITALASSET_CURRENTREVISION", DigitalAssetID, null);
+            DamStore.Instance.Relate("DIGITALASSET_CURRENTREVISION", "DIGITALASSET", DigitalAssetID, "CONTENTREVISION", ContentRevisionID);
+            foreach (ulong ul_Rendition in DamStore.Instance.Children("CONTENTREVISION_RENDITION", ContentRevisionID))
+            {
+                string str_Kind;
+                if (!DamStore.Instance.Get("ASSETRENDITION", ul_Rendition).TryGetValue("RENDITIONTYPE", out str_Kind))
+                    continue;
+                str_Kind = str_Kind.ToUpperInvariant();
+                if (str_Kind != "ORIGINAL" && str_Kind != "PREVIEW" && str_Kind != "THUMBNAIL")
+                    continue;
+                DamStore.Instance.Unrelate("DIGITALASSET_CURRENT" + str_Kind + "RENDITION", DigitalAssetID, null);
+                DamStore.Instance.Relate("DIGITALASSET_CURRENT" + str_Kind + "RENDITION", "DIGITALASSET", DigitalAssetID, "ASSETRENDITION", ul_Rendition);
+            }
+            return null;
         }
 
         /// <summary>TODO</summary>
@@ -382,10 +670,13 @@ namespace Welbeza.WebServices.ALDAMWS
             return SetField("DIGITALASSET", InputXml, "ISFROZEN", "0");
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>
+        /// Removes the links between a source asset and the other assets the XML names, both ways; the source is
+        /// found as in LinkAssets. Null, or error XML.
+        /// </summary>
         public string UnLinkAssets(string InputXml)
         {
-            throw new System.NotImplementedException();
+            return Link(InputXml, false);
         }
 
         /// <summary>TODO</summary>
@@ -394,16 +685,49 @@ namespace Welbeza.WebServices.ALDAMWS
             return SetField("DIGITALASSET", InputXml, "ISLOCKED", "0");
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>Takes the source-for-linking mark off an asset (ISLINKSOURCE 0); null, or error XML.</summary>
         public string UnMarkAsSourceAssetForLink(string DigitalAssetID)
         {
-            throw new System.NotImplementedException();
+            string str_Error = SetField("DIGITALASSET", DigitalAssetID, "ISLINKSOURCE", "0");
+            return str_Error ?? SetField("DIGITALASSET", DigitalAssetID, "LINKSOURCEBY", "");
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>
+        /// Sets the fields given in each ASSETRENDITION element of the XML on the rendition its ASSETRENDITIONID
+        /// names; a FILEPATH naming a file replaces the rendition's file (copied into the store). Null, or error XML.
+        /// </summary>
         public string UpdateAssetRendition(string InputXml)
         {
-            throw new System.NotImplementedException();
+            XmlDocument obj_Doc = new XmlDocument();
+            obj_Doc.LoadXml(InputXml);
+            List<XmlElement> lst_Items = Items(obj_Doc, "ASSETRENDITION");
+            if (lst_Items.Count == 0)
+                return Fail("INVALIDINPUT", "No ASSETRENDITION to update.");
+            foreach (XmlElement obj_Item in lst_Items)
+            {
+                Dictionary<string, string> dic_Fields = DamStore.FieldsOf(obj_Item);
+                string str_Id, str_File;
+                ulong ul_Id;
+                if (!dic_Fields.TryGetValue("ASSETRENDITIONID", out str_Id) || !ulong.TryParse(str_Id, out ul_Id) || DamStore.Instance.Get("ASSETRENDITION", ul_Id) == null)
+                    return Fail("ASSETRENDITION_NOTFOUND", "ASSETRENDITION " + str_Id + " does not exist.");
+                if (dic_Fields.TryGetValue("FILEPATH", out str_File))
+                {
+                    if (!File.Exists(str_File))
+                        return Fail("FILENOTFOUND", "File " + str_File + " does not exist.");
+                    string str_Name = Path.GetFileName(str_File);
+                    string str_Stored = DamStore.Instance.FileArea + ul_Id + "/" + str_Name;
+                    Directory.CreateDirectory(Path.GetDirectoryName(str_Stored));
+                    File.Copy(str_File, str_Stored, true);
+                    dic_Fields["FILEPATH"] = str_Stored;
+                    dic_Fields["NAME"] = str_Name;
+                    dic_Fields["FILESIZE"] = new FileInfo(str_Stored).Length.ToString();
+                    dic_Fields["FILEFORMAT"] = Path.GetExtension(str_Name).TrimStart('.').ToUpperInvariant();
+                    dic_Fields["FILESYSTEM"] = "<FILE><OBJECTID>" + ul_Id + "</OBJECTID><PATH>" + System.Security.SecurityElement.Escape(str_Stored) + "</PATH><NAME>"
+                        + System.Security.SecurityElement.Escape(str_Name) + "</NAME><ONMEDIASERVER>false</ONMEDIASERVER></FILE>";
+                }
+                DamStore.Instance.UpdateEntity("ASSETRENDITION", ul_Id, dic_Fields, CallerID);
+            }
+            return null;
         }
 
         /// <summary>TODO</summary>

@@ -701,7 +701,7 @@ namespace Welbeza.WebServices
                 Update("ASSETRENDITION", ul_Rendition, new Dictionary<string, string>
                 {
                     { "FILEPATH", str_Stored },
-                    { "FILESYSTEM", "<FILE><OBJECTID>" + ul_Rendition + "</OBJECTID><PATH>" + SecurityElement.Escape(str_Stored) + "</PATH><NAME>" + SecurityElement.Escape(str_Name) + "</NAME><ONMEDIASERVER>0</ONMEDIASERVER></FILE>" }
+                    { "FILESYSTEM", "<FILE><OBJECTID>" + ul_Rendition + "</OBJECTID><PATH>" + SecurityElement.Escape(str_Stored) + "</PATH><NAME>" + SecurityElement.Escape(str_Name) + "</NAME><ONMEDIASERVER>false</ONMEDIASERVER></FILE>" }
                 });
                 Relate("CONTENTREVISION_RENDITION", "CONTENTREVISION", ul_RevisionID, "ASSETRENDITION", ul_Rendition);
                 return ul_Rendition;
@@ -777,7 +777,7 @@ namespace Welbeza.WebServices
                     return Welbeza.Solutions.ALSolutionCommon.PrepareErrorXML("FILENOTFOUND", "No file for object " + ul_Id);
                 SetChild(obj_File, "PATH", dic_Rendition.ContainsKey("FILEPATH") ? dic_Rendition["FILEPATH"] : "");
                 SetChild(obj_File, "NAME", dic_Rendition.ContainsKey("NAME") ? dic_Rendition["NAME"] : "");
-                SetChild(obj_File, "ONMEDIASERVER", "0");
+                SetChild(obj_File, "ONMEDIASERVER", "false");
             }
             str_FileSystemXml = obj_Doc.OuterXml;
             return null;

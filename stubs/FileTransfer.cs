@@ -23,7 +23,8 @@ namespace Welbeza.Solutions.Facade.CommonFacade
 
         /// <summary>
         /// Copies the file named by the first SOURCEPATH (or PATH) of the XML into GetFilePath under DownloadFileName,
-        /// and answers with FILE/DESTINATIONPATH. Null on success, else error XML.
+        /// and answers with FILE/DESTINATIONPATH, the folder the copy went into (callers add the file name). Null on
+        /// success, else error XML.
         /// </summary>
         public string GetFile(ref string FileXml)
         {
@@ -40,7 +41,7 @@ namespace Welbeza.Solutions.Facade.CommonFacade
             File.Copy(obj_Source.InnerText, str_Target, true);
             StringBuilder sb_Out = new StringBuilder("<FILE>");
             sb_Out.AppendFormat("<SOURCEPATH>{0}</SOURCEPATH>", System.Security.SecurityElement.Escape(obj_Source.InnerText));
-            sb_Out.AppendFormat("<DESTINATIONPATH>{0}</DESTINATIONPATH>", System.Security.SecurityElement.Escape(str_Target));
+            sb_Out.AppendFormat("<DESTINATIONPATH>{0}</DESTINATIONPATH>", System.Security.SecurityElement.Escape(Path.GetDirectoryName(str_Target)));
             sb_Out.Append("</FILE>");
             FileXml = sb_Out.ToString();
             return null;
