@@ -1863,7 +1863,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                 FileSystemNode.FirstChild.AppendChild(xmlnode_SourcePath);
 
                 FileName = FileSystemNode.FirstChild.SelectSingleNode("PATH").InnerText;
-                FileName = FileName.Substring(FileName.LastIndexOf("\\") + 1);
+                FileName = FileName.Substring(FileName.LastIndexOfAny(new char[] { '\\', '/' }) + 1);
 
                 finalString = ALSolutionCommon.GetDownloadFilePath(TenantName);
 

@@ -27,6 +27,7 @@ namespace Welbeza.WebServices
         {
             public string[] Path;
             public string Field, Operator, Value;
+            public bool HasID;
         }
 
         /// <summary>One level of a search: what it selects, filters and sorts, and the relationships it nests.</summary>
@@ -153,8 +154,9 @@ namespace Welbeza.WebServices
         {
             lock (this)
             {
+                SortedDictionary<ulong, Dictionary<string, string>> dic_Table;
                 Dictionary<string, string> dic_Entity;
-                return Table(str_Type).TryGetValue(ul_Id, out dic_Entity) ? dic_Entity : null;
+                return dic_Entities.TryGetValue(str_Type, out dic_Table) && dic_Table.TryGetValue(ul_Id, out dic_Entity) ? dic_Entity : null;
             }
         }
 
@@ -353,7 +355,8 @@ namespace Welbeza.WebServices
                     Path = str_RelName.Length == 0 || str_RelName == str_Relationship ? new string[0] : SplitPath(str_RelName),
                     Field = Text(obj_Filter, "EXPRESSION"),
                     Operator = Text(obj_Filter, "OPERATOR"),
-                    Value = Text(obj_Filter, "EXPRESSIONVALUE")
+                    Value = Text(obj_Filter, "EXPRESSIONVALUE"),
+                    HasID = obj_Filter.SelectSingleNode("FILTERID") != null
                 });
             }
             foreach (XmlNode obj_String in obj_Element.SelectNodes("SEARCHSTRING"))
@@ -446,13 +449,14 @@ namespace Welbeza.WebServices
 
         private bool Matches(QueryNode obj_Node, KeyValuePair<string, ulong> obj_Entity)
         {
-            foreach (Filter obj_Filter in obj_Node.Filters)
-            {
-                if (obj_Filter.Field.Length == 0 || obj_Filter.Value.Contains("$"))
-                    continue;
-                if (!MatchesPath(obj_Entity, obj_Filter, 0))
+            // EQUALTO filters without FILTERID on the same field and path are alternatives (OR); all others must hold.
+            var lst_Groups = obj_Node.Filters.Where(f => f.Field.Length > 0 && !f.Value.Contains("$"))
+                .Select((f, i) => new { Filter = f, Key = !f.HasID && (f.Operator.Length == 0 || f.Operator.Equals("EQUALTO", StringComparison.OrdinalIgnoreCase))
+                    ? f.Field.ToUpperInvariant() + "|" + string.Join("/", f.Path) : "#" + i })
+                .GroupBy(g => g.Key);
+            foreach (var obj_Group in lst_Groups)
+                if (!obj_Group.Any(g => MatchesPath(obj_Entity, g.Filter, 0)))
                     return false;
-            }
             Dictionary<string, string> dic_Fields = Get(obj_Entity.Key, obj_Entity.Value);
             foreach (string str_Term in obj_Node.SearchTerms)
                 if (dic_Fields == null || !dic_Fields.Values.Any(v => v != null && v.IndexOf(str_Term, StringComparison.OrdinalIgnoreCase) >= 0))
@@ -551,11 +555,15 @@ namespace Welbeza.WebServices
                 : obj_Node.Select.GroupBy(s => s.Value).Select(g => g.First());
             foreach (KeyValuePair<string, string> obj_Field in obj_Fields)
             {
-                string str_Value;
-                dic_Fields.TryGetValue(obj_Field.Key, out str_Value);
-                sb_Out.Append('<').Append(obj_Field.Value).Append('>');
+                string str_Value, str_Element = obj_Field.Value;
+                // The file field ACTUALFILE is written as the FILESYSTEM element of the entity's file.
+                if (string.Equals(obj_Field.Key, "ACTUALFILE", StringComparison.OrdinalIgnoreCase) && !dic_Fields.ContainsKey("ACTUALFILE"))
+                    dic_Fields.TryGetValue(str_Element = "FILESYSTEM", out str_Value);
+                else
+                    dic_Fields.TryGetValue(obj_Field.Key, out str_Value);
+                sb_Out.Append('<').Append(str_Element).Append('>');
                 sb_Out.Append(IsXml(str_Value) ? str_Value : SecurityElement.Escape(str_Value ?? ""));
-                sb_Out.Append("</").Append(obj_Field.Value).Append('>');
+                sb_Out.Append("</").Append(str_Element).Append('>');
             }
             foreach (QueryNode obj_Child in obj_Node.Children)
             {
