@@ -135,8 +135,11 @@ namespace DAMFacade.Tests
             Assert.Contains("Value='" + str_Asset + "'", str_Audit);
             DamCommon ObjCommon = new DamCommon(S, U, T, L);
             string str_FileUrl = ObjCommon.GetDigitalAssetRenditonFile(str_Asset, "ORIGINAL");
-            string str_Local = Welbeza.Solutions.ALSolutionCommon.GetDownloadFilePath(T) + str_FileUrl.Substring(str_FileUrl.LastIndexOf('/') + 1);
-            Assert.Equal("poster bytes", File.ReadAllText(str_Local));
+            Assert.Equal("poster bytes", File.ReadAllText(Local(str_FileUrl)));
+            XmlDocument obj_FileSystem = new XmlDocument { InnerXml = "<FILESYSTEM><FILE><OBJECTID>" + Param(str_Url, "ObjectID") + "</OBJECTID></FILE></FILESYSTEM>" };
+            string str_Fetched = ObjWidget.GetFile(obj_FileSystem.DocumentElement);
+            Assert.Equal(Welbeza.Solutions.ALSolutionCommon.GetHTTPDownloadFilePath(T) + "poster.png", str_Fetched);
+            Assert.Equal("poster bytes", File.ReadAllText(Local(str_Fetched)));
             Assert.Null(ObjCommon.IncrementDownloadCount(Ids(str_Asset)));
             Assert.Null(ObjCommon.IncrementDownloadCount(Ids(str_Asset)));
             Assert.Equal("2", Listed(str_Section, str_Asset, "DOWNLOADCOUNT"));
