@@ -845,7 +845,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                     case SEARCHRESULT_ASSETLIST_InputType.OUTPUTFILE: // If it is of the form of Output file with the result for simple search
                         if (!string.IsNullOrEmpty(Input))
                         {
-                            File.WriteAllText(Input, OutputXmlPath);
+                            File.WriteAllText(OutputXmlPath, Input);
                         }
                         break;
                     case SEARCHRESULT_ASSETLIST_InputType.OUTPUTXML: // If it is of the form of a search configuration xml
@@ -3690,7 +3690,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             DAMHelper MyDAMHelperObj = null;
             try
             {
-                if (!string.IsNullOrEmpty(SearchResultIDListInputXMLPath) || string.IsNullOrEmpty(SearchResultIDListInputXML))
+                if (!string.IsNullOrEmpty(SearchResultIDListInputXMLPath) || !string.IsNullOrEmpty(SearchResultIDListInputXML))
                 {
                     if (!string.IsNullOrEmpty(SearchResultIDListInputXML))
                     {

@@ -387,7 +387,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                 return ALSolutionCommon.PrepareErrorXML(e.Message);
             } 
             
-            return null ;
+            return ErrorXML ;
         }
 
         public static void GetAspectRatio(long MaxHt,long MaxWdth,long ImgHt,long ImgWdth,
