@@ -509,7 +509,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                         xmlDoc = new XPathDocument(destinationXMLPath);
                         xpNav = xmlDoc.CreateNavigator();
                         //Prepare the path for generating the html file used to generate the PDF
-                        FileNameString = "c:\\OutputHtml.htm";
+                        FileNameString = ALSolutionCommon.GetTempPath(base.SessionID) + base.SessionID + "_DAM_AssetList_GeneratePDF.htm";
                         writer = new XmlTextWriter(FileNameString, Encoding.UTF8);
 
                         //Prepare the path for source XSLT based on solution name

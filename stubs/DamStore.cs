@@ -379,7 +379,7 @@ namespace Welbeza.WebServices
             XmlNodeList lst_Fields = obj_Search.SelectNodes("FIELDCOLLECTION/TARGETENTITYFIELDS/FIELD");
             if (lst_Fields.Count > 0)
                 obj_Root.Select = lst_Fields.Cast<XmlNode>().Select(f => new KeyValuePair<string, string>(f.InnerText.Trim(), f.InnerText.Trim())).ToList();
-            foreach (XmlElement obj_Related in obj_Search.SelectNodes("FIELDCOLLECTION/RELATEDENTITYFIELDS"))
+            foreach (XmlElement obj_Related in obj_Search.SelectNodes("FIELDCOLLECTION/RELATEDENTITYFIELDS | FIELDCOLLECTION/RELATEDFACETFIELDS"))
             {
                 QueryNode obj_Level = obj_Root;
                 foreach (string str_Rel in SplitPath(obj_Related.GetAttribute("NavigationPath"), Text(obj_Search, "TARGETOBJECT")))
@@ -389,7 +389,7 @@ namespace Welbeza.WebServices
                         obj_Level.Children.Add(obj_Next = new QueryNode { Relationship = str_Rel });
                     obj_Level = obj_Next;
                 }
-                if (obj_Level == obj_Root)
+                if (obj_Level == obj_Root || obj_Related.SelectSingleNode("FIELD") == null)
                     continue;
                 if (obj_Level.Select == null)
                     obj_Level.Select = new List<KeyValuePair<string, string>>();
