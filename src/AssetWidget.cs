@@ -589,6 +589,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                                 if (!string.IsNullOrEmpty(str_ConfigurationXML))
                                 {
                                     SectionCongigFilePath = ALSolutionCommon.GetTempPath(SessionID) + @"\" + Input + "_SectionConfiguration.xml";
+                                    Directory.CreateDirectory(Path.GetDirectoryName(SectionCongigFilePath));
                                     System.IO.File.WriteAllText(SectionCongigFilePath, str_ConfigurationXML);
                                 }
                             }
@@ -631,6 +632,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                                 if (!string.IsNullOrEmpty(str_ConfigurationXML))
                                 {
                                     SectionCongigFilePath = ALSolutionCommon.GetTempPath(SessionID) + @"\" + Input + "_SectionConfiguration.xml";
+                                    Directory.CreateDirectory(Path.GetDirectoryName(SectionCongigFilePath));
                                     System.IO.File.WriteAllText(SectionCongigFilePath, str_ConfigurationXML);
                                 }
                             }
@@ -673,6 +675,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                                 if (!string.IsNullOrEmpty(str_ConfigurationXML))
                                 {
                                     SectionCongigFilePath = ALSolutionCommon.GetTempPath(SessionID) + @"\" + Input + "_SectionConfiguration.xml";
+                                    Directory.CreateDirectory(Path.GetDirectoryName(SectionCongigFilePath));
                                     System.IO.File.WriteAllText(SectionCongigFilePath, str_ConfigurationXML);
                                 }
                             }

@@ -78,6 +78,19 @@ namespace DAMFacade.Tests
             Assert.Equal("zebra.png", lst_Names[1].InnerText);
         }
 
+        [Fact]
+        public void NestedSectionWithAConfigurationIsListedByItsPath()
+        {
+            Dictionary<string, string> dic_Sub = new Dictionary<string, string> { { "NAME", "Sub" }, { "PARENTSECTIONID", Section(Unique("Outer")) } };
+            Assert.Null(DamStore.Instance.CreateEntity("SECTION", dic_Sub, "1"));
+            ulong ul_Sub = ulong.Parse(dic_Sub["SECTIONID"]);
+            DamStore.Instance.Update("SECTION", ul_Sub, new Dictionary<string, string> { { "CONFIGURATIONXML", "<SECTIONCONFIG><DIGITALASSET><NAME DisplayText='Name'/></DIGITALASSET></SECTIONCONFIG>" } });
+            Asset(dic_Sub["SECTIONID"], "inner.png");
+            string str_Path = TempFile("contents.xml");
+            Assert.Null(new AssetWidget("201", "1", "T", "en-US").GetSectionContents(DamStore.Instance.Get("SECTION", ul_Sub)["PATH"], AssetList_InputType.SECTIONPATH, str_Path, AssetList_ContentType.ASSETLIST));
+            Assert.Equal("inner.png", Load(File.ReadAllText(str_Path)).SelectSingleNode("SEARCHOUTPUTXML/DIGITALASSETCOLLECTION/DIGITALASSET/NAME").InnerText);
+        }
+
         // Job 2
         [Fact]
         public void PagingFetchesItemDescriptionsWithThumbnailsAndThenReadsTheStateFile()
