@@ -368,10 +368,11 @@ namespace Welbeza.WebServices
         private QueryNode ParseFieldSearch(XmlElement obj_Search)
         {
             QueryNode obj_Root = new QueryNode();
+            string str_Target = Text(obj_Search, "TARGETOBJECT");
             foreach (XmlNode obj_Filter in obj_Search.SelectNodes("FILTERLIST/FILTER"))
                 obj_Root.Filters.Add(new Filter
                 {
-                    Path = SplitPath(Text(obj_Filter, "NAVIGATIONPATH"), Text(obj_Search, "TARGETOBJECT")),
+                    Path = SplitPath(Text(obj_Filter, "NAVIGATIONPATH"), str_Target),
                     Field = Text(obj_Filter, "FIELDNAME"),
                     Operator = Text(obj_Filter, "OPERATOR"),
                     Value = Text(obj_Filter, "FIELDVALUE")
@@ -382,7 +383,7 @@ namespace Welbeza.WebServices
             foreach (XmlElement obj_Related in obj_Search.SelectNodes("FIELDCOLLECTION/RELATEDENTITYFIELDS | FIELDCOLLECTION/RELATEDFACETFIELDS"))
             {
                 QueryNode obj_Level = obj_Root;
-                foreach (string str_Rel in SplitPath(obj_Related.GetAttribute("NavigationPath"), Text(obj_Search, "TARGETOBJECT")))
+                foreach (string str_Rel in SplitPath(obj_Related.GetAttribute("NavigationPath"), str_Target))
                 {
                     QueryNode obj_Next = obj_Level.Children.FirstOrDefault(c => c.Relationship == str_Rel);
                     if (obj_Next == null)

@@ -1,5 +1,6 @@
 // Stand-in for the platform's type-management facade (TMFacade): the schema of the facets associated with an entity.
-using System.Linq;
+using System;
+using System.Collections.Generic;
 using System.Security;
 using System.Text;
 using Welbeza.WebServices;
@@ -24,9 +25,9 @@ namespace Welbeza.Solutions.Facade.TMSFacade
         {
             DamStore obj_Store = DamStore.Instance;
             StringBuilder sb_Schema = new StringBuilder("<SCHEMA>");
-            foreach (ulong ul_Type in obj_Store.Find("SCHEMATYPE", t => Is(t, "ASSOCIATEDWITH", ObjectName) && Is(t, "ASSOCIATIONTYPE", SchemaType)).ToList())
+            foreach (ulong ul_Type in obj_Store.Find("SCHEMATYPE", t => Is(t, "ASSOCIATEDWITH", ObjectName) && Is(t, "ASSOCIATIONTYPE", SchemaType)))
             {
-                var dic_Type = obj_Store.Get("SCHEMATYPE", ul_Type);
+                Dictionary<string, string> dic_Type = obj_Store.Get("SCHEMATYPE", ul_Type);
                 string str_Value;
                 sb_Schema.AppendFormat("<TYPE Name=\"{0}\" RelationshipName=\"{1}\"><FIELDCOLLECTION>{2}</FIELDCOLLECTION></TYPE>",
                     SecurityElement.Escape(dic_Type.TryGetValue("NAME", out str_Value) ? str_Value : ""),
@@ -37,10 +38,10 @@ namespace Welbeza.Solutions.Facade.TMSFacade
             return null;
         }
 
-        private static bool Is(System.Collections.Generic.Dictionary<string, string> dic_Fields, string str_Field, string str_Value)
+        private static bool Is(Dictionary<string, string> dic_Fields, string str_Field, string str_Value)
         {
             string str_Found;
-            return dic_Fields.TryGetValue(str_Field, out str_Found) && string.Equals(str_Found, str_Value, System.StringComparison.OrdinalIgnoreCase);
+            return dic_Fields.TryGetValue(str_Field, out str_Found) && string.Equals(str_Found, str_Value, StringComparison.OrdinalIgnoreCase);
         }
     }
 }
