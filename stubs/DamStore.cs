@@ -371,10 +371,11 @@ namespace Welbeza.WebServices
         private QueryNode ParseFieldSearch(XmlElement obj_Search)
         {
             QueryNode obj_Root = new QueryNode();
+            string str_Target = Text(obj_Search, "TARGETOBJECT");
             foreach (XmlNode obj_Filter in obj_Search.SelectNodes("FILTERLIST/FILTER"))
                 obj_Root.Filters.Add(new Filter
                 {
-                    Path = SplitPath(Text(obj_Filter, "NAVIGATIONPATH")),
+                    Path = SplitPath(Text(obj_Filter, "NAVIGATIONPATH"), str_Target),
                     Field = Text(obj_Filter, "FIELDNAME"),
                     Operator = Text(obj_Filter, "OPERATOR"),
                     Value = Text(obj_Filter, "FIELDVALUE")
@@ -382,17 +383,17 @@ namespace Welbeza.WebServices
             XmlNodeList lst_Fields = obj_Search.SelectNodes("FIELDCOLLECTION/TARGETENTITYFIELDS/FIELD");
             if (lst_Fields.Count > 0)
                 obj_Root.Select = lst_Fields.Cast<XmlNode>().Select(f => new KeyValuePair<string, string>(f.InnerText.Trim(), f.InnerText.Trim())).ToList();
-            foreach (XmlElement obj_Related in obj_Search.SelectNodes("FIELDCOLLECTION/RELATEDENTITYFIELDS"))
+            foreach (XmlElement obj_Related in obj_Search.SelectNodes("FIELDCOLLECTION/RELATEDENTITYFIELDS | FIELDCOLLECTION/RELATEDFACETFIELDS"))
             {
                 QueryNode obj_Level = obj_Root;
-                foreach (string str_Rel in SplitPath(obj_Related.GetAttribute("NavigationPath")))
+                foreach (string str_Rel in SplitPath(obj_Related.GetAttribute("NavigationPath"), str_Target))
                 {
                     QueryNode obj_Next = obj_Level.Children.FirstOrDefault(c => c.Relationship == str_Rel);
                     if (obj_Next == null)
                         obj_Level.Children.Add(obj_Next = new QueryNode { Relationship = str_Rel });
                     obj_Level = obj_Next;
                 }
-                if (obj_Level == obj_Root)
+                if (obj_Level == obj_Root || obj_Related.SelectSingleNode("FIELD") == null)
                     continue;
                 if (obj_Level.Select == null)
                     obj_Level.Select = new List<KeyValuePair<string, string>>();
@@ -403,9 +404,12 @@ namespace Welbeza.WebServices
             return obj_Root;
         }
 
-        private static string[] SplitPath(string str_Path)
+        // A navigation path of the old request form starts with the target's own type ("DIGITALASSET.DIGITALASSET_X"):
+        // that first name is no relationship and is skipped.
+        private static string[] SplitPath(string str_Path, string str_Type = null)
         {
-            return (str_Path ?? "").Split(new[] { '/', '.', ',' }, StringSplitOptions.RemoveEmptyEntries).Select(p => p.Trim()).ToArray();
+            string[] arr_Path = (str_Path ?? "").Split(new[] { '/', '.', ',' }, StringSplitOptions.RemoveEmptyEntries).Select(p => p.Trim()).ToArray();
+            return str_Type != null && arr_Path.Length > 0 && string.Equals(arr_Path[0], str_Type, StringComparison.OrdinalIgnoreCase) ? arr_Path.Skip(1).ToArray() : arr_Path;
         }
 
         private static void AddSort(QueryNode obj_Node, string str_Column, string str_Order)
