@@ -498,22 +498,54 @@ namespace Welbeza.WebServices.ALDAMWS
             return DamStore.Instance.Search(InputXml, CallerID, true, ref OutputXml);
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>
+        /// The highest right the calling user holds on a section (NONE, READ, WRITE, DELETE or FULLCONTROL), from
+        /// the security policy that governs it (its own, else its nearest ancestor's); a section no policy governs
+        /// is not secured (FULLCONTROL), and an administrator holds FULLCONTROL. Null on success, else error XML.
+        /// </summary>
         public string GetMaxAccessRight(ulong SectionID, ref string AccessRight)
         {
-            throw new System.NotImplementedException();
+            if (DamStore.Instance.Get("SECTION", SectionID) == null)
+                return Fail("SECTION_NOTFOUND", "Section " + SectionID + " does not exist.");
+            AccessRight = DamStore.Instance.AccessRight("SECTION", SectionID, CallerID);
+            return null;
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>
+        /// The calling user's highest right on the section with this PATH (as GetMaxAccessRight), and whether that
+        /// section or one above it is marked as deleted. Null on success, else error XML.
+        /// </summary>
         public string GetMaxAccessRightBySectionPath(string SectionPath, ref string AccessRight, ref bool IsDeleted)
         {
-            throw new System.NotImplementedException();
+            string str_Path = (SectionPath ?? "").Trim().Trim('\\');
+            ulong ul_Section = DamStore.Instance.Find("SECTION", s => s.ContainsKey("PATH") && string.Equals(s["PATH"], str_Path, System.StringComparison.OrdinalIgnoreCase)).FirstOrDefault();
+            if (ul_Section == 0)
+                return Fail("SECTION_NOTFOUND", "No section has the path " + SectionPath + ".");
+            AccessRight = DamStore.Instance.AccessRight("SECTION", ul_Section, CallerID);
+            IsDeleted = false;
+            for (ulong ul_Id = ul_Section; ul_Id != 0 && !IsDeleted; ul_Id = DamStore.Instance.Parents("SECTION_SUBSECTION", ul_Id).FirstOrDefault())
+                IsDeleted = DamStore.Instance.Get("SECTION", ul_Id)["MARKEDASDELETED"] == "1";
+            return null;
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>
+        /// The calling user's highest right on each section the XML names by SECTIONID (or a comma list), as
+        /// SECTIONCOLLECTION/SECTION{SECTIONID, ACCESSRIGHT}. Null on success, else error XML.
+        /// </summary>
         public string GetMaxAccessRightEx(string InputXml, ref string OutputXml)
         {
-            throw new System.NotImplementedException();
+            List<ulong> lst_Ids = Ids(InputXml, "SECTION");
+            if (lst_Ids.Count == 0)
+                return Fail("INVALIDINPUT", "No SECTION given.");
+            System.Text.StringBuilder sb_Output = new System.Text.StringBuilder("<SECTIONCOLLECTION>");
+            foreach (ulong ul_Id in lst_Ids)
+            {
+                if (DamStore.Instance.Get("SECTION", ul_Id) == null)
+                    return Fail("SECTION_NOTFOUND", "Section " + ul_Id + " does not exist.");
+                sb_Output.AppendFormat("<SECTION><SECTIONID>{0}</SECTIONID><ACCESSRIGHT>{1}</ACCESSRIGHT></SECTION>", ul_Id, DamStore.Instance.AccessRight("SECTION", ul_Id, CallerID));
+            }
+            OutputXml = sb_Output.Append("</SECTIONCOLLECTION>").ToString();
+            return null;
         }
 
         /// <summary>Adds one to the DOWNLOADCOUNT of every asset the XML names; null, or error XML.</summary>
@@ -536,10 +568,19 @@ namespace Welbeza.WebServices.ALDAMWS
             return null;
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>
+        /// Whether the calling user's highest right on the section (as GetMaxAccessRight) is at least the right asked
+        /// for (READ, WRITE, DELETE or FULLCONTROL). Null on success, else error XML.
+        /// </summary>
         public string IsAccessAllowed(ulong SectionID, string AccessRight, out bool IsAllowed)
         {
-            throw new System.NotImplementedException();
+            IsAllowed = false;
+            if (DamStore.Instance.Get("SECTION", SectionID) == null)
+                return Fail("SECTION_NOTFOUND", "Section " + SectionID + " does not exist.");
+            if (DamStore.RightRank(AccessRight) == 0)
+                return Fail("INVALIDACCESSRIGHT", "Access right '" + AccessRight + "' is not READ, WRITE, DELETE or FULLCONTROL.");
+            IsAllowed = DamStore.RightRank(DamStore.Instance.AccessRight("SECTION", SectionID, CallerID)) >= DamStore.RightRank(AccessRight);
+            return null;
         }
 
         /// <summary>
@@ -642,10 +683,39 @@ namespace Welbeza.WebServices.ALDAMWS
             throw new System.NotImplementedException();
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>
+        /// Moves the sections the XML names by SECTIONID (or a comma list) under the target section: re-relates
+        /// SECTION_SUBSECTION (and SECTION_VAULT to the target's vault), puts each last in the target's sort order and
+        /// renews the PATHs below it. A section cannot move under itself or under one of its own sub-sections.
+        /// Null on success, else error XML.
+        /// </summary>
         public string MoveSections(ulong TargetSectionID, string InputXml)
         {
-            throw new System.NotImplementedException();
+            if (DamStore.Instance.Get("SECTION", TargetSectionID) == null)
+                return Fail("SECTION_NOTFOUND", "Section " + TargetSectionID + " does not exist.");
+            List<ulong> lst_Ids = Ids(InputXml, "SECTION");
+            if (lst_Ids.Count == 0)
+                return Fail("INVALIDINPUT", "No SECTION given.");
+            foreach (ulong ul_Id in lst_Ids)
+            {
+                if (DamStore.Instance.Get("SECTION", ul_Id) == null)
+                    return Fail("SECTION_NOTFOUND", "Section " + ul_Id + " does not exist.");
+                for (ulong ul_Up = TargetSectionID; ul_Up != 0; ul_Up = DamStore.Instance.Parents("SECTION_SUBSECTION", ul_Up).FirstOrDefault())
+                    if (ul_Up == ul_Id)
+                        return Fail("SECTION_MOVEINTOITSELF", "Section " + ul_Id + " cannot move under itself.");
+            }
+            ulong ul_Vault = DamStore.Instance.Children("SECTION_VAULT", TargetSectionID).FirstOrDefault();
+            foreach (ulong ul_Id in lst_Ids)
+            {
+                DamStore.Instance.Unrelate("SECTION_SUBSECTION", null, ul_Id);
+                DamStore.Instance.Unrelate("VAULT_ROOTSECTION", null, ul_Id);
+                DamStore.Instance.Update("SECTION", ul_Id, new Dictionary<string, string> { { "SORTORDER", (DamStore.Instance.Children("SECTION_SUBSECTION", TargetSectionID).Count + 1).ToString() } });
+                DamStore.Instance.Relate("SECTION_SUBSECTION", "SECTION", TargetSectionID, "SECTION", ul_Id);
+                if (ul_Vault != 0)
+                    SetVault(ul_Id, ul_Vault);
+                DamStore.Instance.RenewPath(ul_Id);
+            }
+            return null;
         }
 
         /// <summary>TODO</summary>
@@ -730,10 +800,32 @@ namespace Welbeza.WebServices.ALDAMWS
             throw new System.NotImplementedException();
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>
+        /// Puts a section under a security policy: at level Section (or SectionAndAssetsInSection) the section's
+        /// SECTION_SECURITYPOLICY, at AssetsInSection (or SectionAndAssetsInSection) the DIGITALASSET_SECURITYPOLICY
+        /// of each asset in it, replacing any policy they had; a non-empty OwnerID becomes the section's OWNERID.
+        /// Null on success, else error XML.
+        /// </summary>
         public string SetAccessRights(ulong SectionID, string OwnerID, ulong SecurityPolicyID, Welbeza.Solutions.Facade.CommonFacade.DAM_SecurityPolicyLevel Level)
         {
-            throw new System.NotImplementedException();
+            if (DamStore.Instance.Get("SECTION", SectionID) == null)
+                return Fail("SECTION_NOTFOUND", "Section " + SectionID + " does not exist.");
+            if (DamStore.Instance.Get("SECURITYPOLICY", SecurityPolicyID) == null)
+                return Fail("SECURITYPOLICY_NOTFOUND", "Security policy " + SecurityPolicyID + " does not exist.");
+            if (Level != Welbeza.Solutions.Facade.CommonFacade.DAM_SecurityPolicyLevel.AssetsInSection)
+            {
+                DamStore.Instance.Unrelate("SECTION_SECURITYPOLICY", SectionID, null);
+                DamStore.Instance.Relate("SECTION_SECURITYPOLICY", "SECTION", SectionID, "SECURITYPOLICY", SecurityPolicyID);
+            }
+            if (Level != Welbeza.Solutions.Facade.CommonFacade.DAM_SecurityPolicyLevel.Section)
+                foreach (ulong ul_Asset in DamStore.Instance.Children("SECTION_DIGITALASSET", SectionID))
+                {
+                    DamStore.Instance.Unrelate("DIGITALASSET_SECURITYPOLICY", ul_Asset, null);
+                    DamStore.Instance.Relate("DIGITALASSET_SECURITYPOLICY", "DIGITALASSET", ul_Asset, "SECURITYPOLICY", SecurityPolicyID);
+                }
+            if (!string.IsNullOrEmpty(OwnerID))
+                DamStore.Instance.Update("SECTION", SectionID, new Dictionary<string, string> { { "OWNERID", OwnerID } });
+            return null;
         }
 
         /// <summary>
@@ -762,10 +854,28 @@ namespace Welbeza.WebServices.ALDAMWS
             return null;
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>
+        /// Stores an asset-descriptor configuration as CONFIGURATIONXML: on the section at level Section, on each
+        /// asset in the section at AssetsInSection. Null on success, else error XML.
+        /// </summary>
         public string SetSectionConfiguration(ulong SectionID, string ConfigurationXml, Welbeza.Solutions.Facade.CommonFacade.DAM_AssetDescriptorLevel Level)
         {
-            throw new System.NotImplementedException();
+            if (DamStore.Instance.Get("SECTION", SectionID) == null)
+                return Fail("SECTION_NOTFOUND", "Section " + SectionID + " does not exist.");
+            if (!string.IsNullOrEmpty(ConfigurationXml))
+            {
+                try { new XmlDocument().LoadXml(ConfigurationXml); }
+                catch (XmlException ex) { return Fail("INVALIDCONFIGURATION", ex.Message); }
+            }
+            List<KeyValuePair<string, ulong>> lst_Targets = new List<KeyValuePair<string, ulong>>();
+            if (Level == Welbeza.Solutions.Facade.CommonFacade.DAM_AssetDescriptorLevel.Section)
+                lst_Targets.Add(new KeyValuePair<string, ulong>("SECTION", SectionID));
+            else
+                foreach (ulong ul_Asset in DamStore.Instance.Children("SECTION_DIGITALASSET", SectionID))
+                    lst_Targets.Add(new KeyValuePair<string, ulong>("DIGITALASSET", ul_Asset));
+            foreach (KeyValuePair<string, ulong> obj_Target in lst_Targets)
+                DamStore.Instance.UpdateEntity(obj_Target.Key, obj_Target.Value, new Dictionary<string, string> { { "CONFIGURATIONXML", ConfigurationXml ?? "" } }, CallerID);
+            return null;
         }
 
         /// <summary>TODO</summary>
@@ -868,10 +978,34 @@ namespace Welbeza.WebServices.ALDAMWS
             return str_Error ?? UpdateAll("SECURITYPOLICY", InputXml);
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>
+        /// Reorders sections: each SECTION element of the XML names a SECTIONID and gets its SORTORDER, or, when it
+        /// gives none, its position (1, 2, ...) among the SECTION elements. Null on success, else error XML.
+        /// </summary>
         public string UpdateSortOrder(string InputXml)
         {
-            throw new System.NotImplementedException();
+            XmlDocument obj_Doc = new XmlDocument();
+            try { obj_Doc.LoadXml(InputXml ?? ""); }
+            catch (XmlException ex) { return Fail("INVALIDINPUT", ex.Message); }
+            List<XmlElement> lst_Items = Items(obj_Doc, "SECTION");
+            if (lst_Items.Count == 0)
+                return Fail("INVALIDINPUT", "No SECTION given.");
+            List<KeyValuePair<ulong, string>> lst_Orders = new List<KeyValuePair<ulong, string>>();
+            foreach (XmlElement obj_Item in lst_Items)
+            {
+                ulong ul_Id;
+                XmlNode obj_Id = obj_Item.SelectSingleNode("SECTIONID"), obj_Order = obj_Item.SelectSingleNode("SORTORDER");
+                if (obj_Id == null || !ulong.TryParse(obj_Id.InnerText.Trim(), out ul_Id) || DamStore.Instance.Get("SECTION", ul_Id) == null)
+                    return Fail("SECTION_NOTFOUND", "Section " + (obj_Id == null ? "" : obj_Id.InnerText.Trim()) + " does not exist.");
+                int i_Order;
+                string str_Order = obj_Order == null ? (lst_Orders.Count + 1).ToString() : obj_Order.InnerText.Trim();
+                if (!int.TryParse(str_Order, out i_Order))
+                    return Fail("INVALIDSORTORDER", "Sort order '" + str_Order + "' is not a number.");
+                lst_Orders.Add(new KeyValuePair<ulong, string>(ul_Id, i_Order.ToString()));
+            }
+            foreach (KeyValuePair<ulong, string> obj_Order in lst_Orders)
+                DamStore.Instance.UpdateEntity("SECTION", obj_Order.Key, new Dictionary<string, string> { { "SORTORDER", obj_Order.Value } }, CallerID);
+            return null;
         }
 
         /// <summary>
@@ -1007,6 +1141,15 @@ namespace Welbeza.WebServices.ALDAMWS
             foreach (ulong ul_Id in lst_Ids)
                 DamStore.Instance.DeleteTree(str_Type, ul_Id);
             return null;
+        }
+
+        /// <summary>Relates a section and the sections under it to a vault (SECTION_VAULT), in place of the one they had.</summary>
+        private static void SetVault(ulong ul_Section, ulong ul_Vault)
+        {
+            DamStore.Instance.Unrelate("SECTION_VAULT", ul_Section, null);
+            DamStore.Instance.Relate("SECTION_VAULT", "SECTION", ul_Section, "VAULT", ul_Vault);
+            foreach (ulong ul_Child in DamStore.Instance.Children("SECTION_SUBSECTION", ul_Section))
+                SetVault(ul_Child, ul_Vault);
         }
 
         #endregion Store helpers

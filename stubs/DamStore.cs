@@ -274,7 +274,7 @@ namespace Welbeza.WebServices
                 {
                     foreach (XmlElement obj_Search in lst_Searches)
                     {
-                        sb_Output.Append(RunSearch(obj_Search));
+                        sb_Output.Append(RunSearch(obj_Search, str_UserID));
                         if (b_Single)
                             break;
                     }
@@ -288,7 +288,7 @@ namespace Welbeza.WebServices
             }
         }
 
-        private string RunSearch(XmlElement obj_Search)
+        private string RunSearch(XmlElement obj_Search, string str_UserID)
         {
             string str_Target = Text(obj_Search, "TARGETOBJECT");
             QueryNode obj_Root;
@@ -306,6 +306,15 @@ namespace Welbeza.WebServices
                 lst_Entities = new List<KeyValuePair<string, ulong>> { new KeyValuePair<string, ulong>(str_Target, 0) };
             StringBuilder sb_Out = new StringBuilder();
             sb_Out.Append('<').Append(str_Target).Append("COLLECTION>");
+            // AUTHORIZATIONREQUIRED TRUE keeps the sections and assets on which the caller (the service's user, else
+            // SESSIONINFO/@UserID) holds at least PRIVILEGENAME (default READ).
+            if (Text(obj_Search, "AUTHORIZATIONREQUIRED").Equals("TRUE", StringComparison.OrdinalIgnoreCase))
+            {
+                XmlElement obj_Session = (XmlElement)obj_Search.SelectSingleNode("SESSIONINFO");
+                string str_User = str_UserID ?? (obj_Session == null ? "" : obj_Session.GetAttribute("UserID"));
+                string str_Privilege = Text(obj_Search, "TARGETENTITY/PRIVILEGENAME");
+                lst_Entities = lst_Entities.Where(e => RightRank(AccessRight(e.Key, e.Value, str_User)) >= RightRank(str_Privilege.Length == 0 ? "READ" : str_Privilege)).ToList();
+            }
             foreach (KeyValuePair<string, ulong> obj_Entity in Apply(obj_Root, lst_Entities))
                 WriteEntity(sb_Out, obj_Root, obj_Entity);
             sb_Out.Append("</").Append(str_Target).Append("COLLECTION>");
@@ -569,10 +578,15 @@ namespace Welbeza.WebServices
                 sb_Out.Append(IsXml(str_Value) ? str_Value : SecurityElement.Escape(str_Value ?? ""));
                 sb_Out.Append("</").Append(str_Element).Append('>');
             }
+            // A relationship that reaches no entity is left out, as the platform's search does (src tests for the
+            // element, e.g. SECTION/SECTION_SUBSECTION, to tell whether a section has sub-sections).
             foreach (QueryNode obj_Child in obj_Node.Children)
             {
+                List<KeyValuePair<string, ulong>> lst_Related = Apply(obj_Child, Navigate(obj_Entity.Key, obj_Entity.Value, obj_Child.Relationship));
+                if (lst_Related.Count == 0)
+                    continue;
                 sb_Out.Append('<').Append(obj_Child.Relationship).Append('>');
-                foreach (KeyValuePair<string, ulong> obj_Related in Apply(obj_Child, Navigate(obj_Entity.Key, obj_Entity.Value, obj_Child.Relationship)))
+                foreach (KeyValuePair<string, ulong> obj_Related in lst_Related)
                     WriteEntity(sb_Out, obj_Child, obj_Related);
                 sb_Out.Append("</").Append(obj_Child.Relationship).Append('>');
             }
@@ -763,6 +777,66 @@ namespace Welbeza.WebServices
                         DeleteTree("COLLECTION", ul_Collection);
                 }
                 Delete(str_Type, ul_Id);
+            }
+        }
+
+        private static readonly string[] arr_Rights = { "NONE", "READ", "WRITE", "DELETE", "FULLCONTROL" };
+
+        /// <summary>Rank of an access right: NONE 0 &lt; READ &lt; WRITE &lt; DELETE &lt; FULLCONTROL 4 (unknown: 0).</summary>
+        public static int RightRank(string str_Right)
+        {
+            return Math.Max(0, Array.IndexOf(arr_Rights, (str_Right ?? "").Trim().ToUpperInvariant()));
+        }
+
+        /// <summary>
+        /// The highest right a user holds on a SECTION or DIGITALASSET: FULLCONTROL for a user whose ROLES name
+        /// Administrator(s); else from the governing SECURITYPOLICY - the object's own (SECTION_SECURITYPOLICY,
+        /// DIGITALASSET_SECURITYPOLICY), else its section's, else the nearest ancestor section's - the highest
+        /// ACCESSRIGHT of its ACCESSLIST entries for the user, NONE when it names the user nowhere. Objects that no
+        /// policy governs are not secured: FULLCONTROL. Other types are not secured either.
+        /// </summary>
+        public string AccessRight(string str_Type, ulong ul_Id, string str_UserID)
+        {
+            lock (this)
+            {
+                ulong ul_User;
+                Dictionary<string, string> dic_User = ulong.TryParse(str_UserID, out ul_User) ? Get("USER", ul_User) : null;
+                string str_Roles;
+                if (dic_User != null && dic_User.TryGetValue("ROLES", out str_Roles)
+                    && str_Roles.Split(',').Any(r => r.Trim().TrimEnd('s', 'S').Equals("Administrator", StringComparison.OrdinalIgnoreCase)))
+                    return "FULLCONTROL";
+                ulong ul_Policy = 0;
+                if (string.Equals(str_Type, "DIGITALASSET", StringComparison.OrdinalIgnoreCase))
+                {
+                    ul_Policy = Children("DIGITALASSET_SECURITYPOLICY", ul_Id).FirstOrDefault();
+                    if (ul_Policy == 0)
+                    {
+                        ul_Id = Parents("SECTION_DIGITALASSET", ul_Id).FirstOrDefault();
+                        str_Type = "SECTION";
+                    }
+                }
+                if (!string.Equals(str_Type, "SECTION", StringComparison.OrdinalIgnoreCase) && ul_Policy == 0)
+                    return "FULLCONTROL";
+                HashSet<ulong> set_Seen = new HashSet<ulong>();
+                while (ul_Policy == 0 && ul_Id != 0 && set_Seen.Add(ul_Id))
+                {
+                    ul_Policy = Children("SECTION_SECURITYPOLICY", ul_Id).FirstOrDefault(p => Get("SECURITYPOLICY", p) != null);
+                    ul_Id = Parents("SECTION_SUBSECTION", ul_Id).FirstOrDefault();
+                }
+                Dictionary<string, string> dic_Policy = ul_Policy == 0 ? null : Get("SECURITYPOLICY", ul_Policy);
+                if (dic_Policy == null)
+                    return "FULLCONTROL";
+                string str_List;
+                int i_Rank = 0;
+                if (dic_Policy.TryGetValue("ACCESSLIST", out str_List) && !string.IsNullOrEmpty(str_List))
+                {
+                    XmlDocument obj_List = new XmlDocument();
+                    obj_List.LoadXml("<ACCESSLIST>" + str_List + "</ACCESSLIST>");
+                    foreach (XmlNode obj_Access in obj_List.SelectNodes("//ACCESS"))
+                        if (Text(obj_Access, "USERID") == ul_User.ToString() && dic_User != null)
+                            i_Rank = Math.Max(i_Rank, RightRank(Text(obj_Access, "ACCESSRIGHT")));
+                }
+                return arr_Rights[i_Rank];
             }
         }
 
