@@ -1493,6 +1493,8 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                 if ((str_ALDAM_WSURL != null) && (str_ALDAM_WSURL != ""))
                 {
                     ObjDamService.Url = str_ALDAM_WSURL;
+                    SetCartIDAttribute(ref InputXml);
+                    ErrorXML = ObjDamService.CopyToCart(InputXml);
                 }
                 else
                 {

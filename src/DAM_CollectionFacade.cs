@@ -47,6 +47,8 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                 {
                     ObjDamService.Url = ServiceURL;
                 }
+                SetRecycleBinIDAttribute(ref InputXml);
+                ErrorXML = ObjDamService.MarkDigitalAssetForDelete(InputXml);
 
                 if (ErrorXML != null)
                 {
@@ -428,6 +430,8 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                 {
                     ObjDamService.Url = ServiceURL;
                 }
+                SetCartIDAttribute(ref InputXml);
+                ErrorXML = ObjDamService.CopyToCart(InputXml);
 
                 if (ErrorXML != null)
                 {

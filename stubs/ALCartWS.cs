@@ -23,10 +23,22 @@ namespace Welbeza.WebServices.ALCartWS
         /// <summary>The caller's session header.</summary>
         public ALServiceHeader ALServiceHeaderValue { get; set; }
 
-        /// <summary>TODO</summary>
+        /// <summary>
+        /// Puts the sections, collections and assets the XML names into the caller's cart (the cart its CARTID
+        /// attribute names, else the caller's own), as the DAM service does. Null on success, else error XML.
+        /// </summary>
         public string CopyToCart(string CartContentXml)
         {
-            throw new System.NotImplementedException();
+            Welbeza.WebServices.ALDAMWS.ALDAMWS obj_DamService = new Welbeza.WebServices.ALDAMWS.ALDAMWS();
+            if (ALServiceHeaderValue != null)
+                obj_DamService.ALServiceHeaderValue = new Welbeza.WebServices.ALDAMWS.ALServiceHeader
+                {
+                    SessionID = ALServiceHeaderValue.SessionID,
+                    UserID = ALServiceHeaderValue.UserID,
+                    Language = ALServiceHeaderValue.Language,
+                    TenantName = ALServiceHeaderValue.TenantName
+                };
+            return obj_DamService.CopyToCart(CartContentXml);
         }
     }
 }

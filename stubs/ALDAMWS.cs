@@ -34,16 +34,47 @@ namespace Welbeza.WebServices.ALDAMWS
             throw new System.NotImplementedException();
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>Takes the sections, collections and assets the XML names out of the caller's cart (the cart its CARTID
+        /// attribute names, else the caller's own); an XML that names none empties the cart.</summary>
         public string ClearFromCart(string InputXml)
         {
-            throw new System.NotImplementedException();
+            ulong ul_Cart = CartOf(InputXml);
+            if (ul_Cart == 0)
+                return Fail("CART_NOTFOUND", "No such cart of the caller.");
+            List<KeyValuePair<string, ulong>> lst_Items = Named(InputXml);
+            foreach (string str_Type in arr_CartTypes)
+                if (lst_Items.Count == 0)
+                    DamStore.Instance.Unrelate("CART_" + str_Type, ul_Cart, null);
+            foreach (KeyValuePair<string, ulong> obj_Item in lst_Items)
+                DamStore.Instance.Unrelate("CART_" + obj_Item.Key, ul_Cart, obj_Item.Value);
+            return null;
         }
 
         /// <summary>TODO</summary>
         public string ConvertPPTToPDF(ulong DigitalAssetID, ref string OutputFilePath)
         {
             throw new System.NotImplementedException();
+        }
+
+        /// <summary>
+        /// Puts the sections, collections and assets the XML names ({TYPE}ID elements) into the caller's cart (the
+        /// cart its CARTID attribute names, else the caller's own, made on first use); an error when it names none or
+        /// one that does not exist.
+        /// </summary>
+        public string CopyToCart(string InputXml)
+        {
+            ulong ul_Cart = CartOf(InputXml);
+            if (ul_Cart == 0)
+                return Fail("CART_NOTFOUND", "No such cart of the caller.");
+            List<KeyValuePair<string, ulong>> lst_Items = Named(InputXml);
+            if (lst_Items.Count == 0)
+                return Fail("INVALIDINPUT", "Nothing to copy to the cart.");
+            foreach (KeyValuePair<string, ulong> obj_Item in lst_Items)
+                if (DamStore.Instance.Get(obj_Item.Key, obj_Item.Value) == null)
+                    return Fail(obj_Item.Key + "_NOTFOUND", obj_Item.Key + " " + obj_Item.Value + " does not exist.");
+            foreach (KeyValuePair<string, ulong> obj_Item in lst_Items)
+                DamStore.Instance.Relate("CART_" + obj_Item.Key, "CART", ul_Cart, obj_Item.Key, obj_Item.Value);
+            return null;
         }
 
         /// <summary>TODO</summary>
@@ -178,22 +209,57 @@ namespace Welbeza.WebServices.ALDAMWS
             return SetField("DIGITALASSET", InputXml, "ISFROZEN", "1");
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>Number of the sections, collections and assets in the caller's cart that are not in the recycle bin.</summary>
         public string GetCartContentCount(ref int Count)
         {
-            throw new System.NotImplementedException();
+            Count = CartContents(CartOf(null)).Count;
+            return null;
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>The contents of the caller's cart (or the one the CARTID attribute names) for each DIGITALASSET, COLLECTION
+        /// and SECTION element of the request, sorted by its SORTCOLUMN/SORTORDER and filtered by its SEARCHFILTERS:
+        /// SEARCHOUTPUTXML[@CARTID] with one {TYPE}COLLECTION per element; items in the recycle bin are left out.</summary>
         public string GetCartContents(string InputXml, ref string OutputXml)
         {
-            throw new System.NotImplementedException();
+            XmlDocument obj_Input = new XmlDocument();
+            obj_Input.LoadXml(InputXml);
+            ulong ul_Cart = CartOf(InputXml);
+            if (ul_Cart == 0)
+                return Fail("CART_NOTFOUND", "No such cart of the caller.");
+            System.Text.StringBuilder sb_Searches = new System.Text.StringBuilder("<SEARCHCOLLECTION>");
+            foreach (XmlElement obj_Kind in obj_Input.DocumentElement.SelectNodes("DIGITALASSET|COLLECTION|SECTION"))
+            {
+                System.Text.StringBuilder sb_Filters = new System.Text.StringBuilder();
+                foreach (XmlNode obj_Filter in obj_Kind.SelectNodes("SEARCHFILTERS/FILTER"))
+                    sb_Filters.Append(obj_Filter.OuterXml);
+                XmlNode obj_Column = obj_Kind.SelectSingleNode("SORTCOLUMN"), obj_Order = obj_Kind.SelectSingleNode("SORTORDER");
+                sb_Searches.Append(RelatedSearch(obj_Kind.Name, "CART_" + obj_Kind.Name, "CARTID", ul_Cart, obj_Column == null ? "" : obj_Column.InnerText,
+                    obj_Order == null ? "" : obj_Order.InnerText, sb_Filters.ToString()));
+            }
+            sb_Searches.Append("</SEARCHCOLLECTION>");
+            string str_Output = null;
+            string str_Error = DamStore.Instance.Search(sb_Searches.ToString(), CallerID, false, ref str_Output);
+            if (str_Error != null)
+                return str_Error;
+            XmlDocument obj_Output = new XmlDocument();
+            obj_Output.LoadXml(str_Output);
+            obj_Output.DocumentElement.SetAttribute("CARTID", ul_Cart.ToString());
+            OutputXml = obj_Output.OuterXml;
+            return null;
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>The assets a collection holds (COLLECTION_DIGITALASSETS) that are not in the recycle bin, sorted as the
+        /// COLLECTIONCONTENTS/DIGITALASSET sort arguments say: SEARCHOUTPUTXML/DIGITALASSETCOLLECTION.</summary>
         public string GetCollectionAssets(string CollectionID, string SortArgumentsXml, ref string OutputXml)
         {
-            throw new System.NotImplementedException();
+            ulong ul_Collection;
+            if (!ulong.TryParse(CollectionID, out ul_Collection) || DamStore.Instance.Get("COLLECTION", ul_Collection) == null)
+                return Fail("COLLECTION_NOTFOUND", "Collection " + CollectionID + " does not exist.");
+            XmlDocument obj_Sort = new XmlDocument();
+            obj_Sort.LoadXml(string.IsNullOrEmpty(SortArgumentsXml) ? "<COLLECTIONCONTENTS/>" : SortArgumentsXml);
+            XmlNode obj_Column = obj_Sort.SelectSingleNode("//DIGITALASSET/SORTCOLUMN"), obj_Order = obj_Sort.SelectSingleNode("//DIGITALASSET/SORTORDER");
+            return DamStore.Instance.Search(RelatedSearch("DIGITALASSET", "COLLECTION_DIGITALASSETS", "COLLECTIONID", ul_Collection,
+                obj_Column == null ? "" : obj_Column.InnerText, obj_Order == null ? "" : obj_Order.InnerText, ""), CallerID, false, ref OutputXml);
         }
 
         /// <summary>TODO</summary>
@@ -244,10 +310,17 @@ namespace Welbeza.WebServices.ALDAMWS
             return SetField("DIGITALASSET", InputXml, "ISLOCKED", "1");
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>Empties the caller's recycle bin: removes for good the sections, collections and assets in the bin that the
+        /// caller created (the store keeps no record of who deleted an object).</summary>
         public string MarkAllForPermanentDelete()
         {
-            throw new System.NotImplementedException();
+            lock (DamStore.Instance)
+            {
+                foreach (string str_Type in arr_CartTypes)
+                    foreach (ulong ul_Id in DamStore.Instance.Find(str_Type, e => Field(e, "MARKEDASDELETED") == "1" && Field(e, "CREATEDBY") == (CallerID ?? "")))
+                        DamStore.Instance.DeleteTree(str_Type, ul_Id);
+            }
+            return null;
         }
 
         /// <summary>TODO</summary>
@@ -268,10 +341,28 @@ namespace Welbeza.WebServices.ALDAMWS
             return SetField("DIGITALASSET", InputXml, "MARKEDASDELETED", "1");
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>Removes for good the recycle-bin items an IDCOLLECTION names (comma-separated ids in its DIGITALASSETID,
+        /// SECTIONID and COLLECTIONID elements); an error when it names none or one that is not in the bin.</summary>
         public string MarkForPermanentDelete(string InputXml)
         {
-            throw new System.NotImplementedException();
+            List<KeyValuePair<string, ulong>> lst_Items = new List<KeyValuePair<string, ulong>>();
+            if (!string.IsNullOrEmpty(InputXml))
+            {
+                XmlDocument obj_Doc = new XmlDocument();
+                obj_Doc.LoadXml(InputXml);
+                foreach (string str_Type in arr_CartTypes)
+                    foreach (XmlNode obj_Ids in obj_Doc.SelectNodes("//" + str_Type + "ID"))
+                        foreach (ulong ul_Id in Ids(obj_Ids.InnerText, str_Type))
+                            lst_Items.Add(new KeyValuePair<string, ulong>(str_Type, ul_Id));
+            }
+            if (lst_Items.Count == 0)
+                return Fail("INVALIDINPUT", "Nothing to delete.");
+            foreach (KeyValuePair<string, ulong> obj_Item in lst_Items)
+                if (Field(DamStore.Instance.Get(obj_Item.Key, obj_Item.Value), "MARKEDASDELETED") != "1")
+                    return Fail("NOTINRECYCLEBIN", obj_Item.Key + " " + obj_Item.Value + " is not in the recycle bin.");
+            foreach (KeyValuePair<string, ulong> obj_Item in lst_Items)
+                DamStore.Instance.DeleteTree(obj_Item.Key, obj_Item.Value);
+            return null;
         }
 
         /// <summary>TODO</summary>
@@ -280,10 +371,13 @@ namespace Welbeza.WebServices.ALDAMWS
             return SetField("SECTION", InputXml, "MARKEDASDELETED", "1");
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>Moves everything in the caller's cart into a section and takes it out of the cart; CartContentCount is
+        /// what the cart then holds. Items that cannot go there (a section into its own tree) stay in the cart.</summary>
         public string MoveFromCart(ulong SectionID, ref int CartContentCount)
         {
-            throw new System.NotImplementedException();
+            string str_Selection = null;
+            bool b_Partial = false;
+            return CartToSection(SectionID, ref str_Selection, false, true, false, ref b_Partial, ref CartContentCount);
         }
 
         /// <summary>TODO</summary>
@@ -292,34 +386,48 @@ namespace Welbeza.WebServices.ALDAMWS
             throw new System.NotImplementedException();
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>Adds every asset in the caller's cart to a collection (COLLECTION_DIGITALASSETS); the cart keeps them.</summary>
         public string PasteFromCartForCollection(ulong CollectionID)
         {
-            throw new System.NotImplementedException();
+            return CartToCollection(CollectionID, null);
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>Copies everything in the caller's cart into a section: new sections (with what they hold), collections and
+        /// assets (sharing the original's revisions and renditions) under it; the cart keeps its items.</summary>
         public string PasteFromCartForSection(ulong SectionID)
         {
-            throw new System.NotImplementedException();
+            string str_Selection = null;
+            bool b_Partial = false;
+            int i_Count = 0;
+            return CartToSection(SectionID, ref str_Selection, false, false, false, ref b_Partial, ref i_Count);
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>Copies the cart items the XML names into a section, as PasteFromCartForSection. With ValidationRequired,
+        /// when some cannot go there (not in the cart, or a section into its own tree) nothing is copied: the XML is
+        /// cut down to those that can, PartialCopyMovePossible tells whether any can, and an error is returned.</summary>
         public string PasteSelectedContentsFromCartForSection(ulong SectionID, ref string InputXml, bool ValidationRequired, ref bool PartialCopyMovePossible)
         {
-            throw new System.NotImplementedException();
+            int i_Count = 0;
+            return CartToSection(SectionID, ref InputXml, true, false, ValidationRequired, ref PartialCopyMovePossible, ref i_Count);
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>Adds the assets the XML names to a collection; an error, with nothing added, when one is not in the cart.</summary>
         public string PasteSelectiveAssetsFromCartForCollection(ulong CollectionID, string InputXml)
         {
-            throw new System.NotImplementedException();
+            return CartToCollection(CollectionID, InputXml);
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>Takes the assets the XML names out of a collection (the assets themselves stay).</summary>
         public string RemoveFromCollection(ulong CollectionID, string InputXml)
         {
-            throw new System.NotImplementedException();
+            if (DamStore.Instance.Get("COLLECTION", CollectionID) == null)
+                return Fail("COLLECTION_NOTFOUND", "Collection " + CollectionID + " does not exist.");
+            List<ulong> lst_Assets = Ids(InputXml, "DIGITALASSET");
+            if (lst_Assets.Count == 0)
+                return Fail("INVALIDINPUT", "No DIGITALASSET given.");
+            foreach (ulong ul_Asset in lst_Assets)
+                DamStore.Instance.Unrelate("COLLECTION_DIGITALASSETS", CollectionID, ul_Asset);
+            return null;
         }
 
         /// <summary>TODO</summary>
@@ -328,10 +436,21 @@ namespace Welbeza.WebServices.ALDAMWS
             return SetField("COLLECTION", InputXml, "MARKEDASDELETED", "0");
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>Brings the sections, collections and assets the three XMLs name (each may be null) back from the recycle bin.</summary>
         public string RestoreContents(string SectionXml, string CollectionXml, string DigitalAssetXml)
         {
-            throw new System.NotImplementedException();
+            List<KeyValuePair<string, ulong>> lst_Items = new List<KeyValuePair<string, ulong>>();
+            lst_Items.AddRange(Named(SectionXml));
+            lst_Items.AddRange(Named(CollectionXml));
+            lst_Items.AddRange(Named(DigitalAssetXml));
+            if (lst_Items.Count == 0)
+                return Fail("INVALIDINPUT", "Nothing to restore.");
+            foreach (KeyValuePair<string, ulong> obj_Item in lst_Items)
+                if (DamStore.Instance.Get(obj_Item.Key, obj_Item.Value) == null)
+                    return Fail(obj_Item.Key + "_NOTFOUND", obj_Item.Key + " " + obj_Item.Value + " does not exist.");
+            foreach (KeyValuePair<string, ulong> obj_Item in lst_Items)
+                DamStore.Instance.Update(obj_Item.Key, obj_Item.Value, new Dictionary<string, string> { { "MARKEDASDELETED", "0" } });
+            return null;
         }
 
         /// <summary>TODO</summary>
@@ -352,10 +471,11 @@ namespace Welbeza.WebServices.ALDAMWS
             throw new System.NotImplementedException();
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>Moves the cart items the XML names into a section, as MoveFromCart, validated as
+        /// PasteSelectedContentsFromCartForSection.</summary>
         public string SelectiveMoveFromCart(ulong SectionID, ref string InputXml, bool ValidationRequired, ref bool PartialCopyMovePossible, ref int CartContentCount)
         {
-            throw new System.NotImplementedException();
+            return CartToSection(SectionID, ref InputXml, true, true, ValidationRequired, ref PartialCopyMovePossible, ref CartContentCount);
         }
 
         /// <summary>TODO</summary>
@@ -448,6 +568,201 @@ namespace Welbeza.WebServices.ALDAMWS
             throw new System.NotImplementedException();
         }
         #region Store helpers
+
+        private static readonly string[] arr_CartTypes = { "SECTION", "COLLECTION", "DIGITALASSET" };
+
+        private static string Field(Dictionary<string, string> dic_Fields, string str_Field)
+        {
+            string str_Value;
+            return dic_Fields != null && dic_Fields.TryGetValue(str_Field, out str_Value) ? str_Value : null;
+        }
+
+        /// <summary>
+        /// The cart a request's CARTID attribute names when it is the caller's, 0 when it is not; without one the
+        /// caller's cart (CART with the caller's USERID, related USER_CART to the user), created on first use.
+        /// </summary>
+        private ulong CartOf(string str_Xml)
+        {
+            string str_User = CallerID ?? "";
+            ulong ul_Cart;
+            if (!string.IsNullOrEmpty(str_Xml) && str_Xml.TrimStart().StartsWith("<"))
+            {
+                XmlDocument obj_Doc = new XmlDocument();
+                obj_Doc.LoadXml(str_Xml);
+                string str_CartID = obj_Doc.DocumentElement.GetAttribute("CARTID");
+                if (str_CartID.Length > 0)
+                    return ulong.TryParse(str_CartID, out ul_Cart) && Field(DamStore.Instance.Get("CART", ul_Cart), "USERID") == str_User ? ul_Cart : 0;
+            }
+            lock (DamStore.Instance)
+            {
+                foreach (ulong ul_Found in DamStore.Instance.Find("CART", c => Field(c, "USERID") == str_User))
+                    return ul_Found;
+                ulong ul_User;
+                ulong.TryParse(str_User, out ul_User);
+                string str_Name = Field(DamStore.Instance.Get("USER", ul_User), "LOGINNAME") ?? str_User;
+                ul_Cart = DamStore.Instance.Create("CART", new Dictionary<string, string> { { "USERID", str_User }, { "NAME", "Cart of " + str_Name } });
+                if (DamStore.Instance.Get("USER", ul_User) != null)
+                    DamStore.Instance.Relate("USER_CART", "USER", ul_User, "CART", ul_Cart);
+                return ul_Cart;
+            }
+        }
+
+        /// <summary>The sections, collections and assets an XML names by {TYPE}ID elements.</summary>
+        private static List<KeyValuePair<string, ulong>> Named(string str_Xml)
+        {
+            List<KeyValuePair<string, ulong>> lst_Items = new List<KeyValuePair<string, ulong>>();
+            if (string.IsNullOrEmpty(str_Xml) || !str_Xml.TrimStart().StartsWith("<"))
+                return lst_Items;
+            foreach (string str_Type in arr_CartTypes)
+                foreach (ulong ul_Id in Ids(str_Xml, str_Type))
+                    lst_Items.Add(new KeyValuePair<string, ulong>(str_Type, ul_Id));
+            return lst_Items;
+        }
+
+        /// <summary>What a cart holds (CART_SECTION, CART_COLLECTION, CART_DIGITALASSET) that is not in the recycle bin.</summary>
+        private static List<KeyValuePair<string, ulong>> CartContents(ulong ul_Cart)
+        {
+            List<KeyValuePair<string, ulong>> lst_Items = new List<KeyValuePair<string, ulong>>();
+            foreach (string str_Type in arr_CartTypes)
+                foreach (ulong ul_Id in DamStore.Instance.Children("CART_" + str_Type, ul_Cart))
+                {
+                    Dictionary<string, string> dic_Item = DamStore.Instance.Get(str_Type, ul_Id);
+                    if (dic_Item != null && Field(dic_Item, "MARKEDASDELETED") != "1")
+                        lst_Items.Add(new KeyValuePair<string, ulong>(str_Type, ul_Id));
+                }
+            return lst_Items;
+        }
+
+        /// <summary>A search for the entities of a type related to one parent, outside the recycle bin, sorted.</summary>
+        private static string RelatedSearch(string str_Type, string str_Relationship, string str_ParentField, ulong ul_Parent, string str_SortColumn, string str_SortOrder, string str_MoreFilters)
+        {
+            System.Text.StringBuilder sb_Search = new System.Text.StringBuilder();
+            sb_Search.Append("<SEARCH><TARGETOBJECT>").Append(str_Type).Append("</TARGETOBJECT><TARGETENTITY><FILTERLIST>");
+            sb_Search.AppendFormat("<FILTER><EXPRESSION>{0}</EXPRESSION><OPERATOR>EQUALTO</OPERATOR><EXPRESSIONVALUE>{1}</EXPRESSIONVALUE><RELATIONSHIPNAME>{2}</RELATIONSHIPNAME></FILTER>",
+                str_ParentField, ul_Parent, str_Relationship);
+            sb_Search.Append("<FILTER><EXPRESSION>MARKEDASDELETED</EXPRESSION><OPERATOR>EQUALTO</OPERATOR><EXPRESSIONVALUE>0</EXPRESSIONVALUE></FILTER>");
+            sb_Search.Append(str_MoreFilters).Append("</FILTERLIST><SORTLIST><SORTEXPRESSION><COLUMNNAME>").Append(System.Security.SecurityElement.Escape(str_SortColumn.Trim()));
+            sb_Search.Append("</COLUMNNAME><SORTORDER>").Append(System.Security.SecurityElement.Escape(str_SortOrder.Trim())).Append("</SORTORDER></SORTEXPRESSION></SORTLIST></TARGETENTITY></SEARCH>");
+            return sb_Search.ToString();
+        }
+
+        /// <summary>Whether a section is the given one or lies under it.</summary>
+        private static bool IsInTree(ulong ul_Section, ulong ul_Root)
+        {
+            for (ulong ul_At = ul_Section; ul_At != 0; )
+            {
+                if (ul_At == ul_Root)
+                    return true;
+                List<ulong> lst_Parents = DamStore.Instance.Parents("SECTION_SUBSECTION", ul_At);
+                ul_At = lst_Parents.Count == 0 ? 0 : lst_Parents[0];
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Copies (or with Move, moves) the caller's cart items, or with Selective those of them the XML names, into a
+        /// section; moved items leave the cart. Items that cannot go there (not in the cart, a section into its own
+        /// tree) are skipped, or with Validate (or when none can go) stop the call: the XML is cut down to those that
+        /// can, Partial tells whether any can, and an error is returned.
+        /// </summary>
+        private string CartToSection(ulong ul_Section, ref string str_Selection, bool b_Selective, bool b_Move, bool b_Validate, ref bool b_Partial, ref int i_CartCount)
+        {
+            if (DamStore.Instance.Get("SECTION", ul_Section) == null)
+                return Fail("SECTION_NOTFOUND", "Section " + ul_Section + " does not exist.");
+            lock (DamStore.Instance)
+            {
+                ulong ul_Cart = CartOf(null);
+                List<KeyValuePair<string, ulong>> lst_InCart = CartContents(ul_Cart);
+                List<KeyValuePair<string, ulong>> lst_Items = b_Selective ? Named(str_Selection) : lst_InCart;
+                if (lst_Items.Count == 0)
+                    return Fail("INVALIDINPUT", b_Selective ? "No cart item selected." : "The cart is empty.");
+                List<KeyValuePair<string, ulong>> lst_Valid = new List<KeyValuePair<string, ulong>>();
+                System.Text.StringBuilder sb_Valid = new System.Text.StringBuilder("<CARTCONTENT>");
+                foreach (KeyValuePair<string, ulong> obj_Item in lst_Items)
+                    if (lst_InCart.Contains(obj_Item) && !(obj_Item.Key == "SECTION" && IsInTree(ul_Section, obj_Item.Value)))
+                    {
+                        lst_Valid.Add(obj_Item);
+                        sb_Valid.AppendFormat("<{0}><{0}ID>{1}</{0}ID></{0}>", obj_Item.Key, obj_Item.Value);
+                    }
+                if (lst_Valid.Count < lst_Items.Count && (b_Validate || lst_Valid.Count == 0))
+                {
+                    b_Partial = lst_Valid.Count > 0;
+                    if (b_Selective)
+                        str_Selection = sb_Valid.Append("</CARTCONTENT>").ToString();
+                    return Fail("PARTIALCOPYMOVE", (lst_Items.Count - lst_Valid.Count) + " of " + lst_Items.Count + " items cannot go into section " + ul_Section + ".");
+                }
+                foreach (KeyValuePair<string, ulong> obj_Item in lst_Valid)
+                {
+                    if (!b_Move)
+                    {
+                        CopyInto(obj_Item.Key, obj_Item.Value, ul_Section);
+                        continue;
+                    }
+                    string str_Relationship = obj_Item.Key == "SECTION" ? "SECTION_SUBSECTION" : "SECTION_" + obj_Item.Key;
+                    DamStore.Instance.Unrelate(str_Relationship, null, obj_Item.Value);
+                    DamStore.Instance.Unrelate("VAULT_ROOTSECTION", null, obj_Item.Value);
+                    DamStore.Instance.Relate(str_Relationship, "SECTION", ul_Section, obj_Item.Key, obj_Item.Value);
+                    if (obj_Item.Key == "SECTION")
+                        DamStore.Instance.RenewPath(obj_Item.Value);
+                    DamStore.Instance.Unrelate("CART_" + obj_Item.Key, ul_Cart, obj_Item.Value);
+                }
+                i_CartCount = CartContents(ul_Cart).Count;
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// A copy of a section, collection or asset under a section: its fields, for a section what it holds (outside
+        /// the recycle bin), for a collection its assets, for an asset its revisions and renditions (shared).
+        /// </summary>
+        private ulong CopyInto(string str_Type, ulong ul_Id, ulong ul_Section)
+        {
+            Dictionary<string, string> dic_Fields = new Dictionary<string, string>(DamStore.Instance.Get(str_Type, ul_Id), System.StringComparer.OrdinalIgnoreCase);
+            foreach (string str_Field in new[] { str_Type + "ID", "PATH", "SORTORDER", "MODIFIEDBY", "MODIFIEDON" })
+                dic_Fields.Remove(str_Field);
+            dic_Fields[str_Type == "SECTION" ? "PARENTSECTIONID" : "SECTIONID"] = ul_Section.ToString();
+            DamStore.Instance.CreateEntity(str_Type, dic_Fields, CallerID);
+            ulong ul_Copy = ulong.Parse(dic_Fields[str_Type + "ID"]);
+            Dictionary<string, string> dic_Shared = new Dictionary<string, string>
+            {
+                { "DIGITALASSET_CONTENTREVISION", "CONTENTREVISION" }, { "DIGITALASSET_CURRENTREVISION", "CONTENTREVISION" },
+                { "DIGITALASSET_CURRENTORIGINALRENDITION", "ASSETRENDITION" }, { "DIGITALASSET_CURRENTPREVIEWRENDITION", "ASSETRENDITION" },
+                { "DIGITALASSET_CURRENTTHUMBNAILRENDITION", "ASSETRENDITION" }, { "COLLECTION_DIGITALASSETS", "DIGITALASSET" }
+            };
+            foreach (KeyValuePair<string, string> obj_Shared in dic_Shared)
+                if (obj_Shared.Key.StartsWith(str_Type + "_"))
+                    foreach (ulong ul_Child in DamStore.Instance.Children(obj_Shared.Key, ul_Id))
+                        DamStore.Instance.Relate(obj_Shared.Key, str_Type, ul_Copy, obj_Shared.Value, ul_Child);
+            if (str_Type == "SECTION")
+                foreach (string str_ChildType in arr_CartTypes)
+                    foreach (ulong ul_Child in DamStore.Instance.Children(str_ChildType == "SECTION" ? "SECTION_SUBSECTION" : "SECTION_" + str_ChildType, ul_Id))
+                        if (Field(DamStore.Instance.Get(str_ChildType, ul_Child), "MARKEDASDELETED") != "1")
+                            CopyInto(str_ChildType, ul_Child, ul_Copy);
+            return ul_Copy;
+        }
+
+        /// <summary>
+        /// Adds the caller's cart assets, or those of them the XML names, to a collection; an error, with nothing
+        /// added, when the collection does not exist, none is given, or a named asset is not in the cart.
+        /// </summary>
+        private string CartToCollection(ulong ul_Collection, string str_Selection)
+        {
+            if (DamStore.Instance.Get("COLLECTION", ul_Collection) == null)
+                return Fail("COLLECTION_NOTFOUND", "Collection " + ul_Collection + " does not exist.");
+            List<ulong> lst_InCart = new List<ulong>();
+            foreach (KeyValuePair<string, ulong> obj_Item in CartContents(CartOf(null)))
+                if (obj_Item.Key == "DIGITALASSET")
+                    lst_InCart.Add(obj_Item.Value);
+            List<ulong> lst_Assets = str_Selection == null ? lst_InCart : Ids(str_Selection, "DIGITALASSET");
+            if (lst_Assets.Count == 0)
+                return Fail("INVALIDINPUT", str_Selection == null ? "The cart holds no asset." : "No DIGITALASSET given.");
+            foreach (ulong ul_Asset in lst_Assets)
+                if (!lst_InCart.Contains(ul_Asset))
+                    return Fail("NOTINCART", "DIGITALASSET " + ul_Asset + " is not in the cart.");
+            foreach (ulong ul_Asset in lst_Assets)
+                DamStore.Instance.Relate("COLLECTION_DIGITALASSETS", "COLLECTION", ul_Collection, "DIGITALASSET", ul_Asset);
+            return null;
+        }
 
         /// <summary>The calling user's id, from the session header.</summary>
         private string CallerID

@@ -153,8 +153,10 @@ namespace Welbeza.WebServices
         {
             lock (this)
             {
+                // Reading does not make the type known: a virtual search target (RECYCLEBIN) must stay virtual.
+                SortedDictionary<ulong, Dictionary<string, string>> dic_Table;
                 Dictionary<string, string> dic_Entity;
-                return Table(str_Type).TryGetValue(ul_Id, out dic_Entity) ? dic_Entity : null;
+                return dic_Entities.TryGetValue(str_Type, out dic_Table) && dic_Table.TryGetValue(ul_Id, out dic_Entity) ? dic_Entity : null;
             }
         }
 
@@ -371,7 +373,7 @@ namespace Welbeza.WebServices
             foreach (XmlNode obj_Filter in obj_Search.SelectNodes("FILTERLIST/FILTER"))
                 obj_Root.Filters.Add(new Filter
                 {
-                    Path = SplitPath(Text(obj_Filter, "NAVIGATIONPATH")),
+                    Path = SplitPath(Text(obj_Filter, "NAVIGATIONPATH"), Text(obj_Search, "TARGETOBJECT")),
                     Field = Text(obj_Filter, "FIELDNAME"),
                     Operator = Text(obj_Filter, "OPERATOR"),
                     Value = Text(obj_Filter, "FIELDVALUE")
@@ -382,7 +384,7 @@ namespace Welbeza.WebServices
             foreach (XmlElement obj_Related in obj_Search.SelectNodes("FIELDCOLLECTION/RELATEDENTITYFIELDS"))
             {
                 QueryNode obj_Level = obj_Root;
-                foreach (string str_Rel in SplitPath(obj_Related.GetAttribute("NavigationPath")))
+                foreach (string str_Rel in SplitPath(obj_Related.GetAttribute("NavigationPath"), Text(obj_Search, "TARGETOBJECT")))
                 {
                     QueryNode obj_Next = obj_Level.Children.FirstOrDefault(c => c.Relationship == str_Rel);
                     if (obj_Next == null)
@@ -400,9 +402,12 @@ namespace Welbeza.WebServices
             return obj_Root;
         }
 
-        private static string[] SplitPath(string str_Path)
+        // A navigation path of the old request form starts with the target's own type ("DIGITALASSET.DIGITALASSET_X"):
+        // that first name is no relationship and is skipped.
+        private static string[] SplitPath(string str_Path, string str_Type = null)
         {
-            return (str_Path ?? "").Split(new[] { '/', '.', ',' }, StringSplitOptions.RemoveEmptyEntries).Select(p => p.Trim()).ToArray();
+            string[] arr_Path = (str_Path ?? "").Split(new[] { '/', '.', ',' }, StringSplitOptions.RemoveEmptyEntries).Select(p => p.Trim()).ToArray();
+            return str_Type != null && arr_Path.Length > 0 && string.Equals(arr_Path[0], str_Type, StringComparison.OrdinalIgnoreCase) ? arr_Path.Skip(1).ToArray() : arr_Path;
         }
 
         private static void AddSort(QueryNode obj_Node, string str_Column, string str_Order)
