@@ -14,15 +14,19 @@ namespace DAMFacade.Tests
     {
         private const string str_Session = "301", str_User = "2", str_Tenant = "T", str_Language = "en-US";
 
-        private static string Unique(string str_Name)
-        {
-            return str_Name + Guid.NewGuid().ToString("N").Substring(0, 8);
-        }
+        private static DAM_CartFacade Cart() { return new DAM_CartFacade(str_Session, str_User, str_Tenant, str_Language); }
+        private static DAM_SectionFacad Sections() { return new DAM_SectionFacad(str_Session, str_User, str_Tenant, str_Language); }
+        private static DAM_CollectionFacade Collections() { return new DAM_CollectionFacade(str_Session, str_User, str_Tenant, str_Language); }
+        private static AssetWidget Widget(string str_Who) { return new AssetWidget(str_Session, str_Who, str_Tenant, str_Language); }
+        private static DAM_RecycleBinFacade Bin(string str_Who) { return new DAM_RecycleBinFacade(str_Session, str_Who, str_Tenant, str_Language); }
+
+        private static string Xml(string str_Type, string str_Id) { return "<" + str_Type + "><" + str_Type + "ID>" + str_Id + "</" + str_Type + "ID></" + str_Type + ">"; }
+        private static string Unique(string str_Name) { return str_Name + Guid.NewGuid().ToString("N").Substring(0, 8); }
 
         private static string NewSection(string str_Name, string str_Parent = null)
         {
             string str_Xml = "<SECTION><NAME>" + str_Name + "</NAME>" + (str_Parent == null ? "" : "<PARENTSECTIONID>" + str_Parent + "</PARENTSECTIONID>") + "</SECTION>";
-            Assert.True(string.IsNullOrEmpty(new DAM_SectionFacad(str_Session, str_User, str_Tenant, str_Language).ManageSection(ref str_Xml, "CREATE")));
+            Assert.True(string.IsNullOrEmpty(Sections().ManageSection(ref str_Xml, "CREATE")));
             return Value(str_Xml, "//SECTIONID");
         }
 
@@ -31,26 +35,20 @@ namespace DAMFacade.Tests
             string str_File = Path.Combine(Path.GetTempPath(), str_Name + ".png");
             File.WriteAllText(str_File, str_Name);
             string str_Xml = "<DIGITALASSET><NAME>" + str_Name + "</NAME><SECTIONID>" + str_Section + "</SECTIONID><FILEPATH>" + str_File + "</FILEPATH></DIGITALASSET>";
-            Assert.True(string.IsNullOrEmpty(new AssetWidget(str_Session, str_User_, str_Tenant, str_Language).CreateDigitalAsset(false, ref str_Xml)));
+            Assert.True(string.IsNullOrEmpty(Widget(str_User_).CreateDigitalAsset(false, ref str_Xml)));
             return Value(str_Xml, "//DIGITALASSETID");
         }
 
         private static string NewCollection(string str_Name, string str_Section)
         {
-            DAM_CollectionFacade ObjCollections = new DAM_CollectionFacade(str_Session, str_User, str_Tenant, str_Language);
+            DAM_CollectionFacade ObjCollections = Collections();
             Assert.Null(ObjCollections.ManageCollection("<COLLECTION><NAME>" + str_Name + "</NAME><SECTIONID>" + str_Section + "</SECTIONID></COLLECTION>", "CREATE"));
             string str_Output = null;
-            new AssetWidget(str_Session, str_User, str_Tenant, str_Language).GetSectionCollections(str_Section, AssetList_InputType.SECTIONID, ref str_Output);
+            Widget(str_User).GetSectionCollections(str_Section, AssetList_InputType.SECTIONID, ref str_Output);
             return Value(str_Output, "//COLLECTION[NAME='" + str_Name + "']/COLLECTIONID");
         }
 
-        private static string Value(string str_Xml, string str_XPath)
-        {
-            XmlDocument obj_Doc = new XmlDocument();
-            obj_Doc.LoadXml(str_Xml);
-            XmlNode obj_Node = obj_Doc.SelectSingleNode(str_XPath);
-            return obj_Node == null ? null : obj_Node.InnerText;
-        }
+        private static string Value(string str_Xml, string str_XPath) { return Values(str_Xml, str_XPath).FirstOrDefault(); }
 
         private static List<string> Values(string str_Xml, string str_XPath)
         {
@@ -62,7 +60,7 @@ namespace DAMFacade.Tests
         private static string SectionAssets(string str_Section)
         {
             string str_Output = null;
-            Assert.Null(new AssetWidget(str_Session, str_User, str_Tenant, str_Language).GetSectionAssets(str_Section, AssetList_InputType.SECTIONID, ref str_Output));
+            Assert.Null(Widget(str_User).GetSectionAssets(str_Section, AssetList_InputType.SECTIONID, ref str_Output));
             return str_Output;
         }
 
@@ -76,7 +74,7 @@ namespace DAMFacade.Tests
         private static string RecycleBin(string str_User_ = str_User)
         {
             string str_Path = Path.Combine(Path.GetTempPath(), Unique("bin") + ".xml"), str_BinID = null;
-            Assert.Null(new AssetWidget(str_Session, str_User_, str_Tenant, str_Language).GetRecycleBinDamConent(str_Path, ref str_BinID));
+            Assert.Null(Widget(str_User_).GetRecycleBinDamConent(str_Path, ref str_BinID));
             return File.ReadAllText(str_Path);
         }
 
@@ -86,7 +84,7 @@ namespace DAMFacade.Tests
             string str_SectionName = Unique("Lightboxes"), str_Name = Unique("Picks");
             string str_Section = NewSection(str_SectionName);
             string str_Collection = NewCollection(str_Name, str_Section);
-            DAM_CollectionFacade ObjCollections = new DAM_CollectionFacade(str_Session, str_User, str_Tenant, str_Language);
+            DAM_CollectionFacade ObjCollections = Collections();
 
             string str_Parent = null;
             Assert.Null(ObjCollections.GetParentSectionID(str_Collection, ref str_Parent));
@@ -101,8 +99,8 @@ namespace DAMFacade.Tests
             Assert.Equal("", ObjCollections.GetCollectionInformation(obj_Node, ref obj_Info));
             Assert.Equal(str_Name, obj_Info.SelectSingleNode("//COLLECTION/NAME").InnerText);
 
-            Assert.Null(ObjCollections.AddCollectionToCart("<COLLECTION><COLLECTIONID>" + str_Collection + "</COLLECTIONID></COLLECTION>"));
-            Assert.Contains(str_Collection, Values(CartFile(new DAM_CartFacade(str_Session, str_User, str_Tenant, str_Language)), "//COLLECTIONCOLLECTION/COLLECTION/COLLECTIONID"));
+            Assert.Null(ObjCollections.AddCollectionToCart(Xml("COLLECTION", str_Collection)));
+            Assert.Contains(str_Collection, Values(CartFile(Cart()), "//COLLECTIONCOLLECTION/COLLECTION/COLLECTIONID"));
         }
 
         [Fact]
@@ -111,12 +109,12 @@ namespace DAMFacade.Tests
             string str_Section = NewSection(Unique("Shoot"));
             string str_A = NewAsset("a" + Unique(""), str_Section), str_B = NewAsset("b" + Unique(""), str_Section), str_C = NewAsset("c" + Unique(""), str_Section);
             string str_Collection = NewCollection(Unique("Set"), str_Section);
-            Assert.Equal("", new DAM_CartFacade(str_Session, str_User, str_Tenant, str_Language).CopyToCartForDam("", "", str_A + "," + str_B + "," + str_C));
-            DAM_CollectionFacade ObjCollections = new DAM_CollectionFacade(str_Session, str_User, str_Tenant, str_Language);
-            Assert.Null(ObjCollections.PasteFromCart_Collection(str_Collection, "<DIGITALASSET><DIGITALASSETID>" + str_A + "</DIGITALASSETID><DIGITALASSETID>" + str_B + "</DIGITALASSETID><DIGITALASSETID>" + str_C + "</DIGITALASSETID></DIGITALASSET>"));
+            Assert.Equal("", Cart().CopyToCartForDam("", "", str_A + "," + str_B + "," + str_C));
+            DAM_CollectionFacade ObjCollections = Collections();
+            Assert.Null(ObjCollections.PasteFromCart_Collection(str_Collection, "<LIST>" + Xml("DIGITALASSET", str_A) + Xml("DIGITALASSET", str_B) + Xml("DIGITALASSET", str_C) + "</LIST>"));
 
-            Assert.Null(ObjCollections.RemoveFromCollection(str_Collection, "<DIGITALASSET><DIGITALASSETID>" + str_B + "</DIGITALASSETID></DIGITALASSET>"));
-            Assert.Null(ObjCollections.MarkAssetsForDeletion("<DIGITALASSET><DIGITALASSETID>" + str_C + "</DIGITALASSETID></DIGITALASSET>"));
+            Assert.Null(ObjCollections.RemoveFromCollection(str_Collection, Xml("DIGITALASSET", str_B)));
+            Assert.Null(ObjCollections.MarkAssetsForDeletion(Xml("DIGITALASSET", str_C)));
             Assert.DoesNotContain(str_C, Values(SectionAssets(str_Section), "//DIGITALASSETID"));
 
             string str_Path = Path.Combine(Path.GetTempPath(), Unique("col") + ".xml");
@@ -130,11 +128,11 @@ namespace DAMFacade.Tests
         {
             string str_Section = NewSection(Unique("Cart"));
             string str_A = NewAsset("a" + Unique(""), str_Section), str_B = NewAsset("b" + Unique(""), str_Section);
-            DAM_CartFacade ObjCart = new DAM_CartFacade(str_Session, str_User, str_Tenant, str_Language);
+            DAM_CartFacade ObjCart = Cart();
             Assert.Null(ObjCart.ClearAllFromCartForDam());
             Assert.Equal("", ObjCart.CopyToCartForDam("", "", str_A));
-            Assert.Null(new AssetWidget(str_Session, str_User, str_Tenant, str_Language).AddAssetsToCart("<DIGITALASSET><DIGITALASSETID>" + str_B + "</DIGITALASSETID></DIGITALASSET>"));
-            Assert.Equal("", ObjCart.CopyToCart("<CARTCONTENT><CART_SECTIONS><SECTION><SECTIONID>" + str_Section + "</SECTIONID></SECTION></CART_SECTIONS></CARTCONTENT>"));
+            Assert.Null(Widget(str_User).AddAssetsToCart(Xml("DIGITALASSET", str_B)));
+            Assert.Equal("", ObjCart.CopyToCart("<CARTCONTENT><CART_SECTIONS>" + Xml("SECTION", str_Section) + "</CART_SECTIONS></CARTCONTENT>"));
 
             string str_CartID = null, str_Count = null;
             Assert.Null(ObjCart.GetCartID(ref str_CartID));
@@ -155,7 +153,7 @@ namespace DAMFacade.Tests
 
             Assert.Null(ObjCart.ClearFromCartForDam(str_Section, "", str_A));
             Assert.Equal(new[] { str_B }, Values(CartFile(ObjCart), "//DIGITALASSETID|//SECTIONID"));
-            Assert.Null(ObjCart.ClearFromCart("<CARTCONTENT><CART_DIGITALASSET><DIGITALASSET><DIGITALASSETID>" + str_B + "</DIGITALASSETID></DIGITALASSET></CART_DIGITALASSET></CARTCONTENT>"));
+            Assert.Null(ObjCart.ClearFromCart("<CARTCONTENT><CART_DIGITALASSET>" + Xml("DIGITALASSET", str_B) + "</CART_DIGITALASSET></CARTCONTENT>"));
             Assert.Null(ObjCart.GetCartContentCountForDam(ref str_Count));
             Assert.Equal("0", str_Count);
         }
@@ -166,10 +164,10 @@ namespace DAMFacade.Tests
             string str_From = NewSection(Unique("From")), str_Copy = NewSection(Unique("Copy")), str_Move = NewSection(Unique("Move"));
             string str_NameA = Unique("a"), str_NameB = Unique("b");
             string str_A = NewAsset(str_NameA, str_From), str_B = NewAsset(str_NameB, str_From);
-            DAM_CartFacade ObjCart = new DAM_CartFacade(str_Session, str_User, str_Tenant, str_Language);
+            DAM_CartFacade ObjCart = Cart();
             Assert.Null(ObjCart.ClearAllFromCartForDam());
             Assert.Equal("", ObjCart.CopyToCartForDam("", "", str_A + "," + str_B));
-            DAM_SectionFacad ObjSections = new DAM_SectionFacad(str_Session, str_User, str_Tenant, str_Language);
+            DAM_SectionFacad ObjSections = Sections();
 
             Assert.Null(ObjSections.PasteFromCart(str_Copy));
             string str_Copied = SectionAssets(str_Copy);
@@ -177,7 +175,7 @@ namespace DAMFacade.Tests
             Assert.DoesNotContain(str_A, Values(str_Copied, "//DIGITALASSETID"));
 
             string str_Collection = NewCollection(Unique("Box"), str_Copy), str_Assets = null;
-            DAM_CollectionFacade ObjCollections = new DAM_CollectionFacade(str_Session, str_User, str_Tenant, str_Language);
+            DAM_CollectionFacade ObjCollections = Collections();
             Assert.Null(ObjCollections.PasteFromCart_Collection(str_Collection));
             Assert.Null(ObjCollections.GetCollectionAssets(str_Collection, AssetList_InputType.ID, ref str_Assets));
             Assert.Equal(new[] { str_A, str_B }, Values(str_Assets, "//DIGITALASSETID").OrderBy(i => i));
@@ -194,11 +192,11 @@ namespace DAMFacade.Tests
         {
             string str_Top = NewSection(Unique("Top")), str_Target = NewSection(Unique("Target"));
             string str_Sub = NewSection(Unique("Sub"), str_Top), str_Asset = NewAsset(Unique("x"), str_Target);
-            DAM_CartFacade ObjCart = new DAM_CartFacade(str_Session, str_User, str_Tenant, str_Language);
+            DAM_CartFacade ObjCart = Cart();
             Assert.Null(ObjCart.ClearAllFromCartForDam());
             Assert.Equal("", ObjCart.CopyToCartForDam(str_Top, "", str_Asset));
-            DAM_SectionFacad ObjSections = new DAM_SectionFacad(str_Session, str_User, str_Tenant, str_Language);
-            string str_Selected = "<CARTCONTENT><SECTION><SECTIONID>" + str_Top + "</SECTIONID></SECTION><DIGITALASSET><DIGITALASSETID>" + str_Asset + "</DIGITALASSETID></DIGITALASSET></CARTCONTENT>";
+            DAM_SectionFacad ObjSections = Sections();
+            string str_Selected = "<CARTCONTENT>" + Xml("SECTION", str_Top) + Xml("DIGITALASSET", str_Asset) + "</CARTCONTENT>";
             bool b_Partial = false;
             int i_Left;
 
@@ -207,7 +205,7 @@ namespace DAMFacade.Tests
             Assert.Equal(new[] { str_Asset }, Values(str_Selected, "//DIGITALASSETID|//SECTIONID"));
             Assert.Empty(Values(SectionAssets(str_Sub), "//DIGITALASSETID"));
 
-            str_Selected = "<CARTCONTENT><SECTION><SECTIONID>" + str_Top + "</SECTIONID></SECTION><DIGITALASSET><DIGITALASSETID>" + str_Asset + "</DIGITALASSETID></DIGITALASSET></CARTCONTENT>";
+            str_Selected = "<CARTCONTENT>" + Xml("SECTION", str_Top) + Xml("DIGITALASSET", str_Asset) + "</CARTCONTENT>";
             Assert.Null(ObjSections.MoveFromCart(str_Sub, ref str_Selected, false, ref b_Partial, out i_Left));
             Assert.Equal(1, i_Left);
             Assert.Equal(new[] { str_Asset }, Values(SectionAssets(str_Sub), "//DIGITALASSETID"));
@@ -218,19 +216,25 @@ namespace DAMFacade.Tests
         [InlineData("collection", "COLLECTION_NOTFOUND")]
         [InlineData("notincart", "NOTINCART")]
         [InlineData("unknownasset", "DIGITALASSET_NOTFOUND")]
-        public void Job23_PasteAndCopyReportWhatTheyCannotDo(string str_Case, string str_Code)
+        [InlineData("restorenothing", "INVALIDINPUT")]
+        [InlineData("deletelive", "NOTINRECYCLEBIN")]
+        public void ServicesReportWhatTheyCannotDo(string str_Case, string str_Code)
         {
             string str_Section = NewSection(Unique("Err")), str_Asset = NewAsset(Unique("e"), str_Section);
             string str_Collection = NewCollection(Unique("ErrBox"), str_Section);
             string str_Error = null;
             if (str_Case == "section")
-                str_Error = new DAM_SectionFacad(str_Session, str_User, str_Tenant, str_Language).PasteFromCart("999999999");
+                str_Error = Sections().PasteFromCart("999999999");
             else if (str_Case == "collection")
-                str_Error = new DAM_CollectionFacade(str_Session, str_User, str_Tenant, str_Language).RemoveFromCollection("", "<DIGITALASSETID>" + str_Asset + "</DIGITALASSETID>");
+                str_Error = Collections().RemoveFromCollection("", "<DIGITALASSETID>" + str_Asset + "</DIGITALASSETID>");
             else if (str_Case == "notincart")
-                str_Error = new DAM_CollectionFacade(str_Session, str_User, str_Tenant, str_Language).PasteFromCart_Collection(str_Collection, "<DIGITALASSETID>" + str_Asset + "</DIGITALASSETID>");
+                str_Error = Collections().PasteFromCart_Collection(str_Collection, "<DIGITALASSETID>" + str_Asset + "</DIGITALASSETID>");
+            else if (str_Case == "unknownasset")
+                str_Error = Cart().CopyToCartForDam("", "", "999999999");
+            else if (str_Case == "restorenothing")
+                str_Error = Bin(str_User).RestoreDAMRecycleBinContents("");
             else
-                str_Error = new DAM_CartFacade(str_Session, str_User, str_Tenant, str_Language).CopyToCartForDam("", "", "999999999");
+                str_Error = Bin(str_User).DeleteDAMContents("DIGITALASSET_" + str_Asset);
             Assert.Contains(str_Code, str_Error);
         }
 
@@ -239,18 +243,18 @@ namespace DAMFacade.Tests
         {
             string str_Section = NewSection(Unique("Bin")), str_Sub = NewSection(Unique("BinSub"), str_Section);
             string str_Asset = NewAsset(Unique("gone"), str_Section), str_Collection = NewCollection(Unique("BinBox"), str_Section);
-            DAM_SectionFacad ObjSections = new DAM_SectionFacad(str_Session, str_User, str_Tenant, str_Language);
-            DAM_CollectionFacade ObjCollections = new DAM_CollectionFacade(str_Session, str_User, str_Tenant, str_Language);
-            Assert.True(string.IsNullOrEmpty(ObjSections.MarkSectionForDeletion("<SECTION><SECTIONID>" + str_Sub + "</SECTIONID></SECTION>")));
-            Assert.Null(ObjCollections.MarkCollectionForDeletion("<COLLECTION><COLLECTIONID>" + str_Collection + "</COLLECTIONID></COLLECTION>"));
-            Assert.Null(ObjCollections.MarkAssetsForDeletion("<DIGITALASSET><DIGITALASSETID>" + str_Asset + "</DIGITALASSETID></DIGITALASSET>"));
+            DAM_SectionFacad ObjSections = Sections();
+            DAM_CollectionFacade ObjCollections = Collections();
+            Assert.True(string.IsNullOrEmpty(ObjSections.MarkSectionForDeletion(Xml("SECTION", str_Sub))));
+            Assert.Null(ObjCollections.MarkCollectionForDeletion(Xml("COLLECTION", str_Collection)));
+            Assert.Null(ObjCollections.MarkAssetsForDeletion(Xml("DIGITALASSET", str_Asset)));
 
             string str_Bin = RecycleBin();
             Assert.Contains(str_Sub, Values(str_Bin, "//RECYCLEBIN_SECTION/SECTION/SECTIONID"));
             Assert.Contains(str_Collection, Values(str_Bin, "//RECYCLEBIN_COLLECTION/COLLECTION/COLLECTIONID"));
             Assert.Contains(str_Asset, Values(str_Bin, "//RECYCLEBIN_DIGITALASSET/DIGITALASSET/DIGITALASSETID"));
 
-            DAM_RecycleBinFacade ObjBin = new DAM_RecycleBinFacade(str_Session, str_User, str_Tenant, str_Language);
+            DAM_RecycleBinFacade ObjBin = Bin(str_User);
             Assert.Null(ObjBin.RestoreDAMRecycleBinContents("SECTION_" + str_Sub + "#COLLECTION_" + str_Collection));
             Assert.Null(ObjBin.DeleteDAMContents("DIGITALASSET_" + str_Asset));
             str_Bin = RecycleBin();
@@ -268,9 +272,9 @@ namespace DAMFacade.Tests
         {
             const string str_Other = "27";
             string str_Section = NewSection(Unique("Keep")), str_Collection = NewCollection(Unique("KeepBox"), str_Section);
-            DAM_SectionFacad ObjSections = new DAM_SectionFacad(str_Session, str_User, str_Tenant, str_Language);
-            DAM_CollectionFacade ObjCollections = new DAM_CollectionFacade(str_Session, str_User, str_Tenant, str_Language);
-            string str_SectionXml = "<SECTION><SECTIONID>" + str_Section + "</SECTIONID></SECTION>", str_CollectionXml = "<COLLECTION><COLLECTIONID>" + str_Collection + "</COLLECTIONID></COLLECTION>";
+            DAM_SectionFacad ObjSections = Sections();
+            DAM_CollectionFacade ObjCollections = Collections();
+            string str_SectionXml = Xml("SECTION", str_Section), str_CollectionXml = Xml("COLLECTION", str_Collection);
             Assert.True(string.IsNullOrEmpty(ObjSections.MarkSectionForDeletion(str_SectionXml)));
             Assert.True(string.IsNullOrEmpty(ObjSections.RestoreSection(str_SectionXml)));
             Assert.Null(ObjCollections.MarkCollectionForDeletion(str_CollectionXml));
@@ -282,23 +286,11 @@ namespace DAMFacade.Tests
             Assert.Contains("NOTFOUND", ObjSections.RestoreSection(str_SectionXml));
 
             string str_Mine = NewAsset(Unique("mine"), NewSection(Unique("Own")), str_Other);
-            AssetWidget ObjWidget = new AssetWidget(str_Session, str_Other, str_Tenant, str_Language);
-            Assert.Null(ObjWidget.MarkAssetsForDeletion("<DIGITALASSET><DIGITALASSETID>" + str_Mine + "</DIGITALASSETID></DIGITALASSET>"));
+            AssetWidget ObjWidget = Widget(str_Other);
+            Assert.Null(ObjWidget.MarkAssetsForDeletion(Xml("DIGITALASSET", str_Mine)));
             Assert.Contains(str_Mine, Values(RecycleBin(str_Other), "//DIGITALASSETID"));
-            Assert.Null(new DAM_RecycleBinFacade(str_Session, str_Other, str_Tenant, str_Language).EmptyRecycleBin());
+            Assert.Null(Bin(str_Other).EmptyRecycleBin());
             Assert.DoesNotContain(str_Mine, Values(RecycleBin(str_Other), "//DIGITALASSETID"));
-        }
-
-        [Theory]
-        [InlineData("", "INVALIDINPUT")]
-        [InlineData("live", "NOTINRECYCLEBIN")]
-        public void Job24_BinRefusesNothingAndLiveItems(string str_Case, string str_Code)
-        {
-            DAM_RecycleBinFacade ObjBin = new DAM_RecycleBinFacade(str_Session, str_User, str_Tenant, str_Language);
-            if (str_Case == "")
-                Assert.Contains(str_Code, ObjBin.RestoreDAMRecycleBinContents(""));
-            else
-                Assert.Contains(str_Code, ObjBin.DeleteDAMContents("DIGITALASSET_" + NewAsset(Unique("live"), NewSection(Unique("Live")))));
         }
 
         [Fact]
@@ -306,7 +298,7 @@ namespace DAMFacade.Tests
         {
             string str_Section = NewSection(Unique("Mail"));
             string str_A = NewAsset("a" + Unique(""), str_Section), str_B = NewAsset("b" + Unique(""), str_Section);
-            DAM_CartFacade ObjCart = new DAM_CartFacade(str_Session, str_User, str_Tenant, str_Language);
+            DAM_CartFacade ObjCart = Cart();
             Assert.Null(ObjCart.ClearAllFromCartForDam());
             Assert.Equal("", ObjCart.CopyToCartForDam(str_Section, "", str_A + "," + str_B));
             DAM_EmailFacade ObjMail = new DAM_EmailFacade(str_Session, str_User, str_Tenant, str_Language);
