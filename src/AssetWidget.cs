@@ -589,6 +589,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                                 if (!string.IsNullOrEmpty(str_ConfigurationXML))
                                 {
                                     SectionCongigFilePath = ALSolutionCommon.GetTempPath(SessionID) + @"\" + Input + "_SectionConfiguration.xml";
+                                    Directory.CreateDirectory(Path.GetDirectoryName(SectionCongigFilePath));
                                     System.IO.File.WriteAllText(SectionCongigFilePath, str_ConfigurationXML);
                                 }
                             }
@@ -631,6 +632,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                                 if (!string.IsNullOrEmpty(str_ConfigurationXML))
                                 {
                                     SectionCongigFilePath = ALSolutionCommon.GetTempPath(SessionID) + @"\" + Input + "_SectionConfiguration.xml";
+                                    Directory.CreateDirectory(Path.GetDirectoryName(SectionCongigFilePath));
                                     System.IO.File.WriteAllText(SectionCongigFilePath, str_ConfigurationXML);
                                 }
                             }
@@ -673,6 +675,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                                 if (!string.IsNullOrEmpty(str_ConfigurationXML))
                                 {
                                     SectionCongigFilePath = ALSolutionCommon.GetTempPath(SessionID) + @"\" + Input + "_SectionConfiguration.xml";
+                                    Directory.CreateDirectory(Path.GetDirectoryName(SectionCongigFilePath));
                                     System.IO.File.WriteAllText(SectionCongigFilePath, str_ConfigurationXML);
                                 }
                             }
@@ -845,7 +848,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                     case SEARCHRESULT_ASSETLIST_InputType.OUTPUTFILE: // If it is of the form of Output file with the result for simple search
                         if (!string.IsNullOrEmpty(Input))
                         {
-                            File.WriteAllText(Input, OutputXmlPath);
+                            File.WriteAllText(OutputXmlPath, Input);
                         }
                         break;
                     case SEARCHRESULT_ASSETLIST_InputType.OUTPUTXML: // If it is of the form of a search configuration xml
@@ -1782,7 +1785,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                             if (!string.IsNullOrEmpty(ContentRevisionID))
                             {
                                 // Rev filter
-                                string str_ContRevisionFilter = "<FILTER>\r\n\t\t\t\t\t\t                            <FILTERID>2</FILTERID>\r\n\t\t\t\t\t\t                            <EXPRESSION>CONTENTREVISIONID</EXPRESSION>\r\n\t\t\t\t\t\t                            <OPERATOR>NOTEQUALTO</OPERATOR>\r\n\t\t\t\t\t\t                            <EXPRESSIONVALUE>" + ContentRevisionID + "</EXPRESSIONVALUE>\r\n\t\t\t\t\t\t                            <ISCASESENSITIVE>False</ISCASESENSITIVE>\r\n\t\t\t\t\t                            </FILTER";
+                                string str_ContRevisionFilter = "<FILTER>\r\n\t\t\t\t\t\t                            <FILTERID>2</FILTERID>\r\n\t\t\t\t\t\t                            <EXPRESSION>CONTENTREVISIONID</EXPRESSION>\r\n\t\t\t\t\t\t                            <OPERATOR>NOTEQUALTO</OPERATOR>\r\n\t\t\t\t\t\t                            <EXPRESSIONVALUE>" + ContentRevisionID + "</EXPRESSIONVALUE>\r\n\t\t\t\t\t\t                            <ISCASESENSITIVE>False</ISCASESENSITIVE>\r\n\t\t\t\t\t                            </FILTER>";
                                 str_Input = str_Input.Replace("$AL$CONTENTREVISIONIDFILTER$AL$", str_ContRevisionFilter);
                             }
                             else
@@ -1865,7 +1868,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                 FileSystemNode.FirstChild.AppendChild(xmlnode_SourcePath);
 
                 FileName = FileSystemNode.FirstChild.SelectSingleNode("PATH").InnerText;
-                FileName = FileName.Substring(FileName.LastIndexOf("\\") + 1);
+                FileName = FileName.Substring(FileName.LastIndexOfAny(new char[] { '\\', '/' }) + 1);
 
                 finalString = ALSolutionCommon.GetDownloadFilePath(TenantName);
 
@@ -3692,7 +3695,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             DAMHelper MyDAMHelperObj = null;
             try
             {
-                if (!string.IsNullOrEmpty(SearchResultIDListInputXMLPath) || string.IsNullOrEmpty(SearchResultIDListInputXML))
+                if (!string.IsNullOrEmpty(SearchResultIDListInputXMLPath) || !string.IsNullOrEmpty(SearchResultIDListInputXML))
                 {
                     if (!string.IsNullOrEmpty(SearchResultIDListInputXML))
                     {

@@ -27,6 +27,7 @@ namespace Welbeza.WebServices
         {
             public string[] Path;
             public string Field, Operator, Value;
+            public bool HasID;
         }
 
         /// <summary>One level of a search: what it selects, filters and sorts, and the relationships it nests.</summary>
@@ -153,7 +154,6 @@ namespace Welbeza.WebServices
         {
             lock (this)
             {
-                // Reading does not make the type known: a virtual search target (RECYCLEBIN) must stay virtual.
                 SortedDictionary<ulong, Dictionary<string, string>> dic_Table;
                 Dictionary<string, string> dic_Entity;
                 return dic_Entities.TryGetValue(str_Type, out dic_Table) && dic_Table.TryGetValue(ul_Id, out dic_Entity) ? dic_Entity : null;
@@ -355,7 +355,8 @@ namespace Welbeza.WebServices
                     Path = str_RelName.Length == 0 || str_RelName == str_Relationship ? new string[0] : SplitPath(str_RelName),
                     Field = Text(obj_Filter, "EXPRESSION"),
                     Operator = Text(obj_Filter, "OPERATOR"),
-                    Value = Text(obj_Filter, "EXPRESSIONVALUE")
+                    Value = Text(obj_Filter, "EXPRESSIONVALUE"),
+                    HasID = obj_Filter.SelectSingleNode("FILTERID") != null
                 });
             }
             foreach (XmlNode obj_String in obj_Element.SelectNodes("SEARCHSTRING"))
@@ -370,10 +371,11 @@ namespace Welbeza.WebServices
         private QueryNode ParseFieldSearch(XmlElement obj_Search)
         {
             QueryNode obj_Root = new QueryNode();
+            string str_Target = Text(obj_Search, "TARGETOBJECT");
             foreach (XmlNode obj_Filter in obj_Search.SelectNodes("FILTERLIST/FILTER"))
                 obj_Root.Filters.Add(new Filter
                 {
-                    Path = SplitPath(Text(obj_Filter, "NAVIGATIONPATH"), Text(obj_Search, "TARGETOBJECT")),
+                    Path = SplitPath(Text(obj_Filter, "NAVIGATIONPATH"), str_Target),
                     Field = Text(obj_Filter, "FIELDNAME"),
                     Operator = Text(obj_Filter, "OPERATOR"),
                     Value = Text(obj_Filter, "FIELDVALUE")
@@ -381,17 +383,17 @@ namespace Welbeza.WebServices
             XmlNodeList lst_Fields = obj_Search.SelectNodes("FIELDCOLLECTION/TARGETENTITYFIELDS/FIELD");
             if (lst_Fields.Count > 0)
                 obj_Root.Select = lst_Fields.Cast<XmlNode>().Select(f => new KeyValuePair<string, string>(f.InnerText.Trim(), f.InnerText.Trim())).ToList();
-            foreach (XmlElement obj_Related in obj_Search.SelectNodes("FIELDCOLLECTION/RELATEDENTITYFIELDS"))
+            foreach (XmlElement obj_Related in obj_Search.SelectNodes("FIELDCOLLECTION/RELATEDENTITYFIELDS | FIELDCOLLECTION/RELATEDFACETFIELDS"))
             {
                 QueryNode obj_Level = obj_Root;
-                foreach (string str_Rel in SplitPath(obj_Related.GetAttribute("NavigationPath"), Text(obj_Search, "TARGETOBJECT")))
+                foreach (string str_Rel in SplitPath(obj_Related.GetAttribute("NavigationPath"), str_Target))
                 {
                     QueryNode obj_Next = obj_Level.Children.FirstOrDefault(c => c.Relationship == str_Rel);
                     if (obj_Next == null)
                         obj_Level.Children.Add(obj_Next = new QueryNode { Relationship = str_Rel });
                     obj_Level = obj_Next;
                 }
-                if (obj_Level == obj_Root)
+                if (obj_Level == obj_Root || obj_Related.SelectSingleNode("FIELD") == null)
                     continue;
                 if (obj_Level.Select == null)
                     obj_Level.Select = new List<KeyValuePair<string, string>>();
@@ -451,13 +453,14 @@ namespace Welbeza.WebServices
 
         private bool Matches(QueryNode obj_Node, KeyValuePair<string, ulong> obj_Entity)
         {
-            foreach (Filter obj_Filter in obj_Node.Filters)
-            {
-                if (obj_Filter.Field.Length == 0 || obj_Filter.Value.Contains("$"))
-                    continue;
-                if (!MatchesPath(obj_Entity, obj_Filter, 0))
+            // EQUALTO filters without FILTERID on the same field and path are alternatives (OR); all others must hold.
+            var lst_Groups = obj_Node.Filters.Where(f => f.Field.Length > 0 && !f.Value.Contains("$"))
+                .Select((f, i) => new { Filter = f, Key = !f.HasID && (f.Operator.Length == 0 || f.Operator.Equals("EQUALTO", StringComparison.OrdinalIgnoreCase))
+                    ? f.Field.ToUpperInvariant() + "|" + string.Join("/", f.Path) : "#" + i })
+                .GroupBy(g => g.Key);
+            foreach (var obj_Group in lst_Groups)
+                if (!obj_Group.Any(g => MatchesPath(obj_Entity, g.Filter, 0)))
                     return false;
-            }
             Dictionary<string, string> dic_Fields = Get(obj_Entity.Key, obj_Entity.Value);
             foreach (string str_Term in obj_Node.SearchTerms)
                 if (dic_Fields == null || !dic_Fields.Values.Any(v => v != null && v.IndexOf(str_Term, StringComparison.OrdinalIgnoreCase) >= 0))
@@ -556,11 +559,15 @@ namespace Welbeza.WebServices
                 : obj_Node.Select.GroupBy(s => s.Value).Select(g => g.First());
             foreach (KeyValuePair<string, string> obj_Field in obj_Fields)
             {
-                string str_Value;
-                dic_Fields.TryGetValue(obj_Field.Key, out str_Value);
-                sb_Out.Append('<').Append(obj_Field.Value).Append('>');
+                string str_Value, str_Element = obj_Field.Value;
+                // The file field ACTUALFILE is written as the FILESYSTEM element of the entity's file.
+                if (string.Equals(obj_Field.Key, "ACTUALFILE", StringComparison.OrdinalIgnoreCase) && !dic_Fields.ContainsKey("ACTUALFILE"))
+                    dic_Fields.TryGetValue(str_Element = "FILESYSTEM", out str_Value);
+                else
+                    dic_Fields.TryGetValue(obj_Field.Key, out str_Value);
+                sb_Out.Append('<').Append(str_Element).Append('>');
                 sb_Out.Append(IsXml(str_Value) ? str_Value : SecurityElement.Escape(str_Value ?? ""));
-                sb_Out.Append("</").Append(obj_Field.Value).Append('>');
+                sb_Out.Append("</").Append(str_Element).Append('>');
             }
             foreach (QueryNode obj_Child in obj_Node.Children)
             {
@@ -706,7 +713,7 @@ namespace Welbeza.WebServices
                 Update("ASSETRENDITION", ul_Rendition, new Dictionary<string, string>
                 {
                     { "FILEPATH", str_Stored },
-                    { "FILESYSTEM", "<FILE><OBJECTID>" + ul_Rendition + "</OBJECTID><PATH>" + SecurityElement.Escape(str_Stored) + "</PATH><NAME>" + SecurityElement.Escape(str_Name) + "</NAME><ONMEDIASERVER>0</ONMEDIASERVER></FILE>" }
+                    { "FILESYSTEM", "<FILE><OBJECTID>" + ul_Rendition + "</OBJECTID><PATH>" + SecurityElement.Escape(str_Stored) + "</PATH><NAME>" + SecurityElement.Escape(str_Name) + "</NAME><ONMEDIASERVER>false</ONMEDIASERVER></FILE>" }
                 });
                 Relate("CONTENTREVISION_RENDITION", "CONTENTREVISION", ul_RevisionID, "ASSETRENDITION", ul_Rendition);
                 return ul_Rendition;
@@ -782,7 +789,7 @@ namespace Welbeza.WebServices
                     return Welbeza.Solutions.ALSolutionCommon.PrepareErrorXML("FILENOTFOUND", "No file for object " + ul_Id);
                 SetChild(obj_File, "PATH", dic_Rendition.ContainsKey("FILEPATH") ? dic_Rendition["FILEPATH"] : "");
                 SetChild(obj_File, "NAME", dic_Rendition.ContainsKey("NAME") ? dic_Rendition["NAME"] : "");
-                SetChild(obj_File, "ONMEDIASERVER", "0");
+                SetChild(obj_File, "ONMEDIASERVER", "false");
             }
             str_FileSystemXml = obj_Doc.OuterXml;
             return null;
