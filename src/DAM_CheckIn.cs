@@ -1494,8 +1494,8 @@ namespace Welbeza.Solutions.Facade.DAMFacade
         /// </summary>
         private static bool IsWithinFolder(string BaseFolder, string CandidatePath)
         {
-            string basePath = Path.GetFullPath(BaseFolder).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
-            string fullPath = Path.GetFullPath(CandidatePath).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+            string basePath = Path.GetFullPath(BaseFolder.Replace('\\', Path.DirectorySeparatorChar)).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+            string fullPath = Path.GetFullPath(CandidatePath.Replace('\\', Path.DirectorySeparatorChar)).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
             return fullPath.Equals(basePath, StringComparison.OrdinalIgnoreCase) ||
                 fullPath.StartsWith(basePath + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase);
         }

@@ -28,10 +28,13 @@ namespace Welbeza.WebServices.ALDAMWS
         /// <summary>The caller's session header.</summary>
         public ALServiceHeader ALServiceHeaderValue { get; set; }
 
-        /// <summary>TODO</summary>
+        /// <summary>
+        /// Sets the STATUS given in each CATALOGJOB of the XML (CATALOGJOBID, STATUS, e.g. Cancelled) on that catalog
+        /// job of the store; an error when one is unknown.
+        /// </summary>
         public string CancelCatalogJobs(string InputXml)
         {
-            throw new System.NotImplementedException();
+            return UpdateAll("CATALOGJOB", InputXml);
         }
 
         /// <summary>TODO</summary>
@@ -64,10 +67,116 @@ namespace Welbeza.WebServices.ALDAMWS
             return CreateAll("DIGITALASSET", ref InputXml);
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>
+        /// Queues the DAMJOB of the XML: its fields (CONFIGXML and INPUTXML kept as XML), related to its
+        /// DAMJOB_DAMASSETPROCESS and DAMJOB_CREATOR, with JOBPATH = store/jobs/{id} under the installation folder;
+        /// DAMJOBID is written back into the XML. The platform's job runner stands in here: a Released job of the
+        /// DAMCopy process is carried out at once on a pool thread (RunCopyJob).
+        /// </summary>
         public string CreateJob(ref string InputXml)
         {
-            throw new System.NotImplementedException();
+            XmlDocument obj_Doc = new XmlDocument();
+            obj_Doc.LoadXml(InputXml);
+            XmlElement obj_Job = (XmlElement)obj_Doc.SelectSingleNode("descendant-or-self::DAMJOB");
+            if (obj_Job == null)
+                return Fail("INVALIDINPUT", "No DAMJOB to create.");
+            DamStore obj_Store = DamStore.Instance;
+            Dictionary<string, string> dic_Fields = DamStore.FieldsOf(obj_Job);
+            string str_Process, str_Creator;
+            ulong ul_Process, ul_Creator;
+            dic_Fields.TryGetValue("DAMJOB_DAMASSETPROCESS", out str_Process);
+            if (!ulong.TryParse((str_Process ?? "").Trim(), out ul_Process) || obj_Store.Get("DAMASSETPROCESS", ul_Process) == null)
+                return Fail("DAMJOB_CREATEFAILED", "No asset process " + str_Process + ".");
+            dic_Fields.TryGetValue("DAMJOB_CREATOR", out str_Creator);
+            dic_Fields.Remove("DAMJOB_DAMASSETPROCESS");
+            dic_Fields.Remove("DAMJOB_CREATOR");
+            if (!dic_Fields.ContainsKey("STATUS"))
+                dic_Fields["STATUS"] = "Released";
+            ulong ul_Job = obj_Store.Create("DAMJOB", dic_Fields);
+            obj_Store.Update("DAMJOB", ul_Job, new Dictionary<string, string> { { "JOBPATH", Welbeza.Solutions.ALSolutionCommon.GetInstallationDir() + "store/jobs/" + ul_Job } });
+            obj_Store.Relate("DAMJOB_DAMASSETPROCESS", "DAMJOB", ul_Job, "DAMASSETPROCESS", ul_Process);
+            if (ulong.TryParse((str_Creator ?? "").Trim(), out ul_Creator))
+                obj_Store.Relate("DAMJOB_CREATOR", "DAMJOB", ul_Job, "USER", ul_Creator);
+            XmlElement obj_Id = obj_Doc.CreateElement("DAMJOBID");
+            obj_Id.InnerText = ul_Job.ToString();
+            obj_Job.PrependChild(obj_Id);
+            InputXml = obj_Doc.OuterXml;
+            Dictionary<string, string> dic_Process = obj_Store.Get("DAMASSETPROCESS", ul_Process);
+            string str_Tenant = ALServiceHeaderValue == null ? "" : ALServiceHeaderValue.TenantName;
+            if (dic_Fields["STATUS"] == "Released" && dic_Process.ContainsKey("PROCESSNAME") && dic_Process["PROCESSNAME"] == "DAMCopy")
+                System.Threading.ThreadPool.QueueUserWorkItem(o => RunCopyJob(ul_Job, str_Tenant));
+            return null;
+        }
+
+        /// <summary>
+        /// The job runner's DAMCopy: takes the Released job In-Progress, copies the file of each INPUTXML/BATCHDOWNLOAD/ASSET
+        /// rendition (ASSETRENDITIONID) to {DESTINATIONDIRECTORY of CONFIGXML (relative: under the installation folder),
+        /// FOLDERNAME}/{DIGITALASSETID}/{download file name}, writes the list of copies to {JOBPATH}/OUTPUT/{JOBNAME} and
+        /// marks the job Done, or Error with ERRORDETAILS; a job cancelled meanwhile keeps its status.
+        /// </summary>
+        private static void RunCopyJob(ulong ul_Job, string str_Tenant)
+        {
+            DamStore obj_Store = DamStore.Instance;
+            Dictionary<string, string> dic_Job;
+            lock (obj_Store)
+            {
+                dic_Job = obj_Store.Get("DAMJOB", ul_Job);
+                if (dic_Job == null || dic_Job["STATUS"] != "Released")
+                    return;
+                obj_Store.Update("DAMJOB", ul_Job, new Dictionary<string, string> { { "STATUS", "In-Progress" }, { "STARTTIME", System.DateTime.Now.ToString("s") } });
+            }
+            Dictionary<string, string> dic_End = new Dictionary<string, string>();
+            try
+            {
+                XmlDocument obj_Config = new XmlDocument();
+                obj_Config.LoadXml("<R>" + (dic_Job.ContainsKey("CONFIGXML") ? dic_Job["CONFIGXML"] : "") + "</R>");
+                string str_Dest = obj_Config.SelectSingleNode("//DESTINATIONDIRECTORY").InnerText.Trim().Replace('\\', '/');
+                if (!System.IO.Path.IsPathRooted(str_Dest))
+                    str_Dest = Welbeza.Solutions.ALSolutionCommon.GetInstallationDir() + str_Dest;
+                XmlNode obj_Folder = obj_Config.SelectSingleNode("//FOLDERNAME");
+                str_Dest = str_Dest.TrimEnd('/') + "/" + (obj_Folder == null || obj_Folder.InnerText.Trim().Length == 0 ? "" : obj_Folder.InnerText.Trim() + "/");
+                XmlNode obj_Overwrite = obj_Config.SelectSingleNode("//OVERWRITEFILES");
+                bool b_Overwrite = obj_Overwrite != null && obj_Overwrite.InnerText.Trim().ToUpperInvariant() == "TRUE";
+                XmlDocument obj_Input = new XmlDocument();
+                obj_Input.LoadXml("<R>" + (dic_Job.ContainsKey("INPUTXML") ? dic_Job["INPUTXML"] : "") + "</R>");
+                System.Text.StringBuilder sb_Output = new System.Text.StringBuilder("<DAMJOBOUTPUT>");
+                foreach (XmlNode obj_Asset in obj_Input.SelectNodes("//BATCHDOWNLOAD/ASSET"))
+                {
+                    string str_AssetID = obj_Asset.SelectSingleNode("DIGITALASSETID").InnerText.Trim();
+                    string str_RenditionID = obj_Asset.SelectSingleNode("ASSETRENDITIONID").InnerText.Trim();
+                    ulong ul_Rendition;
+                    Dictionary<string, string> dic_Rendition = ulong.TryParse(str_RenditionID, out ul_Rendition) ? obj_Store.Get("ASSETRENDITION", ul_Rendition) : null;
+                    if (dic_Rendition == null || !dic_Rendition.ContainsKey("FILEPATH") || !System.IO.File.Exists(dic_Rendition["FILEPATH"]))
+                        throw new System.IO.FileNotFoundException("No file for rendition " + str_RenditionID + " of asset " + str_AssetID + ".");
+                    XmlNode obj_Type = obj_Asset.SelectSingleNode("RENDITIONTYPE");
+                    string str_Target = str_Dest + str_AssetID + "/" + Welbeza.ALCommon.GetDigitalAssetDownloadFileName(obj_Asset.SelectSingleNode("NAME").InnerText.Trim(),
+                        obj_Asset.SelectSingleNode("FILEFORMAT").InnerText.Trim(), 1, obj_Type == null ? "Original" : obj_Type.InnerText, str_Tenant);
+                    if (System.IO.File.Exists(str_Target) && !b_Overwrite)
+                        throw new System.IO.IOException("File " + str_Target + " exists and OVERWRITEFILES is not TRUE.");
+                    System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(str_Target));
+                    System.IO.File.Copy(dic_Rendition["FILEPATH"], str_Target, true);
+                    sb_Output.AppendFormat("<FILE><DIGITALASSETID>{0}</DIGITALASSETID><SOURCEPATH>{1}</SOURCEPATH><DESTINATIONPATH>{2}</DESTINATIONPATH></FILE>",
+                        System.Security.SecurityElement.Escape(str_AssetID), System.Security.SecurityElement.Escape(dic_Rendition["FILEPATH"]), System.Security.SecurityElement.Escape(str_Target));
+                }
+                sb_Output.Append("</DAMJOBOUTPUT>");
+                string str_OutputFile = dic_Job["JOBPATH"] + "/OUTPUT/" + dic_Job["JOBNAME"];
+                System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(str_OutputFile));
+                System.IO.File.WriteAllText(str_OutputFile, sb_Output.ToString());
+                dic_End["STATUS"] = "Done";
+                dic_End["OUTPUTFILE"] = str_OutputFile;
+            }
+            catch (System.Exception ex)
+            {
+                dic_End["STATUS"] = "Error";
+                dic_End["ERRORDETAILS"] = ex.Message;
+            }
+            dic_End["COMPLETIONTIME"] = System.DateTime.Now.ToString("s");
+            lock (obj_Store)
+            {
+                dic_Job = obj_Store.Get("DAMJOB", ul_Job);
+                if (dic_Job != null && dic_Job["STATUS"] == "In-Progress")
+                    obj_Store.Update("DAMJOB", ul_Job, dic_End);
+            }
         }
 
         /// <summary>TODO</summary>
@@ -94,10 +203,10 @@ namespace Welbeza.WebServices.ALDAMWS
             throw new System.NotImplementedException();
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>Removes the catalog jobs the XML names by CATALOGJOBID; an error when it names none or an unknown one.</summary>
         public string DeleteCatalogJobs(string InputXml)
         {
-            throw new System.NotImplementedException();
+            return DeleteJobs("CATALOGJOB", InputXml);
         }
 
         /// <summary>TODO</summary>
@@ -118,16 +227,44 @@ namespace Welbeza.WebServices.ALDAMWS
             return DeleteAll("DIGITALASSET", InputXml);
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>
+        /// Removes the file-notification jobs (the cataloger's notes of job folders) the XML names by FILENOTIFICATIONJOBID;
+        /// an error when it names none or an unknown one.
+        /// </summary>
         public string DeleteFileNotificationJobs(string InputXml)
         {
-            throw new System.NotImplementedException();
+            return DeleteJobs("FILENOTIFICATIONJOB", InputXml);
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>
+        /// Removes the DAM jobs the XML names by DAMJOBID, with their job folders (JOBPATH); an error when it names none
+        /// or an unknown one.
+        /// </summary>
         public string DeleteJob(string InputXml)
         {
-            throw new System.NotImplementedException();
+            return DeleteJobs("DAMJOB", InputXml);
+        }
+
+        /// <summary>
+        /// Removes the jobs of a type that the XML names, a DAMJOB with its job folder; an error when it names none or an
+        /// unknown one.
+        /// </summary>
+        private string DeleteJobs(string str_Type, string InputXml)
+        {
+            List<ulong> lst_Ids = Ids(InputXml, str_Type);
+            if (lst_Ids.Count == 0)
+                return Fail("INVALIDINPUT", "No " + str_Type + " given.");
+            foreach (ulong ul_Id in lst_Ids)
+                if (DamStore.Instance.Get(str_Type, ul_Id) == null)
+                    return Fail(str_Type + "_NOTFOUND", str_Type + " " + ul_Id + " does not exist.");
+            foreach (ulong ul_Id in lst_Ids)
+            {
+                Dictionary<string, string> dic_Job = DamStore.Instance.Get(str_Type, ul_Id);
+                if (str_Type == "DAMJOB" && dic_Job.ContainsKey("JOBPATH") && System.IO.Directory.Exists(dic_Job["JOBPATH"]))
+                    System.IO.Directory.Delete(dic_Job["JOBPATH"], true);
+                DamStore.Instance.Delete(str_Type, ul_Id);
+            }
+            return null;
         }
 
         /// <summary>TODO</summary>
@@ -418,10 +555,10 @@ namespace Welbeza.WebServices.ALDAMWS
             return UpdateAll("DIGITALASSET", InputXml);
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>Sets the fields given in each DAMJOB of the XML (e.g. STATUS Canceled) on the job its DAMJOBID names.</summary>
         public string UpdateJob(string InputXml)
         {
-            throw new System.NotImplementedException();
+            return UpdateAll("DAMJOB", InputXml);
         }
 
         /// <summary>TODO</summary>

@@ -371,7 +371,7 @@ namespace Welbeza.WebServices
             foreach (XmlNode obj_Filter in obj_Search.SelectNodes("FILTERLIST/FILTER"))
                 obj_Root.Filters.Add(new Filter
                 {
-                    Path = SplitPath(Text(obj_Filter, "NAVIGATIONPATH")),
+                    Path = SplitPath(Text(obj_Filter, "NAVIGATIONPATH"), Text(obj_Search, "TARGETOBJECT")),
                     Field = Text(obj_Filter, "FIELDNAME"),
                     Operator = Text(obj_Filter, "OPERATOR"),
                     Value = Text(obj_Filter, "FIELDVALUE")
@@ -382,7 +382,7 @@ namespace Welbeza.WebServices
             foreach (XmlElement obj_Related in obj_Search.SelectNodes("FIELDCOLLECTION/RELATEDENTITYFIELDS"))
             {
                 QueryNode obj_Level = obj_Root;
-                foreach (string str_Rel in SplitPath(obj_Related.GetAttribute("NavigationPath")))
+                foreach (string str_Rel in SplitPath(obj_Related.GetAttribute("NavigationPath"), Text(obj_Search, "TARGETOBJECT")))
                 {
                     QueryNode obj_Next = obj_Level.Children.FirstOrDefault(c => c.Relationship == str_Rel);
                     if (obj_Next == null)
@@ -400,9 +400,12 @@ namespace Welbeza.WebServices
             return obj_Root;
         }
 
-        private static string[] SplitPath(string str_Path)
+        // A navigation path of the old request form starts with the target's own type ("DIGITALASSET.DIGITALASSET_X"):
+        // that first name is no relationship and is skipped.
+        private static string[] SplitPath(string str_Path, string str_Type = null)
         {
-            return (str_Path ?? "").Split(new[] { '/', '.', ',' }, StringSplitOptions.RemoveEmptyEntries).Select(p => p.Trim()).ToArray();
+            string[] arr_Path = (str_Path ?? "").Split(new[] { '/', '.', ',' }, StringSplitOptions.RemoveEmptyEntries).Select(p => p.Trim()).ToArray();
+            return str_Type != null && arr_Path.Length > 0 && string.Equals(arr_Path[0], str_Type, StringComparison.OrdinalIgnoreCase) ? arr_Path.Skip(1).ToArray() : arr_Path;
         }
 
         private static void AddSort(QueryNode obj_Node, string str_Column, string str_Order)
@@ -551,11 +554,15 @@ namespace Welbeza.WebServices
                 : obj_Node.Select.GroupBy(s => s.Value).Select(g => g.First());
             foreach (KeyValuePair<string, string> obj_Field in obj_Fields)
             {
-                string str_Value;
-                dic_Fields.TryGetValue(obj_Field.Key, out str_Value);
-                sb_Out.Append('<').Append(obj_Field.Value).Append('>');
+                string str_Value, str_Element = obj_Field.Value;
+                // The file field ACTUALFILE is written as the FILESYSTEM element of the entity's file.
+                if (string.Equals(obj_Field.Key, "ACTUALFILE", StringComparison.OrdinalIgnoreCase) && !dic_Fields.ContainsKey("ACTUALFILE"))
+                    dic_Fields.TryGetValue(str_Element = "FILESYSTEM", out str_Value);
+                else
+                    dic_Fields.TryGetValue(obj_Field.Key, out str_Value);
+                sb_Out.Append('<').Append(str_Element).Append('>');
                 sb_Out.Append(IsXml(str_Value) ? str_Value : SecurityElement.Escape(str_Value ?? ""));
-                sb_Out.Append("</").Append(obj_Field.Value).Append('>');
+                sb_Out.Append("</").Append(str_Element).Append('>');
             }
             foreach (QueryNode obj_Child in obj_Node.Children)
             {
@@ -701,7 +708,7 @@ namespace Welbeza.WebServices
                 Update("ASSETRENDITION", ul_Rendition, new Dictionary<string, string>
                 {
                     { "FILEPATH", str_Stored },
-                    { "FILESYSTEM", "<FILE><OBJECTID>" + ul_Rendition + "</OBJECTID><PATH>" + SecurityElement.Escape(str_Stored) + "</PATH><NAME>" + SecurityElement.Escape(str_Name) + "</NAME><ONMEDIASERVER>0</ONMEDIASERVER></FILE>" }
+                    { "FILESYSTEM", "<FILE><OBJECTID>" + ul_Rendition + "</OBJECTID><PATH>" + SecurityElement.Escape(str_Stored) + "</PATH><NAME>" + SecurityElement.Escape(str_Name) + "</NAME><ONMEDIASERVER>false</ONMEDIASERVER></FILE>" }
                 });
                 Relate("CONTENTREVISION_RENDITION", "CONTENTREVISION", ul_RevisionID, "ASSETRENDITION", ul_Rendition);
                 return ul_Rendition;
@@ -777,7 +784,7 @@ namespace Welbeza.WebServices
                     return Welbeza.Solutions.ALSolutionCommon.PrepareErrorXML("FILENOTFOUND", "No file for object " + ul_Id);
                 SetChild(obj_File, "PATH", dic_Rendition.ContainsKey("FILEPATH") ? dic_Rendition["FILEPATH"] : "");
                 SetChild(obj_File, "NAME", dic_Rendition.ContainsKey("NAME") ? dic_Rendition["NAME"] : "");
-                SetChild(obj_File, "ONMEDIASERVER", "0");
+                SetChild(obj_File, "ONMEDIASERVER", "false");
             }
             str_FileSystemXml = obj_Doc.OuterXml;
             return null;
