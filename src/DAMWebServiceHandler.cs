@@ -124,7 +124,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                             ErrorXML = PrepareErrorXML(TenantName, base.SolutionName, "ERR_DAM_WEBSERVICEHANDLER_AUDITSTAMPINGFAILED", "", AuditError, "", "");
                             return ErrorXML;
                         }
-                        ErrorXML = PrepareErrorXML(TenantName, base.SolutionName, "ERR_DAM_WEBSERVICEHANDLER_INVOKEWEBSERVICESUCCESS", "", AuditError, "", "MESSAGE");
+                        ErrorXML = PrepareErrorXML(TenantName, base.SolutionName, "ERR_DAM_WEBSERVICEHANDLER_INVOKEWEBSERVICESUCCESS", "SUCCESS", AuditError, "", "MESSAGE");
                         return ErrorXML;
                     }
                     case "PUBLISHCONTENT":
@@ -186,7 +186,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                             ErrorXML = PrepareErrorXML(TenantName, base.SolutionName, "ERR_DAM_WEBSERVICEHANDLER_AUDITSTAMPINGFAILED", "", AuditError, "", "");
                             return ErrorXML;
                         }
-                        ErrorXML = PrepareErrorXML(TenantName, base.SolutionName, "ERR_DAM_WEBSERVICEHANDLER_INVOKEWEBSERVICESUCCESS", "", AuditError, "", "MESSAGE");
+                        ErrorXML = PrepareErrorXML(TenantName, base.SolutionName, "ERR_DAM_WEBSERVICEHANDLER_INVOKEWEBSERVICESUCCESS", "SUCCESS", AuditError, "", "MESSAGE");
                         return ErrorXML;
                     }
                 }
@@ -415,8 +415,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             string ErrorMessageString = null;
             string ErrorMessageLabel = null;
             string ErrorDetailLabel = null;
-            // An empty Status defaults to ERROR, so every reply has a status, including a success
-            // message built with an empty Status.
+            // An empty Status defaults to ERROR, so every reply has a status.
             if (String.IsNullOrEmpty(Status))
             {
                 Status = "ERROR";

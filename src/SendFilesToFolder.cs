@@ -212,7 +212,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                                                     <SECTIONPATH>{5}</SECTIONPATH>
                                                 </ASSET>", DAID, ALCommon.TrimAndReplaceSpecialChars(DAName), AssetRenditionID, ALCommon.TrimAndReplaceSpecialChars(AssetRenditionName), AssetRenditionFileFormat, ALCommon.TrimAndReplaceSpecialChars(SectionPath));
 
-                    DAIDS.AppendFormat(DAID, DAIDList);
+                    DAIDS.AppendFormat("{0}{1}", DAIDList, DAID);
                     DAIDList = ",";
                  
                     // The builder is reused for every asset, so it has to be emptied first or the
