@@ -1,6 +1,6 @@
 // Stand-in for the platform's FileTransfer facade: copies files from the store's file area into a folder the
 // caller names, and hands a job folder to the cataloger's mount point (the cataloger itself is a plain
-// stand-in that only takes the folder).
+// stand-in that takes the folder and records its catalog job in the store).
 using System;
 using System.Collections.Generic;
 using System.IO;

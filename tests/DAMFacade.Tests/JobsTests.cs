@@ -100,6 +100,15 @@ namespace DAMFacade.Tests
         }
 
         [Fact]
+        public void CheckInRefusesARenditionFolderOutsideTheJobFolder()
+        {
+            string str_Upload = "<UploadedFiles SectionID='0'><File RenditionType='Original' NTFSFolder='..\\..\\outside' SavedFilePath='x'>a.jpg</File></UploadedFiles>";
+            string str_JobPath = null, str_Folders = null;
+            Assert.Contains("Invalid rendition folder", new DAM_CheckIn("3202", UserID, Tenant, Language).PrepareJob("", new XPathDocument(new StringReader(str_Upload)).CreateNavigator(),
+                ref str_JobPath, ref str_Folders, "", "", true, "Some\\Path"));
+        }
+
+        [Fact]
         public void CatalogingInTheBackgroundSendsTheAssetsFilesAndMetadata()
         {
             string str_Section = Unique("Recatalog");
