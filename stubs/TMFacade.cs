@@ -1,8 +1,9 @@
-// Stand-in for the platform's type-management facade (TMFacade): the schema of the facets associated with an entity,
-// from the FACETTYPE definitions of the in-process store's seed data.
+// Stand-in for the platform's type-management facade (TMFacade): the schema of the facets associated with an entity.
 using System;
+using System.Collections.Generic;
 using System.Security;
 using System.Text;
+using System.Xml;
 using Welbeza.WebServices;
 
 namespace Welbeza.Solutions.Facade.TMSFacade
@@ -15,25 +16,36 @@ namespace Welbeza.Solutions.Facade.TMSFacade
             : base(SessionID, UserID, TenantName, CurrentLanguage) { }
 
         /// <summary>
-        /// The facet types associated with an object (e.g. ENTITY DIGITALASSET, schema type FACET): the store's FACETTYPE
-        /// entries whose OBJECTNAME is the object, as TYPEINFOCOLLECTION/TYPE[@RelationshipName]/{TYPENAME, PRIMARYKEY}.
-        /// Null on success, else error XML (only FACET schemas are known).
+        /// The types of the store's SCHEMATYPE entries associated with the object (ASSOCIATEDWITH = ObjectName) in
+        /// the given way (ASSOCIATIONTYPE = SchemaType, e.g. FACET), as &lt;TYPEINFOCOLLECTION&gt;&lt;TYPE Name
+        /// RelationshipName&gt;&lt;TYPENAME/&gt;&lt;PRIMARYKEY/&gt; (the field with ISPRIMARYKEY TRUE)&lt;FIELDCOLLECTION&gt;
+        /// &lt;FIELD&gt;FIELDNAME, ISPRIMARYKEY, DISPLAYNAME...&lt;/TYPE&gt;...&lt;/TYPEINFOCOLLECTION&gt;. ObjectType and
+        /// Direction are kept; the look-up is the same. Null on success, else error XML.
         /// </summary>
         public string GetAssociatedSchemaByName(string ObjectType, string ObjectName, string SchemaType, string Direction, ref string OutputXml)
         {
-            if (!string.Equals(SchemaType, "FACET", StringComparison.OrdinalIgnoreCase))
-                return Welbeza.Solutions.ALSolutionCommon.PrepareErrorXML("TM_UNKNOWNSCHEMATYPE", "No schema of type " + SchemaType + ".");
             DamStore obj_Store = DamStore.Instance;
-            StringBuilder sb_Out = new StringBuilder("<TYPEINFOCOLLECTION>");
-            foreach (ulong ul_Type in obj_Store.Find("FACETTYPE", f => f.ContainsKey("OBJECTNAME") && string.Equals(f["OBJECTNAME"], ObjectName, StringComparison.OrdinalIgnoreCase)))
+            StringBuilder sb_Schema = new StringBuilder("<TYPEINFOCOLLECTION>");
+            foreach (ulong ul_Type in obj_Store.Find("SCHEMATYPE", t => Is(t, "ASSOCIATEDWITH", ObjectName) && Is(t, "ASSOCIATIONTYPE", SchemaType)))
             {
-                var dic_Type = obj_Store.Get("FACETTYPE", ul_Type);
-                sb_Out.AppendFormat("<TYPE RelationshipName=\"{0}\"><TYPENAME>{1}</TYPENAME><PRIMARYKEY>{2}</PRIMARYKEY></TYPE>",
-                    SecurityElement.Escape(dic_Type["RELATIONSHIPNAME"]), SecurityElement.Escape(dic_Type["TYPENAME"]), SecurityElement.Escape(dic_Type["PRIMARYKEY"]));
+                Dictionary<string, string> dic_Type = obj_Store.Get("SCHEMATYPE", ul_Type);
+                string str_Value, str_Name = dic_Type.TryGetValue("NAME", out str_Value) ? str_Value : "";
+                string str_Fields = dic_Type.TryGetValue("FIELDCOLLECTION", out str_Value) ? str_Value : "";
+                XmlDocument obj_Fields = new XmlDocument();
+                obj_Fields.LoadXml("<FIELDCOLLECTION>" + str_Fields + "</FIELDCOLLECTION>");
+                XmlNode obj_Key = obj_Fields.SelectSingleNode("FIELDCOLLECTION/FIELD[translate(ISPRIMARYKEY,'true','TRUE')='TRUE']/FIELDNAME");
+                sb_Schema.AppendFormat("<TYPE Name=\"{0}\" RelationshipName=\"{1}\"><TYPENAME>{0}</TYPENAME><PRIMARYKEY>{2}</PRIMARYKEY><FIELDCOLLECTION>{3}</FIELDCOLLECTION></TYPE>",
+                    SecurityElement.Escape(str_Name), SecurityElement.Escape(dic_Type.TryGetValue("RELATIONSHIPNAME", out str_Value) ? str_Value : ""),
+                    obj_Key == null ? "" : SecurityElement.Escape(obj_Key.InnerText), str_Fields);
             }
-            sb_Out.Append("</TYPEINFOCOLLECTION>");
-            OutputXml = sb_Out.ToString();
+            OutputXml = sb_Schema.Append("</TYPEINFOCOLLECTION>").ToString();
             return null;
+        }
+
+        private static bool Is(Dictionary<string, string> dic_Fields, string str_Field, string str_Value)
+        {
+            string str_Found;
+            return dic_Fields.TryGetValue(str_Field, out str_Found) && string.Equals(str_Found, str_Value, StringComparison.OrdinalIgnoreCase);
         }
     }
 }
