@@ -30,16 +30,29 @@ namespace Welbeza.WebServices.ALDAMWS
         /// <summary>The caller's session header.</summary>
         public ALServiceHeader ALServiceHeaderValue { get; set; }
 
-        /// <summary>TODO</summary>
+        /// <summary>
+        /// Sets the STATUS given in each CATALOGJOB of the XML (CATALOGJOBID, STATUS, e.g. Cancelled) on that catalog
+        /// job of the store; an error when one is unknown.
+        /// </summary>
         public string CancelCatalogJobs(string InputXml)
         {
-            throw new System.NotImplementedException();
+            return UpdateAll("CATALOGJOB", InputXml);
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>Takes the sections, collections and assets the XML names out of the caller's cart (the cart its CARTID
+        /// attribute names, else the caller's own); an XML that names none empties the cart.</summary>
         public string ClearFromCart(string InputXml)
         {
-            throw new System.NotImplementedException();
+            ulong ul_Cart = CartOf(InputXml);
+            if (ul_Cart == 0)
+                return Fail("CART_NOTFOUND", "No such cart of the caller.");
+            List<KeyValuePair<string, ulong>> lst_Items = Named(InputXml);
+            foreach (string str_Type in arr_CartTypes)
+                if (lst_Items.Count == 0)
+                    DamStore.Instance.Unrelate("CART_" + str_Type, ul_Cart, null);
+            foreach (KeyValuePair<string, ulong> obj_Item in lst_Items)
+                DamStore.Instance.Unrelate("CART_" + obj_Item.Key, ul_Cart, obj_Item.Value);
+            return null;
         }
 
         /// <summary>
@@ -67,6 +80,27 @@ namespace Welbeza.WebServices.ALDAMWS
             Directory.CreateDirectory(str_Folder);
             OutputFilePath = str_Folder + Path.GetFileNameWithoutExtension(str_Name) + ".pdf";
             File.Copy(str_Source, OutputFilePath, true);
+            return null;
+        }
+
+        /// <summary>
+        /// Puts the sections, collections and assets the XML names ({TYPE}ID elements) into the caller's cart (the
+        /// cart its CARTID attribute names, else the caller's own, made on first use); an error when it names none or
+        /// one that does not exist.
+        /// </summary>
+        public string CopyToCart(string InputXml)
+        {
+            ulong ul_Cart = CartOf(InputXml);
+            if (ul_Cart == 0)
+                return Fail("CART_NOTFOUND", "No such cart of the caller.");
+            List<KeyValuePair<string, ulong>> lst_Items = Named(InputXml);
+            if (lst_Items.Count == 0)
+                return Fail("INVALIDINPUT", "Nothing to copy to the cart.");
+            foreach (KeyValuePair<string, ulong> obj_Item in lst_Items)
+                if (DamStore.Instance.Get(obj_Item.Key, obj_Item.Value) == null)
+                    return Fail(obj_Item.Key + "_NOTFOUND", obj_Item.Key + " " + obj_Item.Value + " does not exist.");
+            foreach (KeyValuePair<string, ulong> obj_Item in lst_Items)
+                DamStore.Instance.Relate("CART_" + obj_Item.Key, "CART", ul_Cart, obj_Item.Key, obj_Item.Value);
             return null;
         }
 
@@ -180,10 +214,116 @@ namespace Welbeza.WebServices.ALDAMWS
             return null;
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>
+        /// Queues the DAMJOB of the XML: its fields (CONFIGXML and INPUTXML kept as XML), related to its
+        /// DAMJOB_DAMASSETPROCESS and DAMJOB_CREATOR, with JOBPATH = store/jobs/{id} under the installation folder;
+        /// DAMJOBID is written back into the XML. The platform's job runner stands in here: a Released job of the
+        /// DAMCopy process is carried out at once on a pool thread (RunCopyJob).
+        /// </summary>
         public string CreateJob(ref string InputXml)
         {
-            throw new System.NotImplementedException();
+            XmlDocument obj_Doc = new XmlDocument();
+            obj_Doc.LoadXml(InputXml);
+            XmlElement obj_Job = (XmlElement)obj_Doc.SelectSingleNode("descendant-or-self::DAMJOB");
+            if (obj_Job == null)
+                return Fail("INVALIDINPUT", "No DAMJOB to create.");
+            DamStore obj_Store = DamStore.Instance;
+            Dictionary<string, string> dic_Fields = DamStore.FieldsOf(obj_Job);
+            string str_Process, str_Creator;
+            ulong ul_Process, ul_Creator;
+            dic_Fields.TryGetValue("DAMJOB_DAMASSETPROCESS", out str_Process);
+            if (!ulong.TryParse((str_Process ?? "").Trim(), out ul_Process) || obj_Store.Get("DAMASSETPROCESS", ul_Process) == null)
+                return Fail("DAMJOB_CREATEFAILED", "No asset process " + str_Process + ".");
+            dic_Fields.TryGetValue("DAMJOB_CREATOR", out str_Creator);
+            dic_Fields.Remove("DAMJOB_DAMASSETPROCESS");
+            dic_Fields.Remove("DAMJOB_CREATOR");
+            if (!dic_Fields.ContainsKey("STATUS"))
+                dic_Fields["STATUS"] = "Released";
+            ulong ul_Job = obj_Store.Create("DAMJOB", dic_Fields);
+            obj_Store.Update("DAMJOB", ul_Job, new Dictionary<string, string> { { "JOBPATH", Welbeza.Solutions.ALSolutionCommon.GetInstallationDir() + "store/jobs/" + ul_Job } });
+            obj_Store.Relate("DAMJOB_DAMASSETPROCESS", "DAMJOB", ul_Job, "DAMASSETPROCESS", ul_Process);
+            if (ulong.TryParse((str_Creator ?? "").Trim(), out ul_Creator))
+                obj_Store.Relate("DAMJOB_CREATOR", "DAMJOB", ul_Job, "USER", ul_Creator);
+            XmlElement obj_Id = obj_Doc.CreateElement("DAMJOBID");
+            obj_Id.InnerText = ul_Job.ToString();
+            obj_Job.PrependChild(obj_Id);
+            InputXml = obj_Doc.OuterXml;
+            Dictionary<string, string> dic_Process = obj_Store.Get("DAMASSETPROCESS", ul_Process);
+            string str_Tenant = ALServiceHeaderValue == null ? "" : ALServiceHeaderValue.TenantName;
+            if (dic_Fields["STATUS"] == "Released" && dic_Process.ContainsKey("PROCESSNAME") && dic_Process["PROCESSNAME"] == "DAMCopy")
+                System.Threading.ThreadPool.QueueUserWorkItem(o => RunCopyJob(ul_Job, str_Tenant));
+            return null;
+        }
+
+        /// <summary>
+        /// The job runner's DAMCopy: takes the Released job In-Progress, copies the file of each INPUTXML/BATCHDOWNLOAD/ASSET
+        /// rendition (ASSETRENDITIONID) to {DESTINATIONDIRECTORY of CONFIGXML (relative: under the installation folder),
+        /// FOLDERNAME}/{DIGITALASSETID}/{download file name}, writes the list of copies to {JOBPATH}/OUTPUT/{JOBNAME} and
+        /// marks the job Done, or Error with ERRORDETAILS; a job cancelled meanwhile keeps its status.
+        /// </summary>
+        private static void RunCopyJob(ulong ul_Job, string str_Tenant)
+        {
+            DamStore obj_Store = DamStore.Instance;
+            Dictionary<string, string> dic_Job;
+            lock (obj_Store)
+            {
+                dic_Job = obj_Store.Get("DAMJOB", ul_Job);
+                if (dic_Job == null || dic_Job["STATUS"] != "Released")
+                    return;
+                obj_Store.Update("DAMJOB", ul_Job, new Dictionary<string, string> { { "STATUS", "In-Progress" }, { "STARTTIME", System.DateTime.Now.ToString("s") } });
+            }
+            Dictionary<string, string> dic_End = new Dictionary<string, string>();
+            try
+            {
+                XmlDocument obj_Config = new XmlDocument();
+                obj_Config.LoadXml("<R>" + (dic_Job.ContainsKey("CONFIGXML") ? dic_Job["CONFIGXML"] : "") + "</R>");
+                string str_Dest = obj_Config.SelectSingleNode("//DESTINATIONDIRECTORY").InnerText.Trim().Replace('\\', '/');
+                if (!System.IO.Path.IsPathRooted(str_Dest))
+                    str_Dest = Welbeza.Solutions.ALSolutionCommon.GetInstallationDir() + str_Dest;
+                XmlNode obj_Folder = obj_Config.SelectSingleNode("//FOLDERNAME");
+                str_Dest = str_Dest.TrimEnd('/') + "/" + (obj_Folder == null || obj_Folder.InnerText.Trim().Length == 0 ? "" : obj_Folder.InnerText.Trim() + "/");
+                XmlNode obj_Overwrite = obj_Config.SelectSingleNode("//OVERWRITEFILES");
+                bool b_Overwrite = obj_Overwrite != null && obj_Overwrite.InnerText.Trim().ToUpperInvariant() == "TRUE";
+                XmlDocument obj_Input = new XmlDocument();
+                obj_Input.LoadXml("<R>" + (dic_Job.ContainsKey("INPUTXML") ? dic_Job["INPUTXML"] : "") + "</R>");
+                System.Text.StringBuilder sb_Output = new System.Text.StringBuilder("<DAMJOBOUTPUT>");
+                foreach (XmlNode obj_Asset in obj_Input.SelectNodes("//BATCHDOWNLOAD/ASSET"))
+                {
+                    string str_AssetID = obj_Asset.SelectSingleNode("DIGITALASSETID").InnerText.Trim();
+                    string str_RenditionID = obj_Asset.SelectSingleNode("ASSETRENDITIONID").InnerText.Trim();
+                    ulong ul_Rendition;
+                    Dictionary<string, string> dic_Rendition = ulong.TryParse(str_RenditionID, out ul_Rendition) ? obj_Store.Get("ASSETRENDITION", ul_Rendition) : null;
+                    if (dic_Rendition == null || !dic_Rendition.ContainsKey("FILEPATH") || !System.IO.File.Exists(dic_Rendition["FILEPATH"]))
+                        throw new System.IO.FileNotFoundException("No file for rendition " + str_RenditionID + " of asset " + str_AssetID + ".");
+                    XmlNode obj_Type = obj_Asset.SelectSingleNode("RENDITIONTYPE");
+                    string str_Target = str_Dest + str_AssetID + "/" + Welbeza.ALCommon.GetDigitalAssetDownloadFileName(obj_Asset.SelectSingleNode("NAME").InnerText.Trim(),
+                        obj_Asset.SelectSingleNode("FILEFORMAT").InnerText.Trim(), 1, obj_Type == null ? "Original" : obj_Type.InnerText, str_Tenant);
+                    if (System.IO.File.Exists(str_Target) && !b_Overwrite)
+                        throw new System.IO.IOException("File " + str_Target + " exists and OVERWRITEFILES is not TRUE.");
+                    System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(str_Target));
+                    System.IO.File.Copy(dic_Rendition["FILEPATH"], str_Target, true);
+                    sb_Output.AppendFormat("<FILE><DIGITALASSETID>{0}</DIGITALASSETID><SOURCEPATH>{1}</SOURCEPATH><DESTINATIONPATH>{2}</DESTINATIONPATH></FILE>",
+                        System.Security.SecurityElement.Escape(str_AssetID), System.Security.SecurityElement.Escape(dic_Rendition["FILEPATH"]), System.Security.SecurityElement.Escape(str_Target));
+                }
+                sb_Output.Append("</DAMJOBOUTPUT>");
+                string str_OutputFile = dic_Job["JOBPATH"] + "/OUTPUT/" + dic_Job["JOBNAME"];
+                System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(str_OutputFile));
+                System.IO.File.WriteAllText(str_OutputFile, sb_Output.ToString());
+                dic_End["STATUS"] = "Done";
+                dic_End["OUTPUTFILE"] = str_OutputFile;
+            }
+            catch (System.Exception ex)
+            {
+                dic_End["STATUS"] = "Error";
+                dic_End["ERRORDETAILS"] = ex.Message;
+            }
+            dic_End["COMPLETIONTIME"] = System.DateTime.Now.ToString("s");
+            lock (obj_Store)
+            {
+                dic_Job = obj_Store.Get("DAMJOB", ul_Job);
+                if (dic_Job != null && dic_Job["STATUS"] == "In-Progress")
+                    obj_Store.Update("DAMJOB", ul_Job, dic_End);
+            }
         }
 
         /// <summary>TODO</summary>
@@ -303,10 +443,10 @@ namespace Welbeza.WebServices.ALDAMWS
             }
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>Removes the catalog jobs the XML names by CATALOGJOBID; an error when it names none or an unknown one.</summary>
         public string DeleteCatalogJobs(string InputXml)
         {
-            throw new System.NotImplementedException();
+            return DeleteJobs("CATALOGJOB", InputXml);
         }
 
         /// <summary>TODO</summary>
@@ -352,16 +492,44 @@ namespace Welbeza.WebServices.ALDAMWS
             return DeleteAll("DIGITALASSET", InputXml);
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>
+        /// Removes the file-notification jobs (the cataloger's notes of job folders) the XML names by FILENOTIFICATIONJOBID;
+        /// an error when it names none or an unknown one.
+        /// </summary>
         public string DeleteFileNotificationJobs(string InputXml)
         {
-            throw new System.NotImplementedException();
+            return DeleteJobs("FILENOTIFICATIONJOB", InputXml);
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>
+        /// Removes the DAM jobs the XML names by DAMJOBID, with their job folders (JOBPATH); an error when it names none
+        /// or an unknown one.
+        /// </summary>
         public string DeleteJob(string InputXml)
         {
-            throw new System.NotImplementedException();
+            return DeleteJobs("DAMJOB", InputXml);
+        }
+
+        /// <summary>
+        /// Removes the jobs of a type that the XML names, a DAMJOB with its job folder; an error when it names none or an
+        /// unknown one.
+        /// </summary>
+        private string DeleteJobs(string str_Type, string InputXml)
+        {
+            List<ulong> lst_Ids = Ids(InputXml, str_Type);
+            if (lst_Ids.Count == 0)
+                return Fail("INVALIDINPUT", "No " + str_Type + " given.");
+            foreach (ulong ul_Id in lst_Ids)
+                if (DamStore.Instance.Get(str_Type, ul_Id) == null)
+                    return Fail(str_Type + "_NOTFOUND", str_Type + " " + ul_Id + " does not exist.");
+            foreach (ulong ul_Id in lst_Ids)
+            {
+                Dictionary<string, string> dic_Job = DamStore.Instance.Get(str_Type, ul_Id);
+                if (str_Type == "DAMJOB" && dic_Job.ContainsKey("JOBPATH") && System.IO.Directory.Exists(dic_Job["JOBPATH"]))
+                    System.IO.Directory.Delete(dic_Job["JOBPATH"], true);
+                DamStore.Instance.Delete(str_Type, ul_Id);
+            }
+            return null;
         }
 
         /// <summary>TODO</summary>
@@ -471,22 +639,57 @@ namespace Welbeza.WebServices.ALDAMWS
             return SetField("DIGITALASSET", InputXml, "ISFROZEN", "1");
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>Number of the sections, collections and assets in the caller's cart that are not in the recycle bin.</summary>
         public string GetCartContentCount(ref int Count)
         {
-            throw new System.NotImplementedException();
+            Count = CartContents(CartOf(null)).Count;
+            return null;
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>The contents of the caller's cart (or the one the CARTID attribute names) for each DIGITALASSET, COLLECTION
+        /// and SECTION element of the request, sorted by its SORTCOLUMN/SORTORDER and filtered by its SEARCHFILTERS:
+        /// SEARCHOUTPUTXML[@CARTID] with one {TYPE}COLLECTION per element; items in the recycle bin are left out.</summary>
         public string GetCartContents(string InputXml, ref string OutputXml)
         {
-            throw new System.NotImplementedException();
+            XmlDocument obj_Input = new XmlDocument();
+            obj_Input.LoadXml(InputXml);
+            ulong ul_Cart = CartOf(InputXml);
+            if (ul_Cart == 0)
+                return Fail("CART_NOTFOUND", "No such cart of the caller.");
+            System.Text.StringBuilder sb_Searches = new System.Text.StringBuilder("<SEARCHCOLLECTION>");
+            foreach (XmlElement obj_Kind in obj_Input.DocumentElement.SelectNodes("DIGITALASSET|COLLECTION|SECTION"))
+            {
+                System.Text.StringBuilder sb_Filters = new System.Text.StringBuilder();
+                foreach (XmlNode obj_Filter in obj_Kind.SelectNodes("SEARCHFILTERS/FILTER"))
+                    sb_Filters.Append(obj_Filter.OuterXml);
+                XmlNode obj_Column = obj_Kind.SelectSingleNode("SORTCOLUMN"), obj_Order = obj_Kind.SelectSingleNode("SORTORDER");
+                sb_Searches.Append(RelatedSearch(obj_Kind.Name, "CART_" + obj_Kind.Name, "CARTID", ul_Cart, obj_Column == null ? "" : obj_Column.InnerText,
+                    obj_Order == null ? "" : obj_Order.InnerText, sb_Filters.ToString()));
+            }
+            sb_Searches.Append("</SEARCHCOLLECTION>");
+            string str_Output = null;
+            string str_Error = DamStore.Instance.Search(sb_Searches.ToString(), CallerID, false, ref str_Output);
+            if (str_Error != null)
+                return str_Error;
+            XmlDocument obj_Output = new XmlDocument();
+            obj_Output.LoadXml(str_Output);
+            obj_Output.DocumentElement.SetAttribute("CARTID", ul_Cart.ToString());
+            OutputXml = obj_Output.OuterXml;
+            return null;
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>The assets a collection holds (COLLECTION_DIGITALASSETS) that are not in the recycle bin, sorted as the
+        /// COLLECTIONCONTENTS/DIGITALASSET sort arguments say: SEARCHOUTPUTXML/DIGITALASSETCOLLECTION.</summary>
         public string GetCollectionAssets(string CollectionID, string SortArgumentsXml, ref string OutputXml)
         {
-            throw new System.NotImplementedException();
+            ulong ul_Collection;
+            if (!ulong.TryParse(CollectionID, out ul_Collection) || DamStore.Instance.Get("COLLECTION", ul_Collection) == null)
+                return Fail("COLLECTION_NOTFOUND", "Collection " + CollectionID + " does not exist.");
+            XmlDocument obj_Sort = new XmlDocument();
+            obj_Sort.LoadXml(string.IsNullOrEmpty(SortArgumentsXml) ? "<COLLECTIONCONTENTS/>" : SortArgumentsXml);
+            XmlNode obj_Column = obj_Sort.SelectSingleNode("//DIGITALASSET/SORTCOLUMN"), obj_Order = obj_Sort.SelectSingleNode("//DIGITALASSET/SORTORDER");
+            return DamStore.Instance.Search(RelatedSearch("DIGITALASSET", "COLLECTION_DIGITALASSETS", "COLLECTIONID", ul_Collection,
+                obj_Column == null ? "" : obj_Column.InnerText, obj_Order == null ? "" : obj_Order.InnerText, ""), CallerID, false, ref OutputXml);
         }
 
         /// <summary>
@@ -630,10 +833,17 @@ namespace Welbeza.WebServices.ALDAMWS
             return SetField("DIGITALASSET", InputXml, "ISLOCKED", "1");
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>Empties the caller's recycle bin: removes for good the sections, collections and assets in the bin that the
+        /// caller created (the store keeps no record of who deleted an object).</summary>
         public string MarkAllForPermanentDelete()
         {
-            throw new System.NotImplementedException();
+            lock (DamStore.Instance)
+            {
+                foreach (string str_Type in arr_CartTypes)
+                    foreach (ulong ul_Id in DamStore.Instance.Find(str_Type, e => Field(e, "MARKEDASDELETED") == "1" && Field(e, "CREATEDBY") == (CallerID ?? "")))
+                        DamStore.Instance.DeleteTree(str_Type, ul_Id);
+            }
+            return null;
         }
 
         /// <summary>
@@ -665,10 +875,28 @@ namespace Welbeza.WebServices.ALDAMWS
             return SetField("DIGITALASSET", InputXml, "MARKEDASDELETED", "1");
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>Removes for good the recycle-bin items an IDCOLLECTION names (comma-separated ids in its DIGITALASSETID,
+        /// SECTIONID and COLLECTIONID elements); an error when it names none or one that is not in the bin.</summary>
         public string MarkForPermanentDelete(string InputXml)
         {
-            throw new System.NotImplementedException();
+            List<KeyValuePair<string, ulong>> lst_Items = new List<KeyValuePair<string, ulong>>();
+            if (!string.IsNullOrEmpty(InputXml))
+            {
+                XmlDocument obj_Doc = new XmlDocument();
+                obj_Doc.LoadXml(InputXml);
+                foreach (string str_Type in arr_CartTypes)
+                    foreach (XmlNode obj_Ids in obj_Doc.SelectNodes("//" + str_Type + "ID"))
+                        foreach (ulong ul_Id in Ids(obj_Ids.InnerText, str_Type))
+                            lst_Items.Add(new KeyValuePair<string, ulong>(str_Type, ul_Id));
+            }
+            if (lst_Items.Count == 0)
+                return Fail("INVALIDINPUT", "Nothing to delete.");
+            foreach (KeyValuePair<string, ulong> obj_Item in lst_Items)
+                if (Field(DamStore.Instance.Get(obj_Item.Key, obj_Item.Value), "MARKEDASDELETED") != "1")
+                    return Fail("NOTINRECYCLEBIN", obj_Item.Key + " " + obj_Item.Value + " is not in the recycle bin.");
+            foreach (KeyValuePair<string, ulong> obj_Item in lst_Items)
+                DamStore.Instance.DeleteTree(obj_Item.Key, obj_Item.Value);
+            return null;
         }
 
         /// <summary>TODO</summary>
@@ -677,10 +905,13 @@ namespace Welbeza.WebServices.ALDAMWS
             return SetField("SECTION", InputXml, "MARKEDASDELETED", "1");
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>Moves everything in the caller's cart into a section and takes it out of the cart; CartContentCount is
+        /// what the cart then holds. Items that cannot go there (a section into its own tree) stay in the cart.</summary>
         public string MoveFromCart(ulong SectionID, ref int CartContentCount)
         {
-            throw new System.NotImplementedException();
+            string str_Selection = null;
+            bool b_Partial = false;
+            return CartToSection(SectionID, ref str_Selection, false, true, false, ref b_Partial, ref CartContentCount);
         }
 
         /// <summary>
@@ -718,34 +949,48 @@ namespace Welbeza.WebServices.ALDAMWS
             return null;
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>Adds every asset in the caller's cart to a collection (COLLECTION_DIGITALASSETS); the cart keeps them.</summary>
         public string PasteFromCartForCollection(ulong CollectionID)
         {
-            throw new System.NotImplementedException();
+            return CartToCollection(CollectionID, null);
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>Copies everything in the caller's cart into a section: new sections (with what they hold), collections and
+        /// assets (sharing the original's revisions and renditions) under it; the cart keeps its items.</summary>
         public string PasteFromCartForSection(ulong SectionID)
         {
-            throw new System.NotImplementedException();
+            string str_Selection = null;
+            bool b_Partial = false;
+            int i_Count = 0;
+            return CartToSection(SectionID, ref str_Selection, false, false, false, ref b_Partial, ref i_Count);
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>Copies the cart items the XML names into a section, as PasteFromCartForSection. With ValidationRequired,
+        /// when some cannot go there (not in the cart, or a section into its own tree) nothing is copied: the XML is
+        /// cut down to those that can, PartialCopyMovePossible tells whether any can, and an error is returned.</summary>
         public string PasteSelectedContentsFromCartForSection(ulong SectionID, ref string InputXml, bool ValidationRequired, ref bool PartialCopyMovePossible)
         {
-            throw new System.NotImplementedException();
+            int i_Count = 0;
+            return CartToSection(SectionID, ref InputXml, true, false, ValidationRequired, ref PartialCopyMovePossible, ref i_Count);
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>Adds the assets the XML names to a collection; an error, with nothing added, when one is not in the cart.</summary>
         public string PasteSelectiveAssetsFromCartForCollection(ulong CollectionID, string InputXml)
         {
-            throw new System.NotImplementedException();
+            return CartToCollection(CollectionID, InputXml);
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>Takes the assets the XML names out of a collection (the assets themselves stay).</summary>
         public string RemoveFromCollection(ulong CollectionID, string InputXml)
         {
-            throw new System.NotImplementedException();
+            if (DamStore.Instance.Get("COLLECTION", CollectionID) == null)
+                return Fail("COLLECTION_NOTFOUND", "Collection " + CollectionID + " does not exist.");
+            List<ulong> lst_Assets = Ids(InputXml, "DIGITALASSET");
+            if (lst_Assets.Count == 0)
+                return Fail("INVALIDINPUT", "No DIGITALASSET given.");
+            foreach (ulong ul_Asset in lst_Assets)
+                DamStore.Instance.Unrelate("COLLECTION_DIGITALASSETS", CollectionID, ul_Asset);
+            return null;
         }
 
         /// <summary>TODO</summary>
@@ -754,10 +999,21 @@ namespace Welbeza.WebServices.ALDAMWS
             return SetField("COLLECTION", InputXml, "MARKEDASDELETED", "0");
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>Brings the sections, collections and assets the three XMLs name (each may be null) back from the recycle bin.</summary>
         public string RestoreContents(string SectionXml, string CollectionXml, string DigitalAssetXml)
         {
-            throw new System.NotImplementedException();
+            List<KeyValuePair<string, ulong>> lst_Items = new List<KeyValuePair<string, ulong>>();
+            lst_Items.AddRange(Named(SectionXml));
+            lst_Items.AddRange(Named(CollectionXml));
+            lst_Items.AddRange(Named(DigitalAssetXml));
+            if (lst_Items.Count == 0)
+                return Fail("INVALIDINPUT", "Nothing to restore.");
+            foreach (KeyValuePair<string, ulong> obj_Item in lst_Items)
+                if (DamStore.Instance.Get(obj_Item.Key, obj_Item.Value) == null)
+                    return Fail(obj_Item.Key + "_NOTFOUND", obj_Item.Key + " " + obj_Item.Value + " does not exist.");
+            foreach (KeyValuePair<string, ulong> obj_Item in lst_Items)
+                DamStore.Instance.Update(obj_Item.Key, obj_Item.Value, new Dictionary<string, string> { { "MARKEDASDELETED", "0" } });
+            return null;
         }
 
         /// <summary>TODO</summary>
@@ -794,10 +1050,11 @@ namespace Welbeza.WebServices.ALDAMWS
             return null;
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>Moves the cart items the XML names into a section, as MoveFromCart, validated as
+        /// PasteSelectedContentsFromCartForSection.</summary>
         public string SelectiveMoveFromCart(ulong SectionID, ref string InputXml, bool ValidationRequired, ref bool PartialCopyMovePossible, ref int CartContentCount)
         {
-            throw new System.NotImplementedException();
+            return CartToSection(SectionID, ref InputXml, true, true, ValidationRequired, ref PartialCopyMovePossible, ref CartContentCount);
         }
 
         /// <summary>
@@ -956,10 +1213,10 @@ namespace Welbeza.WebServices.ALDAMWS
             return UpdateAll("DIGITALASSET", InputXml);
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>Sets the fields given in each DAMJOB of the XML (e.g. STATUS Canceled) on the job its DAMJOBID names.</summary>
         public string UpdateJob(string InputXml)
         {
-            throw new System.NotImplementedException();
+            return UpdateAll("DAMJOB", InputXml);
         }
 
         /// <summary>TODO</summary>
@@ -1030,6 +1287,201 @@ namespace Welbeza.WebServices.ALDAMWS
             return null;
         }
         #region Store helpers
+
+        private static readonly string[] arr_CartTypes = { "SECTION", "COLLECTION", "DIGITALASSET" };
+
+        private static string Field(Dictionary<string, string> dic_Fields, string str_Field)
+        {
+            string str_Value;
+            return dic_Fields != null && dic_Fields.TryGetValue(str_Field, out str_Value) ? str_Value : null;
+        }
+
+        /// <summary>
+        /// The cart a request's CARTID attribute names when it is the caller's, 0 when it is not; without one the
+        /// caller's cart (CART with the caller's USERID, related USER_CART to the user), created on first use.
+        /// </summary>
+        private ulong CartOf(string str_Xml)
+        {
+            string str_User = CallerID ?? "";
+            ulong ul_Cart;
+            if (!string.IsNullOrEmpty(str_Xml) && str_Xml.TrimStart().StartsWith("<"))
+            {
+                XmlDocument obj_Doc = new XmlDocument();
+                obj_Doc.LoadXml(str_Xml);
+                string str_CartID = obj_Doc.DocumentElement.GetAttribute("CARTID");
+                if (str_CartID.Length > 0)
+                    return ulong.TryParse(str_CartID, out ul_Cart) && Field(DamStore.Instance.Get("CART", ul_Cart), "USERID") == str_User ? ul_Cart : 0;
+            }
+            lock (DamStore.Instance)
+            {
+                foreach (ulong ul_Found in DamStore.Instance.Find("CART", c => Field(c, "USERID") == str_User))
+                    return ul_Found;
+                ulong ul_User;
+                ulong.TryParse(str_User, out ul_User);
+                string str_Name = Field(DamStore.Instance.Get("USER", ul_User), "LOGINNAME") ?? str_User;
+                ul_Cart = DamStore.Instance.Create("CART", new Dictionary<string, string> { { "USERID", str_User }, { "NAME", "Cart of " + str_Name } });
+                if (DamStore.Instance.Get("USER", ul_User) != null)
+                    DamStore.Instance.Relate("USER_CART", "USER", ul_User, "CART", ul_Cart);
+                return ul_Cart;
+            }
+        }
+
+        /// <summary>The sections, collections and assets an XML names by {TYPE}ID elements.</summary>
+        private static List<KeyValuePair<string, ulong>> Named(string str_Xml)
+        {
+            List<KeyValuePair<string, ulong>> lst_Items = new List<KeyValuePair<string, ulong>>();
+            if (string.IsNullOrEmpty(str_Xml) || !str_Xml.TrimStart().StartsWith("<"))
+                return lst_Items;
+            foreach (string str_Type in arr_CartTypes)
+                foreach (ulong ul_Id in Ids(str_Xml, str_Type))
+                    lst_Items.Add(new KeyValuePair<string, ulong>(str_Type, ul_Id));
+            return lst_Items;
+        }
+
+        /// <summary>What a cart holds (CART_SECTION, CART_COLLECTION, CART_DIGITALASSET) that is not in the recycle bin.</summary>
+        private static List<KeyValuePair<string, ulong>> CartContents(ulong ul_Cart)
+        {
+            List<KeyValuePair<string, ulong>> lst_Items = new List<KeyValuePair<string, ulong>>();
+            foreach (string str_Type in arr_CartTypes)
+                foreach (ulong ul_Id in DamStore.Instance.Children("CART_" + str_Type, ul_Cart))
+                {
+                    Dictionary<string, string> dic_Item = DamStore.Instance.Get(str_Type, ul_Id);
+                    if (dic_Item != null && Field(dic_Item, "MARKEDASDELETED") != "1")
+                        lst_Items.Add(new KeyValuePair<string, ulong>(str_Type, ul_Id));
+                }
+            return lst_Items;
+        }
+
+        /// <summary>A search for the entities of a type related to one parent, outside the recycle bin, sorted.</summary>
+        private static string RelatedSearch(string str_Type, string str_Relationship, string str_ParentField, ulong ul_Parent, string str_SortColumn, string str_SortOrder, string str_MoreFilters)
+        {
+            System.Text.StringBuilder sb_Search = new System.Text.StringBuilder();
+            sb_Search.Append("<SEARCH><TARGETOBJECT>").Append(str_Type).Append("</TARGETOBJECT><TARGETENTITY><FILTERLIST>");
+            sb_Search.AppendFormat("<FILTER><EXPRESSION>{0}</EXPRESSION><OPERATOR>EQUALTO</OPERATOR><EXPRESSIONVALUE>{1}</EXPRESSIONVALUE><RELATIONSHIPNAME>{2}</RELATIONSHIPNAME></FILTER>",
+                str_ParentField, ul_Parent, str_Relationship);
+            sb_Search.Append("<FILTER><EXPRESSION>MARKEDASDELETED</EXPRESSION><OPERATOR>EQUALTO</OPERATOR><EXPRESSIONVALUE>0</EXPRESSIONVALUE></FILTER>");
+            sb_Search.Append(str_MoreFilters).Append("</FILTERLIST><SORTLIST><SORTEXPRESSION><COLUMNNAME>").Append(System.Security.SecurityElement.Escape(str_SortColumn.Trim()));
+            sb_Search.Append("</COLUMNNAME><SORTORDER>").Append(System.Security.SecurityElement.Escape(str_SortOrder.Trim())).Append("</SORTORDER></SORTEXPRESSION></SORTLIST></TARGETENTITY></SEARCH>");
+            return sb_Search.ToString();
+        }
+
+        /// <summary>Whether a section is the given one or lies under it.</summary>
+        private static bool IsInTree(ulong ul_Section, ulong ul_Root)
+        {
+            for (ulong ul_At = ul_Section; ul_At != 0; )
+            {
+                if (ul_At == ul_Root)
+                    return true;
+                List<ulong> lst_Parents = DamStore.Instance.Parents("SECTION_SUBSECTION", ul_At);
+                ul_At = lst_Parents.Count == 0 ? 0 : lst_Parents[0];
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Copies (or with Move, moves) the caller's cart items, or with Selective those of them the XML names, into a
+        /// section; moved items leave the cart. Items that cannot go there (not in the cart, a section into its own
+        /// tree) are skipped, or with Validate (or when none can go) stop the call: the XML is cut down to those that
+        /// can, Partial tells whether any can, and an error is returned.
+        /// </summary>
+        private string CartToSection(ulong ul_Section, ref string str_Selection, bool b_Selective, bool b_Move, bool b_Validate, ref bool b_Partial, ref int i_CartCount)
+        {
+            if (DamStore.Instance.Get("SECTION", ul_Section) == null)
+                return Fail("SECTION_NOTFOUND", "Section " + ul_Section + " does not exist.");
+            lock (DamStore.Instance)
+            {
+                ulong ul_Cart = CartOf(null);
+                List<KeyValuePair<string, ulong>> lst_InCart = CartContents(ul_Cart);
+                List<KeyValuePair<string, ulong>> lst_Items = b_Selective ? Named(str_Selection) : lst_InCart;
+                if (lst_Items.Count == 0)
+                    return Fail("INVALIDINPUT", b_Selective ? "No cart item selected." : "The cart is empty.");
+                List<KeyValuePair<string, ulong>> lst_Valid = new List<KeyValuePair<string, ulong>>();
+                System.Text.StringBuilder sb_Valid = new System.Text.StringBuilder("<CARTCONTENT>");
+                foreach (KeyValuePair<string, ulong> obj_Item in lst_Items)
+                    if (lst_InCart.Contains(obj_Item) && !(obj_Item.Key == "SECTION" && IsInTree(ul_Section, obj_Item.Value)))
+                    {
+                        lst_Valid.Add(obj_Item);
+                        sb_Valid.AppendFormat("<{0}><{0}ID>{1}</{0}ID></{0}>", obj_Item.Key, obj_Item.Value);
+                    }
+                if (lst_Valid.Count < lst_Items.Count && (b_Validate || lst_Valid.Count == 0))
+                {
+                    b_Partial = lst_Valid.Count > 0;
+                    if (b_Selective)
+                        str_Selection = sb_Valid.Append("</CARTCONTENT>").ToString();
+                    return Fail("PARTIALCOPYMOVE", (lst_Items.Count - lst_Valid.Count) + " of " + lst_Items.Count + " items cannot go into section " + ul_Section + ".");
+                }
+                foreach (KeyValuePair<string, ulong> obj_Item in lst_Valid)
+                {
+                    if (!b_Move)
+                    {
+                        CopyInto(obj_Item.Key, obj_Item.Value, ul_Section);
+                        continue;
+                    }
+                    string str_Relationship = obj_Item.Key == "SECTION" ? "SECTION_SUBSECTION" : "SECTION_" + obj_Item.Key;
+                    DamStore.Instance.Unrelate(str_Relationship, null, obj_Item.Value);
+                    DamStore.Instance.Unrelate("VAULT_ROOTSECTION", null, obj_Item.Value);
+                    DamStore.Instance.Relate(str_Relationship, "SECTION", ul_Section, obj_Item.Key, obj_Item.Value);
+                    if (obj_Item.Key == "SECTION")
+                        DamStore.Instance.RenewPath(obj_Item.Value);
+                    DamStore.Instance.Unrelate("CART_" + obj_Item.Key, ul_Cart, obj_Item.Value);
+                }
+                i_CartCount = CartContents(ul_Cart).Count;
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// A copy of a section, collection or asset under a section: its fields, for a section what it holds (outside
+        /// the recycle bin), for a collection its assets, for an asset its revisions and renditions (shared).
+        /// </summary>
+        private ulong CopyInto(string str_Type, ulong ul_Id, ulong ul_Section)
+        {
+            Dictionary<string, string> dic_Fields = new Dictionary<string, string>(DamStore.Instance.Get(str_Type, ul_Id), System.StringComparer.OrdinalIgnoreCase);
+            foreach (string str_Field in new[] { str_Type + "ID", "PATH", "SORTORDER", "MODIFIEDBY", "MODIFIEDON" })
+                dic_Fields.Remove(str_Field);
+            dic_Fields[str_Type == "SECTION" ? "PARENTSECTIONID" : "SECTIONID"] = ul_Section.ToString();
+            DamStore.Instance.CreateEntity(str_Type, dic_Fields, CallerID);
+            ulong ul_Copy = ulong.Parse(dic_Fields[str_Type + "ID"]);
+            Dictionary<string, string> dic_Shared = new Dictionary<string, string>
+            {
+                { "DIGITALASSET_CONTENTREVISION", "CONTENTREVISION" }, { "DIGITALASSET_CURRENTREVISION", "CONTENTREVISION" },
+                { "DIGITALASSET_CURRENTORIGINALRENDITION", "ASSETRENDITION" }, { "DIGITALASSET_CURRENTPREVIEWRENDITION", "ASSETRENDITION" },
+                { "DIGITALASSET_CURRENTTHUMBNAILRENDITION", "ASSETRENDITION" }, { "COLLECTION_DIGITALASSETS", "DIGITALASSET" }
+            };
+            foreach (KeyValuePair<string, string> obj_Shared in dic_Shared)
+                if (obj_Shared.Key.StartsWith(str_Type + "_"))
+                    foreach (ulong ul_Child in DamStore.Instance.Children(obj_Shared.Key, ul_Id))
+                        DamStore.Instance.Relate(obj_Shared.Key, str_Type, ul_Copy, obj_Shared.Value, ul_Child);
+            if (str_Type == "SECTION")
+                foreach (string str_ChildType in arr_CartTypes)
+                    foreach (ulong ul_Child in DamStore.Instance.Children(str_ChildType == "SECTION" ? "SECTION_SUBSECTION" : "SECTION_" + str_ChildType, ul_Id))
+                        if (Field(DamStore.Instance.Get(str_ChildType, ul_Child), "MARKEDASDELETED") != "1")
+                            CopyInto(str_ChildType, ul_Child, ul_Copy);
+            return ul_Copy;
+        }
+
+        /// <summary>
+        /// Adds the caller's cart assets, or those of them the XML names, to a collection; an error, with nothing
+        /// added, when the collection does not exist, none is given, or a named asset is not in the cart.
+        /// </summary>
+        private string CartToCollection(ulong ul_Collection, string str_Selection)
+        {
+            if (DamStore.Instance.Get("COLLECTION", ul_Collection) == null)
+                return Fail("COLLECTION_NOTFOUND", "Collection " + ul_Collection + " does not exist.");
+            List<ulong> lst_InCart = new List<ulong>();
+            foreach (KeyValuePair<string, ulong> obj_Item in CartContents(CartOf(null)))
+                if (obj_Item.Key == "DIGITALASSET")
+                    lst_InCart.Add(obj_Item.Value);
+            List<ulong> lst_Assets = str_Selection == null ? lst_InCart : Ids(str_Selection, "DIGITALASSET");
+            if (lst_Assets.Count == 0)
+                return Fail("INVALIDINPUT", str_Selection == null ? "The cart holds no asset." : "No DIGITALASSET given.");
+            foreach (ulong ul_Asset in lst_Assets)
+                if (!lst_InCart.Contains(ul_Asset))
+                    return Fail("NOTINCART", "DIGITALASSET " + ul_Asset + " is not in the cart.");
+            foreach (ulong ul_Asset in lst_Assets)
+                DamStore.Instance.Relate("COLLECTION_DIGITALASSETS", "COLLECTION", ul_Collection, "DIGITALASSET", ul_Asset);
+            return null;
+        }
 
         /// <summary>The calling user's id, from the session header.</summary>
         private string CallerID
