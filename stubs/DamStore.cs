@@ -39,6 +39,8 @@ namespace Welbeza.WebServices
             public List<string> SearchTerms = new List<string>();
             public List<KeyValuePair<string, bool>> Sort = new List<KeyValuePair<string, bool>>();
             public List<QueryNode> Children = new List<QueryNode>();
+            public string AuthUser;
+            public int AuthRank;
         }
 
         private static DamStore obj_Instance;
@@ -306,19 +308,26 @@ namespace Welbeza.WebServices
                 lst_Entities = new List<KeyValuePair<string, ulong>> { new KeyValuePair<string, ulong>(str_Target, 0) };
             StringBuilder sb_Out = new StringBuilder();
             sb_Out.Append('<').Append(str_Target).Append("COLLECTION>");
-            // AUTHORIZATIONREQUIRED TRUE keeps the sections and assets on which the caller (the service's user, else
-            // SESSIONINFO/@UserID) holds at least PRIVILEGENAME (default READ).
+            // AUTHORIZATIONREQUIRED TRUE keeps, at every level, the sections and assets on which the caller (the
+            // service's user, else SESSIONINFO/@UserID) holds at least PRIVILEGENAME (default READ).
             if (Text(obj_Search, "AUTHORIZATIONREQUIRED").Equals("TRUE", StringComparison.OrdinalIgnoreCase))
             {
                 XmlElement obj_Session = (XmlElement)obj_Search.SelectSingleNode("SESSIONINFO");
-                string str_User = str_UserID ?? (obj_Session == null ? "" : obj_Session.GetAttribute("UserID"));
                 string str_Privilege = Text(obj_Search, "TARGETENTITY/PRIVILEGENAME");
-                lst_Entities = lst_Entities.Where(e => RightRank(AccessRight(e.Key, e.Value, str_User)) >= RightRank(str_Privilege.Length == 0 ? "READ" : str_Privilege)).ToList();
+                SetAuthorization(obj_Root, str_UserID ?? (obj_Session == null ? "" : obj_Session.GetAttribute("UserID")), RightRank(str_Privilege.Length == 0 ? "READ" : str_Privilege));
             }
             foreach (KeyValuePair<string, ulong> obj_Entity in Apply(obj_Root, lst_Entities))
                 WriteEntity(sb_Out, obj_Root, obj_Entity);
             sb_Out.Append("</").Append(str_Target).Append("COLLECTION>");
             return sb_Out.ToString();
+        }
+
+        private static void SetAuthorization(QueryNode obj_Node, string str_User, int i_Rank)
+        {
+            obj_Node.AuthUser = str_User;
+            obj_Node.AuthRank = i_Rank;
+            foreach (QueryNode obj_Child in obj_Node.Children)
+                SetAuthorization(obj_Child, str_User, i_Rank);
         }
 
         private static string Text(XmlNode obj_Node, string str_XPath)
@@ -430,7 +439,8 @@ namespace Welbeza.WebServices
 
         private List<KeyValuePair<string, ulong>> Apply(QueryNode obj_Node, List<KeyValuePair<string, ulong>> lst_Entities)
         {
-            IEnumerable<KeyValuePair<string, ulong>> obj_Result = lst_Entities.Where(e => Matches(obj_Node, e));
+            IEnumerable<KeyValuePair<string, ulong>> obj_Result = lst_Entities.Where(e => Matches(obj_Node, e)
+                && (obj_Node.AuthUser == null || RightRank(AccessRight(e.Key, e.Value, obj_Node.AuthUser)) >= obj_Node.AuthRank));
             IOrderedEnumerable<KeyValuePair<string, ulong>> obj_Sorted = null;
             foreach (KeyValuePair<string, bool> obj_Sort in obj_Node.Sort)
             {

@@ -69,6 +69,13 @@ namespace DAMFacade.Tests
             return obj_Node.SelectNodes(str_XPath).Cast<XmlNode>().Select(n => n.Value ?? n.InnerText).ToArray();
         }
 
+        private static XmlNode TreeConfig(string str_Name)
+        {
+            XmlDocument obj_Doc = new XmlDocument();
+            obj_Doc.Load(ALSolutionCommon.GetInstallationDir() + "config/DAM_AssetHierarchyWidget/TreeConfiguration.xml");
+            return obj_Doc.SelectSingleNode("TreeConfiguration/Configuration[@Name='" + str_Name + "']");
+        }
+
         // Job 18: the tree expanded down to a section nested three deep, children in sort order, and its breadcrumb.
         [Fact]
         public void SectionHierarchyShowsThreeLevelsInSortOrderWithBreadCrumb()
@@ -134,6 +141,154 @@ namespace DAMFacade.Tests
             Assert.False(b_Allowed);
             Assert.Equal("FULLCONTROL", Welbeza.WebServices.DamStore.Instance.AccessRight("SECTION", ulong.Parse(str_Top), "1"));
             Assert.Equal("DELETE", Welbeza.WebServices.DamStore.Instance.AccessRight("DIGITALASSET", ulong.Parse(str_Asset), Editor));
+        }
+
+        // Job 18: a section's sub-section tree, contents and descriptor, and the same tree from a fetched search output.
+        [Fact]
+        public void SubSectionTreeListsChildrenInSortOrderAndSavesTheDescriptor()
+        {
+            string str_Top = CreateSection(Unique("Parent"));
+            CreateSection("Second", str_Top, "2");
+            CreateSection("First", str_Top, "1");
+            CreateAsset(str_Top);
+            DAM_SectionFacad ObjSection = Facade();
+            Assert.True(string.IsNullOrEmpty(ObjSection.SetSectionConfiguration(str_Top, "<DESCRIPTOR><FIELD Name='TITLE'/></DESCRIPTOR>", "0")));
+            XmlNode obj_Config = TreeConfig("GetSubSectionTreeByID");
+            string str_Search = obj_Config.SelectSingleNode("SEARCH").OuterXml.Replace("$FILTERVALUE$", str_Top);
+            ObjSection.NSearchInputXML = "<SEARCHCOLLECTION>" + str_Search + "</SEARCHCOLLECTION>";
+            string str_Tree = null, str_Parent = null;
+
+            Assert.True(string.IsNullOrEmpty(ObjSection.GenerateSubSectionTree(obj_Config, str_Top, ref str_Tree, ref str_Parent)));
+
+            XmlDocument obj_Tree = Load(str_Tree);
+            Assert.Equal(new[] { "First", "Second" }, Texts(obj_Tree, "TreeNodes/TreeNode/@Text"));
+            Assert.StartsWith("Parent", obj_Tree.SelectSingleNode("TreeNodes/ParentDetailsTreeNode/@Text").Value);
+            Assert.Contains("TITLE", File.ReadAllText(ObjSection.GetSectionDescriptorXmlPath(str_Top)));
+            Assert.Single(Load(File.ReadAllText(ALSolutionCommon.GetTempPath("301") + "SectionContentXML.xml")).SelectNodes("//DIGITALASSET"));
+            string str_Output = null, str_ByConfig = null, str_ByNode = null;
+            new Welbeza.Solutions.Facade.CommonFacade.SearchConfiguration("301", "1", "T", "en-US").GetHierarchialData(str_Search, ref str_Output);
+            ObjSection.GetSubSectionTree(obj_Config.OuterXml, str_Output, ref str_ByConfig);
+            ObjSection.GetSubSectionTree(obj_Config, str_Output, ref str_ByNode);
+            Assert.Equal(new[] { "First", "Second" }, Texts(Load(str_ByConfig), "TreeNodes/TreeNode/@Text"));
+            Assert.Equal(new[] { "First", "Second" }, Texts(Load(str_ByNode), "TreeNodes/TreeNode/@Text"));
+        }
+
+        // A section without sub-sections gives no tree, only its own details; the configured tree and root check.
+        [Fact]
+        public void LeafSectionGivesParentDetailsOnlyAndConfiguredTreeHoldsRoots()
+        {
+            string str_Name = Unique("Lonely"), str_Leaf = CreateSection(str_Name);
+            DAM_SectionFacad ObjSection = Facade();
+            ObjSection.FetchSectionContent = false;
+            XmlNode obj_Config = TreeConfig("GetSubSectionTreeByID");
+            ObjSection.NSearchInputXML = "<SEARCHCOLLECTION>" + obj_Config.SelectSingleNode("SEARCH").OuterXml.Replace("$FILTERVALUE$", str_Leaf) + "</SEARCHCOLLECTION>";
+            string str_Tree = "x", str_Parent = null;
+            ObjSection.GenerateSubSectionTree(obj_Config, str_Leaf, ref str_Tree, ref str_Parent);
+            Assert.Null(str_Tree);
+            Assert.Equal(str_Name, Load(str_Parent).SelectSingleNode("TreeNodes/ParentDetailsTreeNode/@Text").Value);
+
+            ObjSection.WidgetName = "DAM_AssetHierarchyWidget";
+            XmlDocument obj_Input = new XmlDocument();
+            Assert.True(string.IsNullOrEmpty(ObjSection.GenerateTreeInputXml("GetSectionTreeDefault", ref obj_Input)));
+            Assert.NotNull(obj_Input.SelectSingleNode("//TreeNode[@NodeData='" + str_Leaf + "']"));
+            Assert.True(new DAMHelper("302", "1", "T", "en-US").IsRootSectionsAvilable());
+            XmlDocument obj_Missing = new XmlDocument();
+            Assert.Contains("TREECONFIGURATION_NOTFOUND", ObjSection.GenerateTreeInputXml("NoSuchTree", ref obj_Missing));
+            Assert.Null(obj_Missing);
+        }
+
+        // The display customisation file changes the node text and adds its fields to the tree searches.
+        [Fact]
+        public void DisplayCustomisationFormatsNodeTextAndExtendsTheSearch()
+        {
+            string str_Top = CreateSection(Unique("Shown")), str_Child = CreateSection("Kid", str_Top);
+            DAMHelper ObjHelper = new DAMHelper("303", "1", "T", "en-US");
+            ObjHelper.SectionTreeDisplayConfiguration = ALSolutionCommon.GetInstallationDir() + "config/DAM_AssetHierarchyWidget/SectionTreeDisplayConfiguration.xml";
+
+            XmlDocument obj_Tree = Load(ObjHelper.GetSectionHierarchy(str_Child, false, false, null));
+
+            Assert.Equal("Kid - about Kid", obj_Tree.SelectSingleNode("//TreeNode[@NodeData='" + str_Child + "']/@Text").Value);
+            XmlNode obj_None = null;
+            string str_Request = ObjHelper.UpdateTreeConfigurationForSectionDisplay_NSearch(ref obj_None,
+                "<SEARCH><TARGETOBJECT>SECTION</TARGETOBJECT><TARGETENTITY><SELECTLIST/><RELATIONSHIP NAME='SECTION_SUBSECTION'><SELECTLIST/></RELATIONSHIP></TARGETENTITY></SEARCH>", "SubSection");
+            Assert.Equal(new[] { "DESCRIPTION", "PATH" }, Texts(Load(str_Request), "//RELATIONSHIP/SELECTLIST/EXPRESSION/FIELDNAME"));
+        }
+
+        // Each section service reports the mistakes the code can make: unknown sections, a move under itself.
+        [Theory]
+        [InlineData("move-into-own-child")]
+        [InlineData("move-unknown")]
+        [InlineData("sort-unknown")]
+        [InlineData("configure-unknown")]
+        [InlineData("policy-unknown")]
+        public void SectionServicesReportMistakes(string str_Case)
+        {
+            string str_Top = CreateSection(Unique("Mistake")), str_Child = CreateSection("Child", str_Top);
+            DAM_SectionFacad ObjSection = Facade();
+            string str_Error = null;
+            switch (str_Case)
+            {
+                case "move-into-own-child": str_Error = ObjSection.MoveSection(str_Child, "<SECTION><SECTIONID>" + str_Top + "</SECTIONID></SECTION>"); break;
+                case "move-unknown": str_Error = ObjSection.MoveSection("999999", "<SECTION><SECTIONID>" + str_Child + "</SECTIONID></SECTION>"); break;
+                case "sort-unknown": str_Error = ObjSection.UpdateSortOrder("<SECTION><SECTIONID>999999</SECTIONID><SORTORDER>1</SORTORDER></SECTION>"); break;
+                case "configure-unknown": str_Error = ObjSection.SetSectionConfiguration("999999", "<DESCRIPTOR/>", "1"); break;
+                case "policy-unknown": str_Error = ObjSection.SetAccessRights(str_Top, "1", "999999", "3"); break;
+            }
+            Assert.Contains("<ERRORCODE>", str_Error);
+            Assert.EndsWith("\\Child", Welbeza.WebServices.DamStore.Instance.Get("SECTION", ulong.Parse(str_Child))["PATH"]);
+        }
+
+        // Job 20 on result lists: the sections of assets with the caller's rights, only readable ones kept, and
+        // READ on every ancestor.
+        [Fact]
+        public void ResultListsCarryRightsAndHideWhatTheUserCannotRead()
+        {
+            string str_Open = CreateSection(Unique("Open")), str_Closed = CreateSection(Unique("Closed")), str_Inner = CreateSection("Inner", str_Closed);
+            string str_OpenAsset = CreateAsset(str_Open), str_ClosedAsset = CreateAsset(str_Inner);
+            Assert.True(string.IsNullOrEmpty(Facade().SetAccessRights(str_Closed, "1", CreatePolicy(Access("1", "READ")), "3")));
+            AssetWidget ObjWidget = new AssetWidget("304", Editor, "T", "en-US");
+            string str_Ids = "<DIGITALASSETCOLLECTION><DIGITALASSET><DIGITALASSETID>" + str_OpenAsset + "</DIGITALASSETID></DIGITALASSET><DIGITALASSET><DIGITALASSETID>" + str_ClosedAsset + "</DIGITALASSETID></DIGITALASSET></DIGITALASSETCOLLECTION>";
+            string str_Rights = null;
+
+            Assert.True(string.IsNullOrEmpty(ObjWidget.GetMaxAccessRight("DIGITALASSET", str_Ids, ref str_Rights)));
+
+            XmlDocument obj_Rights = Load(str_Rights);
+            Assert.Equal("FULLCONTROL", obj_Rights.SelectSingleNode("//SECTION[SECTIONID='" + str_Open + "']/ACCESSRIGHT").InnerText);
+            Assert.Equal("NONE", obj_Rights.SelectSingleNode("//SECTION[SECTIONID='" + str_Inner + "']/ACCESSRIGHT").InnerText);
+            string str_Output = null;
+            new Welbeza.Solutions.Facade.CommonFacade.SearchConfiguration("304", Editor, "T", "en-US").GetHierarchialDataEx(
+                "<SEARCH><TARGETOBJECT>DIGITALASSET</TARGETOBJECT><AUTHORIZATIONREQUIRED>TRUE</AUTHORIZATIONREQUIRED><TARGETENTITY><PRIVILEGENAME>READ</PRIVILEGENAME>"
+                + "<FILTERLIST><FILTER><EXPRESSION>DIGITALASSETID</EXPRESSION><OPERATOR>IN</OPERATOR><EXPRESSIONVALUE>(" + str_OpenAsset + "," + str_ClosedAsset + ")</EXPRESSIONVALUE></FILTER></FILTERLIST>"
+                + "<RELATIONSHIP NAME='SECTION_DIGITALASSET'><SELECTLIST><EXPRESSION><FIELDNAME>SECTIONID</FIELDNAME></EXPRESSION></SELECTLIST></RELATIONSHIP></TARGETENTITY></SEARCH>", ref str_Output);
+            Assert.True(string.IsNullOrEmpty(ObjWidget.GetAccesswiseDigitalAssetandCollections(ref str_Output, "DIGITALASSET")));
+            Assert.Equal(new[] { str_OpenAsset }, Texts(Load(str_Output), "//DIGITALASSET/DIGITALASSETID"));
+            bool b_Allowed;
+            DAMHelper ObjHelper = new DAMHelper("304", Editor, "T", "en-US");
+            Assert.Null(ObjHelper.CheckAccessOnParentSectionHierarchy(SectionContentType.IsAsset, str_ClosedAsset, null, out b_Allowed));
+            Assert.False(b_Allowed);
+            Assert.Null(new DAMHelper("304", "1", "T", "en-US").CheckAccessOnParentSectionHierarchy(SectionContentType.IsAsset, str_ClosedAsset, null, out b_Allowed));
+            Assert.True(b_Allowed);
+        }
+
+        // The rights order and who holds what: the policy's best entry for the user, administrators, no policy.
+        [Theory]
+        [InlineData(Editor, "READ", "READ", true, false)]
+        [InlineData(Editor, "DELETE", "DELETE", true, true)]
+        [InlineData("1", "READ", "FULLCONTROL", true, true)]
+        [InlineData(Editor, null, "FULLCONTROL", true, true)]
+        public void RightsRankFromPolicyRoleOrNone(string str_User, string str_Granted, string str_Expected, bool b_ReadAllowed, bool b_WriteAllowed)
+        {
+            string str_Section = CreateSection(Unique("Ranked"));
+            if (str_Granted != null)
+                Facade().SetAccessRights(str_Section, "1", CreatePolicy(Access(Editor, str_Granted)), "1");
+            string str_Right = null;
+            bool b_Read, b_Write;
+            Facade(str_User).GetMaxAccessRight(str_Section, ref str_Right);
+            Facade(str_User).IsAccessAllowed(str_Section, "READ", out b_Read);
+            Facade(str_User).IsAccessAllowed(str_Section, "WRITE", out b_Write);
+            Assert.Equal(str_Expected, str_Right);
+            Assert.Equal(b_ReadAllowed, b_Read);
+            Assert.Equal(b_WriteAllowed, b_Write);
         }
     }
 }
