@@ -1,5 +1,5 @@
 // Stand-in for the platform's ALCommon helper: the log file, culture and date formats, unique ids, download
-// file names, service checks and the registry values, which are read from the host's appSettings.
+// file names, service checks and registry values.
 using System;
 using System.Configuration;
 using System.Diagnostics;
@@ -7,6 +7,7 @@ using System.Globalization;
 using System.IO;
 using System.Security;
 using System.Threading;
+using Microsoft.Win32;
 
 namespace Welbeza
 {
@@ -82,12 +83,16 @@ namespace Welbeza
         }
 
         /// <summary>
-        /// A registry value. This library reads them from the host's appSettings, keyed by the value's name
-        /// (e.g. CatalogerInstalled, Communication Protocol, Server Address); null when the host sets none.
+        /// A value under HKEY_LOCAL_MACHINE (under Mono, its registry folder: MONO_REGISTRY_PATH or Mono's default), e.g.
+        /// SOFTWARE\WELBEZA CatalogerInstalled; null when the key or the value is missing.
         /// </summary>
         public static string ReadRegistryValue(string SubKey, string ValueName)
         {
-            return ConfigurationManager.AppSettings[ValueName];
+            using (RegistryKey obj_Key = Registry.LocalMachine.OpenSubKey(SubKey.TrimEnd('\\')))
+            {
+                object obj_Value = obj_Key == null ? null : obj_Key.GetValue(ValueName);
+                return obj_Value == null ? null : obj_Value.ToString();
+            }
         }
 
         /// <summary>Whether a process of this name runs on this machine.</summary>

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Specialized;
-using System.Configuration;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using System.Xml;
 using System.Xml.XPath;
@@ -139,14 +137,16 @@ namespace DAMFacade.Tests
             Assert.True(File.Exists(str_JobPath + "/Thumbnails/two.pdf.PDF"));
         }
 
-        /// <summary>Sets (null: removes) an appSetting of the host in the configuration Mono has loaded.</summary>
-        private static void SetHostSetting(string str_Name, string str_Value)
+        /// <summary>Sets (null: removes) a value of the machine's registry under HKEY_LOCAL_MACHINE.</summary>
+        private static void SetRegistryValue(string str_Key, string str_Name, string str_Value)
         {
-            object obj_System = typeof(ConfigurationManager).GetProperty("ConfigurationSystem", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            System.Configuration.Configuration obj_Config = (System.Configuration.Configuration)obj_System.GetType().GetProperty("Configuration", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(obj_System);
-            obj_Config.AppSettings.Settings.Remove(str_Name);
-            if (str_Value != null)
-                obj_Config.AppSettings.Settings.Add(str_Name, str_Value);
+            using (Microsoft.Win32.RegistryKey obj_Key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(str_Key))
+            {
+                if (str_Value == null)
+                    obj_Key.DeleteValue(str_Name, false);
+                else
+                    obj_Key.SetValue(str_Name, str_Value);
+            }
         }
 
         [Theory]
@@ -155,25 +155,21 @@ namespace DAMFacade.Tests
         [InlineData(null, false)]
         public void CatalogerServiceCheckFollowsWhereTheCatalogerIsInstalled(string str_Installed, bool b_Expected)
         {
-            SetHostSetting("CatalogerInstalled", str_Installed);
-            SetHostSetting("Communication Protocol", "http://");
-            SetHostSetting("Server Address", "cataloger.local");
+            SetRegistryValue("SOFTWARE\\WELBEZA", "CatalogerInstalled", str_Installed);
+            SetRegistryValue("SOFTWARE\\WELBEZA\\CATALOGER", "Communication Protocol", "http://");
+            SetRegistryValue("SOFTWARE\\WELBEZA\\CATALOGER", "Server Address", "cataloger.local");
             DAM_CheckIn ObjCheckIn = new DAM_CheckIn("3401", UserID, Tenant, Language);
             try
             {
-                Assert.Equal(b_Expected, ObjCheckIn.IsServiceRunning(System.Diagnostics.Process.GetProcessById(1).ProcessName));
+                Assert.Equal(b_Expected, ObjCheckIn.IsServiceRunning(System.Diagnostics.Process.GetCurrentProcess().ProcessName));
                 Assert.False(ObjCheckIn.IsServiceRunning(Unique("NoSuchService")));
+                Assert.Equal("cataloger.local", ObjCheckIn.ReadRegistryKey("SOFTWARE\\WELBEZA\\CATALOGER", "Server Address"));
+                Assert.Null(ObjCheckIn.ReadRegistryKey("SOFTWARE\\WELBEZA\\CATALOGER", "Missing Value"));
             }
             finally
             {
-                SetHostSetting("CatalogerInstalled", null);
+                SetRegistryValue("SOFTWARE\\WELBEZA", "CatalogerInstalled", null);
             }
-            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Path.GetTempPath(), "jobs-tests-registry"));
-            string str_Key = "SOFTWARE\\WELBEZA\\" + Unique("CATALOGER");
-            using (Microsoft.Win32.RegistryKey obj_Key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(str_Key))
-                obj_Key.SetValue("Server Address", "cataloger.local");
-            Assert.Equal("cataloger.local", ObjCheckIn.ReadRegistryKey(str_Key, "Server Address"));
-            Assert.Null(ObjCheckIn.ReadRegistryKey(str_Key, "Missing Value"));
         }
 
         [Fact]
