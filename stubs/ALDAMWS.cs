@@ -154,7 +154,7 @@ namespace Welbeza.WebServices.ALDAMWS
             return null;
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>Creates a collection for each COLLECTION element (in the section its SECTIONID names); writes the new COLLECTIONID back.</summary>
         public string CreateCollection(ref string InputXml)
         {
             return CreateAll("COLLECTION", ref InputXml);
@@ -326,7 +326,7 @@ namespace Welbeza.WebServices.ALDAMWS
             }
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>Creates a section for each SECTION element (under PARENTSECTIONID, in VAULTID); writes the new SECTIONID back.</summary>
         public string CreateSection(ref string InputXml)
         {
             return CreateAll("SECTION", ref InputXml);
@@ -449,7 +449,7 @@ namespace Welbeza.WebServices.ALDAMWS
             return DeleteJobs("CATALOGJOB", InputXml);
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>Removes the collections the XML names for good.</summary>
         public string DeleteCollection(string InputXml)
         {
             return DeleteAll("COLLECTION", InputXml);
@@ -486,7 +486,7 @@ namespace Welbeza.WebServices.ALDAMWS
             return null;
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>Removes the assets the XML names for good.</summary>
         public string DeleteDigitalAsset(string InputXml, string OutputXml)
         {
             return DeleteAll("DIGITALASSET", InputXml);
@@ -532,7 +532,7 @@ namespace Welbeza.WebServices.ALDAMWS
             return null;
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>Removes the sections the XML names for good, with their sub-sections, assets and collections.</summary>
         public string DeleteSections(string InputXml, string OutputXml)
         {
             return DeleteAll("SECTION", InputXml);
@@ -627,13 +627,13 @@ namespace Welbeza.WebServices.ALDAMWS
             return null;
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>Runs a search request on the store; the output's root is SEARCHOUTPUTXML. Null on success, else error XML.</summary>
         public string ExecuteSearch(string InputXml, string SearchConfigurationXml, ref string OutputXml)
         {
             return DamStore.Instance.Search(InputXml, CallerID, false, ref OutputXml);
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>Freezes the assets the XML names (ISFROZEN 1).</summary>
         public string Freeze(string InputXml)
         {
             return SetField("DIGITALASSET", InputXml, "ISFROZEN", "1");
@@ -827,7 +827,7 @@ namespace Welbeza.WebServices.ALDAMWS
             return null;
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>Locks the assets the XML names (ISLOCKED 1).</summary>
         public string Lock(string InputXml)
         {
             return SetField("DIGITALASSET", InputXml, "ISLOCKED", "1");
@@ -863,13 +863,13 @@ namespace Welbeza.WebServices.ALDAMWS
             return null;
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>Moves the collections the XML names to the recycle bin (MARKEDASDELETED 1).</summary>
         public string MarkCollectionForDelete(string InputXml)
         {
             return SetField("COLLECTION", InputXml, "MARKEDASDELETED", "1");
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>Moves the assets the XML names to the recycle bin (MARKEDASDELETED 1).</summary>
         public string MarkDigitalAssetForDelete(string InputXml)
         {
             return SetField("DIGITALASSET", InputXml, "MARKEDASDELETED", "1");
@@ -899,7 +899,7 @@ namespace Welbeza.WebServices.ALDAMWS
             return null;
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>Moves the sections the XML names to the recycle bin (MARKEDASDELETED 1).</summary>
         public string MarkSectionForDelete(string InputXml)
         {
             return SetField("SECTION", InputXml, "MARKEDASDELETED", "1");
@@ -993,7 +993,7 @@ namespace Welbeza.WebServices.ALDAMWS
             return null;
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>Brings the collections the XML names back from the recycle bin (MARKEDASDELETED 0).</summary>
         public string RestoreCollections(string InputXml)
         {
             return SetField("COLLECTION", InputXml, "MARKEDASDELETED", "0");
@@ -1016,13 +1016,13 @@ namespace Welbeza.WebServices.ALDAMWS
             return null;
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>Brings the assets the XML names back from the recycle bin (MARKEDASDELETED 0).</summary>
         public string RestoreDigitalAssets(string InputXml)
         {
             return SetField("DIGITALASSET", InputXml, "MARKEDASDELETED", "0");
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>Brings the sections the XML names back from the recycle bin (MARKEDASDELETED 0).</summary>
         public string RestoreSections(string InputXml)
         {
             return SetField("SECTION", InputXml, "MARKEDASDELETED", "0");
@@ -1135,7 +1135,7 @@ namespace Welbeza.WebServices.ALDAMWS
             return null;
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>Unfreezes the assets the XML names (ISFROZEN 0).</summary>
         public string UnFreeze(string InputXml)
         {
             return SetField("DIGITALASSET", InputXml, "ISFROZEN", "0");
@@ -1150,7 +1150,7 @@ namespace Welbeza.WebServices.ALDAMWS
             return Link(InputXml, false);
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>Unlocks the assets the XML names (ISLOCKED 0).</summary>
         public string UnLock(string InputXml)
         {
             return SetField("DIGITALASSET", InputXml, "ISLOCKED", "0");
@@ -1201,13 +1201,13 @@ namespace Welbeza.WebServices.ALDAMWS
             return null;
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>Sets the fields given in each COLLECTION element on the collection its COLLECTIONID names.</summary>
         public string UpdateCollection(string InputXml)
         {
             return UpdateAll("COLLECTION", InputXml);
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>Sets the fields given in each DIGITALASSET element on the asset its DIGITALASSETID names.</summary>
         public string UpdateDigitalAsset(string InputXml)
         {
             return UpdateAll("DIGITALASSET", InputXml);
@@ -1219,7 +1219,7 @@ namespace Welbeza.WebServices.ALDAMWS
             return UpdateAll("DAMJOB", InputXml);
         }
 
-        /// <summary>TODO</summary>
+        /// <summary>Sets the fields given in each SECTION element on the section its SECTIONID names; a new NAME renews the PATHs.</summary>
         public string UpdateSection(string InputXml)
         {
             return UpdateAll("SECTION", InputXml);
