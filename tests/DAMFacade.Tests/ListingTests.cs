@@ -21,27 +21,28 @@ namespace DAMFacade.Tests
 
         private static string Section(string str_Name)
         {
-            Dictionary<string, string> dic_Fields = new Dictionary<string, string> { { "NAME", str_Name } };
-            Assert.Null(DamStore.Instance.CreateEntity("SECTION", dic_Fields, "1"));
-            return dic_Fields["SECTIONID"];
+            string str_Xml = "<SECTION><NAME>" + str_Name + "</NAME></SECTION>";
+            Assert.True(string.IsNullOrEmpty(new DAM_SectionFacad("201", "1", "T", "en-US").ManageSection(ref str_Xml, "CREATE")));
+            return Load(str_Xml).SelectSingleNode("SECTION/SECTIONID").InnerText;
         }
 
         private static string Asset(string str_SectionID, string str_FileName, string str_Extra = null)
         {
             string str_File = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + "_" + str_FileName);
             File.WriteAllText(str_File, "content of " + str_FileName);
-            Dictionary<string, string> dic_Fields = new Dictionary<string, string> { { "NAME", str_FileName }, { "SECTIONID", str_SectionID }, { "FILEPATH", str_File } };
-            if (str_Extra != null)
-                dic_Fields["ASSETEXPIRED"] = str_Extra;
-            Assert.Null(DamStore.Instance.CreateEntity("DIGITALASSET", dic_Fields, "1"));
-            return dic_Fields["DIGITALASSETID"];
+            string str_Xml = "<DIGITALASSET><NAME>" + str_FileName + "</NAME><SECTIONID>" + str_SectionID + "</SECTIONID><FILEPATH>" + str_File + "</FILEPATH>"
+                + (str_Extra == null ? "" : "<ASSETEXPIRED>" + str_Extra + "</ASSETEXPIRED>") + "</DIGITALASSET>";
+            Assert.True(string.IsNullOrEmpty(new AssetWidget("201", "1", "T", "en-US").CreateDigitalAsset(false, ref str_Xml)));
+            return Load(str_Xml).SelectSingleNode("DIGITALASSET/DIGITALASSETID").InnerText;
         }
 
         private static string Collection(string str_SectionID, string str_Name)
         {
-            Dictionary<string, string> dic_Fields = new Dictionary<string, string> { { "NAME", str_Name }, { "SECTIONID", str_SectionID } };
-            Assert.Null(DamStore.Instance.CreateEntity("COLLECTION", dic_Fields, "1"));
-            return dic_Fields["COLLECTIONID"];
+            string str_Xml = "<COLLECTION><NAME>" + str_Name + "</NAME><SECTIONID>" + str_SectionID + "</SECTIONID></COLLECTION>";
+            Assert.True(string.IsNullOrEmpty(new DAM_CollectionFacade("201", "1", "T", "en-US").ManageCollection(str_Xml, "CREATE")));
+            // ManageCollection keeps the new id to itself: the section's only collection of that name is it.
+            return DamStore.Instance.Children("SECTION_COLLECTION", ulong.Parse(str_SectionID))
+                .Find(c => DamStore.Instance.Get("COLLECTION", c)["NAME"] == str_Name).ToString();
         }
 
         private static XmlDocument Load(string str_Xml)
@@ -81,13 +82,15 @@ namespace DAMFacade.Tests
         [Fact]
         public void NestedSectionWithAConfigurationIsListedByItsPath()
         {
-            Dictionary<string, string> dic_Sub = new Dictionary<string, string> { { "NAME", "Sub" }, { "PARENTSECTIONID", Section(Unique("Outer")) } };
-            Assert.Null(DamStore.Instance.CreateEntity("SECTION", dic_Sub, "1"));
-            ulong ul_Sub = ulong.Parse(dic_Sub["SECTIONID"]);
-            DamStore.Instance.Update("SECTION", ul_Sub, new Dictionary<string, string> { { "CONFIGURATIONXML", "<SECTIONCONFIG><DIGITALASSET><NAME DisplayText='Name'/></DIGITALASSET></SECTIONCONFIG>" } });
-            Asset(dic_Sub["SECTIONID"], "inner.png");
+            string str_Outer = Unique("Outer");
+            string str_Sub = "<SECTION><NAME>Sub</NAME><PARENTSECTIONID>" + Section(str_Outer) + "</PARENTSECTIONID></SECTION>";
+            DAM_SectionFacad ObjSection = new DAM_SectionFacad("201", "1", "T", "en-US");
+            Assert.True(string.IsNullOrEmpty(ObjSection.ManageSection(ref str_Sub, "CREATE")));
+            string str_SubID = Load(str_Sub).SelectSingleNode("SECTION/SECTIONID").InnerText;
+            Assert.True(string.IsNullOrEmpty(ObjSection.SetSectionConfiguration(str_SubID, "<SECTIONCONFIG><DIGITALASSET><NAME DisplayText='Name'/></DIGITALASSET></SECTIONCONFIG>", "0")));
+            Asset(str_SubID, "inner.png");
             string str_Path = TempFile("contents.xml");
-            Assert.Null(new AssetWidget("201", "1", "T", "en-US").GetSectionContents(DamStore.Instance.Get("SECTION", ul_Sub)["PATH"], AssetList_InputType.SECTIONPATH, str_Path, AssetList_ContentType.ASSETLIST));
+            Assert.Null(new AssetWidget("201", "1", "T", "en-US").GetSectionContents(str_Outer + "\\Sub", AssetList_InputType.SECTIONPATH, str_Path, AssetList_ContentType.ASSETLIST));
             Assert.Equal("inner.png", Load(File.ReadAllText(str_Path)).SelectSingleNode("SEARCHOUTPUTXML/DIGITALASSETCOLLECTION/DIGITALASSET/NAME").InnerText);
         }
 

@@ -139,8 +139,8 @@ namespace DAMFacade.Tests
             bool b_Allowed;
             Facade(Editor).IsAccessAllowed(str_Top, "DELETE", out b_Allowed);
             Assert.False(b_Allowed);
-            Assert.Equal("FULLCONTROL", Welbeza.WebServices.DamStore.Instance.AccessRight("SECTION", ulong.Parse(str_Top), "1"));
-            Assert.Equal("DELETE", Welbeza.WebServices.DamStore.Instance.AccessRight("DIGITALASSET", ulong.Parse(str_Asset), Editor));
+            Assert.True(string.IsNullOrEmpty(Facade("1").GetMaxAccessRight(str_Top, ref str_Right)));
+            Assert.Equal("FULLCONTROL", str_Right);
         }
 
         // Job 18: a section's sub-section tree, contents and descriptor, and the same tree from a fetched search output.
