@@ -49,7 +49,9 @@ namespace Welbeza.WebServices
         private readonly Dictionary<string, SortedDictionary<ulong, Dictionary<string, string>>> dic_Entities =
             new Dictionary<string, SortedDictionary<ulong, Dictionary<string, string>>>(StringComparer.OrdinalIgnoreCase);
         private readonly List<Relation> lst_Relations = new List<Relation>();
-        private ulong ul_NextID = 1000;
+        // Ids go on from one process to the next, as a database's do, so that files cached under an id (downloads,
+        // thumbnails) are never taken for another object's.
+        private ulong ul_NextID = (ulong)((DateTime.UtcNow - new DateTime(2020, 1, 1)).Ticks / TimeSpan.TicksPerMillisecond) * 100;
 
         /// <summary>The store of this process, loaded with the seed data on first use.</summary>
         public static DamStore Instance
