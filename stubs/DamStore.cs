@@ -131,12 +131,6 @@ namespace Welbeza.WebServices
             return dic_Table;
         }
 
-        /// <summary>Whether the store knows entities of this type.</summary>
-        public bool IsType(string str_Type)
-        {
-            lock (this) return dic_Entities.ContainsKey(str_Type);
-        }
-
         /// <summary>Creates an entity; its id field ({TYPE}ID) is set to a new id, which is returned.</summary>
         public ulong Create(string str_Type, Dictionary<string, string> dic_Fields)
         {
@@ -516,7 +510,7 @@ namespace Welbeza.WebServices
         }
 
         /// <summary>Compares a field's value with a filter value under a search operator.</summary>
-        public static bool Compare(string str_Field, string str_Operator, string str_Value)
+        private static bool Compare(string str_Field, string str_Operator, string str_Value)
         {
             str_Value = SecurityDecode(str_Value ?? "");
             switch ((str_Operator ?? "").ToUpperInvariant().Replace("_", ""))
