@@ -879,16 +879,7 @@ namespace Welbeza.WebServices.ALDAMWS
         /// SECTIONID and COLLECTIONID elements); an error when it names none or one that is not in the bin.</summary>
         public string MarkForPermanentDelete(string InputXml)
         {
-            List<KeyValuePair<string, ulong>> lst_Items = new List<KeyValuePair<string, ulong>>();
-            if (!string.IsNullOrEmpty(InputXml))
-            {
-                XmlDocument obj_Doc = new XmlDocument();
-                obj_Doc.LoadXml(InputXml);
-                foreach (string str_Type in arr_CartTypes)
-                    foreach (XmlNode obj_Ids in obj_Doc.SelectNodes("//" + str_Type + "ID"))
-                        foreach (ulong ul_Id in Ids(obj_Ids.InnerText, str_Type))
-                            lst_Items.Add(new KeyValuePair<string, ulong>(str_Type, ul_Id));
-            }
+            List<KeyValuePair<string, ulong>> lst_Items = Named(InputXml);
             if (lst_Items.Count == 0)
                 return Fail("INVALIDINPUT", "Nothing to delete.");
             foreach (KeyValuePair<string, ulong> obj_Item in lst_Items)
@@ -1494,7 +1485,8 @@ namespace Welbeza.WebServices.ALDAMWS
             return Welbeza.Solutions.ALSolutionCommon.PrepareErrorXML(str_Code, str_Message);
         }
 
-        /// <summary>The ids named by the {Type}ID elements of an XML, or by a plain comma-separated list.</summary>
+        /// <summary>The ids named by the {Type}ID elements of an XML (each may hold a comma-separated list), or by a plain
+        /// comma-separated list.</summary>
         private static List<ulong> Ids(string str_Xml, string str_Type)
         {
             List<ulong> lst_Ids = new List<ulong>();
@@ -1511,8 +1503,9 @@ namespace Welbeza.WebServices.ALDAMWS
             XmlDocument obj_Doc = new XmlDocument();
             obj_Doc.LoadXml(str_Xml);
             foreach (XmlNode obj_Id in obj_Doc.SelectNodes("//" + str_Type + "ID"))
-                if (ulong.TryParse(obj_Id.InnerText.Trim(), out ul_Id) && !lst_Ids.Contains(ul_Id))
-                    lst_Ids.Add(ul_Id);
+                foreach (ulong ul_Each in Ids(obj_Id.InnerText, str_Type))
+                    if (!lst_Ids.Contains(ul_Each))
+                        lst_Ids.Add(ul_Each);
             return lst_Ids;
         }
 
