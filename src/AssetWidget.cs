@@ -3910,10 +3910,12 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                         }
                         break;
                     case LINKED_ASSETLIST_InputType.DIGITALASSETID:
-                        if (sortSortArgumentList == null)
+                        if (string.IsNullOrEmpty(sortSortArgumentList.SortColumn))
                         {
-                            sortSortArgumentList = new SortArgumentList();
                             sortSortArgumentList.SortColumn = "NAME";
+                        }
+                        if (string.IsNullOrEmpty(sortSortArgumentList.SortOrder))
+                        {
                             sortSortArgumentList.SortOrder = "ASC";
                         }
                         strbldr_SearchConfig.Append("<SEARCH>");

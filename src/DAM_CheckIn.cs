@@ -1243,20 +1243,23 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                 }
                 ALSolutionCommon.EncodeSpecialCharacters(ref  SectionPath);
                 assetInfo.AppendFormat("<SECTION Path=\"{0}\">", SectionPath);
-                DANodeList = DACollectionNode.SelectNodes("DIGITALASSET/*/*/FILESYSTEM/BINDER/FILE");
-                foreach (XmlNode xNode in DANodeList)
+                if (DACollectionNode != null)
                 {
-                    if (xNode.SelectSingleNode("FILEID") != null)
+                    DANodeList = DACollectionNode.SelectNodes("DIGITALASSET/*/*/FILESYSTEM/BINDER/FILE");
+                    foreach (XmlNode xNode in DANodeList)
                     {
-                        xNode.SelectSingleNode("PATH").InnerText = xNode.SelectSingleNode("PATH").InnerText + "\\" + xNode.SelectSingleNode("FILEID").InnerText;
+                        if (xNode.SelectSingleNode("FILEID") != null)
+                        {
+                            xNode.SelectSingleNode("PATH").InnerText = xNode.SelectSingleNode("PATH").InnerText + "\\" + xNode.SelectSingleNode("FILEID").InnerText;
+                        }
                     }
-                }
-                DANodeList = DACollectionNode.SelectNodes("DIGITALASSET/*/*/FILESYSTEM/FILE");
-                foreach (XmlNode xNode in DANodeList)
-                {
-                    if (xNode.SelectSingleNode("FILEID") != null)
+                    DANodeList = DACollectionNode.SelectNodes("DIGITALASSET/*/*/FILESYSTEM/FILE");
+                    foreach (XmlNode xNode in DANodeList)
                     {
-                        xNode.SelectSingleNode("PATH").InnerText = xNode.SelectSingleNode("PATH").InnerText + "\\" + xNode.SelectSingleNode("FILEID").InnerText;
+                        if (xNode.SelectSingleNode("FILEID") != null)
+                        {
+                            xNode.SelectSingleNode("PATH").InnerText = xNode.SelectSingleNode("PATH").InnerText + "\\" + xNode.SelectSingleNode("FILEID").InnerText;
+                        }
                     }
                 }
 

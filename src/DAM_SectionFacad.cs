@@ -778,7 +778,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             if (!string.IsNullOrEmpty(sSubSectionList))
             {
                 TreeFacade oTreeFacade = new TreeFacade(SessionID, UserID, TenantName, CurrentLanguage);
-                oTreeFacade.PrepareTreeXml(ConfigXML, sSubSectionList, ref sSubSectionTree);
+                Error = oTreeFacade.PrepareTreeXml(ConfigXML, sSubSectionList, ref sSubSectionTree);
 
                 if (string.IsNullOrEmpty(Error) && !string.IsNullOrEmpty(sSubSectionTree))
                 {
@@ -1245,14 +1245,13 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                     Welbeza.ALCommon.WriteLog(TenantName, "DAM", "DAMmainpage.cs", SessionID, "Sort Search Xml");
 
 
-                    // Two sort passes run, first by SORTORDER as a number and then by NAME as
-                    // text. The order the output ends up in depends on how GetSortedXML orders
-                    // equal keys.
+                    // Two stable sort passes run, first by NAME as text and then by SORTORDER as a
+                    // number, so the sections come in SORTORDER and then NAME order.
                     string sFirstSortedOutput = null;
-                    ALSolutionCommon.GetSortedXML(sSubSectionList, "SORTORDER", "NUMBER", "ASCENDING", TenantName, ref sFirstSortedOutput);
+                    ALSolutionCommon.GetSortedXML(sSubSectionList, "NAME", "TEXT", "ASCENDING", TenantName, ref sFirstSortedOutput);
                     sSubSectionList = sFirstSortedOutput;
                     sFirstSortedOutput = null;
-                    ALSolutionCommon.GetSortedXML(sSubSectionList, "NAME", "TEXT", "ASCENDING", TenantName, ref sFirstSortedOutput);
+                    ALSolutionCommon.GetSortedXML(sSubSectionList, "SORTORDER", "NUMBER", "ASCENDING", TenantName, ref sFirstSortedOutput);
                     // The wrapper tags added by GetSubSectionList are stripped here so that only
                     // the SECTION elements are spliced back into the original SECTION_SUBSECTION.
                     sFirstSortedOutput = sFirstSortedOutput.Replace("<SECTIONCOLLECTION>", "");

@@ -449,7 +449,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 								}
 								else
 								{
-									tmpXmlNode = searchconfigXml.SelectSingleNode("Configuration /DisplayLayout/List/DisplayColumns/TargetObject/Column[@Name='" + strValue + "']");
+									tmpXmlNode = searchconfigXml.SelectSingleNode("Configuration /DisplayLayout/List/DisplayColumns/TargetObject/Column[@Name='" + strValue.Trim() + "']");
 									if (tmpXmlNode != null)
 									{
 										newAttribute = searchconfigXml.CreateAttribute("DisplayState");
@@ -757,20 +757,23 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 						{
 							searchDateNode = searchDetailNode.ParentNode;
 							securityPolicyNode = searchDateNode.SelectSingleNode("SECTION_SECURITYPOLICY/SECURITYPOLICY");
-							strbuilder.Append("<SECURITYPOLICYID>");
-							tmpXmlNode = securityPolicyNode.SelectSingleNode("SECURITYPOLICYID");
-							if (tmpXmlNode != null)
+							if (securityPolicyNode != null)
 							{
-								strbuilder.Append(EscapeScriptString(tmpXmlNode.InnerText));
+								strbuilder.Append("<SECURITYPOLICYID>");
+								tmpXmlNode = securityPolicyNode.SelectSingleNode("SECURITYPOLICYID");
+								if (tmpXmlNode != null)
+								{
+									strbuilder.Append(EscapeScriptString(tmpXmlNode.InnerText));
+								}
+								strbuilder.Append("</SECURITYPOLICYID>");
+								strbuilder.Append("<POLICYNAME>");
+								tmpXmlNode = securityPolicyNode.SelectSingleNode("POLICYNAME");
+								if (tmpXmlNode != null)
+								{
+									strbuilder.Append(EscapeScriptString(tmpXmlNode.InnerText));
+								}
+								strbuilder.Append("</POLICYNAME>");
 							}
-							strbuilder.Append("</SECURITYPOLICYID>");
-							strbuilder.Append("<POLICYNAME>");
-							tmpXmlNode = securityPolicyNode.SelectSingleNode("POLICYNAME");
-							if (tmpXmlNode != null)
-							{
-								strbuilder.Append(EscapeScriptString(tmpXmlNode.InnerText));
-							}
-							strbuilder.Append("</POLICYNAME>");
 						}
 					}
 					strbuilder.Append("</VaultInfo>");

@@ -396,17 +396,27 @@ namespace Welbeza.WebServices
                 });
             XmlNodeList lst_Fields = obj_Search.SelectNodes("FIELDCOLLECTION/TARGETENTITYFIELDS/FIELD");
             if (lst_Fields.Count > 0)
+            {
                 obj_Root.Select = lst_Fields.Cast<XmlNode>().Select(f => new KeyValuePair<string, string>(f.InnerText.Trim(), f.InnerText.Trim())).ToList();
+                // The platform's search answers the target's own id, asked for or not.
+                obj_Root.Select.Add(new KeyValuePair<string, string>(str_Target + "ID", str_Target + "ID"));
+            }
             foreach (XmlElement obj_Related in obj_Search.SelectNodes("FIELDCOLLECTION/RELATEDENTITYFIELDS | FIELDCOLLECTION/RELATEDFACETFIELDS"))
             {
                 QueryNode obj_Level = obj_Root;
-                foreach (string str_Rel in SplitPath(obj_Related.GetAttribute("NavigationPath"), str_Target))
+                string[] arr_Path = SplitPath(obj_Related.GetAttribute("NavigationPath"), str_Target);
+                foreach (string str_Rel in arr_Path)
                 {
                     QueryNode obj_Next = obj_Level.Children.FirstOrDefault(c => c.Relationship == str_Rel);
                     if (obj_Next == null)
                         obj_Level.Children.Add(obj_Next = new QueryNode { Relationship = str_Rel });
                     obj_Level = obj_Next;
                 }
+                // ApplyFilter='Yes': the related rows are narrowed by the request's filters on this relationship's path.
+                if (obj_Level != obj_Root && obj_Related.GetAttribute("ApplyFilter") == "Yes")
+                    foreach (Filter obj_Filter in obj_Root.Filters)
+                        if (string.Join("/", obj_Filter.Path) == string.Join("/", arr_Path))
+                            obj_Level.Filters.Add(new Filter { Path = new string[0], Field = obj_Filter.Field, Operator = obj_Filter.Operator, Value = obj_Filter.Value });
                 if (obj_Level == obj_Root || obj_Related.SelectSingleNode("FIELD") == null)
                     continue;
                 if (obj_Level.Select == null)
