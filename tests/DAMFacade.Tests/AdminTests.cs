@@ -74,6 +74,10 @@ namespace DAMFacade.Tests
             string str_Name = obj_Read.SelectSingleNode("List/Data/Group/Row/Column[@Name='NAME']").InnerText;
             Assert.Contains("&lt;ID&gt;" + str_VaultID + "&lt;/ID&gt;", str_Name);
             Assert.Contains("&lt;POLICYNAME&gt;" + str_Policy + "&lt;/POLICYNAME&gt;", str_Name);
+            string str_Config = null;
+            Assert.Null(new DAM_VaultFacade("302", "1", "T", "en-US").SetProperties("", str_Vault, "20", "10", true, "NAME, DESCRIPTION", ref str_Config));
+            Assert.Equal("Yes", Load(str_Config).SelectSingleNode("//Column[@Name='DESCRIPTION']/@DisplayState").Value);
+            Assert.Equal("No", Load(str_Config).SelectSingleNode("//Column[@Name='MOUNTPOINT']/@DisplayState").Value);
         }
 
         [Fact]
@@ -83,8 +87,10 @@ namespace DAMFacade.Tests
             DAM_VaultFacade obj_Facade = new DAM_VaultFacade("303", "1", "T", "en-US");
             Assert.Null(CreateVault(str_Vault, ""));
             XmlDocument obj_Output;
-            VaultList(str_Vault, "EDIT", out obj_Output);
+            string str_Info = VaultList(str_Vault, "READ", out obj_Output).SelectSingleNode("List/Data/Group/Row/Column[@Name='NAME']").InnerText;
             string str_VaultID = obj_Output.SelectSingleNode("//VAULT/VAULTID").InnerText;
+            Assert.Contains("&lt;ID&gt;" + str_VaultID + "&lt;/ID&gt;", str_Info);
+            Assert.Contains("&lt;/VaultInfo&gt;", str_Info);
             Assert.Null(obj_Facade.UpdateVault("<VAULT><VAULTID>" + str_VaultID + "</VAULTID><NAME>" + str_NewName + "</NAME></VAULT>"));
             Assert.Empty(VaultList(str_Vault, "EDIT", out obj_Output).SelectNodes("List/Data/Group/Row"));
             Assert.Equal(str_NewName, VaultList(str_NewName, "EDIT", out obj_Output).SelectSingleNode("List/Data/Group/Row/Column[@Name='NAME']").InnerText);

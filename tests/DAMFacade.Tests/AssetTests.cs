@@ -214,19 +214,21 @@ namespace DAMFacade.Tests
         public void Job15_LinkUnlinkAndListLinkedAssets()
         {
             string str_Section = NewSection();
-            string str_Source = NewAsset(str_Section, "a.png", "a"), str_B = NewAsset(str_Section, "b.png", "b"), str_C = NewAsset(str_Section, "c.png", "c");
+            string str_Source = NewAsset(str_Section, "a.png", "a"), str_B = NewAsset(str_Section, "m.png", "b"), str_C = NewAsset(str_Section, "c.png", "c"), str_D = NewAsset(str_Section, "d.png", "d");
             Assert.Null(ObjWidget.MarkAsSourceAssetForLink(str_Source));
             Assert.Equal("1", Listed(str_Section, str_Source, "ISLINKSOURCE"));
-            Assert.Null(ObjWidget.LinkAssets(Ids(str_B, str_C)));
-            Assert.Null(ObjWidget.UnLinkAssets(Ids(str_C)));
+            Assert.Null(ObjWidget.LinkAssets(Ids(str_B, str_C, str_D)));
+            Assert.Null(ObjWidget.UnLinkAssets(Ids(str_D)));
             Assert.Null(ObjWidget.UnMarkAsSourceAssetForLink(str_Source));
             Assert.Equal("0", Listed(str_Section, str_Source, "ISLINKSOURCE"));
             string str_Linked = null;
             Assert.Null(ObjWidget.GetLinkedAssets(str_Source, LINKED_ASSETLIST_InputType.DIGITALASSETID, null, ref str_Linked));
             XmlNodeList lst_Ids = new XmlDocument { InnerXml = str_Linked }.SelectNodes("//DIGITALASSET/DIGITALASSETID");
-            Assert.Equal(2, lst_Ids.Count);
+            Assert.Equal(3, lst_Ids.Count);
             Assert.Equal(str_Source, lst_Ids[0].InnerText);
-            Assert.Equal(str_B, lst_Ids[1].InnerText);
+            Assert.Equal(str_C, lst_Ids[1].InnerText);
+            Assert.Equal(str_B, lst_Ids[2].InnerText);
+            Assert.Equal("m.png", Value(str_Linked, "//DIGITALASSET[DIGITALASSETID='" + str_B + "']/NAME"));
             str_Linked = null;
             ObjWidget.GetLinkedAssets(str_B, LINKED_ASSETLIST_InputType.DIGITALASSETID, null, ref str_Linked);
             Assert.Contains("<DIGITALASSETID>" + str_Source + "</DIGITALASSETID>", str_Linked);

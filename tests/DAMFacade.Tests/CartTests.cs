@@ -313,9 +313,12 @@ namespace DAMFacade.Tests
             string str_Subject = Unique("Files for you");
             ulong ul_Mail = Welbeza.WebServices.DamStore.Instance.Create("DAMUSER_EMAIL", new Dictionary<string, string> { { "SUBJECT", str_Subject } });
             Welbeza.WebServices.DamStore.Instance.Relate("USER_DAMUSER_EMAIL", "USER", ulong.Parse(str_User), "DAMUSER_EMAIL", ul_Mail);
+            ulong ul_Other = Welbeza.WebServices.DamStore.Instance.Create("DAMUSER_EMAIL", new Dictionary<string, string> { { "SUBJECT", "Another mail" } });
+            Welbeza.WebServices.DamStore.Instance.Relate("USER_DAMUSER_EMAIL", "USER", ulong.Parse(str_User), "DAMUSER_EMAIL", ul_Other);
             string str_Info = null;
             Assert.Null(ObjMail.GetDAMEmailInfo(str_User, ul_Mail.ToString(), ref str_Info));
             Assert.Equal(str_Subject, Value(str_Info, "//USER[USERID='" + str_User + "']/USER_DAMUSER_EMAIL/DAMUSER_EMAIL[DAMUSER_EMAILID='" + ul_Mail + "']/SUBJECT"));
+            Assert.Single(Values(str_Info, "//DAMUSER_EMAIL"));
             Assert.Null(ObjMail.GetDAMEmailInfo("1", ul_Mail.ToString(), ref str_Info));
             Assert.Empty(Values(str_Info, "//USER"));
         }

@@ -135,6 +135,17 @@ namespace DAMFacade.Tests
             Assert.Equal("2", obj_Info.SelectSingleNode("ASSETINFO/DIGITALASSETCOUNT").InnerText);
             Assert.Equal("content of one.png", File.ReadAllText(str_JobPath + "/Originals/one.png"));
             Assert.True(File.Exists(str_JobPath + "/Thumbnails/two.pdf.PDF"));
+
+            // A session that saved no asset metadata still gets the AssetInfo of its originals.
+            string str_Upload = "<UploadedFiles SectionID='" + str_SectionID + "'><File RenditionType='Original' NTFSFolder='Originals' DigitalAssetID='7' OriginalFileName='three.png' SavedFilePath='"
+                + Path.GetTempFileName() + "'>three.png</File></UploadedFiles>";
+            DAM_CheckIn ObjFresh = new DAM_CheckIn("3302", UserID, Tenant, Language);
+            string str_FreshPath = null, str_Folders = null;
+            XPathNavigator obj_Upload = new XPathDocument(new StringReader(str_Upload)).CreateNavigator();
+            Assert.Equal("", ObjFresh.PrepareJob("", obj_Upload, ref str_FreshPath, ref str_Folders, "", "", false, ""));
+            Assert.Equal("", ObjFresh.PrepareBatchCatalogAssetInfo(str_Section, "", obj_Upload, false));
+            obj_Info.Load(str_FreshPath.Replace('\\', '/') + "/AssetInfo");
+            Assert.Equal("three.png", obj_Info.SelectSingleNode("ASSETINFO/SECTION/DIGITALASSET/NAME").InnerText);
         }
 
         /// <summary>Sets (null: removes) a value of the machine's registry under HKEY_LOCAL_MACHINE.</summary>

@@ -127,16 +127,21 @@ namespace DAMFacade.Tests
         }
 
         [Fact]
-        public void TileLayoutDescribesEachAssetWithTheConfiguredFields()
+        public void TileLayoutDescribesEachItemWithTheConfiguredFieldsAndItsId()
         {
             string str_SectionID = Section(Unique("Tile"));
             string str_Asset = Asset(str_SectionID, "report.pdf");
+            string str_Collection = Collection(str_SectionID, "Kit");
             DamCommon ObjDam = new DamCommon("202", "1", "T", "en-US");
             ObjDam.WidgetName = "DAM_AssetListWidget";
             XmlDocument obj_Output = ObjDam.GetItemDescriptionEx(null, str_SectionID, new StringBuilder(), new StringBuilder(), new StringBuilder(str_Asset), AssetList_ScreenMode.SECTION_ASSETLIST, AssetList_Layout.TILE);
             string str_Description = obj_Output.SelectSingleNode("SEARCHOUTPUTXML/DIGITALASSET/ITEMDESCRIPTION").InnerXml;
-            Assert.Contains("report.pdf", str_Description);
+            Assert.Contains("<b>report.pdf</b>", str_Description);
             Assert.Contains("Format: <span style=\"color:black;vertical-align:top;\" class=\"Text\">PDF</span>", str_Description);
+
+            obj_Output = ObjDam.GetItemDescription(null, str_SectionID, new StringBuilder(), new StringBuilder(str_Collection), new StringBuilder(str_Asset), AssetList_ScreenMode.SECTION_ASSETLIST, AssetList_Layout.TILE);
+            Assert.Equal(str_Asset, obj_Output.SelectSingleNode("SEARCHOUTPUTXML/DIGITALASSET/DIGITALASSETID").InnerText);
+            Assert.Equal(str_Collection, obj_Output.SelectSingleNode("SEARCHOUTPUTXML/COLLECTION/COLLECTIONID").InnerText);
         }
 
         // Job 3

@@ -81,8 +81,8 @@ namespace DAMFacade.Tests
         public void SectionHierarchyShowsThreeLevelsInSortOrderWithBreadCrumb()
         {
             string str_Root = Unique("Root"), str_Top = CreateSection(str_Root);
-            string str_Second = CreateSection("B2", str_Top, "2");
-            CreateSection("A1", str_Top, "1");
+            string str_Second = CreateSection("A2", str_Top, "2");
+            CreateSection("B1", str_Top, "1");
             string str_Third = CreateSection("Leaf", str_Second);
             DAMHelper ObjHelper = new DAMHelper("302", "1", "T", "en-US");
 
@@ -90,10 +90,10 @@ namespace DAMFacade.Tests
 
             XmlDocument obj_Tree = Load(str_Tree);
             XmlNode obj_Top = obj_Tree.SelectSingleNode("TreeNodes/TreeNode[@NodeData='Home']/TreeNode[@NodeData='" + str_Top + "']");
-            Assert.Equal(new[] { "A1", "B2" }, Texts(obj_Top, "TreeNode/@Text"));
+            Assert.Equal(new[] { "B1", "A2" }, Texts(obj_Top, "TreeNode/@Text"));
             Assert.Equal("Leaf", obj_Top.SelectSingleNode("TreeNode[@NodeData='" + str_Second + "']/TreeNode[@NodeData='" + str_Third + "']/@Text").Value);
             XmlDocument obj_Crumbs = Load(File.ReadAllText(ALSolutionCommon.GetTempPath("302") + "Assetlist_BreadCrumbControlInput.xml"));
-            Assert.Equal(new[] { str_Root, "B2", "Leaf" }, Texts(obj_Crumbs, "//BreadCrumb/@Tooltip"));
+            Assert.Equal(new[] { str_Root, "A2", "Leaf" }, Texts(obj_Crumbs, "//BreadCrumb/@Tooltip"));
         }
 
         // Job 19: create, modify, reorder and move sections, then read one back by a configured search.
@@ -171,6 +171,8 @@ namespace DAMFacade.Tests
             ObjSection.GetSubSectionTree(obj_Config, str_Output, ref str_ByNode);
             Assert.Equal(new[] { "First", "Second" }, Texts(Load(str_ByConfig), "TreeNodes/TreeNode/@Text"));
             Assert.Equal(new[] { "First", "Second" }, Texts(Load(str_ByNode), "TreeNodes/TreeNode/@Text"));
+            Assert.Contains("<ERRORCODE>TREEFAILED</ERRORCODE>", ObjSection.GetSubSectionTree("<Configuration>", str_Output, ref str_ByConfig));
+            Assert.Null(str_ByConfig);
         }
 
         // A section without sub-sections gives no tree, only its own details; the configured tree and root check.
