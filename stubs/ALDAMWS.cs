@@ -357,8 +357,10 @@ namespace Welbeza.WebServices.ALDAMWS
                 string str_Id = obj_Policy.SelectSingleNode("SECURITYPOLICYID") == null ? "" : obj_Policy.SelectSingleNode("SECURITYPOLICYID").InnerText.Trim();
                 if (obj_Name == null ? b_Create : obj_Name.InnerText.Trim().Length == 0)
                     return Fail("SECURITYPOLICY_NAMEREQUIRED", "A security policy needs a POLICYNAME.");
-                if (obj_Name != null && DamStore.Instance.Find("SECURITYPOLICY", p => p.ContainsKey("POLICYNAME") && string.Equals(p["POLICYNAME"], obj_Name.InnerText.Trim(), System.StringComparison.OrdinalIgnoreCase) && p["SECURITYPOLICYID"] != str_Id).Count > 0)
-                    return Fail("SECURITYPOLICY_NAMEEXISTS", "A security policy named " + obj_Name.InnerText.Trim() + " exists already.");
+                if (obj_Name != null)
+                    foreach (ulong ul_Named in DamStore.Instance.Find("SECURITYPOLICY", "POLICYNAME", obj_Name.InnerText.Trim()))
+                        if (DamStore.Instance.Get("SECURITYPOLICY", ul_Named)["SECURITYPOLICYID"] != str_Id)
+                            return Fail("SECURITYPOLICY_NAMEEXISTS", "A security policy named " + obj_Name.InnerText.Trim() + " exists already.");
                 foreach (XmlNode obj_Access in obj_Policy.SelectNodes("ACCESSLIST/ACCESS"))
                 {
                     ulong ul_User;
@@ -410,7 +412,7 @@ namespace Welbeza.WebServices.ALDAMWS
                 XmlNode obj_Name = obj_Vault.SelectSingleNode("NAME");
                 if (obj_Name == null || obj_Name.InnerText.Trim().Length == 0)
                     return Fail("VAULT_NAMEREQUIRED", "A vault needs a NAME.");
-                if (DamStore.Instance.Find("VAULT", v => v.ContainsKey("NAME") && string.Equals(v["NAME"], obj_Name.InnerText.Trim(), System.StringComparison.OrdinalIgnoreCase)).Count > 0)
+                if (DamStore.Instance.Find("VAULT", "NAME", obj_Name.InnerText.Trim()).Count > 0)
                     return Fail("VAULT_NAMEEXISTS", "A vault named " + obj_Name.InnerText.Trim() + " exists already.");
             }
             string str_Error = CreateAll("VAULT", ref InputXml);
@@ -721,7 +723,8 @@ namespace Welbeza.WebServices.ALDAMWS
         public string GetMaxAccessRightBySectionPath(string SectionPath, ref string AccessRight, ref bool IsDeleted)
         {
             string str_Path = (SectionPath ?? "").Trim().Trim('\\');
-            ulong ul_Section = DamStore.Instance.Find("SECTION", s => s.ContainsKey("PATH") && string.Equals(s["PATH"], str_Path, System.StringComparison.OrdinalIgnoreCase)).FirstOrDefault();
+            List<ulong> lst_Sections = DamStore.Instance.Find("SECTION", "PATH", str_Path);
+            ulong ul_Section = lst_Sections.Count == 0 ? 0 : lst_Sections[0];
             if (ul_Section == 0)
                 return Fail("SECTION_NOTFOUND", "No section has the path " + SectionPath + ".");
             AccessRight = DamStore.Instance.AccessRight("SECTION", ul_Section, CallerID);
@@ -805,7 +808,9 @@ namespace Welbeza.WebServices.ALDAMWS
                     return Fail("DIGITALASSET_NOTFOUND", "DIGITALASSET " + ul_Id + " does not exist.");
             ulong ul_Source = lst_Ids.FirstOrDefault(i => DamStore.Instance.Get("DIGITALASSET", i).ContainsKey("ISLINKSOURCE") && DamStore.Instance.Get("DIGITALASSET", i)["ISLINKSOURCE"] == "1");
             if (ul_Source == 0)
-                ul_Source = DamStore.Instance.Find("DIGITALASSET", a => a.ContainsKey("ISLINKSOURCE") && a["ISLINKSOURCE"] == "1" && a["LINKSOURCEBY"] == CallerID).FirstOrDefault();
+                foreach (ulong ul_Linked in DamStore.Instance.Find("DIGITALASSET", "ISLINKSOURCE", "1"))
+                    if (ul_Source == 0 && DamStore.Instance.Get("DIGITALASSET", ul_Linked)["LINKSOURCEBY"] == CallerID)
+                        ul_Source = ul_Linked;
             if (ul_Source == 0)
                 ul_Source = lst_Ids.FirstOrDefault();
             lst_Ids.Remove(ul_Source);
@@ -840,8 +845,9 @@ namespace Welbeza.WebServices.ALDAMWS
             lock (DamStore.Instance)
             {
                 foreach (string str_Type in arr_CartTypes)
-                    foreach (ulong ul_Id in DamStore.Instance.Find(str_Type, e => Field(e, "MARKEDASDELETED") == "1" && Field(e, "CREATEDBY") == (CallerID ?? "")))
-                        DamStore.Instance.DeleteTree(str_Type, ul_Id);
+                    foreach (ulong ul_Id in DamStore.Instance.Find(str_Type, "MARKEDASDELETED", "1"))
+                        if (Field(DamStore.Instance.Get(str_Type, ul_Id), "CREATEDBY") == (CallerID ?? ""))
+                            DamStore.Instance.DeleteTree(str_Type, ul_Id);
             }
             return null;
         }
@@ -857,7 +863,7 @@ namespace Welbeza.WebServices.ALDAMWS
                 return Fail("INVALIDINPUT", "One DIGITALASSET must be given.");
             if (DamStore.Instance.Get("DIGITALASSET", lst_Ids[0]) == null)
                 return Fail("DIGITALASSET_NOTFOUND", "DIGITALASSET " + lst_Ids[0] + " does not exist.");
-            foreach (ulong ul_Earlier in DamStore.Instance.Find("DIGITALASSET", a => a.ContainsKey("LINKSOURCEBY") && a["LINKSOURCEBY"] == CallerID))
+            foreach (ulong ul_Earlier in DamStore.Instance.Find("DIGITALASSET", "LINKSOURCEBY", CallerID))
                 DamStore.Instance.Update("DIGITALASSET", ul_Earlier, new Dictionary<string, string> { { "ISLINKSOURCE", "0" }, { "LINKSOURCEBY", "" } });
             DamStore.Instance.Update("DIGITALASSET", lst_Ids[0], new Dictionary<string, string> { { "ISLINKSOURCE", "1" }, { "LINKSOURCEBY", CallerID ?? "" } });
             return null;
@@ -1305,7 +1311,7 @@ namespace Welbeza.WebServices.ALDAMWS
             }
             lock (DamStore.Instance)
             {
-                foreach (ulong ul_Found in DamStore.Instance.Find("CART", c => Field(c, "USERID") == str_User))
+                foreach (ulong ul_Found in DamStore.Instance.Find("CART", "USERID", str_User))
                     return ul_Found;
                 ulong ul_User;
                 ulong.TryParse(str_User, out ul_User);

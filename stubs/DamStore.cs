@@ -6,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.Linq;
 using System.Security;
 using System.Text;
 using System.Xml;
@@ -111,10 +110,10 @@ namespace Welbeza.WebServices
         #region Entities
 
         /// <summary>The fields of an XML element's children: text, or inner XML for a child that holds elements.</summary>
-        public static Dictionary<string, string> FieldsOf(XmlNode obj_Element)
+        public static Dictionary<string, string> FieldsOf(XmlNode Element)
         {
             Dictionary<string, string> dic_Fields = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-            foreach (XmlNode obj_Child in obj_Element.ChildNodes)
+            foreach (XmlNode obj_Child in Element.ChildNodes)
             {
                 if (obj_Child.NodeType != XmlNodeType.Element)
                     continue;
@@ -127,66 +126,86 @@ namespace Welbeza.WebServices
         {
             SortedDictionary<ulong, Dictionary<string, string>> dic_Table;
             if (!dic_Entities.TryGetValue(str_Type, out dic_Table))
-                dic_Entities[str_Type] = dic_Table = new SortedDictionary<ulong, Dictionary<string, string>>();
+            {
+                dic_Table = new SortedDictionary<ulong, Dictionary<string, string>>();
+                dic_Entities[str_Type] = dic_Table;
+            }
             return dic_Table;
         }
 
         /// <summary>Creates an entity; its id field ({TYPE}ID) is set to a new id, which is returned.</summary>
-        public ulong Create(string str_Type, Dictionary<string, string> dic_Fields)
+        public ulong Create(string Type, Dictionary<string, string> Fields)
         {
             lock (this)
             {
                 ulong ul_Id = ul_NextID++;
                 Dictionary<string, string> dic_Entity = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-                dic_Entity[str_Type + "ID"] = ul_Id.ToString();
-                foreach (KeyValuePair<string, string> obj_Field in dic_Fields)
-                    if (!string.Equals(obj_Field.Key, str_Type + "ID", StringComparison.OrdinalIgnoreCase))
+                dic_Entity[Type + "ID"] = ul_Id.ToString();
+                foreach (KeyValuePair<string, string> obj_Field in Fields)
+                    if (!string.Equals(obj_Field.Key, Type + "ID", StringComparison.OrdinalIgnoreCase))
                         dic_Entity[obj_Field.Key] = obj_Field.Value;
-                Table(str_Type)[ul_Id] = dic_Entity;
+                Table(Type)[ul_Id] = dic_Entity;
                 return ul_Id;
             }
         }
 
         /// <summary>The fields of an entity, or null when there is none with this id.</summary>
-        public Dictionary<string, string> Get(string str_Type, ulong ul_Id)
+        public Dictionary<string, string> Get(string Type, ulong ID)
         {
             lock (this)
             {
                 SortedDictionary<ulong, Dictionary<string, string>> dic_Table;
                 Dictionary<string, string> dic_Entity;
-                return dic_Entities.TryGetValue(str_Type, out dic_Table) && dic_Table.TryGetValue(ul_Id, out dic_Entity) ? dic_Entity : null;
+                return dic_Entities.TryGetValue(Type, out dic_Table) && dic_Table.TryGetValue(ID, out dic_Entity) ? dic_Entity : null;
             }
         }
 
-        /// <summary>The ids of the entities of a type that match a condition (all when it is null).</summary>
-        public List<ulong> Find(string str_Type, Func<Dictionary<string, string>, bool> fn_Match)
-        {
-            lock (this)
-                return Table(str_Type).Where(e => fn_Match == null || fn_Match(e.Value)).Select(e => e.Key).ToList();
-        }
-
-        /// <summary>Sets fields of an entity; false when there is none with this id.</summary>
-        public bool Update(string str_Type, ulong ul_Id, Dictionary<string, string> dic_Fields)
+        /// <summary>
+        /// The ids of the entities of a type whose field Field equals Value, ignoring case (an entity without the
+        /// field does not match); of every entity of the type when Field is null.
+        /// </summary>
+        public List<ulong> Find(string Type, string Field, string Value)
         {
             lock (this)
             {
-                Dictionary<string, string> dic_Entity = Get(str_Type, ul_Id);
+                List<ulong> lst_Ids = new List<ulong>();
+                foreach (KeyValuePair<ulong, Dictionary<string, string>> obj_Entity in Table(Type))
+                {
+                    string str_Value;
+                    if (Field == null || (obj_Entity.Value.TryGetValue(Field, out str_Value) && string.Equals(str_Value, Value, StringComparison.OrdinalIgnoreCase)))
+                        lst_Ids.Add(obj_Entity.Key);
+                }
+                return lst_Ids;
+            }
+        }
+
+        /// <summary>Sets fields of an entity; false when there is none with this id.</summary>
+        public bool Update(string Type, ulong ID, Dictionary<string, string> Fields)
+        {
+            lock (this)
+            {
+                Dictionary<string, string> dic_Entity = Get(Type, ID);
                 if (dic_Entity == null)
                     return false;
-                foreach (KeyValuePair<string, string> obj_Field in dic_Fields)
-                    if (!string.Equals(obj_Field.Key, str_Type + "ID", StringComparison.OrdinalIgnoreCase))
+                foreach (KeyValuePair<string, string> obj_Field in Fields)
+                    if (!string.Equals(obj_Field.Key, Type + "ID", StringComparison.OrdinalIgnoreCase))
                         dic_Entity[obj_Field.Key] = obj_Field.Value;
                 return true;
             }
         }
 
         /// <summary>Removes an entity and every relationship it takes part in; false when there is none.</summary>
-        public bool Delete(string str_Type, ulong ul_Id)
+        public bool Delete(string Type, ulong ID)
         {
             lock (this)
             {
-                lst_Relations.RemoveAll(r => (r.ParentID == ul_Id && r.ParentType == str_Type) || (r.ChildID == ul_Id && r.ChildType == str_Type));
-                return Table(str_Type).Remove(ul_Id);
+                for (int i = lst_Relations.Count - 1; i >= 0; i--)
+                {
+                    Relation obj_Relation = lst_Relations[i];
+                    if ((obj_Relation.ParentID == ID && obj_Relation.ParentType == Type) || (obj_Relation.ChildID == ID && obj_Relation.ChildType == Type))
+                        lst_Relations.RemoveAt(i);
+                }
+                return Table(Type).Remove(ID);
             }
         }
 
@@ -195,34 +214,76 @@ namespace Welbeza.WebServices
         #region Relationships
 
         /// <summary>Relates a parent to a child under a relationship name, once.</summary>
-        public void Relate(string str_Name, string str_ParentType, ulong ul_ParentID, string str_ChildType, ulong ul_ChildID)
+        public void Relate(string Name, string ParentType, ulong ParentID, string ChildType, ulong ChildID)
         {
             lock (this)
             {
-                if (!lst_Relations.Any(r => r.Name == str_Name && r.ParentID == ul_ParentID && r.ChildID == ul_ChildID))
-                    lst_Relations.Add(new Relation { Name = str_Name, ParentType = str_ParentType, ParentID = ul_ParentID, ChildType = str_ChildType, ChildID = ul_ChildID });
+                foreach (Relation obj_Relation in lst_Relations)
+                    if (obj_Relation.Name == Name && obj_Relation.ParentID == ParentID && obj_Relation.ChildID == ChildID)
+                        return;
+                Relation obj_New = new Relation();
+                obj_New.Name = Name;
+                obj_New.ParentType = ParentType;
+                obj_New.ParentID = ParentID;
+                obj_New.ChildType = ChildType;
+                obj_New.ChildID = ChildID;
+                lst_Relations.Add(obj_New);
             }
         }
 
         /// <summary>Removes relationships of a name; a null parent or child id matches any.</summary>
-        public void Unrelate(string str_Name, ulong? ul_ParentID, ulong? ul_ChildID)
+        public void Unrelate(string Name, ulong? ParentID, ulong? ChildID)
         {
             lock (this)
-                lst_Relations.RemoveAll(r => r.Name == str_Name && (ul_ParentID == null || r.ParentID == ul_ParentID) && (ul_ChildID == null || r.ChildID == ul_ChildID));
+            {
+                for (int i = lst_Relations.Count - 1; i >= 0; i--)
+                {
+                    Relation obj_Relation = lst_Relations[i];
+                    if (obj_Relation.Name == Name && (ParentID == null || obj_Relation.ParentID == ParentID.Value) && (ChildID == null || obj_Relation.ChildID == ChildID.Value))
+                        lst_Relations.RemoveAt(i);
+                }
+            }
         }
 
         /// <summary>Ids of the children of a parent under a relationship name.</summary>
-        public List<ulong> Children(string str_Name, ulong ul_ParentID)
+        public List<ulong> Children(string Name, ulong ParentID)
         {
             lock (this)
-                return lst_Relations.Where(r => r.Name == str_Name && r.ParentID == ul_ParentID).Select(r => r.ChildID).ToList();
+            {
+                List<ulong> lst_Children = new List<ulong>();
+                foreach (Relation obj_Relation in lst_Relations)
+                    if (obj_Relation.Name == Name && obj_Relation.ParentID == ParentID)
+                        lst_Children.Add(obj_Relation.ChildID);
+                return lst_Children;
+            }
         }
 
         /// <summary>Ids of the parents of a child under a relationship name.</summary>
-        public List<ulong> Parents(string str_Name, ulong ul_ChildID)
+        public List<ulong> Parents(string Name, ulong ChildID)
         {
             lock (this)
-                return lst_Relations.Where(r => r.Name == str_Name && r.ChildID == ul_ChildID).Select(r => r.ParentID).ToList();
+            {
+                List<ulong> lst_Parents = new List<ulong>();
+                foreach (Relation obj_Relation in lst_Relations)
+                    if (obj_Relation.Name == Name && obj_Relation.ChildID == ChildID)
+                        lst_Parents.Add(obj_Relation.ParentID);
+                return lst_Parents;
+            }
+        }
+
+        /// <summary>The first id of a list, 0 when it is empty.</summary>
+        private static ulong FirstOf(List<ulong> lst_Ids)
+        {
+            return lst_Ids.Count == 0 ? 0 : lst_Ids[0];
+        }
+
+        /// <summary>Every entity of a type, as type and id.</summary>
+        private List<KeyValuePair<string, ulong>> AllOf(string str_Type)
+        {
+            List<KeyValuePair<string, ulong>> lst_Entities = new List<KeyValuePair<string, ulong>>();
+            foreach (ulong ul_Id in Table(str_Type).Keys)
+                lst_Entities.Add(new KeyValuePair<string, ulong>(str_Type, ul_Id));
+            return lst_Entities;
         }
 
         /// <summary>
@@ -233,16 +294,24 @@ namespace Welbeza.WebServices
         private List<KeyValuePair<string, ulong>> Navigate(string str_Type, ulong ul_Id, string str_Name)
         {
             if (!dic_Entities.ContainsKey(str_Type) && str_Name.StartsWith(str_Type + "_", StringComparison.OrdinalIgnoreCase))
-            {
-                string str_Other = str_Name.Substring(str_Type.Length + 1);
-                return Table(str_Other).Keys.Select(k => new KeyValuePair<string, ulong>(str_Other, k)).ToList();
-            }
+                return AllOf(str_Name.Substring(str_Type.Length + 1));
             bool b_Forward = str_Name.StartsWith(str_Type + "_", StringComparison.OrdinalIgnoreCase);
-            IEnumerable<KeyValuePair<string, ulong>> obj_Forward = lst_Relations.Where(r => r.Name == str_Name && r.ParentID == ul_Id && r.ParentType == str_Type)
-                .Select(r => new KeyValuePair<string, ulong>(r.ChildType, r.ChildID));
-            IEnumerable<KeyValuePair<string, ulong>> obj_Backward = lst_Relations.Where(r => r.Name == str_Name && r.ChildID == ul_Id && r.ChildType == str_Type)
-                .Select(r => new KeyValuePair<string, ulong>(r.ParentType, r.ParentID));
-            return (b_Forward ? obj_Forward : obj_Backward).Where(e => Get(e.Key, e.Value) != null).ToList();
+            List<KeyValuePair<string, ulong>> lst_Related = new List<KeyValuePair<string, ulong>>();
+            foreach (Relation obj_Relation in lst_Relations)
+            {
+                KeyValuePair<string, ulong> obj_Other;
+                if (obj_Relation.Name != str_Name)
+                    continue;
+                if (b_Forward && obj_Relation.ParentID == ul_Id && obj_Relation.ParentType == str_Type)
+                    obj_Other = new KeyValuePair<string, ulong>(obj_Relation.ChildType, obj_Relation.ChildID);
+                else if (!b_Forward && obj_Relation.ChildID == ul_Id && obj_Relation.ChildType == str_Type)
+                    obj_Other = new KeyValuePair<string, ulong>(obj_Relation.ParentType, obj_Relation.ParentID);
+                else
+                    continue;
+                if (Get(obj_Other.Key, obj_Other.Value) != null)
+                    lst_Related.Add(obj_Other);
+            }
+            return lst_Related;
         }
 
         #endregion Relationships
@@ -255,12 +324,12 @@ namespace Welbeza.WebServices
         /// FIELDNAME/FIELDVALUE/NAVIGATIONPATH filters with a FIELDCOLLECTION). The output is SEARCHOUTPUTXML holding
         /// a {TYPE}COLLECTION per search, or with Single the first search's {TYPE}COLLECTION alone. Null on success.
         /// </summary>
-        public string Search(string str_InputXml, string str_UserID, bool b_Single, ref string str_OutputXml)
+        public string Search(string InputXml, string UserID, bool Single, ref string OutputXml)
         {
             try
             {
                 XmlDocument obj_Doc = new XmlDocument();
-                obj_Doc.LoadXml(str_InputXml);
+                obj_Doc.LoadXml(InputXml);
                 List<XmlElement> lst_Searches = new List<XmlElement>();
                 if (obj_Doc.DocumentElement.Name == "SEARCH")
                     lst_Searches.Add(obj_Doc.DocumentElement);
@@ -272,12 +341,12 @@ namespace Welbeza.WebServices
                 {
                     foreach (XmlElement obj_Search in lst_Searches)
                     {
-                        sb_Output.Append(RunSearch(obj_Search, str_UserID));
-                        if (b_Single)
+                        sb_Output.Append(RunSearch(obj_Search, UserID));
+                        if (Single)
                             break;
                     }
                 }
-                str_OutputXml = b_Single && lst_Searches.Count > 0 ? sb_Output.ToString() : "<SEARCHOUTPUTXML>" + sb_Output + "</SEARCHOUTPUTXML>";
+                OutputXml = Single && lst_Searches.Count > 0 ? sb_Output.ToString() : "<SEARCHOUTPUTXML>" + sb_Output + "</SEARCHOUTPUTXML>";
                 return null;
             }
             catch (Exception ex)
@@ -299,7 +368,7 @@ namespace Welbeza.WebServices
                 AddSearchTerms(obj_Root, obj_String.InnerText);
             List<KeyValuePair<string, ulong>> lst_Entities;
             if (dic_Entities.ContainsKey(str_Target))
-                lst_Entities = Table(str_Target).Keys.Select(k => new KeyValuePair<string, ulong>(str_Target, k)).ToList();
+                lst_Entities = AllOf(str_Target);
             else
                 lst_Entities = new List<KeyValuePair<string, ulong>> { new KeyValuePair<string, ulong>(str_Target, 0) };
             StringBuilder sb_Out = new StringBuilder();
@@ -336,7 +405,7 @@ namespace Welbeza.WebServices
         {
             if (str_SearchString == null || str_SearchString.Trim().Length == 0 || str_SearchString.Contains("$SEARCHSTRING$"))
                 return;
-            foreach (string str_Term in str_SearchString.Split(new[] { "$AL$" }, StringSplitOptions.RemoveEmptyEntries))
+            foreach (string str_Term in str_SearchString.Split(new string[] { "$AL$" }, StringSplitOptions.RemoveEmptyEntries))
                 if (str_Term.Trim().Length > 0)
                     obj_Node.SearchTerms.Add(SecurityDecode(str_Term.Trim()));
         }
@@ -397,7 +466,9 @@ namespace Welbeza.WebServices
             XmlNodeList lst_Fields = obj_Search.SelectNodes("FIELDCOLLECTION/TARGETENTITYFIELDS/FIELD");
             if (lst_Fields.Count > 0)
             {
-                obj_Root.Select = lst_Fields.Cast<XmlNode>().Select(f => new KeyValuePair<string, string>(f.InnerText.Trim(), f.InnerText.Trim())).ToList();
+                obj_Root.Select = new List<KeyValuePair<string, string>>();
+                foreach (XmlNode obj_Field in lst_Fields)
+                    obj_Root.Select.Add(new KeyValuePair<string, string>(obj_Field.InnerText.Trim(), obj_Field.InnerText.Trim()));
                 // The platform's search answers the target's own id, asked for or not.
                 obj_Root.Select.Add(new KeyValuePair<string, string>(str_Target + "ID", str_Target + "ID"));
             }
@@ -407,16 +478,28 @@ namespace Welbeza.WebServices
                 string[] arr_Path = SplitPath(obj_Related.GetAttribute("NavigationPath"), str_Target);
                 foreach (string str_Rel in arr_Path)
                 {
-                    QueryNode obj_Next = obj_Level.Children.FirstOrDefault(c => c.Relationship == str_Rel);
+                    QueryNode obj_Next = null;
+                    foreach (QueryNode obj_Child in obj_Level.Children)
+                        if (obj_Next == null && obj_Child.Relationship == str_Rel)
+                            obj_Next = obj_Child;
                     if (obj_Next == null)
-                        obj_Level.Children.Add(obj_Next = new QueryNode { Relationship = str_Rel });
+                    {
+                        obj_Next = new QueryNode { Relationship = str_Rel };
+                        obj_Level.Children.Add(obj_Next);
+                    }
                     obj_Level = obj_Next;
                 }
                 // ApplyFilter='Yes': the related rows are narrowed by the request's filters on this relationship's path.
                 if (obj_Level != obj_Root && obj_Related.GetAttribute("ApplyFilter") == "Yes")
                     foreach (Filter obj_Filter in obj_Root.Filters)
                         if (string.Join("/", obj_Filter.Path) == string.Join("/", arr_Path))
-                            obj_Level.Filters.Add(new Filter { Path = new string[0], Field = obj_Filter.Field, Operator = obj_Filter.Operator, Value = obj_Filter.Value });
+                            obj_Level.Filters.Add(new Filter
+                            {
+                                Path = new string[0],
+                                Field = obj_Filter.Field,
+                                Operator = obj_Filter.Operator,
+                                Value = obj_Filter.Value
+                            });
                 if (obj_Level == obj_Root || obj_Related.SelectSingleNode("FIELD") == null)
                     continue;
                 if (obj_Level.Select == null)
@@ -432,8 +515,14 @@ namespace Welbeza.WebServices
         // that first name is no relationship and is skipped.
         private static string[] SplitPath(string str_Path, string str_Type = null)
         {
-            string[] arr_Path = (str_Path ?? "").Split(new[] { '/', '.', ',' }, StringSplitOptions.RemoveEmptyEntries).Select(p => p.Trim()).ToArray();
-            return str_Type != null && arr_Path.Length > 0 && string.Equals(arr_Path[0], str_Type, StringComparison.OrdinalIgnoreCase) ? arr_Path.Skip(1).ToArray() : arr_Path;
+            string[] arr_Path = (str_Path ?? "").Split(new char[] { '/', '.', ',' }, StringSplitOptions.RemoveEmptyEntries);
+            for (int i = 0; i < arr_Path.Length; i++)
+                arr_Path[i] = arr_Path[i].Trim();
+            if (str_Type == null || arr_Path.Length == 0 || !string.Equals(arr_Path[0], str_Type, StringComparison.OrdinalIgnoreCase))
+                return arr_Path;
+            string[] arr_Rest = new string[arr_Path.Length - 1];
+            Array.Copy(arr_Path, 1, arr_Rest, 0, arr_Rest.Length);
+            return arr_Rest;
         }
 
         private static void AddSort(QueryNode obj_Node, string str_Column, string str_Order)
@@ -445,20 +534,36 @@ namespace Welbeza.WebServices
 
         private List<KeyValuePair<string, ulong>> Apply(QueryNode obj_Node, List<KeyValuePair<string, ulong>> lst_Entities)
         {
-            IEnumerable<KeyValuePair<string, ulong>> obj_Result = lst_Entities.Where(e => Matches(obj_Node, e)
-                && (obj_Node.AuthUser == null || RightRank(AccessRight(e.Key, e.Value, obj_Node.AuthUser)) >= obj_Node.AuthRank));
-            IOrderedEnumerable<KeyValuePair<string, ulong>> obj_Sorted = null;
+            List<KeyValuePair<string, ulong>> lst_Result = new List<KeyValuePair<string, ulong>>();
+            foreach (KeyValuePair<string, ulong> obj_Entity in lst_Entities)
+                if (Matches(obj_Node, obj_Entity)
+                    && (obj_Node.AuthUser == null || RightRank(AccessRight(obj_Entity.Key, obj_Entity.Value, obj_Node.AuthUser)) >= obj_Node.AuthRank))
+                    lst_Result.Add(obj_Entity);
+            // An insertion sort: stable, so entities that sort the same keep their order.
+            for (int i = 1; i < lst_Result.Count; i++)
+            {
+                KeyValuePair<string, ulong> obj_Moved = lst_Result[i];
+                int j = i - 1;
+                while (j >= 0 && CompareEntities(obj_Node, lst_Result[j], obj_Moved) > 0)
+                {
+                    lst_Result[j + 1] = lst_Result[j];
+                    j--;
+                }
+                lst_Result[j + 1] = obj_Moved;
+            }
+            return lst_Result;
+        }
+
+        /// <summary>Compares two entities by the sort columns of a level, each ascending or descending, in turn.</summary>
+        private int CompareEntities(QueryNode obj_Node, KeyValuePair<string, ulong> obj_A, KeyValuePair<string, ulong> obj_B)
+        {
             foreach (KeyValuePair<string, bool> obj_Sort in obj_Node.Sort)
             {
-                string str_Column = obj_Sort.Key;
-                Func<KeyValuePair<string, ulong>, string> fn_Key = e => FieldValue(e, str_Column) ?? "";
-                IComparer<string> obj_Comparer = Comparer<string>.Create(CompareValues);
-                if (obj_Sorted == null)
-                    obj_Sorted = obj_Sort.Value ? obj_Result.OrderByDescending(fn_Key, obj_Comparer) : obj_Result.OrderBy(fn_Key, obj_Comparer);
-                else
-                    obj_Sorted = obj_Sort.Value ? obj_Sorted.ThenByDescending(fn_Key, obj_Comparer) : obj_Sorted.ThenBy(fn_Key, obj_Comparer);
+                int i_Order = CompareValues(FieldValue(obj_A, obj_Sort.Key) ?? "", FieldValue(obj_B, obj_Sort.Key) ?? "");
+                if (i_Order != 0)
+                    return obj_Sort.Value ? -i_Order : i_Order;
             }
-            return (obj_Sorted ?? obj_Result).ToList();
+            return 0;
         }
 
         private static int CompareValues(string str_A, string str_B)
@@ -479,42 +584,80 @@ namespace Welbeza.WebServices
         private bool Matches(QueryNode obj_Node, KeyValuePair<string, ulong> obj_Entity)
         {
             // EQUALTO filters without FILTERID on the same field and path are alternatives (OR); all others must hold.
-            var lst_Groups = obj_Node.Filters.Where(f => f.Field.Length > 0 && !f.Value.Contains("$"))
-                .Select((f, i) => new { Filter = f, Key = !f.HasID && (f.Operator.Length == 0 || f.Operator.Equals("EQUALTO", StringComparison.OrdinalIgnoreCase))
-                    ? f.Field.ToUpperInvariant() + "|" + string.Join("/", f.Path) : "#" + i })
-                .GroupBy(g => g.Key);
-            foreach (var obj_Group in lst_Groups)
-                if (!obj_Group.Any(g => MatchesPath(obj_Entity, g.Filter, 0)))
+            // The groups keep the order in which their first filters come; a filter of its own is a group of one.
+            List<List<Filter>> lst_Groups = new List<List<Filter>>();
+            Dictionary<string, List<Filter>> dic_Groups = new Dictionary<string, List<Filter>>();
+            int i_Index = 0;
+            foreach (Filter obj_Filter in obj_Node.Filters)
+            {
+                if (obj_Filter.Field.Length == 0 || obj_Filter.Value.Contains("$"))
+                    continue;
+                string str_Key = "#" + i_Index;
+                if (!obj_Filter.HasID && (obj_Filter.Operator.Length == 0 || obj_Filter.Operator.Equals("EQUALTO", StringComparison.OrdinalIgnoreCase)))
+                    str_Key = obj_Filter.Field.ToUpperInvariant() + "|" + string.Join("/", obj_Filter.Path);
+                i_Index++;
+                List<Filter> lst_Group;
+                if (!dic_Groups.TryGetValue(str_Key, out lst_Group))
+                {
+                    lst_Group = new List<Filter>();
+                    dic_Groups[str_Key] = lst_Group;
+                    lst_Groups.Add(lst_Group);
+                }
+                lst_Group.Add(obj_Filter);
+            }
+            foreach (List<Filter> lst_Group in lst_Groups)
+            {
+                bool b_Held = false;
+                foreach (Filter obj_Filter in lst_Group)
+                    if (!b_Held)
+                        b_Held = MatchesPath(obj_Entity, obj_Filter, 0);
+                if (!b_Held)
                     return false;
+            }
             Dictionary<string, string> dic_Fields = Get(obj_Entity.Key, obj_Entity.Value);
             foreach (string str_Term in obj_Node.SearchTerms)
-                if (dic_Fields == null || !dic_Fields.Values.Any(v => v != null && v.IndexOf(str_Term, StringComparison.OrdinalIgnoreCase) >= 0))
+                if (dic_Fields == null || !HasTerm(dic_Fields, str_Term))
                     return false;
             return true;
         }
 
+        /// <summary>Whether a value of the fields holds the search term, ignoring case.</summary>
+        private static bool HasTerm(Dictionary<string, string> dic_Fields, string str_Term)
+        {
+            foreach (string str_Value in dic_Fields.Values)
+                if (str_Value != null && str_Value.IndexOf(str_Term, StringComparison.OrdinalIgnoreCase) >= 0)
+                    return true;
+            return false;
+        }
+
         private bool MatchesPath(KeyValuePair<string, ulong> obj_Entity, Filter obj_Filter, int i_Step)
         {
+            // Through a relationship or to several related ids, a NOT operator must hold for all, any other for one.
+            bool b_Not = obj_Filter.Operator.StartsWith("NOT", StringComparison.OrdinalIgnoreCase);
             if (i_Step < obj_Filter.Path.Length)
             {
-                List<KeyValuePair<string, ulong>> lst_Related = Navigate(obj_Entity.Key, obj_Entity.Value, obj_Filter.Path[i_Step]);
-                if (obj_Filter.Operator.StartsWith("NOT", StringComparison.OrdinalIgnoreCase))
-                    return lst_Related.All(r => MatchesPath(r, obj_Filter, i_Step + 1));
-                return lst_Related.Any(r => MatchesPath(r, obj_Filter, i_Step + 1));
+                foreach (KeyValuePair<string, ulong> obj_Related in Navigate(obj_Entity.Key, obj_Entity.Value, obj_Filter.Path[i_Step]))
+                    if (MatchesPath(obj_Related, obj_Filter, i_Step + 1) != b_Not)
+                        return !b_Not;
+                return b_Not;
             }
             string str_Value = FieldValue(obj_Entity, obj_Filter.Field);
             if (str_Value == null && obj_Filter.Field.EndsWith("ID", StringComparison.OrdinalIgnoreCase))
             {
                 // {TYPE}ID of an entity related through any relationship, e.g. SECTIONID on an asset.
                 string str_OtherType = obj_Filter.Field.Substring(0, obj_Filter.Field.Length - 2);
-                List<string> lst_Ids = lst_Relations
-                    .Where(r => (r.ParentType == obj_Entity.Key && r.ParentID == obj_Entity.Value && r.ChildType == str_OtherType)
-                             || (r.ChildType == obj_Entity.Key && r.ChildID == obj_Entity.Value && r.ParentType == str_OtherType))
-                    .Select(r => (r.ParentID == obj_Entity.Value ? r.ChildID : r.ParentID).ToString()).ToList();
+                List<string> lst_Ids = new List<string>();
+                foreach (Relation obj_Relation in lst_Relations)
+                    if ((obj_Relation.ParentType == obj_Entity.Key && obj_Relation.ParentID == obj_Entity.Value && obj_Relation.ChildType == str_OtherType)
+                        || (obj_Relation.ChildType == obj_Entity.Key && obj_Relation.ChildID == obj_Entity.Value && obj_Relation.ParentType == str_OtherType))
+                        lst_Ids.Add((obj_Relation.ParentID == obj_Entity.Value ? obj_Relation.ChildID : obj_Relation.ParentID).ToString());
                 if (lst_Ids.Count > 0)
-                    return obj_Filter.Operator.StartsWith("NOT", StringComparison.OrdinalIgnoreCase)
-                        ? lst_Ids.All(i => Compare(i, obj_Filter.Operator, obj_Filter.Value))
-                        : lst_Ids.Any(i => Compare(i, obj_Filter.Operator, obj_Filter.Value));
+                {
+                    foreach (string str_Id in lst_Ids)
+                        if (Compare(str_Id, obj_Filter.Operator, obj_Filter.Value) != b_Not)
+                            return !b_Not;
+                    return b_Not;
+                }
             }
             return Compare(str_Value ?? "", obj_Filter.Operator, obj_Filter.Value);
         }
@@ -526,9 +669,9 @@ namespace Welbeza.WebServices
             switch ((str_Operator ?? "").ToUpperInvariant().Replace("_", ""))
             {
                 case "IN":
-                    return ListValues(str_Value).Contains(str_Field, StringComparer.OrdinalIgnoreCase);
+                    return InList(str_Value, str_Field);
                 case "NOTIN":
-                    return !ListValues(str_Value).Contains(str_Field, StringComparer.OrdinalIgnoreCase);
+                    return !InList(str_Value, str_Field);
                 case "LIKE":
                 case "CONTAINS":
                     return Like(str_Field, str_Value);
@@ -558,9 +701,16 @@ namespace Welbeza.WebServices
             }
         }
 
-        private static List<string> ListValues(string str_Value)
+        /// <summary>Whether a list value ("('a', 'b')" or "a,b") holds the field's value, ignoring case.</summary>
+        private static bool InList(string str_List, string str_Field)
         {
-            return str_Value.Trim().TrimStart('(').TrimEnd(')').Split(',').Select(v => v.Trim().Trim('\'', '"')).Where(v => v.Length > 0).ToList();
+            foreach (string str_Item in str_List.Trim().TrimStart('(').TrimEnd(')').Split(','))
+            {
+                string str_Value = str_Item.Trim().Trim('\'', '"');
+                if (str_Value.Length > 0 && string.Equals(str_Value, str_Field, StringComparison.OrdinalIgnoreCase))
+                    return true;
+            }
+            return false;
         }
 
         private static bool Like(string str_Field, string str_Pattern)
@@ -579,15 +729,30 @@ namespace Welbeza.WebServices
         {
             sb_Out.Append('<').Append(obj_Entity.Key).Append('>');
             Dictionary<string, string> dic_Fields = Get(obj_Entity.Key, obj_Entity.Value) ?? new Dictionary<string, string>();
-            IEnumerable<KeyValuePair<string, string>> obj_Fields = obj_Node.Select == null
-                ? dic_Fields.Keys.Select(k => new KeyValuePair<string, string>(k, k))
-                : obj_Node.Select.GroupBy(s => s.Value).Select(g => g.First());
-            foreach (KeyValuePair<string, string> obj_Field in obj_Fields)
+            // Every field when the level selects none, else the selected ones, each element name (alias) once.
+            List<KeyValuePair<string, string>> lst_Fields = new List<KeyValuePair<string, string>>();
+            if (obj_Node.Select == null)
             {
-                string str_Value, str_Element = obj_Field.Value;
+                foreach (string str_Key in dic_Fields.Keys)
+                    lst_Fields.Add(new KeyValuePair<string, string>(str_Key, str_Key));
+            }
+            else
+            {
+                HashSet<string> set_Aliases = new HashSet<string>();
+                foreach (KeyValuePair<string, string> obj_Select in obj_Node.Select)
+                    if (set_Aliases.Add(obj_Select.Value))
+                        lst_Fields.Add(obj_Select);
+            }
+            foreach (KeyValuePair<string, string> obj_Field in lst_Fields)
+            {
+                string str_Value;
+                string str_Element = obj_Field.Value;
                 // The file field ACTUALFILE is written as the FILESYSTEM element of the entity's file.
                 if (string.Equals(obj_Field.Key, "ACTUALFILE", StringComparison.OrdinalIgnoreCase) && !dic_Fields.ContainsKey("ACTUALFILE"))
-                    dic_Fields.TryGetValue(str_Element = "FILESYSTEM", out str_Value);
+                {
+                    str_Element = "FILESYSTEM";
+                    dic_Fields.TryGetValue(str_Element, out str_Value);
+                }
                 else
                     dic_Fields.TryGetValue(obj_Field.Key, out str_Value);
                 sb_Out.Append('<').Append(str_Element).Append('>');
@@ -635,56 +800,66 @@ namespace Welbeza.WebServices
         /// (SECTION_DIGITALASSET, SECTION_COLLECTION), FILEPATH (the asset's first content revision and its original,
         /// preview and thumbnail renditions, copied into the file area). Sets {TYPE}ID in the fields; null or an error.
         /// </summary>
-        public string CreateEntity(string str_Type, Dictionary<string, string> dic_Fields, string str_UserID)
+        public string CreateEntity(string Type, Dictionary<string, string> Fields, string UserID)
         {
             lock (this)
             {
                 string str_Value;
                 ulong ul_Parent = 0, ul_Vault = 0, ul_Section = 0;
-                if (dic_Fields.TryGetValue("PARENTSECTIONID", out str_Value) && str_Value.Length > 0
+                if (Fields.TryGetValue("PARENTSECTIONID", out str_Value) && str_Value.Length > 0
                     && (!ulong.TryParse(str_Value, out ul_Parent) || Get("SECTION", ul_Parent) == null))
                     return "Section " + str_Value + " does not exist.";
-                if (dic_Fields.TryGetValue("VAULTID", out str_Value) && str_Value.Length > 0
+                if (Fields.TryGetValue("VAULTID", out str_Value) && str_Value.Length > 0
                     && (!ulong.TryParse(str_Value, out ul_Vault) || Get("VAULT", ul_Vault) == null))
                     return "Vault " + str_Value + " does not exist.";
-                if (str_Type != "SECTION" && dic_Fields.TryGetValue("SECTIONID", out str_Value)
+                if (Type != "SECTION" && Fields.TryGetValue("SECTIONID", out str_Value)
                     && (!ulong.TryParse(str_Value, out ul_Section) || Get("SECTION", ul_Section) == null))
                     return "Section " + str_Value + " does not exist.";
-                string str_FilePath = dic_Fields.TryGetValue("FILEPATH", out str_Value) ? str_Value : null;
+                string str_FilePath = Fields.TryGetValue("FILEPATH", out str_Value) ? str_Value : null;
                 if (str_FilePath != null && !File.Exists(str_FilePath))
                     return "File " + str_FilePath + " does not exist.";
                 Dictionary<string, string> dic_Entity = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-                foreach (KeyValuePair<string, string> obj_Field in dic_Fields)
-                    if (obj_Field.Key != "PARENTSECTIONID" && obj_Field.Key != "FILEPATH" && !(obj_Field.Key == "VAULTID" && str_Type == "SECTION")
-                        && !(obj_Field.Key == "SECTIONID" && str_Type != "SECTION"))
+                foreach (KeyValuePair<string, string> obj_Field in Fields)
+                    if (obj_Field.Key != "PARENTSECTIONID" && obj_Field.Key != "FILEPATH" && !(obj_Field.Key == "VAULTID" && Type == "SECTION")
+                        && !(obj_Field.Key == "SECTIONID" && Type != "SECTION"))
                         dic_Entity[obj_Field.Key] = obj_Field.Value;
                 dic_Entity["MARKEDASDELETED"] = "0";
-                dic_Entity["CREATEDBY"] = str_UserID ?? "";
+                dic_Entity["CREATEDBY"] = UserID ?? "";
                 dic_Entity["CREATEDON"] = DateTime.Now.ToString("s");
-                if (str_Type == "DIGITALASSET")
+                if (Type == "DIGITALASSET")
                 {
-                    foreach (string str_Flag in new[] { "ISLOCKED", "ISFROZEN", "ASSETEXPIRED", "DOWNLOADCOUNT" })
+                    foreach (string str_Flag in new string[] { "ISLOCKED", "ISFROZEN", "ASSETEXPIRED", "DOWNLOADCOUNT" })
                         if (!dic_Entity.ContainsKey(str_Flag))
                             dic_Entity[str_Flag] = "0";
                     if (str_FilePath != null && !dic_Entity.ContainsKey("FILEFORMAT"))
                         dic_Entity["FILEFORMAT"] = Path.GetExtension(str_FilePath).TrimStart('.').ToUpperInvariant();
                 }
-                if (str_Type == "SECTION")
+                if (Type == "SECTION")
                 {
                     string str_Name = dic_Entity.TryGetValue("NAME", out str_Value) ? str_Value : "";
                     dic_Entity["PATH"] = ul_Parent == 0 ? str_Name : Get("SECTION", ul_Parent)["PATH"] + "\\" + str_Name;
                     if (!dic_Entity.ContainsKey("SORTORDER"))
-                        dic_Entity["SORTORDER"] = ((ul_Parent == 0 ? Find("SECTION", null).Count(s => Parents("SECTION_SUBSECTION", s).Count == 0) : Children("SECTION_SUBSECTION", ul_Parent).Count) + 1).ToString();
+                    {
+                        // After the last of its siblings: the sub-sections of its parent, or the sections at the top.
+                        int i_Siblings = 0;
+                        if (ul_Parent != 0)
+                            i_Siblings = Children("SECTION_SUBSECTION", ul_Parent).Count;
+                        else
+                            foreach (ulong ul_Other in Find("SECTION", null, null))
+                                if (Parents("SECTION_SUBSECTION", ul_Other).Count == 0)
+                                    i_Siblings++;
+                        dic_Entity["SORTORDER"] = (i_Siblings + 1).ToString();
+                    }
                 }
-                ulong ul_Id = Create(str_Type, dic_Entity);
-                dic_Fields[str_Type + "ID"] = ul_Id.ToString();
-                if (str_Type == "SECTION")
+                ulong ul_Id = Create(Type, dic_Entity);
+                Fields[Type + "ID"] = ul_Id.ToString();
+                if (Type == "SECTION")
                 {
                     if (ul_Parent != 0)
                     {
                         Relate("SECTION_SUBSECTION", "SECTION", ul_Parent, "SECTION", ul_Id);
                         if (ul_Vault == 0)
-                            ul_Vault = Children("SECTION_VAULT", ul_Parent).FirstOrDefault();
+                            ul_Vault = FirstOf(Children("SECTION_VAULT", ul_Parent));
                     }
                     else if (ul_Vault != 0)
                         Relate("VAULT_ROOTSECTION", "VAULT", ul_Vault, "SECTION", ul_Id);
@@ -692,9 +867,9 @@ namespace Welbeza.WebServices
                         Relate("SECTION_VAULT", "SECTION", ul_Id, "VAULT", ul_Vault);
                 }
                 if (ul_Section != 0)
-                    Relate("SECTION_" + str_Type, "SECTION", ul_Section, str_Type, ul_Id);
-                if (str_Type == "DIGITALASSET" && str_FilePath != null)
-                    AddContentRevision(ul_Id, str_FilePath, str_UserID);
+                    Relate("SECTION_" + Type, "SECTION", ul_Section, Type, ul_Id);
+                if (Type == "DIGITALASSET" && str_FilePath != null)
+                    AddContentRevision(ul_Id, str_FilePath, UserID);
                 return null;
             }
         }
@@ -703,105 +878,108 @@ namespace Welbeza.WebServices
         /// Adds a content revision holding the file to an asset, with its original, preview and thumbnail renditions
         /// (copies of the file: the renderer is not part of this store), and makes it the current revision.
         /// </summary>
-        public ulong AddContentRevision(ulong ul_AssetID, string str_FilePath, string str_UserID)
+        public ulong AddContentRevision(ulong AssetID, string FilePath, string UserID)
         {
             lock (this)
             {
-                int i_Version = Children("DIGITALASSET_CONTENTREVISION", ul_AssetID).Count + 1;
+                int i_Version = Children("DIGITALASSET_CONTENTREVISION", AssetID).Count + 1;
                 ulong ul_Revision = Create("CONTENTREVISION", new Dictionary<string, string>
                 {
-                    { "VERSIONNUMBER", i_Version.ToString() }, { "CREATEDBY", str_UserID ?? "" }, { "CREATEDON", DateTime.Now.ToString("s") }
+                    { "VERSIONNUMBER", i_Version.ToString() },
+                    { "CREATEDBY", UserID ?? "" },
+                    { "CREATEDON", DateTime.Now.ToString("s") }
                 });
-                Relate("DIGITALASSET_CONTENTREVISION", "DIGITALASSET", ul_AssetID, "CONTENTREVISION", ul_Revision);
-                Unrelate("DIGITALASSET_CURRENTREVISION", ul_AssetID, null);
-                Relate("DIGITALASSET_CURRENTREVISION", "DIGITALASSET", ul_AssetID, "CONTENTREVISION", ul_Revision);
-                foreach (string str_Kind in new[] { "ORIGINAL", "PREVIEW", "THUMBNAIL" })
+                Relate("DIGITALASSET_CONTENTREVISION", "DIGITALASSET", AssetID, "CONTENTREVISION", ul_Revision);
+                Unrelate("DIGITALASSET_CURRENTREVISION", AssetID, null);
+                Relate("DIGITALASSET_CURRENTREVISION", "DIGITALASSET", AssetID, "CONTENTREVISION", ul_Revision);
+                foreach (string str_Kind in new string[] { "ORIGINAL", "PREVIEW", "THUMBNAIL" })
                 {
-                    ulong ul_Rendition = AddRendition(ul_Revision, str_Kind, str_FilePath);
-                    Unrelate("DIGITALASSET_CURRENT" + str_Kind + "RENDITION", ul_AssetID, null);
-                    Relate("DIGITALASSET_CURRENT" + str_Kind + "RENDITION", "DIGITALASSET", ul_AssetID, "ASSETRENDITION", ul_Rendition);
+                    ulong ul_Rendition = AddRendition(ul_Revision, str_Kind, FilePath);
+                    Unrelate("DIGITALASSET_CURRENT" + str_Kind + "RENDITION", AssetID, null);
+                    Relate("DIGITALASSET_CURRENT" + str_Kind + "RENDITION", "DIGITALASSET", AssetID, "ASSETRENDITION", ul_Rendition);
                 }
                 return ul_Revision;
             }
         }
 
         /// <summary>Copies a file into the file area as a rendition of a content revision.</summary>
-        public ulong AddRendition(ulong ul_RevisionID, string str_Kind, string str_FilePath)
+        public ulong AddRendition(ulong RevisionID, string Kind, string FilePath)
         {
             lock (this)
             {
-                string str_Name = Path.GetFileName(str_FilePath);
+                string str_Name = Path.GetFileName(FilePath);
                 ulong ul_Rendition = Create("ASSETRENDITION", new Dictionary<string, string>
                 {
-                    { "NAME", str_Name }, { "RENDITIONTYPE", str_Kind.Substring(0, 1) + str_Kind.Substring(1).ToLowerInvariant() },
-                    { "FILEFORMAT", Path.GetExtension(str_FilePath).TrimStart('.').ToUpperInvariant() },
-                    { "FILESIZE", new FileInfo(str_FilePath).Length.ToString() }
+                    { "NAME", str_Name },
+                    { "RENDITIONTYPE", Kind.Substring(0, 1) + Kind.Substring(1).ToLowerInvariant() },
+                    { "FILEFORMAT", Path.GetExtension(FilePath).TrimStart('.').ToUpperInvariant() },
+                    { "FILESIZE", new FileInfo(FilePath).Length.ToString() }
                 });
                 string str_Stored = FileArea + ul_Rendition + "/" + str_Name;
                 Directory.CreateDirectory(Path.GetDirectoryName(str_Stored));
-                File.Copy(str_FilePath, str_Stored, true);
+                File.Copy(FilePath, str_Stored, true);
                 Update("ASSETRENDITION", ul_Rendition, new Dictionary<string, string>
                 {
                     { "FILEPATH", str_Stored },
                     { "FILESYSTEM", "<FILE><OBJECTID>" + ul_Rendition + "</OBJECTID><PATH>" + SecurityElement.Escape(str_Stored) + "</PATH><NAME>" + SecurityElement.Escape(str_Name) + "</NAME><ONMEDIASERVER>false</ONMEDIASERVER></FILE>" }
                 });
-                Relate("CONTENTREVISION_RENDITION", "CONTENTREVISION", ul_RevisionID, "ASSETRENDITION", ul_Rendition);
+                Relate("CONTENTREVISION_RENDITION", "CONTENTREVISION", RevisionID, "ASSETRENDITION", ul_Rendition);
                 return ul_Rendition;
             }
         }
 
         /// <summary>Sets fields on a DAM object; a new NAME of a section renews its PATH and its sub-sections'.</summary>
-        public string UpdateEntity(string str_Type, ulong ul_Id, Dictionary<string, string> dic_Fields, string str_UserID)
+        public string UpdateEntity(string Type, ulong ID, Dictionary<string, string> Fields, string UserID)
         {
             lock (this)
             {
-                dic_Fields.Remove("PATH");
-                dic_Fields["MODIFIEDBY"] = str_UserID ?? "";
-                dic_Fields["MODIFIEDON"] = DateTime.Now.ToString("s");
-                Update(str_Type, ul_Id, dic_Fields);
-                if (str_Type == "SECTION" && dic_Fields.ContainsKey("NAME"))
-                    RenewPath(ul_Id);
+                Fields.Remove("PATH");
+                Fields["MODIFIEDBY"] = UserID ?? "";
+                Fields["MODIFIEDON"] = DateTime.Now.ToString("s");
+                Update(Type, ID, Fields);
+                if (Type == "SECTION" && Fields.ContainsKey("NAME"))
+                    RenewPath(ID);
                 return null;
             }
         }
 
         /// <summary>Recomputes the PATH of a section and of the sections under it.</summary>
-        public void RenewPath(ulong ul_SectionID)
+        public void RenewPath(ulong SectionID)
         {
             lock (this)
             {
-                ulong ul_Parent = Parents("SECTION_SUBSECTION", ul_SectionID).FirstOrDefault();
-                Dictionary<string, string> dic_Section = Get("SECTION", ul_SectionID);
+                ulong ul_Parent = FirstOf(Parents("SECTION_SUBSECTION", SectionID));
+                Dictionary<string, string> dic_Section = Get("SECTION", SectionID);
                 dic_Section["PATH"] = (ul_Parent == 0 ? "" : Get("SECTION", ul_Parent)["PATH"] + "\\") + dic_Section["NAME"];
-                foreach (ulong ul_Child in Children("SECTION_SUBSECTION", ul_SectionID))
+                foreach (ulong ul_Child in Children("SECTION_SUBSECTION", SectionID))
                     RenewPath(ul_Child);
             }
         }
 
         /// <summary>Removes a DAM object for good: a section with its sub-sections, assets and collections.</summary>
-        public void DeleteTree(string str_Type, ulong ul_Id)
+        public void DeleteTree(string Type, ulong ID)
         {
             lock (this)
             {
-                if (str_Type == "SECTION")
+                if (Type == "SECTION")
                 {
-                    foreach (ulong ul_Child in Children("SECTION_SUBSECTION", ul_Id))
+                    foreach (ulong ul_Child in Children("SECTION_SUBSECTION", ID))
                         DeleteTree("SECTION", ul_Child);
-                    foreach (ulong ul_Asset in Children("SECTION_DIGITALASSET", ul_Id))
+                    foreach (ulong ul_Asset in Children("SECTION_DIGITALASSET", ID))
                         DeleteTree("DIGITALASSET", ul_Asset);
-                    foreach (ulong ul_Collection in Children("SECTION_COLLECTION", ul_Id))
+                    foreach (ulong ul_Collection in Children("SECTION_COLLECTION", ID))
                         DeleteTree("COLLECTION", ul_Collection);
                 }
-                Delete(str_Type, ul_Id);
+                Delete(Type, ID);
             }
         }
 
         private static readonly string[] arr_Rights = { "NONE", "READ", "WRITE", "DELETE", "FULLCONTROL" };
 
         /// <summary>Rank of an access right: NONE 0 &lt; READ &lt; WRITE &lt; DELETE &lt; FULLCONTROL 4 (unknown: 0).</summary>
-        public static int RightRank(string str_Right)
+        public static int RightRank(string Right)
         {
-            return Math.Max(0, Array.IndexOf(arr_Rights, (str_Right ?? "").Trim().ToUpperInvariant()));
+            return Math.Max(0, Array.IndexOf(arr_Rights, (Right ?? "").Trim().ToUpperInvariant()));
         }
 
         /// <summary>
@@ -811,33 +989,34 @@ namespace Welbeza.WebServices
         /// ACCESSRIGHT of its ACCESSLIST entries for the user, NONE when it names the user nowhere. Objects that no
         /// policy governs are not secured: FULLCONTROL. Other types are not secured either.
         /// </summary>
-        public string AccessRight(string str_Type, ulong ul_Id, string str_UserID)
+        public string AccessRight(string Type, ulong ID, string UserID)
         {
             lock (this)
             {
                 ulong ul_User;
-                Dictionary<string, string> dic_User = ulong.TryParse(str_UserID, out ul_User) ? Get("USER", ul_User) : null;
+                Dictionary<string, string> dic_User = ulong.TryParse(UserID, out ul_User) ? Get("USER", ul_User) : null;
                 string str_Roles;
-                if (dic_User != null && dic_User.TryGetValue("ROLES", out str_Roles)
-                    && str_Roles.Split(',').Any(r => r.Trim().TrimEnd('s', 'S').Equals("Administrator", StringComparison.OrdinalIgnoreCase)))
+                if (dic_User != null && dic_User.TryGetValue("ROLES", out str_Roles) && IsAdministrator(str_Roles))
                     return "FULLCONTROL";
                 ulong ul_Policy = 0;
-                if (string.Equals(str_Type, "DIGITALASSET", StringComparison.OrdinalIgnoreCase))
+                if (string.Equals(Type, "DIGITALASSET", StringComparison.OrdinalIgnoreCase))
                 {
-                    ul_Policy = Children("DIGITALASSET_SECURITYPOLICY", ul_Id).FirstOrDefault();
+                    ul_Policy = FirstOf(Children("DIGITALASSET_SECURITYPOLICY", ID));
                     if (ul_Policy == 0)
                     {
-                        ul_Id = Parents("SECTION_DIGITALASSET", ul_Id).FirstOrDefault();
-                        str_Type = "SECTION";
+                        ID = FirstOf(Parents("SECTION_DIGITALASSET", ID));
+                        Type = "SECTION";
                     }
                 }
-                if (!string.Equals(str_Type, "SECTION", StringComparison.OrdinalIgnoreCase) && ul_Policy == 0)
+                if (!string.Equals(Type, "SECTION", StringComparison.OrdinalIgnoreCase) && ul_Policy == 0)
                     return "FULLCONTROL";
                 HashSet<ulong> set_Seen = new HashSet<ulong>();
-                while (ul_Policy == 0 && ul_Id != 0 && set_Seen.Add(ul_Id))
+                while (ul_Policy == 0 && ID != 0 && set_Seen.Add(ID))
                 {
-                    ul_Policy = Children("SECTION_SECURITYPOLICY", ul_Id).FirstOrDefault(p => Get("SECURITYPOLICY", p) != null);
-                    ul_Id = Parents("SECTION_SUBSECTION", ul_Id).FirstOrDefault();
+                    foreach (ulong ul_Candidate in Children("SECTION_SECURITYPOLICY", ID))
+                        if (ul_Policy == 0 && Get("SECURITYPOLICY", ul_Candidate) != null)
+                            ul_Policy = ul_Candidate;
+                    ID = FirstOf(Parents("SECTION_SUBSECTION", ID));
                 }
                 Dictionary<string, string> dic_Policy = ul_Policy == 0 ? null : Get("SECURITYPOLICY", ul_Policy);
                 if (dic_Policy == null)
@@ -856,6 +1035,15 @@ namespace Welbeza.WebServices
             }
         }
 
+        /// <summary>Whether a comma list of roles names Administrator or Administrators, ignoring case.</summary>
+        private static bool IsAdministrator(string str_Roles)
+        {
+            foreach (string str_Role in str_Roles.Split(','))
+                if (str_Role.Trim().TrimEnd('s', 'S').Equals("Administrator", StringComparison.OrdinalIgnoreCase))
+                    return true;
+            return false;
+        }
+
         #endregion DAM rules
 
         #region Files
@@ -864,10 +1052,10 @@ namespace Welbeza.WebServices
         /// Fills each FILE of the XML (found by OBJECTID, the id of an ASSETRENDITION) with PATH, NAME and
         /// ONMEDIASERVER. Null on success, else error XML.
         /// </summary>
-        public string ResolveFiles(ref string str_FileSystemXml)
+        public string ResolveFiles(ref string FileSystemXml)
         {
             XmlDocument obj_Doc = new XmlDocument();
-            obj_Doc.LoadXml(str_FileSystemXml);
+            obj_Doc.LoadXml(FileSystemXml);
             foreach (XmlElement obj_File in obj_Doc.SelectNodes("//FILE"))
             {
                 ulong ul_Id;
@@ -881,7 +1069,7 @@ namespace Welbeza.WebServices
                 SetChild(obj_File, "NAME", dic_Rendition.ContainsKey("NAME") ? dic_Rendition["NAME"] : "");
                 SetChild(obj_File, "ONMEDIASERVER", "false");
             }
-            str_FileSystemXml = obj_Doc.OuterXml;
+            FileSystemXml = obj_Doc.OuterXml;
             return null;
         }
 

@@ -1,5 +1,5 @@
 // Stand-in for the platform's infrastructure facade: tenant settings from the in-process store's seed data.
-using System.Linq;
+using System.Collections.Generic;
 using Welbeza.WebServices;
 
 namespace Welbeza.Solutions.Facade.InfrastructureFacade
@@ -18,8 +18,8 @@ namespace Welbeza.Solutions.Facade.InfrastructureFacade
         public string GetTenantSetting(string SettingPath, ref string Value)
         {
             DamStore obj_Store = DamStore.Instance;
-            ulong ul_Setting = obj_Store.Find("TENANTSETTING", s => string.Equals(s["NAME"], SettingPath, System.StringComparison.OrdinalIgnoreCase)).FirstOrDefault();
-            Value = ul_Setting == 0 ? "" : obj_Store.Get("TENANTSETTING", ul_Setting)["VALUE"];
+            List<ulong> lst_Settings = obj_Store.Find("TENANTSETTING", "NAME", SettingPath);
+            Value = lst_Settings.Count == 0 ? "" : obj_Store.Get("TENANTSETTING", lst_Settings[0])["VALUE"];
             return null;
         }
     }

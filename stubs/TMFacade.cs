@@ -26,9 +26,11 @@ namespace Welbeza.Solutions.Facade.TMSFacade
         {
             DamStore obj_Store = DamStore.Instance;
             StringBuilder sb_Schema = new StringBuilder("<TYPEINFOCOLLECTION>");
-            foreach (ulong ul_Type in obj_Store.Find("SCHEMATYPE", t => Is(t, "ASSOCIATEDWITH", ObjectName) && Is(t, "ASSOCIATIONTYPE", SchemaType)))
+            foreach (ulong ul_Type in obj_Store.Find("SCHEMATYPE", "ASSOCIATEDWITH", ObjectName))
             {
                 Dictionary<string, string> dic_Type = obj_Store.Get("SCHEMATYPE", ul_Type);
+                if (!Is(dic_Type, "ASSOCIATIONTYPE", SchemaType))
+                    continue;
                 string str_Value, str_Name = dic_Type.TryGetValue("NAME", out str_Value) ? str_Value : "";
                 string str_Fields = dic_Type.TryGetValue("FIELDCOLLECTION", out str_Value) ? str_Value : "";
                 XmlDocument obj_Fields = new XmlDocument();

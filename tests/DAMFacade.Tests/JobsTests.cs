@@ -118,8 +118,10 @@ namespace DAMFacade.Tests
             for (int i = 0; i < 100 && obj_Info == null; i++)
             {
                 Thread.Sleep(100);
-                foreach (ulong ul_Job in DamStore.Instance.Find("CATALOGJOB", j => j["JOBNAME"].StartsWith("CatalogJob_")))
+                foreach (ulong ul_Job in DamStore.Instance.Find("CATALOGJOB", null, null))
                 {
+                    if (!DamStore.Instance.Get("CATALOGJOB", ul_Job)["JOBNAME"].StartsWith("CatalogJob_"))
+                        continue;
                     string str_Path = DamStore.Instance.Get("CATALOGJOB", ul_Job)["JOBPATH"];
                     if (File.Exists(str_Path + "/AssetInfo") && File.ReadAllText(str_Path + "/AssetInfo").Contains("\"" + str_Section + "\""))
                     {
@@ -227,7 +229,7 @@ namespace DAMFacade.Tests
             Assert.Equal("Cancelled", DamStore.Instance.Get("CATALOGJOB", ul_CatalogJob)["STATUS"]);
             Assert.Null(ObjJobs.DeleteCatalogJobs("<CATALOGJOB><CATALOGJOBID>" + ul_CatalogJob + "</CATALOGJOBID></CATALOGJOB>"));
             Assert.Null(DamStore.Instance.Get("CATALOGJOB", ul_CatalogJob));
-            ulong ul_Notice = DamStore.Instance.Find("FILENOTIFICATIONJOB", n => n["FOLDERNAME"] == obj_Folder.GetAttribute("Name")).Single();
+            ulong ul_Notice = Assert.Single(DamStore.Instance.Find("FILENOTIFICATIONJOB", "FOLDERNAME", obj_Folder.GetAttribute("Name")));
             Assert.Null(ObjJobs.DeleteFileNotificationJobs("<FILENOTIFICATIONJOB><FILENOTIFICATIONJOBID>" + ul_Notice + "</FILENOTIFICATIONJOBID></FILENOTIFICATIONJOB>"));
             Assert.Null(DamStore.Instance.Get("FILENOTIFICATIONJOB", ul_Notice));
             Assert.Contains("DAMJOB_NOTFOUND", ObjJobs.DeleteJob("<DAMJOB><DAMJOBID>" + str_JobID + "</DAMJOBID></DAMJOB>"));
@@ -243,7 +245,8 @@ namespace DAMFacade.Tests
             XmlDocument obj_Reply = new XmlDocument { InnerXml = ObjHandler.InvokeWebService("AssetPortal", "Publish_AssetMetadata", "PUBLISHMETADATA", dic_Params) };
             Assert.Equal("SUCCESS", obj_Reply.SelectSingleNode("ERROR/STATUS").InnerText);
             Assert.Contains("<AssetIDs>" + str_First + "," + str_Second + "</AssetIDs>", LastRequest());
-            Assert.Equal("SUCCESS", DamStore.Instance.Get("AUDIT", DamStore.Instance.Find("AUDIT", a => a["OBJECTID"] == str_Second).Last())["STATUS"]);
+            System.Collections.Generic.List<ulong> lst_Audits = DamStore.Instance.Find("AUDIT", "OBJECTID", str_Second);
+            Assert.Equal("SUCCESS", DamStore.Instance.Get("AUDIT", lst_Audits[lst_Audits.Count - 1])["STATUS"]);
 
             string str_ActionBar = Path.Combine(Path.GetTempPath(), Unique("ActionBar") + ".xml");
             File.WriteAllText(str_ActionBar, "<ActionsCommon><ActionControlList><ActionControl Name='Publish' Type='WebService' WebServiceConfigName='AssetPortal' SearchConfigName='Publish_AssetContent' EventName='PUBLISHCONTENT'/></ActionControlList></ActionsCommon>");
@@ -255,7 +258,8 @@ namespace DAMFacade.Tests
 
         private static string LastRequest()
         {
-            return DamStore.Instance.Get("WSREQUEST", DamStore.Instance.Find("WSREQUEST", null).Last())["REQUESTXML"];
+            System.Collections.Generic.List<ulong> lst_Requests = DamStore.Instance.Find("WSREQUEST", null, null);
+            return DamStore.Instance.Get("WSREQUEST", lst_Requests[lst_Requests.Count - 1])["REQUESTXML"];
         }
 
         [Fact]
@@ -267,7 +271,8 @@ namespace DAMFacade.Tests
             Assert.Contains("No digital asset to publish.", ObjHandler.InvokeWebService("AssetPortal", "Publish_AssetMetadata", "PUBLISHMETADATA", dic_None));
             StringDictionary dic_One = new StringDictionary { { "$AL$DIGITALASSETIDS$AL$", str_AssetID } };
             Assert.Contains("WS_CONFIGNOTFOUND", ObjHandler.InvokeWebService("NoSuchService", "Publish_AssetMetadata", "PUBLISHMETADATA", dic_One));
-            Assert.Equal("FAILED", DamStore.Instance.Get("AUDIT", DamStore.Instance.Find("AUDIT", a => a["OBJECTID"] == str_AssetID).Last())["STATUS"]);
+            System.Collections.Generic.List<ulong> lst_Audits = DamStore.Instance.Find("AUDIT", "OBJECTID", str_AssetID);
+            Assert.Equal("FAILED", DamStore.Instance.Get("AUDIT", lst_Audits[lst_Audits.Count - 1])["STATUS"]);
             XPathNavigator obj_Bar = new XPathDocument(new StringReader("<ActionsCommon><ActionControlList><ActionControl Name='Mail' Type='Link'/></ActionControlList></ActionsCommon>")).CreateNavigator();
             DAMHelper ObjHelper = new DAMHelper("3702", UserID, Tenant, Language);
             Assert.Contains("Action control is not of WebService type", ObjHelper.PrepareAndExecuteWSMethod(obj_Bar, "Mail", dic_One));

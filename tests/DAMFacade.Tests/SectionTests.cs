@@ -49,7 +49,11 @@ namespace DAMFacade.Tests
         {
             string str_Xml = "<SECURITYPOLICY><POLICYNAME>" + Unique("policy") + "</POLICYNAME><ACCESSLIST>" + str_UserRights + "</ACCESSLIST></SECURITYPOLICY>";
             Assert.True(string.IsNullOrEmpty(new SecurityPolicy("301", "1", "T", "en-US").ManageSecurityPolicy(str_Xml, "CREATESP")));
-            return Welbeza.WebServices.DamStore.Instance.Find("SECURITYPOLICY", p => str_Xml.Contains(p["POLICYNAME"])).Single().ToString();
+            System.Collections.Generic.List<ulong> lst_Policies = new System.Collections.Generic.List<ulong>();
+            foreach (ulong ul_Policy in Welbeza.WebServices.DamStore.Instance.Find("SECURITYPOLICY", null, null))
+                if (str_Xml.Contains(Welbeza.WebServices.DamStore.Instance.Get("SECURITYPOLICY", ul_Policy)["POLICYNAME"]))
+                    lst_Policies.Add(ul_Policy);
+            return Assert.Single(lst_Policies).ToString();
         }
 
         private static string Access(string str_User, string str_Right)
