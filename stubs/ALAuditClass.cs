@@ -14,12 +14,15 @@ namespace Welbeza.Solutions.Facade.CommonFacade
         public enum SourceOfError { ALDAM, ALWEBSERVICEINTERFACE }
 
         private ulong ul_SessionID, ul_UserID;
-        private string str_TenantName, str_Language, str_SolutionName;
+        private string str_TenantName, str_SolutionName;
 
         /// <summary>Creates the client for one session.</summary>
         public ALAuditClass(ulong SessionID, ulong UserID, string TenantName, string Language, string SolutionName)
         {
-            ul_SessionID = SessionID; ul_UserID = UserID; str_TenantName = TenantName; str_Language = Language; str_SolutionName = SolutionName;
+            ul_SessionID = SessionID;
+            ul_UserID = UserID;
+            str_TenantName = TenantName;
+            str_SolutionName = SolutionName;
         }
 
         /// <summary>

@@ -1,9 +1,13 @@
 // Stand-in for the platform's ALDAMWS SOAP service proxy: every call works on the in-process DAM store
 // (DamStore) as the caller set its session header; nothing goes over a network. Success is null, a failure error XML.
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml;
+using System.Security;
+using System.Text;
+using System.Threading;
 
 namespace Welbeza.WebServices.ALDAMWS
 {
@@ -65,7 +69,7 @@ namespace Welbeza.WebServices.ALDAMWS
             Dictionary<string, string> dic_Asset = DamStore.Instance.Get("DIGITALASSET", DigitalAssetID);
             if (dic_Asset == null)
                 return Fail("DIGITALASSET_NOTFOUND", "DIGITALASSET " + DigitalAssetID + " does not exist.");
-            ulong ul_Original = DamStore.Instance.Children("DIGITALASSET_CURRENTORIGINALRENDITION", DigitalAssetID).FirstOrDefault();
+            ulong ul_Original = FirstOf(DamStore.Instance.Children("DIGITALASSET_CURRENTORIGINALRENDITION", DigitalAssetID));
             Dictionary<string, string> dic_Original = ul_Original == 0 ? null : DamStore.Instance.Get("ASSETRENDITION", ul_Original);
             string str_Source;
             if (dic_Original == null || !dic_Original.TryGetValue("FILEPATH", out str_Source) || !File.Exists(str_Source))
@@ -126,11 +130,11 @@ namespace Welbeza.WebServices.ALDAMWS
                 if (dic_Fields.TryGetValue("CONTENTREVISIONID", out str_Value))
                     ulong.TryParse(str_Value, out ul_Revision);
                 else if (dic_Fields.TryGetValue("DIGITALASSETID", out str_Value) && ulong.TryParse(str_Value, out ul_Asset))
-                    ul_Revision = DamStore.Instance.Children("DIGITALASSET_CURRENTREVISION", ul_Asset).FirstOrDefault();
+                    ul_Revision = FirstOf(DamStore.Instance.Children("DIGITALASSET_CURRENTREVISION", ul_Asset));
                 if (ul_Revision == 0 || DamStore.Instance.Get("CONTENTREVISION", ul_Revision) == null)
                     return Fail("CONTENTREVISION_NOTFOUND", "No content revision for the rendition.");
                 if (ul_Asset == 0)
-                    ul_Asset = DamStore.Instance.Parents("DIGITALASSET_CONTENTREVISION", ul_Revision).FirstOrDefault();
+                    ul_Asset = FirstOf(DamStore.Instance.Parents("DIGITALASSET_CONTENTREVISION", ul_Revision));
                 string str_Kind = dic_Fields.TryGetValue("RENDITIONTYPE", out str_Value) && str_Value.Length > 0 ? str_Value : "Original";
                 string str_File;
                 if (!dic_Fields.TryGetValue("FILEPATH", out str_File) || !File.Exists(str_File))
@@ -180,11 +184,16 @@ namespace Welbeza.WebServices.ALDAMWS
                 if (!dic_Fields.TryGetValue("NAME", out str_Name) || !dic_Fields.TryGetValue("SECTIONID", out str_Section)
                     || !dic_Fields.TryGetValue("FILEPATH", out str_File) || !ulong.TryParse(str_Section, out ul_Section))
                     continue;
-                ulong ul_Existing = DamStore.Instance.Children("SECTION_DIGITALASSET", ul_Section).FirstOrDefault(a =>
+                ulong ul_Existing = 0;
+                foreach (ulong ul_Asset in DamStore.Instance.Children("SECTION_DIGITALASSET", ul_Section))
                 {
-                    Dictionary<string, string> dic_Asset = DamStore.Instance.Get("DIGITALASSET", a);
-                    return dic_Asset != null && dic_Asset["MARKEDASDELETED"] == "0" && string.Equals(dic_Asset["NAME"], str_Name, System.StringComparison.OrdinalIgnoreCase);
-                });
+                    Dictionary<string, string> dic_Asset = DamStore.Instance.Get("DIGITALASSET", ul_Asset);
+                    if (dic_Asset != null && dic_Asset["MARKEDASDELETED"] == "0" && string.Equals(dic_Asset["NAME"], str_Name, StringComparison.OrdinalIgnoreCase))
+                    {
+                        ul_Existing = ul_Asset;
+                        break;
+                    }
+                }
                 if (ul_Existing == 0)
                     continue;
                 if (!File.Exists(str_File))
@@ -251,8 +260,15 @@ namespace Welbeza.WebServices.ALDAMWS
             Dictionary<string, string> dic_Process = obj_Store.Get("DAMASSETPROCESS", ul_Process);
             string str_Tenant = ALServiceHeaderValue == null ? "" : ALServiceHeaderValue.TenantName;
             if (dic_Fields["STATUS"] == "Released" && dic_Process.ContainsKey("PROCESSNAME") && dic_Process["PROCESSNAME"] == "DAMCopy")
-                System.Threading.ThreadPool.QueueUserWorkItem(o => RunCopyJob(ul_Job, str_Tenant));
+                ThreadPool.QueueUserWorkItem(new WaitCallback(RunQueuedCopyJob), new KeyValuePair<ulong, string>(ul_Job, str_Tenant));
             return null;
+        }
+
+        /// <summary>RunCopyJob on a pool thread; the state is the job's id and the caller's tenant.</summary>
+        private static void RunQueuedCopyJob(object obj_State)
+        {
+            KeyValuePair<ulong, string> obj_Job = (KeyValuePair<ulong, string>)obj_State;
+            RunCopyJob(obj_Job.Key, obj_Job.Value);
         }
 
         /// <summary>
@@ -270,7 +286,7 @@ namespace Welbeza.WebServices.ALDAMWS
                 dic_Job = obj_Store.Get("DAMJOB", ul_Job);
                 if (dic_Job == null || dic_Job["STATUS"] != "Released")
                     return;
-                obj_Store.Update("DAMJOB", ul_Job, new Dictionary<string, string> { { "STATUS", "In-Progress" }, { "STARTTIME", System.DateTime.Now.ToString("s") } });
+                obj_Store.Update("DAMJOB", ul_Job, new Dictionary<string, string> { { "STATUS", "In-Progress" }, { "STARTTIME", DateTime.Now.ToString("s") } });
             }
             Dictionary<string, string> dic_End = new Dictionary<string, string>();
             try
@@ -278,7 +294,7 @@ namespace Welbeza.WebServices.ALDAMWS
                 XmlDocument obj_Config = new XmlDocument();
                 obj_Config.LoadXml("<R>" + (dic_Job.ContainsKey("CONFIGXML") ? dic_Job["CONFIGXML"] : "") + "</R>");
                 string str_Dest = obj_Config.SelectSingleNode("//DESTINATIONDIRECTORY").InnerText.Trim().Replace('\\', '/');
-                if (!System.IO.Path.IsPathRooted(str_Dest))
+                if (!Path.IsPathRooted(str_Dest))
                     str_Dest = Welbeza.Solutions.ALSolutionCommon.GetInstallationDir() + str_Dest;
                 XmlNode obj_Folder = obj_Config.SelectSingleNode("//FOLDERNAME");
                 str_Dest = str_Dest.TrimEnd('/') + "/" + (obj_Folder == null || obj_Folder.InnerText.Trim().Length == 0 ? "" : obj_Folder.InnerText.Trim() + "/");
@@ -286,38 +302,38 @@ namespace Welbeza.WebServices.ALDAMWS
                 bool b_Overwrite = obj_Overwrite != null && obj_Overwrite.InnerText.Trim().ToUpperInvariant() == "TRUE";
                 XmlDocument obj_Input = new XmlDocument();
                 obj_Input.LoadXml("<R>" + (dic_Job.ContainsKey("INPUTXML") ? dic_Job["INPUTXML"] : "") + "</R>");
-                System.Text.StringBuilder sb_Output = new System.Text.StringBuilder("<DAMJOBOUTPUT>");
+                StringBuilder sb_Output = new StringBuilder("<DAMJOBOUTPUT>");
                 foreach (XmlNode obj_Asset in obj_Input.SelectNodes("//BATCHDOWNLOAD/ASSET"))
                 {
                     string str_AssetID = obj_Asset.SelectSingleNode("DIGITALASSETID").InnerText.Trim();
                     string str_RenditionID = obj_Asset.SelectSingleNode("ASSETRENDITIONID").InnerText.Trim();
                     ulong ul_Rendition;
                     Dictionary<string, string> dic_Rendition = ulong.TryParse(str_RenditionID, out ul_Rendition) ? obj_Store.Get("ASSETRENDITION", ul_Rendition) : null;
-                    if (dic_Rendition == null || !dic_Rendition.ContainsKey("FILEPATH") || !System.IO.File.Exists(dic_Rendition["FILEPATH"]))
-                        throw new System.IO.FileNotFoundException("No file for rendition " + str_RenditionID + " of asset " + str_AssetID + ".");
+                    if (dic_Rendition == null || !dic_Rendition.ContainsKey("FILEPATH") || !File.Exists(dic_Rendition["FILEPATH"]))
+                        throw new FileNotFoundException("No file for rendition " + str_RenditionID + " of asset " + str_AssetID + ".");
                     XmlNode obj_Type = obj_Asset.SelectSingleNode("RENDITIONTYPE");
                     string str_Target = str_Dest + str_AssetID + "/" + Welbeza.ALCommon.GetDigitalAssetDownloadFileName(obj_Asset.SelectSingleNode("NAME").InnerText.Trim(),
                         obj_Asset.SelectSingleNode("FILEFORMAT").InnerText.Trim(), 1, obj_Type == null ? "Original" : obj_Type.InnerText, str_Tenant);
-                    if (System.IO.File.Exists(str_Target) && !b_Overwrite)
-                        throw new System.IO.IOException("File " + str_Target + " exists and OVERWRITEFILES is not TRUE.");
-                    System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(str_Target));
-                    System.IO.File.Copy(dic_Rendition["FILEPATH"], str_Target, true);
+                    if (File.Exists(str_Target) && !b_Overwrite)
+                        throw new IOException("File " + str_Target + " exists and OVERWRITEFILES is not TRUE.");
+                    Directory.CreateDirectory(Path.GetDirectoryName(str_Target));
+                    File.Copy(dic_Rendition["FILEPATH"], str_Target, true);
                     sb_Output.AppendFormat("<FILE><DIGITALASSETID>{0}</DIGITALASSETID><SOURCEPATH>{1}</SOURCEPATH><DESTINATIONPATH>{2}</DESTINATIONPATH></FILE>",
-                        System.Security.SecurityElement.Escape(str_AssetID), System.Security.SecurityElement.Escape(dic_Rendition["FILEPATH"]), System.Security.SecurityElement.Escape(str_Target));
+                        SecurityElement.Escape(str_AssetID), SecurityElement.Escape(dic_Rendition["FILEPATH"]), SecurityElement.Escape(str_Target));
                 }
                 sb_Output.Append("</DAMJOBOUTPUT>");
                 string str_OutputFile = dic_Job["JOBPATH"] + "/OUTPUT/" + dic_Job["JOBNAME"];
-                System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(str_OutputFile));
-                System.IO.File.WriteAllText(str_OutputFile, sb_Output.ToString());
+                Directory.CreateDirectory(Path.GetDirectoryName(str_OutputFile));
+                File.WriteAllText(str_OutputFile, sb_Output.ToString());
                 dic_End["STATUS"] = "Done";
                 dic_End["OUTPUTFILE"] = str_OutputFile;
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 dic_End["STATUS"] = "Error";
                 dic_End["ERRORDETAILS"] = ex.Message;
             }
-            dic_End["COMPLETIONTIME"] = System.DateTime.Now.ToString("s");
+            dic_End["COMPLETIONTIME"] = DateTime.Now.ToString("s");
             lock (obj_Store)
             {
                 dic_Job = obj_Store.Get("DAMJOB", ul_Job);
@@ -365,7 +381,7 @@ namespace Welbeza.WebServices.ALDAMWS
                     string str_Right = obj_Access.SelectSingleNode("ACCESSRIGHT") == null ? "" : obj_Access.SelectSingleNode("ACCESSRIGHT").InnerText.Trim().ToUpperInvariant();
                     if (obj_Access.SelectSingleNode("USERID") == null || !ulong.TryParse(obj_Access.SelectSingleNode("USERID").InnerText.Trim(), out ul_User) || DamStore.Instance.Get("USER", ul_User) == null)
                         return Fail("SECURITYPOLICY_UNKNOWNUSER", "An ACCESS entry names no known USERID.");
-                    if (System.Array.IndexOf(new[] { "READ", "WRITE", "DELETE", "FULLCONTROL" }, str_Right) < 0)
+                    if (Array.IndexOf(new[] { "READ", "WRITE", "DELETE", "FULLCONTROL" }, str_Right) < 0)
                         return Fail("SECURITYPOLICY_INVALIDACCESSRIGHT", "Access right '" + str_Right + "' is not READ, WRITE, DELETE or FULLCONTROL.");
                 }
             }
@@ -525,8 +541,8 @@ namespace Welbeza.WebServices.ALDAMWS
             foreach (ulong ul_Id in lst_Ids)
             {
                 Dictionary<string, string> dic_Job = DamStore.Instance.Get(str_Type, ul_Id);
-                if (str_Type == "DAMJOB" && dic_Job.ContainsKey("JOBPATH") && System.IO.Directory.Exists(dic_Job["JOBPATH"]))
-                    System.IO.Directory.Delete(dic_Job["JOBPATH"], true);
+                if (str_Type == "DAMJOB" && dic_Job.ContainsKey("JOBPATH") && Directory.Exists(dic_Job["JOBPATH"]))
+                    Directory.Delete(dic_Job["JOBPATH"], true);
                 DamStore.Instance.Delete(str_Type, ul_Id);
             }
             return null;
@@ -579,8 +595,17 @@ namespace Welbeza.WebServices.ALDAMWS
             if (lst_Children.Count == 0)
                 return Fail("INVALIDINPUT", "No DIGITALASSET given.");
             foreach (ulong ul_Child in lst_Children)
-                if (!lst_Revisions.Any(r => DamStore.Instance.Children("CONTENTREVISION_CHILDASSET", r).Contains(ul_Child)))
+            {
+                bool b_IsChild = false;
+                foreach (ulong ul_Revision in lst_Revisions)
+                    if (DamStore.Instance.Children("CONTENTREVISION_CHILDASSET", ul_Revision).Contains(ul_Child))
+                    {
+                        b_IsChild = true;
+                        break;
+                    }
+                if (!b_IsChild)
                     return Fail("DIGITALASSET_NOTCHILD", "DIGITALASSET " + ul_Child + " is not a child of " + ParentID + ".");
+            }
             foreach (ulong ul_Child in lst_Children)
                 foreach (ulong ul_Revision in lst_Revisions)
                     DamStore.Instance.Unrelate("CONTENTREVISION_CHILDASSET", ul_Revision, ul_Child);
@@ -656,10 +681,10 @@ namespace Welbeza.WebServices.ALDAMWS
             ulong ul_Cart = CartOf(InputXml);
             if (ul_Cart == 0)
                 return Fail("CART_NOTFOUND", "No such cart of the caller.");
-            System.Text.StringBuilder sb_Searches = new System.Text.StringBuilder("<SEARCHCOLLECTION>");
+            StringBuilder sb_Searches = new StringBuilder("<SEARCHCOLLECTION>");
             foreach (XmlElement obj_Kind in obj_Input.DocumentElement.SelectNodes("DIGITALASSET|COLLECTION|SECTION"))
             {
-                System.Text.StringBuilder sb_Filters = new System.Text.StringBuilder();
+                StringBuilder sb_Filters = new StringBuilder();
                 foreach (XmlNode obj_Filter in obj_Kind.SelectNodes("SEARCHFILTERS/FILTER"))
                     sb_Filters.Append(obj_Filter.OuterXml);
                 XmlNode obj_Column = obj_Kind.SelectSingleNode("SORTCOLUMN"), obj_Order = obj_Kind.SelectSingleNode("SORTORDER");
@@ -726,7 +751,7 @@ namespace Welbeza.WebServices.ALDAMWS
                 return Fail("SECTION_NOTFOUND", "No section has the path " + SectionPath + ".");
             AccessRight = DamStore.Instance.AccessRight("SECTION", ul_Section, CallerID);
             IsDeleted = false;
-            for (ulong ul_Id = ul_Section; ul_Id != 0 && !IsDeleted; ul_Id = DamStore.Instance.Parents("SECTION_SUBSECTION", ul_Id).FirstOrDefault())
+            for (ulong ul_Id = ul_Section; ul_Id != 0 && !IsDeleted; ul_Id = FirstOf(DamStore.Instance.Parents("SECTION_SUBSECTION", ul_Id)))
                 IsDeleted = DamStore.Instance.Get("SECTION", ul_Id)["MARKEDASDELETED"] == "1";
             return null;
         }
@@ -740,7 +765,7 @@ namespace Welbeza.WebServices.ALDAMWS
             List<ulong> lst_Ids = Ids(InputXml, "SECTION");
             if (lst_Ids.Count == 0)
                 return Fail("INVALIDINPUT", "No SECTION given.");
-            System.Text.StringBuilder sb_Output = new System.Text.StringBuilder("<SECTIONCOLLECTION>");
+            StringBuilder sb_Output = new StringBuilder("<SECTIONCOLLECTION>");
             foreach (ulong ul_Id in lst_Ids)
             {
                 if (DamStore.Instance.Get("SECTION", ul_Id) == null)
@@ -803,11 +828,20 @@ namespace Welbeza.WebServices.ALDAMWS
             foreach (ulong ul_Id in lst_Ids)
                 if (DamStore.Instance.Get("DIGITALASSET", ul_Id) == null)
                     return Fail("DIGITALASSET_NOTFOUND", "DIGITALASSET " + ul_Id + " does not exist.");
-            ulong ul_Source = lst_Ids.FirstOrDefault(i => DamStore.Instance.Get("DIGITALASSET", i).ContainsKey("ISLINKSOURCE") && DamStore.Instance.Get("DIGITALASSET", i)["ISLINKSOURCE"] == "1");
+            ulong ul_Source = 0;
+            foreach (ulong ul_Id in lst_Ids)
+            {
+                Dictionary<string, string> dic_Asset = DamStore.Instance.Get("DIGITALASSET", ul_Id);
+                if (dic_Asset.ContainsKey("ISLINKSOURCE") && dic_Asset["ISLINKSOURCE"] == "1")
+                {
+                    ul_Source = ul_Id;
+                    break;
+                }
+            }
             if (ul_Source == 0)
                 ul_Source = DamStore.Instance.Find("DIGITALASSET", a => a.ContainsKey("ISLINKSOURCE") && a["ISLINKSOURCE"] == "1" && a["LINKSOURCEBY"] == CallerID).FirstOrDefault();
             if (ul_Source == 0)
-                ul_Source = lst_Ids.FirstOrDefault();
+                ul_Source = FirstOf(lst_Ids);
             lst_Ids.Remove(ul_Source);
             if (lst_Ids.Count == 0)
                 return Fail("INVALIDINPUT", "No DIGITALASSET to " + (b_Link ? "link" : "unlink") + ".");
@@ -922,11 +956,11 @@ namespace Welbeza.WebServices.ALDAMWS
             {
                 if (DamStore.Instance.Get("SECTION", ul_Id) == null)
                     return Fail("SECTION_NOTFOUND", "Section " + ul_Id + " does not exist.");
-                for (ulong ul_Up = TargetSectionID; ul_Up != 0; ul_Up = DamStore.Instance.Parents("SECTION_SUBSECTION", ul_Up).FirstOrDefault())
+                for (ulong ul_Up = TargetSectionID; ul_Up != 0; ul_Up = FirstOf(DamStore.Instance.Parents("SECTION_SUBSECTION", ul_Up)))
                     if (ul_Up == ul_Id)
                         return Fail("SECTION_MOVEINTOITSELF", "Section " + ul_Id + " cannot move under itself.");
             }
-            ulong ul_Vault = DamStore.Instance.Children("SECTION_VAULT", TargetSectionID).FirstOrDefault();
+            ulong ul_Vault = FirstOf(DamStore.Instance.Children("SECTION_VAULT", TargetSectionID));
             foreach (ulong ul_Id in lst_Ids)
             {
                 DamStore.Instance.Unrelate("SECTION_SUBSECTION", null, ul_Id);
@@ -1112,8 +1146,14 @@ namespace Welbeza.WebServices.ALDAMWS
                 return Fail("SECTION_NOTFOUND", "Section " + SectionID + " does not exist.");
             if (!string.IsNullOrEmpty(ConfigurationXml))
             {
-                try { new XmlDocument().LoadXml(ConfigurationXml); }
-                catch (XmlException ex) { return Fail("INVALIDCONFIGURATION", ex.Message); }
+                try
+                {
+                    new XmlDocument().LoadXml(ConfigurationXml);
+                }
+                catch (XmlException ex)
+                {
+                    return Fail("INVALIDCONFIGURATION", ex.Message);
+                }
             }
             List<KeyValuePair<string, ulong>> lst_Targets = new List<KeyValuePair<string, ulong>>();
             if (Level == Welbeza.Solutions.Facade.CommonFacade.DAM_AssetDescriptorLevel.Section)
@@ -1184,8 +1224,8 @@ namespace Welbeza.WebServices.ALDAMWS
                     dic_Fields["NAME"] = str_Name;
                     dic_Fields["FILESIZE"] = new FileInfo(str_Stored).Length.ToString();
                     dic_Fields["FILEFORMAT"] = Path.GetExtension(str_Name).TrimStart('.').ToUpperInvariant();
-                    dic_Fields["FILESYSTEM"] = "<FILE><OBJECTID>" + ul_Id + "</OBJECTID><PATH>" + System.Security.SecurityElement.Escape(str_Stored) + "</PATH><NAME>"
-                        + System.Security.SecurityElement.Escape(str_Name) + "</NAME><ONMEDIASERVER>false</ONMEDIASERVER></FILE>";
+                    dic_Fields["FILESYSTEM"] = "<FILE><OBJECTID>" + ul_Id + "</OBJECTID><PATH>" + SecurityElement.Escape(str_Stored) + "</PATH><NAME>"
+                        + SecurityElement.Escape(str_Name) + "</NAME><ONMEDIASERVER>false</ONMEDIASERVER></FILE>";
                 }
                 DamStore.Instance.UpdateEntity("ASSETRENDITION", ul_Id, dic_Fields, CallerID);
             }
@@ -1233,8 +1273,14 @@ namespace Welbeza.WebServices.ALDAMWS
         public string UpdateSortOrder(string InputXml)
         {
             XmlDocument obj_Doc = new XmlDocument();
-            try { obj_Doc.LoadXml(InputXml ?? ""); }
-            catch (XmlException ex) { return Fail("INVALIDINPUT", ex.Message); }
+            try
+            {
+                obj_Doc.LoadXml(InputXml ?? "");
+            }
+            catch (XmlException ex)
+            {
+                return Fail("INVALIDINPUT", ex.Message);
+            }
             List<XmlElement> lst_Items = Items(obj_Doc, "SECTION");
             if (lst_Items.Count == 0)
                 return Fail("INVALIDINPUT", "No SECTION given.");
@@ -1346,13 +1392,13 @@ namespace Welbeza.WebServices.ALDAMWS
         /// <summary>A search for the entities of a type related to one parent, outside the recycle bin, sorted.</summary>
         private static string RelatedSearch(string str_Type, string str_Relationship, string str_ParentField, ulong ul_Parent, string str_SortColumn, string str_SortOrder, string str_MoreFilters)
         {
-            System.Text.StringBuilder sb_Search = new System.Text.StringBuilder();
+            StringBuilder sb_Search = new StringBuilder();
             sb_Search.Append("<SEARCH><TARGETOBJECT>").Append(str_Type).Append("</TARGETOBJECT><TARGETENTITY><FILTERLIST>");
             sb_Search.AppendFormat("<FILTER><EXPRESSION>{0}</EXPRESSION><OPERATOR>EQUALTO</OPERATOR><EXPRESSIONVALUE>{1}</EXPRESSIONVALUE><RELATIONSHIPNAME>{2}</RELATIONSHIPNAME></FILTER>",
                 str_ParentField, ul_Parent, str_Relationship);
             sb_Search.Append("<FILTER><EXPRESSION>MARKEDASDELETED</EXPRESSION><OPERATOR>EQUALTO</OPERATOR><EXPRESSIONVALUE>0</EXPRESSIONVALUE></FILTER>");
-            sb_Search.Append(str_MoreFilters).Append("</FILTERLIST><SORTLIST><SORTEXPRESSION><COLUMNNAME>").Append(System.Security.SecurityElement.Escape(str_SortColumn.Trim()));
-            sb_Search.Append("</COLUMNNAME><SORTORDER>").Append(System.Security.SecurityElement.Escape(str_SortOrder.Trim())).Append("</SORTORDER></SORTEXPRESSION></SORTLIST></TARGETENTITY></SEARCH>");
+            sb_Search.Append(str_MoreFilters).Append("</FILTERLIST><SORTLIST><SORTEXPRESSION><COLUMNNAME>").Append(SecurityElement.Escape(str_SortColumn.Trim()));
+            sb_Search.Append("</COLUMNNAME><SORTORDER>").Append(SecurityElement.Escape(str_SortOrder.Trim())).Append("</SORTORDER></SORTEXPRESSION></SORTLIST></TARGETENTITY></SEARCH>");
             return sb_Search.ToString();
         }
 
@@ -1387,7 +1433,7 @@ namespace Welbeza.WebServices.ALDAMWS
                 if (lst_Items.Count == 0)
                     return Fail("INVALIDINPUT", b_Selective ? "No cart item selected." : "The cart is empty.");
                 List<KeyValuePair<string, ulong>> lst_Valid = new List<KeyValuePair<string, ulong>>();
-                System.Text.StringBuilder sb_Valid = new System.Text.StringBuilder("<CARTCONTENT>");
+                StringBuilder sb_Valid = new StringBuilder("<CARTCONTENT>");
                 foreach (KeyValuePair<string, ulong> obj_Item in lst_Items)
                     if (lst_InCart.Contains(obj_Item) && !(obj_Item.Key == "SECTION" && IsInTree(ul_Section, obj_Item.Value)))
                     {
@@ -1427,7 +1473,7 @@ namespace Welbeza.WebServices.ALDAMWS
         /// </summary>
         private ulong CopyInto(string str_Type, ulong ul_Id, ulong ul_Section)
         {
-            Dictionary<string, string> dic_Fields = new Dictionary<string, string>(DamStore.Instance.Get(str_Type, ul_Id), System.StringComparer.OrdinalIgnoreCase);
+            Dictionary<string, string> dic_Fields = new Dictionary<string, string>(DamStore.Instance.Get(str_Type, ul_Id), StringComparer.OrdinalIgnoreCase);
             foreach (string str_Field in new[] { str_Type + "ID", "PATH", "SORTORDER", "MODIFIEDBY", "MODIFIEDON" })
                 dic_Fields.Remove(str_Field);
             dic_Fields[str_Type == "SECTION" ? "PARENTSECTIONID" : "SECTIONID"] = ul_Section.ToString();
@@ -1483,6 +1529,12 @@ namespace Welbeza.WebServices.ALDAMWS
         private static string Fail(string str_Code, string str_Message)
         {
             return Welbeza.Solutions.ALSolutionCommon.PrepareErrorXML(str_Code, str_Message);
+        }
+
+        /// <summary>The first id of a list, 0 when it is empty.</summary>
+        private static ulong FirstOf(List<ulong> lst_Ids)
+        {
+            return lst_Ids.Count == 0 ? 0 : lst_Ids[0];
         }
 
         /// <summary>The ids named by the {Type}ID elements of an XML (each may hold a comma-separated list), or by a plain

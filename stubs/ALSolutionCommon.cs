@@ -1,13 +1,12 @@
 // Stand-in for the platform's ALSolutionCommon helper: the installation folder and the temp, download,
 // configuration and XSLT folders under it, error XML, special-character encoding, download URLs and sorted XML.
 using System;
+using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
-using System.Linq;
 using System.Security;
 using System.Text;
 using System.Web;
-using System.Xml;
 using System.Xml.Linq;
 
 namespace Welbeza.Solutions
@@ -163,27 +162,65 @@ namespace Welbeza.Solutions
         public static string GetSortedXML(string InputXml, string SortColumn, string SortDataType, string SortOrder, string TenantName, ref string OutputXml)
         {
             XElement obj_Root = XElement.Parse(InputXml);
-            Func<XElement, string> fn_Key = e => (string)e.Element(SortColumn) ?? "";
-            var arr_Items = obj_Root.Elements().ToList();
-            IOrderedEnumerable<XElement> obj_Sorted;
+            List<XElement> lst_Items = new List<XElement>(obj_Root.Elements());
+            List<object> lst_Keys = new List<object>();
             bool b_Desc = string.Equals(SortOrder, "DESCENDING", StringComparison.OrdinalIgnoreCase) || string.Equals(SortOrder, "DESC", StringComparison.OrdinalIgnoreCase);
-            if (string.Equals(SortDataType, "NUMBER", StringComparison.OrdinalIgnoreCase))
+            foreach (XElement obj_Item in lst_Items)
+                lst_Keys.Add(SortKey(obj_Item, SortColumn, SortDataType));
+            // Insertion sort: stable, so items with equal keys keep their order.
+            for (int i = 1; i < lst_Items.Count; i++)
             {
-                Func<XElement, double> fn_Num = e => { double d; return double.TryParse(fn_Key(e), out d) ? d : double.MinValue; };
-                obj_Sorted = b_Desc ? arr_Items.OrderByDescending(fn_Num) : arr_Items.OrderBy(fn_Num);
+                XElement obj_Item = lst_Items[i];
+                object obj_Key = lst_Keys[i];
+                int j = i - 1;
+                while (j >= 0 && CompareSortKeys(lst_Keys[j], obj_Key, b_Desc) > 0)
+                {
+                    lst_Items[j + 1] = lst_Items[j];
+                    lst_Keys[j + 1] = lst_Keys[j];
+                    j--;
+                }
+                lst_Items[j + 1] = obj_Item;
+                lst_Keys[j + 1] = obj_Key;
             }
-            else if (string.Equals(SortDataType, "ALDate", StringComparison.OrdinalIgnoreCase))
-            {
-                Func<XElement, DateTime> fn_Date = e => { DateTime d; return DateTime.TryParse(fn_Key(e), out d) ? d : DateTime.MinValue; };
-                obj_Sorted = b_Desc ? arr_Items.OrderByDescending(fn_Date) : arr_Items.OrderBy(fn_Date);
-            }
-            else
-                obj_Sorted = b_Desc ? arr_Items.OrderByDescending(fn_Key, StringComparer.OrdinalIgnoreCase) : arr_Items.OrderBy(fn_Key, StringComparer.OrdinalIgnoreCase);
-            var arr_SortedItems = obj_Sorted.ToList();
             obj_Root.RemoveNodes();
-            obj_Root.Add(arr_SortedItems);
+            obj_Root.Add(lst_Items);
             OutputXml = obj_Root.ToString(SaveOptions.DisableFormatting);
             return null;
+        }
+
+        /// <summary>
+        /// Sort key of an element: the text of its SortColumn child ("" when it has none), read as a number
+        /// (double.MinValue when it is none) for NUMBER, as a date (DateTime.MinValue when it is none) for ALDate.
+        /// </summary>
+        private static object SortKey(XElement obj_Item, string str_SortColumn, string str_SortDataType)
+        {
+            string str_Text = (string)obj_Item.Element(str_SortColumn) ?? "";
+            if (string.Equals(str_SortDataType, "NUMBER", StringComparison.OrdinalIgnoreCase))
+            {
+                double d_Value;
+                if (!double.TryParse(str_Text, out d_Value))
+                    d_Value = double.MinValue;
+                return d_Value;
+            }
+            if (string.Equals(str_SortDataType, "ALDate", StringComparison.OrdinalIgnoreCase))
+            {
+                DateTime dt_Value;
+                if (!DateTime.TryParse(str_Text, out dt_Value))
+                    dt_Value = DateTime.MinValue;
+                return dt_Value;
+            }
+            return str_Text;
+        }
+
+        /// <summary>Compares two sort keys: texts case-insensitively, numbers and dates by value; reversed for a descending sort.</summary>
+        private static int CompareSortKeys(object obj_First, object obj_Second, bool b_Desc)
+        {
+            int i_Result;
+            if (obj_First is string)
+                i_Result = StringComparer.OrdinalIgnoreCase.Compare((string)obj_First, (string)obj_Second);
+            else
+                i_Result = ((IComparable)obj_First).CompareTo(obj_Second);
+            return b_Desc ? -i_Result : i_Result;
         }
 
         private static string AsFolder(string Path)

@@ -1,7 +1,6 @@
 // Stand-in for the platform's user and group management SOAP service proxy (ALUGMWS): updates users in the
 // in-process DAM store; nothing goes over a network.
 using System.Collections.Generic;
-using System.Linq;
 using System.Xml;
 
 namespace Welbeza.WebServices.ALUserGroupManagementWS
@@ -51,7 +50,8 @@ namespace Welbeza.WebServices.ALUserGroupManagementWS
             XmlNode obj_Personalization = obj_Doc.DocumentElement.SelectSingleNode("DAMPERSONALIZATION");
             if (obj_Personalization != null)
             {
-                ulong ul_Personalization = obj_Store.Children("USER_DAMPERSONALISATION", ul_User).FirstOrDefault();
+                List<ulong> lst_Personalizations = obj_Store.Children("USER_DAMPERSONALISATION", ul_User);
+                ulong ul_Personalization = lst_Personalizations.Count == 0 ? 0 : lst_Personalizations[0];
                 if (ul_Personalization == 0)
                 {
                     ul_Personalization = obj_Store.Create("DAMPERSONALIZATION", new Dictionary<string, string>());

@@ -5,7 +5,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Security;
 using System.Text;
 using System.Xml;
@@ -34,7 +33,10 @@ namespace Welbeza.ALWebServiceInterface
         /// <summary>Creates the interface for one session.</summary>
         public ALWebServiceInterfaceClass(string SessionID, string UserID, string TenantName, string Language, string SolutionName)
         {
-            str_SessionID = SessionID; str_UserID = UserID; str_TenantName = TenantName; str_SolutionName = SolutionName;
+            str_SessionID = SessionID;
+            str_UserID = UserID;
+            str_TenantName = TenantName;
+            str_SolutionName = SolutionName;
         }
 
         /// <summary>
@@ -63,7 +65,10 @@ namespace Welbeza.ALWebServiceInterface
                 StringBuilder sb_Request = new StringBuilder("<").Append(WebServiceMethodName).Append('>');
                 foreach (XmlElement obj_Param in obj_Config.SelectNodes("WEBSERVICECONFIGURATION/INPUTPARAMETERS/PARAMETER"))
                 {
-                    string str_Value = string.Join(",", obj_Input.SelectNodes(obj_Param.GetAttribute("XPath")).Cast<XmlNode>().Select(n => n.InnerText.Trim()));
+                    List<string> lst_Values = new List<string>();
+                    foreach (XmlNode obj_Value in obj_Input.SelectNodes(obj_Param.GetAttribute("XPath")))
+                        lst_Values.Add(obj_Value.InnerText.Trim());
+                    string str_Value = string.Join(",", lst_Values);
                     ListOfWSInputParams[obj_Param.GetAttribute("Name")] = str_Value;
                     sb_Request.AppendFormat("<{0}>{1}</{0}>", obj_Param.GetAttribute("Name"), SecurityElement.Escape(str_Value));
                 }

@@ -43,18 +43,18 @@ namespace Welbeza.Solutions.Facade.CommonFacade
         /// URL of a platform web service, read from the host's appSettings under the service's name
         /// (e.g. ALDAMWS); when the host names none, a local in-process address.
         /// </summary>
-        public string GetWebServiceURL(string str_ServiceName)
+        public string GetWebServiceURL(string ServiceName)
         {
-            string str_Url = ConfigurationManager.AppSettings[str_ServiceName];
+            string str_Url = ConfigurationManager.AppSettings[ServiceName];
             if (string.IsNullOrEmpty(str_Url))
-                str_Url = "inproc://localhost/" + str_ServiceName;
+                str_Url = "inproc://localhost/" + ServiceName;
             return str_Url;
         }
 
         /// <summary>Path of a configuration file of this facade's tenant.</summary>
-        public string GetConfigurationXMLPath(string str_SolutionName, string str_WidgetName, string str_ConfigName)
+        public string GetConfigurationXMLPath(string SolutionName, string WidgetName, string ConfigName)
         {
-            return ALSolutionCommon.GetConfigurationXMLPath(TenantName, str_SolutionName, str_WidgetName, str_ConfigName);
+            return ALSolutionCommon.GetConfigurationXMLPath(TenantName, SolutionName, WidgetName, ConfigName);
         }
     }
 }

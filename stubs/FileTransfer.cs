@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Security;
 using System.Text;
 using System.Xml;
 using Welbeza.WebServices;
@@ -43,8 +44,8 @@ namespace Welbeza.Solutions.Facade.CommonFacade
             string str_Target = str_Folder + (string.IsNullOrEmpty(DownloadFileName) ? Path.GetFileName(obj_Source.InnerText) : DownloadFileName);
             File.Copy(obj_Source.InnerText, str_Target, true);
             StringBuilder sb_Out = new StringBuilder("<FILE>");
-            sb_Out.AppendFormat("<SOURCEPATH>{0}</SOURCEPATH>", System.Security.SecurityElement.Escape(obj_Source.InnerText));
-            sb_Out.AppendFormat("<DESTINATIONPATH>{0}</DESTINATIONPATH>", System.Security.SecurityElement.Escape(Path.GetDirectoryName(str_Target)));
+            sb_Out.AppendFormat("<SOURCEPATH>{0}</SOURCEPATH>", SecurityElement.Escape(obj_Source.InnerText));
+            sb_Out.AppendFormat("<DESTINATIONPATH>{0}</DESTINATIONPATH>", SecurityElement.Escape(Path.GetDirectoryName(str_Target)));
             sb_Out.Append("</FILE>");
             FileXml = sb_Out.ToString();
             return null;

@@ -1,6 +1,6 @@
 // Stand-in for the platform's FormFacade: the delimiter conversion of form field values.
 using System;
-using System.Linq;
+using System.Collections.Generic;
 
 namespace Welbeza.Solutions.Facade.CommonFacade
 {
@@ -21,8 +21,11 @@ namespace Welbeza.Solutions.Facade.CommonFacade
         /// </summary>
         public string ConvertDelimiterSeparatorToSeparator(string Input, string Separator, out string Converted, out string[] Parts, bool Flag)
         {
-            Parts = (Input ?? "").Split(new[] { ValueDelimiter }, StringSplitOptions.RemoveEmptyEntries)
-                .Select(p => p.Trim()).Where(p => p.Length > 0).ToArray();
+            List<string> lst_Parts = new List<string>();
+            foreach (string str_Part in (Input ?? "").Split(new[] { ValueDelimiter }, StringSplitOptions.RemoveEmptyEntries))
+                if (str_Part.Trim().Length > 0)
+                    lst_Parts.Add(str_Part.Trim());
+            Parts = lst_Parts.ToArray();
             Converted = string.Join(Separator ?? "", Parts);
             return null;
         }

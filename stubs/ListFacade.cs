@@ -1,4 +1,5 @@
 // Stand-in for the platform's ListFacade: list XML (List/Data/Group/Row/Column) from a list configuration and a search output.
+using System;
 using System.Text;
 using System.Xml;
 
@@ -48,7 +49,7 @@ namespace Welbeza.Solutions.Facade.CommonFacade
                     foreach (XmlElement obj_Column in lst_Columns)
                     {
                         StringBuilder sb_Path = new StringBuilder();
-                        foreach (string str_Rel in ((XmlElement)obj_Column.ParentNode).GetAttribute("NavigationPath").Split(new[] { '/' }, System.StringSplitOptions.RemoveEmptyEntries))
+                        foreach (string str_Rel in ((XmlElement)obj_Column.ParentNode).GetAttribute("NavigationPath").Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
                             sb_Path.Append(str_Rel.Trim()).Append("/*/");
                         XmlNode obj_Value = obj_Entity.SelectSingleNode(sb_Path + obj_Column.GetAttribute("Name"));
                         XmlElement obj_Cell = (XmlElement)obj_Row.AppendChild(obj_Output.CreateElement("Column"));

@@ -11,12 +11,10 @@ namespace Welbeza.Solutions.Facade.CommonFacade
     public class Localization
     {
         private static readonly Dictionary<string, Dictionary<string, string>> dic_Resources = new Dictionary<string, Dictionary<string, string>>();
-        private string str_TenantName;
 
         /// <summary>Formats numbers for one tenant.</summary>
         public Localization(string TenantName)
         {
-            str_TenantName = TenantName;
         }
 
         /// <summary>A resource string, or the key itself when the resource file does not hold it.</summary>

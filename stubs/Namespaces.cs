@@ -23,7 +23,6 @@ namespace Welbeza.Solutions.Sample { }
 namespace Welbeza.Solutions.Sample.WebServiceMethods { }
 namespace Welbeza.Solutions.WidgetCommon { }
 namespace Welbeza.TMS.Services.SecurityService { }
-namespace Welbeza.WebServices { }
 namespace Welbeza.WebServices.ALPlannerScheduler { }
 namespace Welbeza.WebServices.ALSettingWS { }
 namespace Welbeza.WebServices.ALTMSWS { }

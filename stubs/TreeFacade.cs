@@ -51,19 +51,9 @@ namespace Welbeza.Solutions.Facade.CommonFacade
             if (string.IsNullOrEmpty(DataColumn) || SearchResultNode == null)
                 return "";
             string str_Template = DataColumn.IndexOf('{') < 0 ? "{" + DataColumn.Trim() + "}" : DataColumn;
-            bool b_Found = false;
-            string str_Text = Regex.Replace(str_Template, @"\{([^{}]+)\}", m =>
-            {
-                string str_Field = m.Groups[1].Value.Trim();
-                XmlNode obj_Value = SearchResultNode.SelectSingleNode(str_Field);
-                if (obj_Value == null || obj_Value.InnerText.Length == 0)
-                    return "";
-                b_Found = true;
-                XmlElement obj_Format = FieldConfigNode == null ? null
-                    : (XmlElement)FieldConfigNode.SelectSingleNode("Field[@Name=" + ALXmlUtil.GetXpathValueString(str_Field) + "]");
-                return FormatValue(obj_Value.InnerText, obj_Format);
-            });
-            return b_Found ? str_Text.Trim() : "";
+            FieldWriter obj_Writer = new FieldWriter(this, FieldConfigNode, SearchResultNode);
+            string str_Text = Regex.Replace(str_Template, @"\{([^{}]+)\}", new MatchEvaluator(obj_Writer.WriteField));
+            return obj_Writer.Found ? str_Text.Trim() : "";
         }
 
         /// <summary>
@@ -129,8 +119,14 @@ namespace Welbeza.Solutions.Facade.CommonFacade
             if (obj_Format == null)
                 return str_Value;
             CultureInfo obj_Culture;
-            try { obj_Culture = new CultureInfo(string.IsNullOrEmpty(CurrentLanguage) ? "" : CurrentLanguage); }
-            catch (CultureNotFoundException) { obj_Culture = CultureInfo.InvariantCulture; }
+            try
+            {
+                obj_Culture = new CultureInfo(string.IsNullOrEmpty(CurrentLanguage) ? "" : CurrentLanguage);
+            }
+            catch (CultureNotFoundException)
+            {
+                obj_Culture = CultureInfo.InvariantCulture;
+            }
             string str_Format = obj_Format.GetAttribute("Format");
             DateTime dt_Value;
             double d_Value;
@@ -146,6 +142,40 @@ namespace Welbeza.Solutions.Facade.CommonFacade
                     break;
             }
             return str_Value;
+        }
+
+        /// <summary>
+        /// Writes the value of each {FIELD} of a node text template from one search result, formatted as the field
+        /// configuration says; notes whether any field had a value.
+        /// </summary>
+        private class FieldWriter
+        {
+            private readonly TreeFacade obj_Facade;
+            private readonly XmlNode obj_FieldConfig, obj_SearchResult;
+
+            /// <summary>Whether a field of the template had a value.</summary>
+            public bool Found;
+
+            /// <summary>Creates the writer for one search result.</summary>
+            public FieldWriter(TreeFacade Facade, XmlNode FieldConfigNode, XmlNode SearchResultNode)
+            {
+                obj_Facade = Facade;
+                obj_FieldConfig = FieldConfigNode;
+                obj_SearchResult = SearchResultNode;
+            }
+
+            /// <summary>The formatted value of the field a {FIELD} match names; "" when it has none.</summary>
+            public string WriteField(Match FieldMatch)
+            {
+                string str_Field = FieldMatch.Groups[1].Value.Trim();
+                XmlNode obj_Value = obj_SearchResult.SelectSingleNode(str_Field);
+                if (obj_Value == null || obj_Value.InnerText.Length == 0)
+                    return "";
+                Found = true;
+                XmlElement obj_Format = obj_FieldConfig == null ? null
+                    : (XmlElement)obj_FieldConfig.SelectSingleNode("Field[@Name=" + ALXmlUtil.GetXpathValueString(str_Field) + "]");
+                return obj_Facade.FormatValue(obj_Value.InnerText, obj_Format);
+            }
         }
     }
 }
