@@ -7,7 +7,7 @@ using System.IO;
 using System.Security;
 using System.Text;
 using System.Web;
-using System.Xml.Linq;
+using System.Xml;
 
 namespace Welbeza.Solutions
 {
@@ -161,16 +161,21 @@ namespace Welbeza.Solutions
         /// </summary>
         public static string GetSortedXML(string InputXml, string SortColumn, string SortDataType, string SortOrder, string TenantName, ref string OutputXml)
         {
-            XElement obj_Root = XElement.Parse(InputXml);
-            List<XElement> lst_Items = new List<XElement>(obj_Root.Elements());
+            XmlDocument obj_Doc = new XmlDocument();
+            obj_Doc.LoadXml(InputXml);
+            XmlElement obj_Root = obj_Doc.DocumentElement;
+            List<XmlElement> lst_Items = new List<XmlElement>();
+            foreach (XmlNode obj_Child in obj_Root.ChildNodes)
+                if (obj_Child is XmlElement)
+                    lst_Items.Add((XmlElement)obj_Child);
             List<object> lst_Keys = new List<object>();
             bool b_Desc = string.Equals(SortOrder, "DESCENDING", StringComparison.OrdinalIgnoreCase) || string.Equals(SortOrder, "DESC", StringComparison.OrdinalIgnoreCase);
-            foreach (XElement obj_Item in lst_Items)
+            foreach (XmlElement obj_Item in lst_Items)
                 lst_Keys.Add(SortKey(obj_Item, SortColumn, SortDataType));
             // Insertion sort: stable, so items with equal keys keep their order.
             for (int i = 1; i < lst_Items.Count; i++)
             {
-                XElement obj_Item = lst_Items[i];
+                XmlElement obj_Item = lst_Items[i];
                 object obj_Key = lst_Keys[i];
                 int j = i - 1;
                 while (j >= 0 && CompareSortKeys(lst_Keys[j], obj_Key, b_Desc) > 0)
@@ -182,9 +187,10 @@ namespace Welbeza.Solutions
                 lst_Items[j + 1] = obj_Item;
                 lst_Keys[j + 1] = obj_Key;
             }
-            obj_Root.RemoveNodes();
-            obj_Root.Add(lst_Items);
-            OutputXml = obj_Root.ToString(SaveOptions.DisableFormatting);
+            obj_Root.IsEmpty = true;
+            foreach (XmlElement obj_Item in lst_Items)
+                obj_Root.AppendChild(obj_Item);
+            OutputXml = obj_Root.OuterXml;
             return null;
         }
 
@@ -192,9 +198,9 @@ namespace Welbeza.Solutions
         /// Sort key of an element: the text of its SortColumn child ("" when it has none), read as a number
         /// (double.MinValue when it is none) for NUMBER, as a date (DateTime.MinValue when it is none) for ALDate.
         /// </summary>
-        private static object SortKey(XElement obj_Item, string str_SortColumn, string str_SortDataType)
+        private static object SortKey(XmlElement obj_Item, string str_SortColumn, string str_SortDataType)
         {
-            string str_Text = (string)obj_Item.Element(str_SortColumn) ?? "";
+            string str_Text = obj_Item[str_SortColumn] == null ? "" : obj_Item[str_SortColumn].InnerText;
             if (string.Equals(str_SortDataType, "NUMBER", StringComparison.OrdinalIgnoreCase))
             {
                 double d_Value;
