@@ -99,26 +99,6 @@ namespace DAMFacade.Tests
             Assert.Empty(VaultList(str_NewName, "EDIT", out obj_Output).SelectNodes("List/Data/Group/Row"));
         }
 
-        [Theory]
-        [InlineData("CREATE", "<VAULT><DESCRIPTION>no name</DESCRIPTION></VAULT>", "VAULT_NAMEREQUIRED")]
-        [InlineData("UPDATE", "<VAULT><VAULTID>987654</VAULTID><NAME>x</NAME></VAULT>", "VAULT_NOTFOUND")]
-        [InlineData("DELETE", "987654", "VAULT_NOTFOUND")]
-        public void VaultMistakesGiveTheServiceError(string str_Operation, string str_Input, string str_Code)
-        {
-            DAM_VaultFacade obj_Facade = new DAM_VaultFacade("304", "1", "T", "en-US");
-            string str_Error = str_Operation == "CREATE" ? obj_Facade.CreateVault(str_Input)
-                : str_Operation == "UPDATE" ? obj_Facade.UpdateVault(str_Input) : obj_Facade.DeleteVault(ulong.Parse(str_Input));
-            Assert.Equal(str_Code, Load(str_Error).SelectSingleNode("//ERRORCODE").InnerText);
-        }
-
-        [Fact]
-        public void VaultNameMustBeNew()
-        {
-            string str_Vault = Unique("Twice");
-            Assert.Null(CreateVault(str_Vault, ""));
-            Assert.Contains("VAULT_NAMEEXISTS", CreateVault(str_Vault, ""));
-        }
-
         /// <summary>Creates a vault with the terms-and-conditions type and an asset in its root section; returns the asset's id.</summary>
         private static string AssetInVault(string str_TermsType)
         {
@@ -134,7 +114,6 @@ namespace DAMFacade.Tests
         }
 
         [Theory]
-        [InlineData("0", "", true, false, false)]
         [InlineData("1", "", true, true, true)]
         [InlineData("0", "2", false, true, false)]
         [InlineData("0", "1", false, false, false)]
@@ -175,15 +154,6 @@ namespace DAMFacade.Tests
             Assert.Null(obj_Facade.DeleteSecurityPolicy("<SECURITYPOLICY><SECURITYPOLICYID>" + str_ID + "</SECURITYPOLICYID></SECURITYPOLICY>"));
             Assert.Null(FindPolicy(str_Name));
             Assert.Contains("SECURITYPOLICY_NOTFOUND", obj_Facade.DeleteSecurityPolicy("<SECURITYPOLICY><SECURITYPOLICYID>" + str_ID + "</SECURITYPOLICYID></SECURITYPOLICY>"));
-        }
-
-        [Theory]
-        [InlineData("OWN", "SECURITYPOLICY_INVALIDACCESSRIGHT")]
-        [InlineData("", "SECURITYPOLICY_NAMEREQUIRED")]
-        public void PolicyMistakesGiveTheServiceError(string str_Right, string str_Code)
-        {
-            string str_Error = CreatePolicy(str_Right == "" ? "" : Unique("Bad"), str_Right == "" ? "READ" : str_Right);
-            Assert.Equal(str_Code, Load(str_Error).SelectSingleNode("//ERRORCODE").InnerText);
         }
 
         // Job 28

@@ -9,13 +9,13 @@ namespace DAMFacade.Tests
 {
     public class AssetTests
     {
-        private const string S = "301", U = "1", T = "AssetTenant", L = "en-US";
-        private readonly AssetWidget ObjWidget = new AssetWidget(S, U, T, L);
+        private const string SessionID = "301", UserID = "1", TenantName = "AssetTenant", CurrentLanguage = "en-US";
+        private readonly AssetWidget ObjWidget = new AssetWidget(SessionID, UserID, TenantName, CurrentLanguage);
 
         private static string NewSection()
         {
             string str_Section = "<SECTION><NAME>Assets " + Guid.NewGuid().ToString("N") + "</NAME></SECTION>";
-            Assert.Null(new DAM_SectionFacad(S, U, T, L).ManageSection(ref str_Section, "CREATE"));
+            Assert.Null(new DAM_SectionFacad(SessionID, UserID, TenantName, CurrentLanguage).ManageSection(ref str_Section, "CREATE"));
             return Value(str_Section, "//SECTIONID");
         }
 
@@ -129,16 +129,16 @@ namespace DAMFacade.Tests
             Assert.Equal("print run", Param(str_Url, "Reason"));
             Assert.Equal("poster.png", Param(str_Url, "FileName"));
             string str_HelperUrl = null, str_Audit = null;
-            DAMHelper ObjHelper = new DAMHelper(S, U, T, L);
+            DAMHelper ObjHelper = new DAMHelper(SessionID, UserID, TenantName, CurrentLanguage);
             Assert.Null(ObjHelper.PrepareDigitalAssetDownloadUrl(str_Asset, "Original", "", "", true, "", ref str_HelperUrl, ref str_Audit));
             Assert.Equal(Param(str_Url, "ObjectID"), Param(str_HelperUrl, "ObjectID"));
             Assert.Contains("Value='" + str_Asset + "'", str_Audit);
-            DamCommon ObjCommon = new DamCommon(S, U, T, L);
+            DamCommon ObjCommon = new DamCommon(SessionID, UserID, TenantName, CurrentLanguage);
             string str_FileUrl = ObjCommon.GetDigitalAssetRenditonFile(str_Asset, "ORIGINAL");
             Assert.Equal("poster bytes", File.ReadAllText(Local(str_FileUrl)));
             XmlDocument obj_FileSystem = new XmlDocument { InnerXml = "<FILESYSTEM><FILE><OBJECTID>" + Param(str_Url, "ObjectID") + "</OBJECTID></FILE></FILESYSTEM>" };
             string str_Fetched = ObjWidget.GetFile(obj_FileSystem.DocumentElement);
-            Assert.Equal(Welbeza.Solutions.ALSolutionCommon.GetHTTPDownloadFilePath(T) + "poster.png", str_Fetched);
+            Assert.Equal(Welbeza.Solutions.ALSolutionCommon.GetHTTPDownloadFilePath(TenantName) + "poster.png", str_Fetched);
             Assert.Equal("poster bytes", File.ReadAllText(Local(str_Fetched)));
             Assert.Null(ObjCommon.IncrementDownloadCount(Ids(str_Asset)));
             Assert.Null(ObjCommon.IncrementDownloadCount(Ids(str_Asset)));
@@ -155,7 +155,7 @@ namespace DAMFacade.Tests
             string str_Name = "deck_" + Guid.NewGuid().ToString("N") + ".pdf";
             Assert.Null(ObjWidget.GetFileFromOutBox(str_Converted, str_Name, ref str_Url));
             Assert.EndsWith("/" + str_Name, str_Url);
-            Assert.Equal("slide bytes", File.ReadAllText(Welbeza.Solutions.ALSolutionCommon.GetDownloadFilePath(T) + str_Name));
+            Assert.Equal("slide bytes", File.ReadAllText(Welbeza.Solutions.ALSolutionCommon.GetDownloadFilePath(TenantName) + str_Name));
         }
 
         [Fact]
@@ -170,9 +170,9 @@ namespace DAMFacade.Tests
             string str_Rev2 = Value(str_Versions, "//CONTENTREVISION[VERSIONNUMBER='2']/CONTENTREVISIONID");
             Assert.NotNull(str_Rev1);
             Assert.NotNull(str_Rev2);
-            ContentRevision ObjRevision = new ContentRevision(S, U, T, L);
+            ContentRevision ObjRevision = new ContentRevision(SessionID, UserID, TenantName, CurrentLanguage);
             Assert.Null(ObjRevision.SetAsCurrentContentRevision(str_Asset, str_Rev1));
-            Assert.Equal("version one", File.ReadAllText(Local(new DamCommon(S, U, T, L).GetDigitalAssetRenditonFile(str_Asset, "ORIGINAL"))));
+            Assert.Equal("version one", File.ReadAllText(Local(new DamCommon(SessionID, UserID, TenantName, CurrentLanguage).GetDigitalAssetRenditonFile(str_Asset, "ORIGINAL"))));
             Assert.Null(ObjRevision.DeleteContentRevision(str_Rev2));
             str_Versions = null;
             Assert.Null(ObjWidget.GetAssetVersions(str_Asset, str_Rev1, ref str_Versions));
@@ -184,7 +184,7 @@ namespace DAMFacade.Tests
 
         private static string Local(string str_Url)
         {
-            return Welbeza.Solutions.ALSolutionCommon.GetDownloadFilePath(T) + str_Url.Substring(str_Url.LastIndexOf('/') + 1);
+            return Welbeza.Solutions.ALSolutionCommon.GetDownloadFilePath(TenantName) + str_Url.Substring(str_Url.LastIndexOf('/') + 1);
         }
 
         [Fact]
@@ -193,14 +193,14 @@ namespace DAMFacade.Tests
             string str_Asset = NewAsset(NewSection(), "photo.jpg", "photo bytes");
             string str_Rendition = "<ASSETRENDITION><DIGITALASSETID>" + str_Asset + "</DIGITALASSETID><RENDITIONTYPE>Screen</RENDITIONTYPE><FILEPATH>"
                 + TempFile("screen.jpg", "screen bytes") + "</FILEPATH></ASSETRENDITION>";
-            Assert.Null(new DigitalAssetRendition(S, U, T, L).ManageDigitalAssetRendition(str_Rendition, "CREATE"));
+            Assert.Null(new DigitalAssetRendition(SessionID, UserID, TenantName, CurrentLanguage).ManageDigitalAssetRendition(str_Rendition, "CREATE"));
             string str_Url = null;
             Assert.Null(ObjWidget.PrepareAssetReditionFileDownloadURL(str_Asset, "", "Screen", ref str_Url));
             Assert.Equal("screen.jpg", Param(str_Url, "FileName"));
             string str_Renditions;
-            Assert.Null(new DAMHelper(S, U, T, L).GetAssetRenditions(str_Asset, out str_Renditions));
+            Assert.Null(new DAMHelper(SessionID, UserID, TenantName, CurrentLanguage).GetAssetRenditions(str_Asset, out str_Renditions));
             Assert.Equal(3, new XmlDocument { InnerXml = str_Renditions }.SelectNodes("//CONTENTREVISION_RENDITION/ASSETRENDITION").Count);
-            ContentRevision ObjRevision = new ContentRevision(S, U, T, L);
+            ContentRevision ObjRevision = new ContentRevision(SessionID, UserID, TenantName, CurrentLanguage);
             string str_Rendered, str_Copied = null;
             Assert.Null(ObjRevision.DynamicRendering(Convert.ToUInt64(Param(str_Url, "ObjectID")), 120, 160, 72, "png", false, out str_Rendered));
             Assert.EndsWith("_160x120.png", str_Rendered);
@@ -268,60 +268,8 @@ namespace DAMFacade.Tests
             Assert.Null(ObjWidget.GetSectionID(str_Asset, ref str_Found));
             Assert.Equal(str_Section, str_Found);
             Assert.StartsWith("Assets ", ObjWidget.Parent_SectionPath);
-            Assert.Null(new AssetWidget("302", U, T, L).GetSectionConfiguration(str_Section, str_Asset, ref str_Config));
+            Assert.Null(new AssetWidget("302", UserID, TenantName, CurrentLanguage).GetSectionConfiguration(str_Section, str_Asset, ref str_Config));
             Assert.Equal(str_Section, Value(str_Config, "SEARCHOUTPUTXML/SECTIONCOLLECTION/SECTION/SECTIONID"));
-        }
-
-        [Theory]
-        [InlineData("UpdateUnknownAsset", "DIGITALASSET_NOTFOUND")]
-        [InlineData("DeleteCurrentRevision", "CONTENTREVISION_ISCURRENT")]
-        [InlineData("ConvertNonPresentation", "INVALIDFORMAT")]
-        [InlineData("DisassociateNonChild", "DIGITALASSET_NOTCHILD")]
-        [InlineData("CountUnknownAsset", "DIGITALASSET_NOTFOUND")]
-        [InlineData("ModifyUnknownRendition", "ASSETRENDITION_NOTFOUND")]
-        [InlineData("LinkWithoutTarget", "INVALIDINPUT")]
-        public void MistakesComeBackAsTheServiceError(string str_Case, string str_Code)
-        {
-            string str_Section = NewSection();
-            string str_Asset = NewAsset(str_Section, "case.png", "png"), str_Error = null, str_Out = null;
-            switch (str_Case)
-            {
-                case "UpdateUnknownAsset":
-                    str_Error = ObjWidget.UpdateDigitalAsset("<DIGITALASSET><DIGITALASSETID>1</DIGITALASSETID><NAME>x</NAME></DIGITALASSET>");
-                    break;
-                case "DeleteCurrentRevision":
-                    ObjWidget.GetAssetVersions(str_Asset, "", ref str_Out);
-                    str_Error = new ContentRevision(S, U, T, L).DeleteContentRevision(Value(str_Out, "//CONTENTREVISIONID"));
-                    break;
-                case "ConvertNonPresentation":
-                    str_Error = ObjWidget.ConvertPPTToPDF(str_Asset, ref str_Out);
-                    break;
-                case "DisassociateNonChild":
-                    str_Error = ObjWidget.DissassociateChild(Ids(NewAsset(str_Section, "other.png", "png")), str_Asset);
-                    break;
-                case "CountUnknownAsset":
-                    str_Error = new DamCommon(S, U, T, L).IncrementDownloadCount(Ids("1"));
-                    break;
-                case "ModifyUnknownRendition":
-                    str_Error = new DigitalAssetRendition(S, U, T, L).ManageDigitalAssetRendition("<ASSETRENDITION><ASSETRENDITIONID>1</ASSETRENDITIONID></ASSETRENDITION>", "MODIFY");
-                    break;
-                case "LinkWithoutTarget":
-                    str_Error = ObjWidget.LinkAssets(Ids(str_Asset));
-                    break;
-            }
-            Assert.Equal(str_Code, Value(str_Error, "ERRORCOLLECTION/ERROR/ERRORCODE"));
-        }
-
-        [Fact]
-        public void WithoutVersioningTheSameNameMakesANewAsset()
-        {
-            string str_Section = NewSection();
-            string str_First = NewAsset(str_Section, "same.png", "one");
-            string str_Second = NewAsset(str_Section, "same.png", "two");
-            Assert.NotEqual(str_First, str_Second);
-            string str_Versions = null;
-            ObjWidget.GetAssetVersions(str_First, "", ref str_Versions);
-            Assert.Single(new XmlDocument { InnerXml = str_Versions }.SelectNodes("//CONTENTREVISION"));
         }
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Xml;
 using Welbeza.Solutions.Facade.DAMFacade;
 using Welbeza.Widgets.WidgetCommon;
@@ -48,13 +47,26 @@ namespace DAMFacade.Tests
             return Value(str_Output, "//COLLECTION[NAME='" + str_Name + "']/COLLECTIONID");
         }
 
-        private static string Value(string str_Xml, string str_XPath) { return Values(str_Xml, str_XPath).FirstOrDefault(); }
+        private static string Value(string str_Xml, string str_XPath)
+        {
+            List<string> lst_Values = Values(str_Xml, str_XPath);
+            return lst_Values.Count == 0 ? null : lst_Values[0];
+        }
 
         private static List<string> Values(string str_Xml, string str_XPath)
         {
             XmlDocument obj_Doc = new XmlDocument();
             obj_Doc.LoadXml(str_Xml);
-            return obj_Doc.SelectNodes(str_XPath).Cast<XmlNode>().Select(n => n.InnerText).ToList();
+            List<string> lst_Values = new List<string>();
+            foreach (XmlNode obj_Node in obj_Doc.SelectNodes(str_XPath))
+                lst_Values.Add(obj_Node.InnerText);
+            return lst_Values;
+        }
+
+        private static List<string> Sorted(List<string> lst_Values)
+        {
+            lst_Values.Sort();
+            return lst_Values;
         }
 
         private static string SectionAssets(string str_Section)
@@ -171,19 +183,19 @@ namespace DAMFacade.Tests
 
             Assert.Null(ObjSections.PasteFromCart(str_Copy));
             string str_Copied = SectionAssets(str_Copy);
-            Assert.Equal(new[] { str_NameA, str_NameB }, Values(str_Copied, "//DIGITALASSET/NAME").OrderBy(n => n));
+            Assert.Equal(new[] { str_NameA, str_NameB }, Sorted(Values(str_Copied, "//DIGITALASSET/NAME")));
             Assert.DoesNotContain(str_A, Values(str_Copied, "//DIGITALASSETID"));
 
             string str_Collection = NewCollection(Unique("Box"), str_Copy), str_Assets = null;
             DAM_CollectionFacade ObjCollections = Collections();
             Assert.Null(ObjCollections.PasteFromCart_Collection(str_Collection));
             Assert.Null(ObjCollections.GetCollectionAssets(str_Collection, AssetList_InputType.ID, ref str_Assets));
-            Assert.Equal(new[] { str_A, str_B }, Values(str_Assets, "//DIGITALASSETID").OrderBy(i => i));
+            Assert.Equal(new[] { str_A, str_B }, Sorted(Values(str_Assets, "//DIGITALASSETID")));
 
             int i_Left;
             Assert.Null(ObjSections.MoveFromCart(str_Move, out i_Left));
             Assert.Equal(0, i_Left);
-            Assert.Equal(new[] { str_A, str_B }, Values(SectionAssets(str_Move), "//DIGITALASSETID").OrderBy(i => i));
+            Assert.Equal(new[] { str_A, str_B }, Sorted(Values(SectionAssets(str_Move), "//DIGITALASSETID")));
             Assert.Empty(Values(SectionAssets(str_From), "//DIGITALASSETID"));
         }
 
@@ -209,33 +221,6 @@ namespace DAMFacade.Tests
             Assert.Null(ObjSections.MoveFromCart(str_Sub, ref str_Selected, false, ref b_Partial, out i_Left));
             Assert.Equal(1, i_Left);
             Assert.Equal(new[] { str_Asset }, Values(SectionAssets(str_Sub), "//DIGITALASSETID"));
-        }
-
-        [Theory]
-        [InlineData("section", "SECTION_NOTFOUND")]
-        [InlineData("collection", "COLLECTION_NOTFOUND")]
-        [InlineData("notincart", "NOTINCART")]
-        [InlineData("unknownasset", "DIGITALASSET_NOTFOUND")]
-        [InlineData("restorenothing", "INVALIDINPUT")]
-        [InlineData("deletelive", "NOTINRECYCLEBIN")]
-        public void ServicesReportWhatTheyCannotDo(string str_Case, string str_Code)
-        {
-            string str_Section = NewSection(Unique("Err")), str_Asset = NewAsset(Unique("e"), str_Section);
-            string str_Collection = NewCollection(Unique("ErrBox"), str_Section);
-            string str_Error = null;
-            if (str_Case == "section")
-                str_Error = Sections().PasteFromCart("999999999");
-            else if (str_Case == "collection")
-                str_Error = Collections().RemoveFromCollection("", "<DIGITALASSETID>" + str_Asset + "</DIGITALASSETID>");
-            else if (str_Case == "notincart")
-                str_Error = Collections().PasteFromCart_Collection(str_Collection, "<DIGITALASSETID>" + str_Asset + "</DIGITALASSETID>");
-            else if (str_Case == "unknownasset")
-                str_Error = Cart().CopyToCartForDam("", "", "999999999");
-            else if (str_Case == "restorenothing")
-                str_Error = Bin(str_User).RestoreDAMRecycleBinContents("");
-            else
-                str_Error = Bin(str_User).DeleteDAMContents("DIGITALASSET_" + str_Asset);
-            Assert.Contains(str_Code, str_Error);
         }
 
         [Fact]

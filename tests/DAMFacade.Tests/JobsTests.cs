@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Specialized;
 using System.IO;
-using System.Linq;
+using System.Collections.Generic;
 using System.Threading;
 using System.Xml;
 using System.Xml.XPath;
@@ -77,7 +77,7 @@ namespace DAMFacade.Tests
 
         private static string OriginalRenditionID(string str_AssetID)
         {
-            return DamStore.Instance.Children("DIGITALASSET_CURRENTORIGINALRENDITION", ulong.Parse(str_AssetID)).Single().ToString();
+            return Assert.Single(DamStore.Instance.Children("DIGITALASSET_CURRENTORIGINALRENDITION", ulong.Parse(str_AssetID))).ToString();
         }
 
         [Fact]
@@ -132,7 +132,10 @@ namespace DAMFacade.Tests
                 }
             }
             Assert.NotNull(obj_Info);
-            Assert.Equal(new[] { "one.png", "two.pdf" }, obj_Info.SelectNodes("ASSETINFO/SECTION/DIGITALASSET/NAME").Cast<XmlNode>().Select(n => n.InnerText).ToArray());
+            XmlNodeList lst_Names = obj_Info.SelectNodes("ASSETINFO/SECTION/DIGITALASSET/NAME");
+            Assert.Equal(2, lst_Names.Count);
+            Assert.Equal("one.png", lst_Names[0].InnerText);
+            Assert.Equal("two.pdf", lst_Names[1].InnerText);
             Assert.Equal("about two.pdf", obj_Info.SelectSingleNode("ASSETINFO/SECTION/DIGITALASSET[NAME='two.pdf']/DESCRIPTION").InnerText);
             Assert.Equal("2", obj_Info.SelectSingleNode("ASSETINFO/DIGITALASSETCOUNT").InnerText);
             Assert.Equal("content of one.png", File.ReadAllText(str_JobPath + "/Originals/one.png"));
@@ -182,6 +185,8 @@ namespace DAMFacade.Tests
             finally
             {
                 SetRegistryValue("SOFTWARE\\WELBEZA", "CatalogerInstalled", null);
+                SetRegistryValue("SOFTWARE\\WELBEZA\\CATALOGER", "Communication Protocol", null);
+                SetRegistryValue("SOFTWARE\\WELBEZA\\CATALOGER", "Server Address", null);
             }
         }
 
@@ -256,7 +261,7 @@ namespace DAMFacade.Tests
             XmlDocument obj_Reply = new XmlDocument { InnerXml = ObjHandler.InvokeWebService("AssetPortal", "Publish_AssetMetadata", "PUBLISHMETADATA", dic_Params) };
             Assert.Equal("SUCCESS", obj_Reply.SelectSingleNode("ERROR/STATUS").InnerText);
             Assert.Contains("<AssetIDs>" + str_First + "," + str_Second + "</AssetIDs>", LastRequest());
-            System.Collections.Generic.List<ulong> lst_Audits = DamStore.Instance.Find("AUDIT", "OBJECTID", str_Second);
+            List<ulong> lst_Audits = DamStore.Instance.Find("AUDIT", "OBJECTID", str_Second);
             Assert.Equal("SUCCESS", DamStore.Instance.Get("AUDIT", lst_Audits[lst_Audits.Count - 1])["STATUS"]);
 
             string str_ActionBar = Path.Combine(Path.GetTempPath(), Unique("ActionBar") + ".xml");
@@ -269,7 +274,7 @@ namespace DAMFacade.Tests
 
         private static string LastRequest()
         {
-            System.Collections.Generic.List<ulong> lst_Requests = DamStore.Instance.Find("WSREQUEST", null, null);
+            List<ulong> lst_Requests = DamStore.Instance.Find("WSREQUEST", null, null);
             return DamStore.Instance.Get("WSREQUEST", lst_Requests[lst_Requests.Count - 1])["REQUESTXML"];
         }
 
@@ -282,7 +287,7 @@ namespace DAMFacade.Tests
             Assert.Contains("No digital asset to publish.", ObjHandler.InvokeWebService("AssetPortal", "Publish_AssetMetadata", "PUBLISHMETADATA", dic_None));
             StringDictionary dic_One = new StringDictionary { { "$AL$DIGITALASSETIDS$AL$", str_AssetID } };
             Assert.Contains("WS_CONFIGNOTFOUND", ObjHandler.InvokeWebService("NoSuchService", "Publish_AssetMetadata", "PUBLISHMETADATA", dic_One));
-            System.Collections.Generic.List<ulong> lst_Audits = DamStore.Instance.Find("AUDIT", "OBJECTID", str_AssetID);
+            List<ulong> lst_Audits = DamStore.Instance.Find("AUDIT", "OBJECTID", str_AssetID);
             Assert.Equal("FAILED", DamStore.Instance.Get("AUDIT", lst_Audits[lst_Audits.Count - 1])["STATUS"]);
             XPathNavigator obj_Bar = new XPathDocument(new StringReader("<ActionsCommon><ActionControlList><ActionControl Name='Mail' Type='Link'/></ActionControlList></ActionsCommon>")).CreateNavigator();
             DAMHelper ObjHelper = new DAMHelper("3702", UserID, Tenant, Language);

@@ -41,8 +41,10 @@ namespace DAMFacade.Tests
             string str_Xml = "<COLLECTION><NAME>" + str_Name + "</NAME><SECTIONID>" + str_SectionID + "</SECTIONID></COLLECTION>";
             Assert.True(string.IsNullOrEmpty(new DAM_CollectionFacade("201", "1", "T", "en-US").ManageCollection(str_Xml, "CREATE")));
             // ManageCollection keeps the new id to itself: the section's only collection of that name is it.
-            return DamStore.Instance.Children("SECTION_COLLECTION", ulong.Parse(str_SectionID))
-                .Find(c => DamStore.Instance.Get("COLLECTION", c)["NAME"] == str_Name).ToString();
+            foreach (ulong ul_Collection in DamStore.Instance.Children("SECTION_COLLECTION", ulong.Parse(str_SectionID)))
+                if (DamStore.Instance.Get("COLLECTION", ul_Collection)["NAME"] == str_Name)
+                    return ul_Collection.ToString();
+            return null;
         }
 
         private static XmlDocument Load(string str_Xml)
@@ -146,12 +148,13 @@ namespace DAMFacade.Tests
 
         // Job 3
         [Fact]
-        public void KeywordSearchFindsMatchingAssetsAndSearchWithinNarrowsToThePreviousResult()
+        public void KeywordSearchFindsMatchingLiveAssetsAndSearchWithinNarrowsToThePreviousResult()
         {
             string str_Token = Unique("kw");
             string str_SectionID = Section(Unique("Search"));
             string str_First = Asset(str_SectionID, str_Token + "_one.png");
             string str_Second = Asset(str_SectionID, str_Token + "_two.png");
+            Asset(str_SectionID, str_Token + "_old.png", "1");
             AssetWidget ObjWidget = new AssetWidget("203", "1", "T", "en-US");
             string str_Path = TempFile("search.xml");
 
@@ -169,20 +172,6 @@ namespace DAMFacade.Tests
             Assert.Equal(str_Second, obj_Doc.SelectSingleNode("SEARCHOUTPUTXML/DIGITALASSETCOLLECTION/DIGITALASSET/DIGITALASSETID").InnerText);
             Assert.Equal(1, obj_Doc.SelectNodes("SEARCHOUTPUTXML/DIGITALASSETCOLLECTION/DIGITALASSET").Count);
             Assert.Equal(str_Token, obj_Doc.SelectSingleNode("SEARCHOUTPUTXML/LASTSEARCH/SEARCHSTRING").InnerText);
-        }
-
-        [Fact]
-        public void KeywordSearchLeavesOutExpiredAssets()
-        {
-            string str_Token = Unique("exp");
-            string str_SectionID = Section(Unique("Expiry"));
-            string str_Live = Asset(str_SectionID, str_Token + "_live.png");
-            Asset(str_SectionID, str_Token + "_old.png", "1");
-            string str_Path = TempFile("search.xml");
-            Assert.Null(new AssetWidget("203", "1", "T", "en-US").GetSectionContentsForSearchResult(str_Token, SEARCHRESULT_ASSETLIST_InputType.INPUTTEXT, str_Path, AssetList_ContentType.ASSETLIST));
-            XmlNodeList lst_Found = Load(File.ReadAllText(str_Path)).SelectNodes("SEARCHOUTPUTXML/DIGITALASSETCOLLECTION/DIGITALASSET/DIGITALASSETID");
-            Assert.Single(lst_Found);
-            Assert.Equal(str_Live, lst_Found[0].InnerText);
         }
 
         [Fact]

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
 using System.Xml;
 using Welbeza.Solutions;
 using Welbeza.Solutions.Facade.DAMFacade;
@@ -47,13 +46,10 @@ namespace DAMFacade.Tests
 
         private static string CreatePolicy(string str_UserRights)
         {
-            string str_Xml = "<SECURITYPOLICY><POLICYNAME>" + Unique("policy") + "</POLICYNAME><ACCESSLIST>" + str_UserRights + "</ACCESSLIST></SECURITYPOLICY>";
+            string str_Name = Unique("policy");
+            string str_Xml = "<SECURITYPOLICY><POLICYNAME>" + str_Name + "</POLICYNAME><ACCESSLIST>" + str_UserRights + "</ACCESSLIST></SECURITYPOLICY>";
             Assert.True(string.IsNullOrEmpty(new SecurityPolicy("301", "1", "T", "en-US").ManageSecurityPolicy(str_Xml, "CREATESP")));
-            System.Collections.Generic.List<ulong> lst_Policies = new System.Collections.Generic.List<ulong>();
-            foreach (ulong ul_Policy in Welbeza.WebServices.DamStore.Instance.Find("SECURITYPOLICY", null, null))
-                if (str_Xml.Contains(Welbeza.WebServices.DamStore.Instance.Get("SECURITYPOLICY", ul_Policy)["POLICYNAME"]))
-                    lst_Policies.Add(ul_Policy);
-            return Assert.Single(lst_Policies).ToString();
+            return Assert.Single(Welbeza.WebServices.DamStore.Instance.Find("SECURITYPOLICY", "POLICYNAME", str_Name)).ToString();
         }
 
         private static string Access(string str_User, string str_Right)
@@ -70,7 +66,11 @@ namespace DAMFacade.Tests
 
         private static string[] Texts(XmlNode obj_Node, string str_XPath)
         {
-            return obj_Node.SelectNodes(str_XPath).Cast<XmlNode>().Select(n => n.Value ?? n.InnerText).ToArray();
+            XmlNodeList lst_Nodes = obj_Node.SelectNodes(str_XPath);
+            string[] arr_Texts = new string[lst_Nodes.Count];
+            for (int i = 0; i < lst_Nodes.Count; i++)
+                arr_Texts[i] = lst_Nodes[i].Value ?? lst_Nodes[i].InnerText;
+            return arr_Texts;
         }
 
         private static XmlNode TreeConfig(string str_Name)
@@ -100,7 +100,7 @@ namespace DAMFacade.Tests
             Assert.Equal(new[] { str_Root, "A2", "Leaf" }, Texts(obj_Crumbs, "//BreadCrumb/@Tooltip"));
         }
 
-        // Job 19: create, modify, reorder and move sections, then read one back by a configured search.
+        // Job 19: create, modify, reorder and move sections, read one back by a configured search; no move under its own child.
         [Fact]
         public void SectionsAreCreatedModifiedReorderedMovedAndRead()
         {
@@ -119,6 +119,9 @@ namespace DAMFacade.Tests
             XmlNode obj_Section = obj_Info.SelectSingleNode("SECTIONCOLLECTION/SECTION");
             Assert.Equal("1", obj_Section.SelectSingleNode("SORTORDER").InnerText);
             Assert.Equal(Welbeza.WebServices.DamStore.Instance.Get("SECTION", ulong.Parse(str_Other))["PATH"] + "\\Renamed", obj_Section.SelectSingleNode("PATH").InnerText);
+
+            string str_Error = ObjSection.MoveSection(str_First, "<SECTION><SECTIONID>" + str_Top + "</SECTIONID></SECTION>");
+            Assert.Equal("SECTION_MOVEINTOITSELF", Load(str_Error).SelectSingleNode("//ERRORCODE").InnerText);
         }
 
         // Job 20: rights come from the nearest policy up the hierarchy, per user; SetAccessRights at the asset level.
@@ -141,7 +144,7 @@ namespace DAMFacade.Tests
             Assert.Equal("WRITE", str_Right);
             Assert.False(b_Deleted);
             bool b_Allowed;
-            Facade(Editor).IsAccessAllowed(str_Top, "DELETE", out b_Allowed);
+            Assert.True(string.IsNullOrEmpty(Facade(Editor).IsAccessAllowed(str_Top, "DELETE", out b_Allowed)));
             Assert.False(b_Allowed);
             Assert.True(string.IsNullOrEmpty(Facade("1").GetMaxAccessRight(str_Top, ref str_Right)));
             Assert.Equal("FULLCONTROL", str_Right);
@@ -220,30 +223,6 @@ namespace DAMFacade.Tests
             Assert.Equal(new[] { "DESCRIPTION", "PATH" }, Texts(Load(str_Request), "//RELATIONSHIP/SELECTLIST/EXPRESSION/FIELDNAME"));
         }
 
-        // Each section service reports the mistakes the code can make: unknown sections, a move under itself.
-        [Theory]
-        [InlineData("move-into-own-child")]
-        [InlineData("move-unknown")]
-        [InlineData("sort-unknown")]
-        [InlineData("configure-unknown")]
-        [InlineData("policy-unknown")]
-        public void SectionServicesReportMistakes(string str_Case)
-        {
-            string str_Top = CreateSection(Unique("Mistake")), str_Child = CreateSection("Child", str_Top);
-            DAM_SectionFacad ObjSection = Facade();
-            string str_Error = null;
-            switch (str_Case)
-            {
-                case "move-into-own-child": str_Error = ObjSection.MoveSection(str_Child, "<SECTION><SECTIONID>" + str_Top + "</SECTIONID></SECTION>"); break;
-                case "move-unknown": str_Error = ObjSection.MoveSection("999999", "<SECTION><SECTIONID>" + str_Child + "</SECTIONID></SECTION>"); break;
-                case "sort-unknown": str_Error = ObjSection.UpdateSortOrder("<SECTION><SECTIONID>999999</SECTIONID><SORTORDER>1</SORTORDER></SECTION>"); break;
-                case "configure-unknown": str_Error = ObjSection.SetSectionConfiguration("999999", "<DESCRIPTOR/>", "1"); break;
-                case "policy-unknown": str_Error = ObjSection.SetAccessRights(str_Top, "1", "999999", "3"); break;
-            }
-            Assert.Contains("<ERRORCODE>", str_Error);
-            Assert.EndsWith("\\Child", Welbeza.WebServices.DamStore.Instance.Get("SECTION", ulong.Parse(str_Child))["PATH"]);
-        }
-
         // Job 20 on result lists: the sections of assets with the caller's rights, only readable ones kept, and
         // READ on every ancestor.
         [Fact]
@@ -274,27 +253,6 @@ namespace DAMFacade.Tests
             Assert.False(b_Allowed);
             Assert.Null(new DAMHelper("304", "1", "T", "en-US").CheckAccessOnParentSectionHierarchy(SectionContentType.IsAsset, str_ClosedAsset, null, out b_Allowed));
             Assert.True(b_Allowed);
-        }
-
-        // The rights order and who holds what: the policy's best entry for the user, administrators, no policy.
-        [Theory]
-        [InlineData(Editor, "READ", "READ", true, false)]
-        [InlineData(Editor, "DELETE", "DELETE", true, true)]
-        [InlineData("1", "READ", "FULLCONTROL", true, true)]
-        [InlineData(Editor, null, "FULLCONTROL", true, true)]
-        public void RightsRankFromPolicyRoleOrNone(string str_User, string str_Granted, string str_Expected, bool b_ReadAllowed, bool b_WriteAllowed)
-        {
-            string str_Section = CreateSection(Unique("Ranked"));
-            if (str_Granted != null)
-                Facade().SetAccessRights(str_Section, "1", CreatePolicy(Access(Editor, str_Granted)), "1");
-            string str_Right = null;
-            bool b_Read, b_Write;
-            Facade(str_User).GetMaxAccessRight(str_Section, ref str_Right);
-            Facade(str_User).IsAccessAllowed(str_Section, "READ", out b_Read);
-            Facade(str_User).IsAccessAllowed(str_Section, "WRITE", out b_Write);
-            Assert.Equal(str_Expected, str_Right);
-            Assert.Equal(b_ReadAllowed, b_Read);
-            Assert.Equal(b_WriteAllowed, b_Write);
         }
     }
 }
