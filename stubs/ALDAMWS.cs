@@ -68,7 +68,7 @@ namespace Welbeza.WebServices.ALDAMWS
             Dictionary<string, string> dic_Asset = DamStore.Instance.Get("DIGITALASSET", DigitalAssetID);
             if (dic_Asset == null)
                 return Fail("DIGITALASSET_NOTFOUND", "DIGITALASSET " + DigitalAssetID + " does not exist.");
-            ulong ul_Original = FirstOf(DamStore.Instance.Children("DIGITALASSET_CURRENTORIGINALRENDITION", DigitalAssetID));
+            ulong ul_Original = DamStore.FirstOf(DamStore.Instance.Children("DIGITALASSET_CURRENTORIGINALRENDITION", DigitalAssetID));
             Dictionary<string, string> dic_Original = ul_Original == 0 ? null : DamStore.Instance.Get("ASSETRENDITION", ul_Original);
             string str_Source;
             if (dic_Original == null || !dic_Original.TryGetValue("FILEPATH", out str_Source) || !File.Exists(str_Source))
@@ -129,11 +129,11 @@ namespace Welbeza.WebServices.ALDAMWS
                 if (dic_Fields.TryGetValue("CONTENTREVISIONID", out str_Value))
                     ulong.TryParse(str_Value, out ul_Revision);
                 else if (dic_Fields.TryGetValue("DIGITALASSETID", out str_Value) && ulong.TryParse(str_Value, out ul_Asset))
-                    ul_Revision = FirstOf(DamStore.Instance.Children("DIGITALASSET_CURRENTREVISION", ul_Asset));
+                    ul_Revision = DamStore.FirstOf(DamStore.Instance.Children("DIGITALASSET_CURRENTREVISION", ul_Asset));
                 if (ul_Revision == 0 || DamStore.Instance.Get("CONTENTREVISION", ul_Revision) == null)
                     return Fail("CONTENTREVISION_NOTFOUND", "No content revision for the rendition.");
                 if (ul_Asset == 0)
-                    ul_Asset = FirstOf(DamStore.Instance.Parents("DIGITALASSET_CONTENTREVISION", ul_Revision));
+                    ul_Asset = DamStore.FirstOf(DamStore.Instance.Parents("DIGITALASSET_CONTENTREVISION", ul_Revision));
                 string str_Kind = dic_Fields.TryGetValue("RENDITIONTYPE", out str_Value) && str_Value.Length > 0 ? str_Value : "Original";
                 string str_File;
                 if (!dic_Fields.TryGetValue("FILEPATH", out str_File) || !File.Exists(str_File))
@@ -747,13 +747,12 @@ namespace Welbeza.WebServices.ALDAMWS
         public string GetMaxAccessRightBySectionPath(string SectionPath, ref string AccessRight, ref bool IsDeleted)
         {
             string str_Path = (SectionPath ?? "").Trim().Trim('\\');
-            List<ulong> lst_Sections = DamStore.Instance.Find("SECTION", "PATH", str_Path);
-            ulong ul_Section = lst_Sections.Count == 0 ? 0 : lst_Sections[0];
+            ulong ul_Section = DamStore.FirstOf(DamStore.Instance.Find("SECTION", "PATH", str_Path));
             if (ul_Section == 0)
                 return Fail("SECTION_NOTFOUND", "No section has the path " + SectionPath + ".");
             AccessRight = DamStore.Instance.AccessRight("SECTION", ul_Section, CallerID);
             IsDeleted = false;
-            for (ulong ul_Id = ul_Section; ul_Id != 0 && !IsDeleted; ul_Id = FirstOf(DamStore.Instance.Parents("SECTION_SUBSECTION", ul_Id)))
+            for (ulong ul_Id = ul_Section; ul_Id != 0 && !IsDeleted; ul_Id = DamStore.FirstOf(DamStore.Instance.Parents("SECTION_SUBSECTION", ul_Id)))
                 IsDeleted = DamStore.Instance.Get("SECTION", ul_Id)["MARKEDASDELETED"] == "1";
             return null;
         }
@@ -845,7 +844,7 @@ namespace Welbeza.WebServices.ALDAMWS
                     if (ul_Source == 0 && DamStore.Instance.Get("DIGITALASSET", ul_Linked)["LINKSOURCEBY"] == CallerID)
                         ul_Source = ul_Linked;
             if (ul_Source == 0)
-                ul_Source = FirstOf(lst_Ids);
+                ul_Source = DamStore.FirstOf(lst_Ids);
             lst_Ids.Remove(ul_Source);
             if (lst_Ids.Count == 0)
                 return Fail("INVALIDINPUT", "No DIGITALASSET to " + (b_Link ? "link" : "unlink") + ".");
@@ -961,11 +960,11 @@ namespace Welbeza.WebServices.ALDAMWS
             {
                 if (DamStore.Instance.Get("SECTION", ul_Id) == null)
                     return Fail("SECTION_NOTFOUND", "Section " + ul_Id + " does not exist.");
-                for (ulong ul_Up = TargetSectionID; ul_Up != 0; ul_Up = FirstOf(DamStore.Instance.Parents("SECTION_SUBSECTION", ul_Up)))
+                for (ulong ul_Up = TargetSectionID; ul_Up != 0; ul_Up = DamStore.FirstOf(DamStore.Instance.Parents("SECTION_SUBSECTION", ul_Up)))
                     if (ul_Up == ul_Id)
                         return Fail("SECTION_MOVEINTOITSELF", "Section " + ul_Id + " cannot move under itself.");
             }
-            ulong ul_Vault = FirstOf(DamStore.Instance.Children("SECTION_VAULT", TargetSectionID));
+            ulong ul_Vault = DamStore.FirstOf(DamStore.Instance.Children("SECTION_VAULT", TargetSectionID));
             foreach (ulong ul_Id in lst_Ids)
             {
                 DamStore.Instance.Unrelate("SECTION_SUBSECTION", null, ul_Id);
@@ -1414,8 +1413,7 @@ namespace Welbeza.WebServices.ALDAMWS
             {
                 if (ul_At == ul_Root)
                     return true;
-                List<ulong> lst_Parents = DamStore.Instance.Parents("SECTION_SUBSECTION", ul_At);
-                ul_At = lst_Parents.Count == 0 ? 0 : lst_Parents[0];
+                ul_At = DamStore.FirstOf(DamStore.Instance.Parents("SECTION_SUBSECTION", ul_At));
             }
             return false;
         }
@@ -1534,12 +1532,6 @@ namespace Welbeza.WebServices.ALDAMWS
         private static string Fail(string str_Code, string str_Message)
         {
             return Welbeza.Solutions.ALSolutionCommon.PrepareErrorXML(str_Code, str_Message);
-        }
-
-        /// <summary>The first id of a list, 0 when it is empty.</summary>
-        private static ulong FirstOf(List<ulong> lst_Ids)
-        {
-            return lst_Ids.Count == 0 ? 0 : lst_Ids[0];
         }
 
         /// <summary>The ids named by the {Type}ID elements of an XML (each may hold a comma-separated list), or by a plain

@@ -50,8 +50,7 @@ namespace Welbeza.WebServices.ALUserGroupManagementWS
             XmlNode obj_Personalization = obj_Doc.DocumentElement.SelectSingleNode("DAMPERSONALIZATION");
             if (obj_Personalization != null)
             {
-                List<ulong> lst_Personalizations = obj_Store.Children("USER_DAMPERSONALISATION", ul_User);
-                ulong ul_Personalization = lst_Personalizations.Count == 0 ? 0 : lst_Personalizations[0];
+                ulong ul_Personalization = DamStore.FirstOf(obj_Store.Children("USER_DAMPERSONALISATION", ul_User));
                 if (ul_Personalization == 0)
                 {
                     ul_Personalization = obj_Store.Create("DAMPERSONALIZATION", new Dictionary<string, string>());

@@ -272,9 +272,9 @@ namespace Welbeza.WebServices
         }
 
         /// <summary>The first id of a list, 0 when it is empty.</summary>
-        private static ulong FirstOf(List<ulong> lst_Ids)
+        public static ulong FirstOf(List<ulong> Ids)
         {
-            return lst_Ids.Count == 0 ? 0 : lst_Ids[0];
+            return Ids.Count == 0 ? 0 : Ids[0];
         }
 
         /// <summary>Every entity of a type, as type and id.</summary>

@@ -1,5 +1,4 @@
 // Stand-in for the platform's infrastructure facade: tenant settings from the in-process store's seed data.
-using System.Collections.Generic;
 using Welbeza.WebServices;
 
 namespace Welbeza.Solutions.Facade.InfrastructureFacade
@@ -18,8 +17,8 @@ namespace Welbeza.Solutions.Facade.InfrastructureFacade
         public string GetTenantSetting(string SettingPath, ref string Value)
         {
             DamStore obj_Store = DamStore.Instance;
-            List<ulong> lst_Settings = obj_Store.Find("TENANTSETTING", "NAME", SettingPath);
-            Value = lst_Settings.Count == 0 ? "" : obj_Store.Get("TENANTSETTING", lst_Settings[0])["VALUE"];
+            ulong ul_Setting = DamStore.FirstOf(obj_Store.Find("TENANTSETTING", "NAME", SettingPath));
+            Value = ul_Setting == 0 ? "" : obj_Store.Get("TENANTSETTING", ul_Setting)["VALUE"];
             return null;
         }
     }
