@@ -19,7 +19,8 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             try
             {
                 StateFilePath = FilePath;
-                // The folder is whatever precedes the last backslash or slash.
+                // The folder is whatever precedes the last backslash or slash; with neither,
+                // LastIndexOfAny gives -1 and Substring throws.
                 indexLastSlash = StateFilePath.LastIndexOfAny(new char[] { '\\', '/' });
                 objDirInfo = new DirectoryInfo(StateFilePath.Substring(0, indexLastSlash));
 
