@@ -141,7 +141,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                 ConfigurationNode = SearchConfigDoc.SelectSingleNode("//Configuration[@ID='Get_Dam_EmailInfo']");
 
                 // find filter value node
-                FilterValueNode = ConfigurationNode.SelectSingleNode("//TargetObject[@ObjectName='USER']/Filter[@Name='USERID']/FilterValueList/FilterValue");
+                FilterValueNode = ConfigurationNode.SelectSingleNode(".//TargetObject[@ObjectName='USER']/Filter[@Name='USERID']/FilterValueList/FilterValue");
 
                 // A missing filter node is skipped silently, and the search then runs with the
                 // template's stored value.
@@ -150,7 +150,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                     FilterValueNode.InnerText = SenderID;
                 }
 
-                FilterValueNode = ConfigurationNode.SelectSingleNode("//RelatedFilter[@ObjectName='DAMUSER_EMAIL']/Filter[@Name='DAMUSER_EMAILID']/FilterValueList/FilterValue");
+                FilterValueNode = ConfigurationNode.SelectSingleNode(".//RelatedFilter[@ObjectName='DAMUSER_EMAIL']/Filter[@Name='DAMUSER_EMAILID']/FilterValueList/FilterValue");
 
                 if (FilterValueNode != null)
                 {
