@@ -1545,7 +1545,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 
                     xmlnode_AssetConfig = xmldoc_AssetConfig.SelectSingleNode("//Configuration[@ID='Get_Asset_Rendition']");
 
-                    xmlnode_Expression = xmlnode_AssetConfig.SelectSingleNode("//TargetObject[@ObjectName='CONTENTREVISION']/Filter[@Name='CONTENTREVISIONID']/FilterValueList/FilterValue");
+                    xmlnode_Expression = xmlnode_AssetConfig.SelectSingleNode(".//TargetObject[@ObjectName='CONTENTREVISION']/Filter[@Name='CONTENTREVISIONID']/FilterValueList/FilterValue");
                     if (xmlnode_Expression != null)
                     {
                         xmlnode_Expression.InnerText = RevisionID;
@@ -1553,14 +1553,14 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 
                     xmlnode_Expression = null;
 
-                    xmlnode_Expression = xmlnode_AssetConfig.SelectSingleNode("//RelatedFilter[@ObjectName='DIGITALASSET']/Filter[@Name='DIGITALASSETID']/FilterValueList/FilterValue");
+                    xmlnode_Expression = xmlnode_AssetConfig.SelectSingleNode(".//RelatedFilter[@ObjectName='DIGITALASSET']/Filter[@Name='DIGITALASSETID']/FilterValueList/FilterValue");
                     if (xmlnode_Expression != null)
                     {
                         xmlnode_Expression.InnerText = AssetID;
                     }
                     xmlnode_Expression = null;
 
-                    xmlnode_Expression = xmlnode_AssetConfig.SelectSingleNode("//RelatedFilter[@ObjectName='ASSETRENDITION']/Filter[@Name='RENDITIONTYPE']/FilterValueList/FilterValue");
+                    xmlnode_Expression = xmlnode_AssetConfig.SelectSingleNode(".//RelatedFilter[@ObjectName='ASSETRENDITION']/Filter[@Name='RENDITIONTYPE']/FilterValueList/FilterValue");
                     if (xmlnode_Expression != null)
                     {
                         xmlnode_Expression.InnerText = RenditionType;
@@ -1662,7 +1662,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                     xmlnode_AssetConfig = xmldoc_AssetConfig.SelectSingleNode("//Configuration[@ID='Get_Asset_Rendition']");
 
                     // Prepare Optimized TargetOject expression and filter.
-                    xmlnode_Expression = xmlnode_AssetConfig.SelectSingleNode("//TargetObject[@ObjectName='CONTENTREVISION']/Filter[@Name='CONTENTREVISIONID']/FilterValueList/FilterValue");
+                    xmlnode_Expression = xmlnode_AssetConfig.SelectSingleNode(".//TargetObject[@ObjectName='CONTENTREVISION']/Filter[@Name='CONTENTREVISIONID']/FilterValueList/FilterValue");
                     if (xmlnode_Expression != null)
                     {
                         xmlnode_Expression.InnerText = RevisionID;
@@ -1671,7 +1671,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                     // Set RelatedFilter expression and filter
                     xmlnode_Expression = null;
 
-                    xmlnode_Expression = xmlnode_AssetConfig.SelectSingleNode("//RelatedFilter[@ObjectName='DIGITALASSET']/Filter[@Name='DIGITALASSETID']/FilterValueList/FilterValue");
+                    xmlnode_Expression = xmlnode_AssetConfig.SelectSingleNode(".//RelatedFilter[@ObjectName='DIGITALASSET']/Filter[@Name='DIGITALASSETID']/FilterValueList/FilterValue");
                     if (xmlnode_Expression != null)
                     {
                         xmlnode_Expression.InnerText = AssetID;
@@ -1680,7 +1680,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                     // Set RelatedFilter expression and filter
                     xmlnode_Expression = null;
 
-                    xmlnode_Expression = xmlnode_AssetConfig.SelectSingleNode("//RelatedFilter[@ObjectName='ASSETRENDITION']/Filter[@Name='RENDITIONTYPE']/FilterValueList/FilterValue");
+                    xmlnode_Expression = xmlnode_AssetConfig.SelectSingleNode(".//RelatedFilter[@ObjectName='ASSETRENDITION']/Filter[@Name='RENDITIONTYPE']/FilterValueList/FilterValue");
                     if (xmlnode_Expression != null)
                     {
                         xmlnode_Expression.InnerText = RenditionType;
