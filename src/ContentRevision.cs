@@ -184,9 +184,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             Welbeza.Solutions.Facade.CommonFacade.FileTransfer objInfraFileTransferFacade = null;
             String sOutputXML = null;
             objInnerXMl = new System.Text.StringBuilder();
-            // The source path is inserted without XML escaping, so a path containing '&' or '<'
-            // makes the request XML invalid.
-            objInnerXMl.AppendFormat("<FILE><SOURCEPATH>{0}</SOURCEPATH></FILE>", RenderedFilePath);
+            objInnerXMl.AppendFormat("<FILE><SOURCEPATH>{0}</SOURCEPATH></FILE>", System.Security.SecurityElement.Escape(RenderedFilePath));
             try
             {
 

@@ -79,7 +79,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                 WebServiceUrl = GetWebServiceURL("ALDAMWS");
 
                 // With no configured service URL nothing is written to the output file, and the
-                // method returns whatever ErrorXML already held.
+                // method returns an error.
                 if (!string.IsNullOrEmpty(WebServiceUrl))
                 {
                     ALDAMWSObj.ALServiceHeaderValue = new ALServiceHeader();
@@ -98,6 +98,10 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                         OutputXMl = "<SEARCHOUTPUTXML></SEARCHOUTPUTXML>";
                     }
                     File.WriteAllText(OutputXmlPathForEmailContent, OutputXMl);
+                }
+                else
+                {
+                    ErrorXML = ALSolutionCommon.PrepareErrorXML("DAMWebservice not found.");
                 }
                
             }
