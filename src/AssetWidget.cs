@@ -350,7 +350,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                     }
                     else
                     {
-                        ErrorXML = ALSolutionCommon.PrepareErrorXML("SearchWebservice not found.");
+                        return ALSolutionCommon.PrepareErrorXML("SearchWebservice not found.");
                     }
                 }
                 catch (Exception ex)
@@ -737,8 +737,14 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             MemoryStream ms = new MemoryStream();
             XmlTextWriter writer = new XmlTextWriter(OutputXmlPath, System.Text.Encoding.UTF8);
 
-            objxsl.Transform(nav, xsltArgList, writer);
-            writer.Close();
+            try
+            {
+                objxsl.Transform(nav, xsltArgList, writer);
+            }
+            finally
+            {
+                writer.Close();
+            }
 
         }
 
@@ -792,7 +798,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             {
                 return ALSolutionCommon.PrepareErrorXML(ex.Message);
             }
-            return null;
+            return ErrorXML;
         }
         #endregion Lock Unlock
 
@@ -970,6 +976,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 
                             if (xpathNode_RelatedCollectionList != null && !string.IsNullOrEmpty(xpathNode_RelatedCollectionList.InnerXml))
                             {
+                                str_OutputFile = null;
                                 str_ExecuteSearchErrXML = SortSearchResults(xpathNode_RelatedCollectionList.OuterXml, "NAME", str_SortOrder, "TEXT", ref str_OutputFile);
                                 if (!string.IsNullOrEmpty(str_ExecuteSearchErrXML))
                                 {
@@ -1351,7 +1358,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             {
                 return ALSolutionCommon.PrepareErrorXML(ex.Message);
             }
-            return null;
+            return ErrorXML;
         }
         public string UnlockAssets(string InputXml)
         {
@@ -1388,7 +1395,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             {
                 return ALSolutionCommon.PrepareErrorXML(ex.Message);
             }
-            return null;
+            return ErrorXML;
         }
 	#endregion
 
@@ -2008,13 +2015,15 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                     if (InputType == CHECKOUT_ASSETLIST_InputType.INPUTXML)
                     {
                         // Get the whole input xml for the given string / xml
-                        GetDigitalAssets("SECTION", "IDLIST", SectionIDListStr, "", ref SearchXml);
+                        ErrorXML = GetDigitalAssets("SECTION", "IDLIST", SectionIDListStr, "", ref SearchXml);
                     }
                     else if (InputType == CHECKOUT_ASSETLIST_InputType.IDLIST)
                     {
                         // Get the whole input xml for the given string / xml
-                        GetDigitalAssets("SECTION", "XML", "", InputXml, ref SearchXml);
+                        ErrorXML = GetDigitalAssets("SECTION", "XML", "", InputXml, ref SearchXml);
                     }
+                    if (!string.IsNullOrEmpty(ErrorXML))
+                        return ErrorXML;
 
                     if (!string.IsNullOrEmpty(SearchXml))
                     {
@@ -2030,13 +2039,15 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                     if (InputType == CHECKOUT_ASSETLIST_InputType.INPUTXML)
                     {
                         // Get the whole input xml for the given string / xml
-                        GetDigitalAssets("COLLECTION", "IDLIST", CollectionIDListStr, "", ref SearchXml);
+                        ErrorXML = GetDigitalAssets("COLLECTION", "IDLIST", CollectionIDListStr, "", ref SearchXml);
                     }
                     else if (InputType == CHECKOUT_ASSETLIST_InputType.IDLIST)
                     {
                         // Get the whole input xml for the given string / xml
-                        GetDigitalAssets("COLLECTION", "XML", "", InputXml, ref SearchXml);
+                        ErrorXML = GetDigitalAssets("COLLECTION", "XML", "", InputXml, ref SearchXml);
                     }
+                    if (!string.IsNullOrEmpty(ErrorXML))
+                        return ErrorXML;
 
                     if (!string.IsNullOrEmpty(SearchXml))
                     {
@@ -2618,7 +2629,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                 }
                 if (!string.IsNullOrEmpty(inputSearchxml.OuterXml.ToString()))
                 {
-                    searchConfiguration.DoSearch(inputSearchxml.OuterXml.ToString(), ref SearchOutPutXml);
+                    return searchConfiguration.DoSearch(inputSearchxml.OuterXml.ToString(), ref SearchOutPutXml);
                 }
 
                     
