@@ -947,6 +947,10 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                                     ErrorMessageXml.AppendFormat("<ERROR>{0}</ERROR>", str_ExecuteSearchErrXML);
                                 }
                             }
+                            else
+                            {
+                                ErrorMessageXml.AppendFormat("<ERROR>Search webservice not found.</ERROR>");
+                            }
                         }
                         else
                         {
@@ -1826,7 +1830,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                 }
                 else
                 {
-                    ErrorXML = ALSolutionCommon.PrepareErrorXML("SearchWebService not Found.");
+                    return ALSolutionCommon.PrepareErrorXML("SearchWebService not Found.");
                 }
             }
             catch (Exception ex)
