@@ -506,10 +506,10 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                     XmlNode oParent = null;
                     XmlNode oTargetNode = null;
                     XmlNode oValuesNode = null;
-                    // If the sort column is not already selected, it is added to the SELECTLIST as
+                    // If a sort column is given and not already selected, it is added to the SELECTLIST as
                     // an EXPRESSION whose FIELDNAME and ALIAS are both the column name.
                     tmpNode2 = oConfigurationXmlNode.SelectSingleNode("SEARCH/TARGETENTITY/SELECTLIST/EXPRESSION/FIELDNAME[text()='" + SortArguments.SortColumn + "']");
-                    if (tmpNode2 == null)
+                    if (tmpNode2 == null && !string.IsNullOrEmpty(SortArguments.SortColumn))
                     {
                         oParent = oConfigurationXmlNode.SelectSingleNode("SEARCH/TARGETENTITY/SELECTLIST");
                         // The new elements are created from the configuration document itself, so

@@ -534,7 +534,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 					strOutput = GetFileSize(strOutput); 
 				}
 				else
-				if(xn_xnode.Name.Equals("ISLOCKED")||xn_xnode.Name.Equals("ISFROZEN"))
+				if((xn_xnode.Name.Equals("ISLOCKED")||xn_xnode.Name.Equals("ISFROZEN"))&&node!=null)
 				{
 					if(node.InnerText == "1")
 					{
@@ -883,7 +883,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 						//Thumbnail file name is OBJECTID + original file extension
 						szThumbnailFileName="";
 						aNode = lnCurrentNode.SelectSingleNode("DIGITALASSET_CURRENTTHUMBNAILRENDITION/ASSETRENDITION/FILESYSTEM");
-						if (aNode!=null)
+						if (aNode!=null && !string.IsNullOrEmpty(aNode.InnerXml))
 						{
 							szThumbnailFileName = aNode.FirstChild.SelectSingleNode("OBJECTID").InnerText + "." + GetFileExtension(aNode.FirstChild.SelectSingleNode("NAME").InnerText);
 							szThumbnailFileName = szThumbnailFileName.Replace("+"," ");

@@ -276,6 +276,8 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             catch(Exception e)
             {
                 OutputDocument = null;
+                if (string.IsNullOrEmpty(ErrorXML))
+                    ErrorXML = ALSolutionCommon.PrepareErrorXML(e.Message);
             }
             return ErrorXML;
         }

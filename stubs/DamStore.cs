@@ -426,8 +426,10 @@ namespace Welbeza.WebServices
                 {
                     string str_Field = Text(obj_Expression, "FIELDNAME");
                     string str_Alias = Text(obj_Expression, "ALIAS");
-                    if (str_Field.Length > 0)
-                        obj_Node.Select.Add(new KeyValuePair<string, string>(str_Field, str_Alias.Length > 0 ? str_Alias : str_Field));
+                    // An expression that names no field is no valid request: the search fails on it.
+                    if (str_Field.Length == 0)
+                        throw new ArgumentException("A SELECTLIST EXPRESSION has no FIELDNAME.");
+                    obj_Node.Select.Add(new KeyValuePair<string, string>(str_Field, str_Alias.Length > 0 ? str_Alias : str_Field));
                 }
             }
             foreach (XmlNode obj_Filter in obj_Element.SelectNodes("FILTERLIST/FILTER"))

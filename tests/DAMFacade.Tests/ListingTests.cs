@@ -103,11 +103,14 @@ namespace DAMFacade.Tests
             string str_SectionID = Section(Unique("Page"));
             string str_Asset = Asset(str_SectionID, "poster.png");
             string str_Collection = Collection(str_SectionID, "Kit");
+            // A thumbnail not made yet: its rendition holds no file.
+            string str_Sketch = Asset(str_SectionID, "sketch.pdf");
+            DamStore.Instance.Update("ASSETRENDITION", DamStore.Instance.Children("DIGITALASSET_CURRENTTHUMBNAILRENDITION", ulong.Parse(str_Sketch))[0], new Dictionary<string, string> { { "FILESYSTEM", "" } });
             DamCommon ObjDam = new DamCommon("202", "1", "T", "en-US");
             ObjDam.WidgetName = "DAM_AssetListWidget";
             XmlDocument obj_Input = Load("<SEARCHOUTPUTXML FirstTimeFlag='TRUE'><COLLECTIONCOLLECTION><COLLECTION><COLLECTIONID>" + str_Collection
                 + "</COLLECTIONID></COLLECTION></COLLECTIONCOLLECTION><DIGITALASSETCOLLECTION><DIGITALASSET><DIGITALASSETID>" + str_Asset
-                + "</DIGITALASSETID></DIGITALASSET></DIGITALASSETCOLLECTION></SEARCHOUTPUTXML>");
+                + "</DIGITALASSETID></DIGITALASSET><DIGITALASSET><DIGITALASSETID>" + str_Sketch + "</DIGITALASSETID></DIGITALASSET></DIGITALASSETCOLLECTION></SEARCHOUTPUTXML>");
             XmlDocument obj_Output = null;
 
             Assert.Null(ObjDam.GetDAMContents(obj_Input, str_SectionID, 10, 1, AssetList_Layout.LIST, AssetList_ScreenMode.SECTION_ASSETLIST, ref obj_Output));
@@ -116,6 +119,7 @@ namespace DAMFacade.Tests
             Assert.EndsWith(".png", str_Thumbnail);
             Assert.True(File.Exists(ALSolutionCommon.GetDownloadFilePath("T") + Path.GetFileName(str_Thumbnail)));
             Assert.Equal("Kit", obj_Output.SelectSingleNode("SEARCHOUTPUTXML/COLLECTION/NAME").InnerText);
+            Assert.EndsWith("/Images/AcroExch.gif", obj_Output.SelectSingleNode("SEARCHOUTPUTXML/DIGITALASSET[DIGITALASSETID='" + str_Sketch + "']/THUMBNAILFILE").InnerText);
 
             ObjDam.UpdateStateXml("SECTION_ASSETLIST", "DIGITALASSET", str_SectionID, str_Asset, "LOCK", "1");
             obj_Input.DocumentElement.SetAttribute("FirstTimeFlag", "FALSE");
@@ -126,6 +130,9 @@ namespace DAMFacade.Tests
             string str_State = null;
             ObjDam.GetStateXml(str_SectionID, AssetList_Layout.LIST, AssetList_ScreenMode.SectionDetail, ref str_State);
             Assert.Equal("True", Load(str_State).SelectSingleNode("SEARCHOUTPUTXML/DIGITALASSETCOLLECTION/DIGITALASSET/@DataAvailable").Value);
+
+            // A page without its FirstTimeFlag is an error, not an empty success.
+            Assert.NotNull(ObjDam.GetDAMContents(Load("<SEARCHOUTPUTXML/>"), str_SectionID, 10, 1, AssetList_Layout.LIST, AssetList_ScreenMode.SECTION_ASSETLIST, ref obj_Output));
         }
 
         [Fact]
@@ -140,6 +147,12 @@ namespace DAMFacade.Tests
             string str_Description = obj_Output.SelectSingleNode("SEARCHOUTPUTXML/DIGITALASSET/ITEMDESCRIPTION").InnerXml;
             Assert.Contains("<b>report.pdf</b>", str_Description);
             Assert.Contains("Format: <span style=\"color:black;vertical-align:top;\" class=\"Text\">PDF</span>", str_Description);
+
+            // A freeze field of a linked asset is left out for an asset that has none.
+            XmlDocument obj_Config = Load("<FACETFIELDSELECTION><DIGITALASSET><NAME DisplayText='Name'/><RELATEDENTITIES><DIRECTRELATION><DIGITALASSET_LINKASSET><DIGITALASSET>"
+                + "<ISFROZEN DisplayText='Linked asset frozen'/></DIGITALASSET></DIGITALASSET_LINKASSET></DIRECTRELATION></RELATEDENTITIES></DIGITALASSET></FACETFIELDSELECTION>");
+            Assert.Null(ObjDam.GetDAMContentsEx(Load("<SEARCHOUTPUTXML><DIGITALASSETID>" + str_Asset + "</DIGITALASSETID></SEARCHOUTPUTXML>"), obj_Config, ref obj_Output));
+            Assert.Contains("report.pdf", obj_Output.SelectSingleNode("SEARCHOUTPUTXML/DIGITALASSET/ITEMDESCRIPTION").InnerXml);
 
             obj_Output = ObjDam.GetItemDescription(null, str_SectionID, new StringBuilder(), new StringBuilder(str_Collection), new StringBuilder(str_Asset), AssetList_ScreenMode.SECTION_ASSETLIST, AssetList_Layout.TILE);
             Assert.Equal(str_Asset, obj_Output.SelectSingleNode("SEARCHOUTPUTXML/DIGITALASSET/DIGITALASSETID").InnerText);
