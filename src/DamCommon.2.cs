@@ -85,8 +85,9 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                         return ALSolutionCommon.GetHTTPDownloadFilePath(base.TenantName) + "/" + HttpUtility.UrlEncode(FileSystemNode.FirstChild.SelectSingleNode("OBJECTID").InnerText + "." + GetFileExtension(FileSystemNode.FirstChild.SelectSingleNode("NAME").InnerText));
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                ErrorXML = ALSolutionCommon.PrepareErrorXML(e.Message);
                 return "";
             }
             return "";
@@ -134,6 +135,10 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                     OutputDocument = new XmlDocument();
                     OutputDocument.LoadXml(sb_OutputDocument.ToString());
                 }
+            }
+            else
+            {
+                ErrorXML = ALSolutionCommon.PrepareErrorXML("SearchWebService not Found.");
             }
             return ErrorXML;
         }
