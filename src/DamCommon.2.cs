@@ -679,7 +679,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                 xpDoc_Response = new System.Xml.XPath.XPathDocument(new System.IO.StringReader(OutputXml));
                 xpNav_ResponseDoc = xpDoc_Response.CreateNavigator();
 
-                xpNav_FileSystemNode = xpNav_ResponseDoc.SelectSingleNode("DIGITALASSETCOLLECTION/DIGITALASSET/" + RelationshipName +  "/ASSETRENDITION/FILESYSTEM");
+                xpNav_FileSystemNode = xpNav_ResponseDoc.SelectSingleNode("DIGITALASSETCOLLECTION/DIGITALASSET/" + RelationshipName +  "/ASSETRENDITION/FILESYSTEM[FILE]");
 
                 if (xpNav_FileSystemNode != null)
                 {

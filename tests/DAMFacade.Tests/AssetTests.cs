@@ -136,6 +136,11 @@ namespace DAMFacade.Tests
             DamCommon ObjCommon = new DamCommon(SessionID, UserID, TenantName, CurrentLanguage);
             string str_FileUrl = ObjCommon.GetDigitalAssetRenditonFile(str_Asset, "ORIGINAL");
             Assert.Equal("poster bytes", File.ReadAllText(Local(str_FileUrl)));
+            // A thumbnail not made yet: its rendition holds no file, and the default thumbnail stands in.
+            Welbeza.WebServices.DamStore.Instance.Update("ASSETRENDITION", Welbeza.WebServices.DamStore.Instance.Children("DIGITALASSET_CURRENTTHUMBNAILRENDITION", Convert.ToUInt64(str_Asset))[0],
+                new System.Collections.Generic.Dictionary<string, string> { { "FILESYSTEM", "" } });
+            ObjCommon.GetDigitalAssetRenditonFile(str_Asset, "THUMBNAIL");
+            Assert.True(ObjCommon.IsDefaultFileUsed);
             XmlDocument obj_FileSystem = new XmlDocument { InnerXml = "<FILESYSTEM><FILE><OBJECTID>" + Param(str_Url, "ObjectID") + "</OBJECTID></FILE></FILESYSTEM>" };
             string str_Fetched = ObjWidget.GetFile(obj_FileSystem.DocumentElement);
             Assert.Equal(Welbeza.Solutions.ALSolutionCommon.GetHTTPDownloadFilePath(TenantName) + "poster.png", str_Fetched);
