@@ -636,13 +636,13 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                                                 FieldNode = FieldNode.SelectSingleNode("DISPLAYNAME");
                                                 if (FieldNode != null && !string.IsNullOrEmpty(FieldNode.Value))
                                                 {
-                                                    // The opening tag is written only when a display
-                                                    // name exists, but the text and closing tag are
-                                                    // written in either case. A missing DISPLAYNAME
-                                                    // therefore produces a closing tag with no opening
-                                                    // one.
+                                                    // The DisplayText attribute is written only when a
+                                                    // display name exists; without one the field gets
+                                                    // a plain opening tag.
                                                     sbOutPutXML.AppendFormat("<{0} DisplayText='{1}' >", sealFieldNode.LocalName, System.Security.SecurityElement.Escape(FieldNode.Value));
                                                 }
+                                                else
+                                                    sbOutPutXML.AppendFormat("<{0}>", sealFieldNode.LocalName);
                                                 sbOutPutXML.Append(System.Security.SecurityElement.Escape(sealFieldNode.InnerText));
                                                 sbOutPutXML.AppendFormat("</{0}>", sealFieldNode.LocalName);
                                             }

@@ -259,6 +259,21 @@ namespace DAMFacade.Tests
             string str_Sheet = File.ReadAllText(str_Html);
             Assert.Contains("cover.png", str_Sheet);
             Assert.Contains("<td>Keywords</td><td>" + str_Word + "</td>", str_Sheet);
+
+            // A facet field whose schema gives no display name is still shown.
+            ulong ul_Type = DamStore.Instance.Create("SCHEMATYPE", new Dictionary<string, string> { { "NAME", "NOTES" }, { "ASSOCIATEDWITH", "DIGITALASSET" },
+                { "ASSOCIATIONTYPE", "FACET" }, { "RELATIONSHIPNAME", "DIGITALASSET_NOTES" },
+                { "FIELDCOLLECTION", "<FIELD><FIELDNAME>NOTESID</FIELDNAME><ISPRIMARYKEY>TRUE</ISPRIMARYKEY></FIELD><FIELD><FIELDNAME>NOTE</FIELDNAME><ISPRIMARYKEY>FALSE</ISPRIMARYKEY></FIELD>" } });
+            ulong ul_Note = DamStore.Instance.Create("NOTES", new Dictionary<string, string> { { "NOTE", str_Word + "note" } });
+            DamStore.Instance.Relate("DIGITALASSET_NOTES", "DIGITALASSET", ulong.Parse(str_Asset), "NOTES", ul_Note);
+            File.Delete(str_Html);
+            DamCommon ObjDam = new DamCommon("206", "1", "T", "en-US");
+            ObjDam.GenaratePDF(str_Asset);
+            DamStore.Instance.Delete("SCHEMATYPE", ul_Type);
+            Assert.True(string.IsNullOrEmpty(ObjDam.ErrorXML));
+            str_Sheet = File.ReadAllText(str_Html);
+            Assert.Contains("<td>Keywords</td><td>" + str_Word + "</td>", str_Sheet);
+            Assert.Contains("<td>" + str_Word + "note</td>", str_Sheet);
         }
 
         // Job 7
