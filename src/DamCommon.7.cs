@@ -530,9 +530,11 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                if (writer != null)
+                    writer.Close();
+                ErrorXML = ALSolutionCommon.PrepareErrorXML(ex.Message);
             }
         }
 
@@ -662,13 +664,14 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 
                 XmlDoc = null;
                 // The file read at the start is overwritten with the reduced document. Any
-                // exception is swallowed, and the file then stays as it was.
+                // exception goes to the caller, and the file then stays as it was.
                 StreamWriter soutput = new StreamWriter(FilePath);
                 soutput.Write(sbOutPutXML.ToString());
                 soutput.Close();
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
