@@ -692,7 +692,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             string HTTPDownloadFilePath = "";
             sbHtml = new StringBuilder();
             sbHtml.Append("<table cellspacing='0' cellpadding='0' width='100%' border='0'>");
-            sbHtml.Append("<tr><th>Asset Information<th></tr>");
+            sbHtml.Append("<tr><th>Asset Information</th></tr>");
             if (!string.IsNullOrEmpty(AssociatedSchemaXML))
             {
                 xmlDoc = new XPathDocument(new StringReader(AssociatedSchemaXML));
