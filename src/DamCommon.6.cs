@@ -211,9 +211,10 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                         strXPathQuery.AppendFormat("descendant::FILESYSTEM[descendant::OBJECTID[text()={0}]]", FileSystemObjectID);
                         ExistedFileSystem = EntityCollectionNode.SelectSingleNode(strXPathQuery.ToString());
                         ParentFileSystem = ExistedFileSystem.ParentNode;
-                        // Each returned FILESYSTEM node replaces the node in the entity tree that
-                        // has the same OBJECTID. The caller sees the updated XML in place.
-                        ParentFileSystem.ReplaceChild(FileNode, ExistedFileSystem);
+                        // A copy of each returned FILESYSTEM node replaces the node in the entity
+                        // tree that has the same OBJECTID, so the list being read keeps its nodes.
+                        // The caller sees the updated XML in place.
+                        ParentFileSystem.ReplaceChild(FileNode.CloneNode(true), ExistedFileSystem);
                     }
                 }
             }
