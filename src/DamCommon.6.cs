@@ -369,8 +369,9 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                 strSearch = new StringBuilder();
                 strSearch.Append(matchInputXml.OuterXml);
                 strSearchOutPut = objSearchConfiguration.DoSearch(strSearch.ToString(), ref strErrorXML);
-                // The file is written only when the search returns no output and the error text is
-                // not empty. The file then holds that error text.
+                // DoSearch returns the error and fills its ref argument with the output, so
+                // strSearchOutPut holds the error and strErrorXML the file format list, which is
+                // written only when the search succeeds.
                 if (string.IsNullOrEmpty(strSearchOutPut) && !string.IsNullOrEmpty(strErrorXML))
                 {
                     string s = ALSolutionCommon.GetTempPath(base.SessionID) + "\\" + SessionID + "_FileFormats.xml";
