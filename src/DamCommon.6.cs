@@ -820,11 +820,11 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             // One second is 10,000,000 ticks.
             timeSpn = new TimeSpan(10000000 * DownloadTime);
             strDownloadTime = new StringBuilder(100);
-            // Hours is the 0–23 part of the span, so whole days are not shown. For example, 90061
-            // seconds gives 1 hour, 1 minute and 1 second.
-            if (timeSpn.Hours > 0)
+            // Whole days are counted in the hours. For example, 90061 seconds gives 25 hours,
+            // 1 minute and 1 second.
+            if ((long)timeSpn.TotalHours > 0)
             {
-                strDownloadTime.AppendFormat("{0}{1} ", timeSpn.Hours, Localization.GetString("ALResource", TenantName, "Hours_Shared"));
+                strDownloadTime.AppendFormat("{0}{1} ", (long)timeSpn.TotalHours, Localization.GetString("ALResource", TenantName, "Hours_Shared"));
             }
             if (timeSpn.Minutes > 0)
             {
@@ -836,7 +836,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             }
             // A zero duration, or one under one second, still shows "0" with the seconds text, so
             // the result is never empty.
-            if (timeSpn.Hours == 0 && timeSpn.Minutes == 0 && timeSpn.Seconds == 0)
+            if ((long)timeSpn.TotalHours == 0 && timeSpn.Minutes == 0 && timeSpn.Seconds == 0)
             {
                 strDownloadTime.AppendFormat("{0}{1}", timeSpn.Seconds, Localization.GetString("ALResource", TenantName, "Seconds_Shared"));
             }
@@ -855,13 +855,14 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                 if (!string.IsNullOrEmpty(WebServiceUrl))
                 {
                     DAMWebObject.Url = WebServiceUrl;
-                    // When the URL is empty nothing is called. Exceptions are swallowed, so
-                    // callers get no failure signal.
+                    // When the URL is empty nothing is called. An exception is returned in
+                    // ErrorXML like the service's own errors.
                     ErrorXML = DAMWebObject.CreateUserWorkArea();
                 }
             }
             catch (Exception e)
             {
+                ErrorXML = ALSolutionCommon.PrepareErrorXML(e.Message);
             }
         }
 
