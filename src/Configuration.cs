@@ -315,7 +315,8 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 
         /// <summary>
         /// Runs the configured search and puts the result XML into oSecurityPolicyList; returns ""
-        /// on success, or the service error, in which case the list is set to null.
+        /// on success, or the service error (a message when the search returns nothing), in which
+        /// case the list is set to null.
         /// </summary>
         public string GetSecurityPolicies(XmlNode ConfigTreeNode, ref XmlDocument oSecurityPolicyList)
         {
@@ -348,7 +349,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                     else
                     {
                         oSecurityPolicyList = null;
-                        return (sRetVal);
+                        return (string.IsNullOrEmpty(sRetVal) ? "Search returned no result." : sRetVal);
                     }
                 }
             }

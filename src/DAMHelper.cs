@@ -65,7 +65,9 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 
                 obj_Search.PrepareSearchInputXml(xN_Node, null, outputdoc);
 
-                obj_Search.DoSearch(outputdoc.OuterXml, ref ErrorXML);
+                string str_SearchError = obj_Search.DoSearch(outputdoc.OuterXml, ref ErrorXML);
+                if (!string.IsNullOrEmpty(str_SearchError))
+                    throw new Exception(str_SearchError);
 
 
                 if (!string.IsNullOrEmpty(ErrorXML))
@@ -1696,7 +1698,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             catch (Exception)
             {
                 str_OutputXML ="";
-                return str_OutputXML;
+                return GetDefaultSectionTree("Error occured while getting section tree.");
 
             }
             
@@ -2184,7 +2186,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                                 {
                                     if (xpnav_RelatedSearchFieldsNode.Select("Column").Count > 0)
                                     {
-                                        xmlNodeSearcRelationShipNode = xmlNodeSearchSection.ParentNode.SelectSingleNode("RELATIONSHIP[@NAME=" + ALXmlUtil.GetXpathValueString(xpnav_RelatedSearchFieldsNode.GetAttribute("RelationName", "")) + "]");
+                                        xmlNodeSearcRelationShipNode = xmlNodeSearchSection.SelectSingleNode("RELATIONSHIP[@NAME=" + ALXmlUtil.GetXpathValueString(xpnav_RelatedSearchFieldsNode.GetAttribute("RelationName", "")) + "]");
 
                                         if (xmlNodeSearcRelationShipNode == null)
                                         {
