@@ -530,9 +530,11 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                if (writer != null)
+                    writer.Close();
+                ErrorXML = ALSolutionCommon.PrepareErrorXML(ex.Message);
             }
         }
 
@@ -636,13 +638,13 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                                                 FieldNode = FieldNode.SelectSingleNode("DISPLAYNAME");
                                                 if (FieldNode != null && !string.IsNullOrEmpty(FieldNode.Value))
                                                 {
-                                                    // The opening tag is written only when a display
-                                                    // name exists, but the text and closing tag are
-                                                    // written in either case. A missing DISPLAYNAME
-                                                    // therefore produces a closing tag with no opening
-                                                    // one.
+                                                    // The DisplayText attribute is written only when a
+                                                    // display name exists; without one the field gets
+                                                    // a plain opening tag.
                                                     sbOutPutXML.AppendFormat("<{0} DisplayText='{1}' >", sealFieldNode.LocalName, System.Security.SecurityElement.Escape(FieldNode.Value));
                                                 }
+                                                else
+                                                    sbOutPutXML.AppendFormat("<{0}>", sealFieldNode.LocalName);
                                                 sbOutPutXML.Append(System.Security.SecurityElement.Escape(sealFieldNode.InnerText));
                                                 sbOutPutXML.AppendFormat("</{0}>", sealFieldNode.LocalName);
                                             }
@@ -662,13 +664,14 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 
                 XmlDoc = null;
                 // The file read at the start is overwritten with the reduced document. Any
-                // exception is swallowed, and the file then stays as it was.
+                // exception goes to the caller, and the file then stays as it was.
                 StreamWriter soutput = new StreamWriter(FilePath);
                 soutput.Write(sbOutPutXML.ToString());
                 soutput.Close();
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
@@ -689,7 +692,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             string HTTPDownloadFilePath = "";
             sbHtml = new StringBuilder();
             sbHtml.Append("<table cellspacing='0' cellpadding='0' width='100%' border='0'>");
-            sbHtml.Append("<tr><th>Asset Information<th></tr>");
+            sbHtml.Append("<tr><th>Asset Information</th></tr>");
             if (!string.IsNullOrEmpty(AssociatedSchemaXML))
             {
                 xmlDoc = new XPathDocument(new StringReader(AssociatedSchemaXML));
