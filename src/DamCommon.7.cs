@@ -584,7 +584,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                     //Get the Thumbnail Image path
                     sbOutPutXML.Append("<THUMBNAILFILEPATH>");
                     node = Childnode.SelectSingleNode("DIGITALASSET_CURRENTTHUMBNAILRENDITION/ASSETRENDITION/FILESYSTEM");
-                    if (node != null)
+                    if (node != null && !string.IsNullOrEmpty(node.InnerXml))
                     {
                         // Cached thumbnails are named OBJECTID.extension. An existing file in the
                         // download folder is reused, and otherwise the file is retrieved through

@@ -287,6 +287,14 @@ namespace DAMFacade.Tests
             str_Sheet = File.ReadAllText(str_Html);
             Assert.Contains("<td>Keywords</td><td>" + str_Word + "</td>", str_Sheet);
             Assert.Contains("<td>" + str_Word + "note</td>", str_Sheet);
+
+            // An asset whose thumbnail is not made yet: its rendition holds no file.
+            string str_Draft = Asset(Section(Unique("Sheet")), "draft.png");
+            DamStore.Instance.Update("ASSETRENDITION", DamStore.Instance.Children("DIGITALASSET_CURRENTTHUMBNAILRENDITION", ulong.Parse(str_Draft))[0], new Dictionary<string, string> { { "FILESYSTEM", "" } });
+            File.Delete(str_Html);
+            ObjDam.GenaratePDF(str_Draft);
+            Assert.True(string.IsNullOrEmpty(ObjDam.ErrorXML));
+            Assert.Contains("draft.png", File.ReadAllText(str_Html));
         }
 
         // Job 7
