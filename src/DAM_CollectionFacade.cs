@@ -55,8 +55,9 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                     return ErrorXML;
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                return ALSolutionCommon.PrepareErrorXML(e.Message);
             }
 
             return null;
@@ -212,8 +213,9 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                     return ErrorXML;
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                return ALSolutionCommon.PrepareErrorXML(e.Message);
             }
 
             return null;
@@ -246,8 +248,9 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                     return ErrorXML;
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                return ALSolutionCommon.PrepareErrorXML(e.Message);
             }
 
             return null;
@@ -255,8 +258,8 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 
 
         /// <summary>
-        /// Only InputType.ID is handled. For any other type the method returns the current ErrorXML
-        /// and leaves OutputXml unchanged.
+        /// Only InputType.ID is handled. For any other type the method returns null and leaves
+        /// OutputXml unchanged.
         /// </summary>
         public string GetCollectionAssets(string Input,
                                                 AssetList_InputType InputType,
@@ -274,6 +277,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             ObjSearchService = new Welbeza.WebServices.ALSearchWS.Search();
             ObjALSolutionCommon = new ALSolutionCommon();
             ObjConfiguration = new Configuration(this.SessionID, this.UserID, this.TenantName, this.CurrentLanguage);
+            ErrorXML = null;
             
 
             switch (InputType)
@@ -366,8 +370,6 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             }
             catch (Exception e)
             {
-                // Unlike most methods here, this overload returns the exception as error XML
-                // instead of discarding it.
                 return ALSolutionCommon.PrepareErrorXML(e.Message);
             }
 
@@ -403,8 +405,9 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                     return ErrorXML;
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                return ALSolutionCommon.PrepareErrorXML(e.Message);
             }
 
             return null;
@@ -438,8 +441,9 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                     return ErrorXML;
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                return ALSolutionCommon.PrepareErrorXML(e.Message);
             }
 
             return null;

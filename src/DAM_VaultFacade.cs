@@ -397,7 +397,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 							nodeConfiguration.Attributes.Append(newAttribute);
 						}
 
-						if (Convert.ToUInt64(VaultListRows) != 0)
+						if (!string.IsNullOrEmpty(VaultListRows) && Convert.ToUInt64(VaultListRows) != 0)
 						{
 							newAttribute = searchconfigXml.CreateAttribute("NumberOfRows");
 							newAttribute.Value = VaultListRows;

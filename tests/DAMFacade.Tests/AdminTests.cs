@@ -75,7 +75,7 @@ namespace DAMFacade.Tests
             Assert.Contains("&lt;ID&gt;" + str_VaultID + "&lt;/ID&gt;", str_Name);
             Assert.Contains("&lt;POLICYNAME&gt;" + str_Policy + "&lt;/POLICYNAME&gt;", str_Name);
             string str_Config = null;
-            Assert.Null(new DAM_VaultFacade("302", "1", "T", "en-US").SetProperties("", str_Vault, "20", "10", true, "NAME, DESCRIPTION", ref str_Config));
+            Assert.Null(new DAM_VaultFacade("302", "1", "T", "en-US").SetProperties("", str_Vault, "20", "", true, "NAME, DESCRIPTION", ref str_Config));
             Assert.Equal("Yes", Load(str_Config).SelectSingleNode("//Column[@Name='DESCRIPTION']/@DisplayState").Value);
             Assert.Equal("No", Load(str_Config).SelectSingleNode("//Column[@Name='MOUNTPOINT']/@DisplayState").Value);
         }

@@ -112,6 +112,7 @@ namespace DAMFacade.Tests
             Assert.Equal(str_Name, obj_Info.SelectSingleNode("//COLLECTION/NAME").InnerText);
 
             Assert.Null(ObjCollections.AddCollectionToCart(Xml("COLLECTION", str_Collection)));
+            Assert.Contains("<ERRORMESSAGE>", ObjCollections.AddCollectionToCart(Xml("COLLECTION", str_Collection) + Xml("COLLECTION", str_Collection)));
             Assert.Contains(str_Collection, Values(CartFile(Cart()), "//COLLECTIONCOLLECTION/COLLECTION/COLLECTIONID"));
         }
 
@@ -127,6 +128,7 @@ namespace DAMFacade.Tests
 
             Assert.Null(ObjCollections.RemoveFromCollection(str_Collection, Xml("DIGITALASSET", str_B)));
             Assert.Null(ObjCollections.MarkAssetsForDeletion(Xml("DIGITALASSET", str_C)));
+            Assert.Contains("<ERRORMESSAGE>", ObjCollections.MarkAssetsForDeletion(Xml("DIGITALASSET", str_A) + Xml("DIGITALASSET", str_A)));
             Assert.DoesNotContain(str_C, Values(SectionAssets(str_Section), "//DIGITALASSETID"));
 
             string str_Path = Path.Combine(Path.GetTempPath(), Unique("col") + ".xml");
@@ -265,6 +267,9 @@ namespace DAMFacade.Tests
             Assert.Null(ObjCollections.MarkCollectionForDeletion(str_CollectionXml));
             Assert.True(string.IsNullOrEmpty(ObjCollections.RestoreCollection(str_CollectionXml)));
             Assert.DoesNotContain(str_Section, Values(RecycleBin(), "//SECTIONID"));
+            // Two collections named without an enclosing element: the service cannot read the request.
+            Assert.Contains("<ERRORMESSAGE>", ObjCollections.MarkCollectionForDeletion(str_CollectionXml + str_CollectionXml));
+            Assert.Contains("<ERRORMESSAGE>", ObjCollections.DeleteCollection(str_CollectionXml + str_CollectionXml));
             Assert.Null(ObjCollections.DeleteCollection(str_CollectionXml));
             Assert.Contains("NOTFOUND", ObjCollections.RestoreCollection(str_CollectionXml));
             Assert.True(string.IsNullOrEmpty(ObjSections.DeleteSection(str_SectionXml)));
