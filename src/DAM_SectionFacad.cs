@@ -907,6 +907,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             TreeFacade oTreeFacade = new TreeFacade(SessionID, UserID, TenantName, CurrentLanguage);
             string sTextDataColumn = null, sToolTipDataColumn = null;
             XmlNode oTextDataColumnNode = null, oToolTipDataColumnNode = null, oFieldConfigNode = null;
+            XmlTextWriter oWriter = null;
             try
             {
 
@@ -960,7 +961,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                 System.IO.File.WriteAllText(sOutputTreeSearchXMLPath, SearchOutput);
 
                 sTreeXml = ALSolutionCommon.GetTempPath(SessionID) + "\\SubSectionTreeXML.xml";
-                XmlTextWriter oWriter = new XmlTextWriter(sTreeXml, null);
+                oWriter = new XmlTextWriter(sTreeXml, null);
                 oXsltArgList = new XsltArgumentList();
                 oXsltArgList.AddParam("ShowSectionAssetCount", "", ShowSectionAssetCount.ToString().ToLower());
                 oXsltArgList.AddParam("TextDataColumnVaule", "", sTextDataColumn);
@@ -979,6 +980,10 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             }
             catch (Exception ex)
             {
+                if (oWriter != null)
+                {
+                    oWriter.Close();
+                }
                 // Any failure propagates to the caller. Callers such as GenerateSectionTree turn
                 // it into error XML.
                 throw (ex);
@@ -1261,10 +1266,10 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                     // just past the opening tag. Example: if the tag starts at index 100,
                     // FirstIndex is 120.
                     int FirstIndex = SearchOutput.IndexOf("<SECTION_SUBSECTION>") + 20;
-                    // Length stops one character short of the closing tag, so the character just
-                    // before "</SECTION_SUBSECTION>" stays in place and the sorted sections go in
-                    // ahead of it. If either tag is missing, IndexOf returns -1 and Remove throws.
-                    int Length = SearchOutput.IndexOf("</SECTION_SUBSECTION>") - FirstIndex - 1;
+                    // Length runs up to the closing tag, so all of the old content between the two
+                    // tags is replaced by the sorted sections. If either tag is missing, IndexOf
+                    // returns -1 and Remove throws.
+                    int Length = SearchOutput.IndexOf("</SECTION_SUBSECTION>") - FirstIndex;
                     SearchOutput = SearchOutput.Remove(FirstIndex, Length);
                     SearchOutput = SearchOutput.Insert(FirstIndex, sFirstSortedOutput);
                     oStopWatch.Stop();

@@ -691,7 +691,8 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 					strbuilder.Append("<VaultInfo>");
 					if (resultDocument != null)
 					{
-						detailNode = resultDocument.SelectSingleNode("SEARCHOUTPUTXML/SECTIONCOLLECTION/SECTION/VAULT_ROOTSECTION/VAULT/NAME[text()='" + VaultName + "']");
+						// The name goes in as concat('..',"'",'..',''), so an apostrophe in it stays text.
+						detailNode = resultDocument.SelectSingleNode("SEARCHOUTPUTXML/SECTIONCOLLECTION/SECTION/VAULT_ROOTSECTION/VAULT/NAME[text()=concat('" + VaultName.Replace("'", "',\"'\",'") + "','')]");
 						if (detailNode != null)
 						{
 							mainNode = detailNode.ParentNode;
@@ -752,7 +753,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 							}
 							strbuilder.Append("</VAULTTYPE>");
 						}
-						searchDetailNode = resultDocument.SelectSingleNode("SEARCHOUTPUTXML/SECTIONCOLLECTION/SECTION/NAME[text()='" + VaultName + "']");
+						searchDetailNode = resultDocument.SelectSingleNode("SEARCHOUTPUTXML/SECTIONCOLLECTION/SECTION/NAME[text()=concat('" + VaultName.Replace("'", "',\"'\",'") + "','')]");
 						if (searchDetailNode != null)
 						{
 							searchDateNode = searchDetailNode.ParentNode;
