@@ -691,8 +691,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 					strbuilder.Append("<VaultInfo>");
 					if (resultDocument != null)
 					{
-						// The name goes in as concat('..',"'",'..',''), so an apostrophe in it stays text.
-						detailNode = resultDocument.SelectSingleNode("SEARCHOUTPUTXML/SECTIONCOLLECTION/SECTION/VAULT_ROOTSECTION/VAULT/NAME[text()=concat('" + VaultName.Replace("'", "',\"'\",'") + "','')]");
+						detailNode = resultDocument.SelectSingleNode("SEARCHOUTPUTXML/SECTIONCOLLECTION/SECTION/VAULT_ROOTSECTION/VAULT/NAME[text()=" + ALXmlUtil.GetXpathValueString(VaultName) + "]");
 						if (detailNode != null)
 						{
 							mainNode = detailNode.ParentNode;
@@ -753,7 +752,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 							}
 							strbuilder.Append("</VAULTTYPE>");
 						}
-						searchDetailNode = resultDocument.SelectSingleNode("SEARCHOUTPUTXML/SECTIONCOLLECTION/SECTION/NAME[text()=concat('" + VaultName.Replace("'", "',\"'\",'") + "','')]");
+						searchDetailNode = resultDocument.SelectSingleNode("SEARCHOUTPUTXML/SECTIONCOLLECTION/SECTION/NAME[text()=" + ALXmlUtil.GetXpathValueString(VaultName) + "]");
 						if (searchDetailNode != null)
 						{
 							searchDateNode = searchDetailNode.ParentNode;
