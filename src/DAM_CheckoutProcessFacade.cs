@@ -158,9 +158,10 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 
                 ErrorXML = CreateJob(ref DAMJobXml);
 
-                // The ID is read from the XML returned by CreateJob; it is looked up even after an
-                // error, so DAMJobID may be left unchanged.
-                GetDAMJobAttrib(DAMJobXml, "DAMJOBID", ref DAMJobID);
+                // The ID is read from the XML returned by CreateJob, and only after a success, so
+                // the service's error is returned and DAMJobID is left unchanged.
+                if (string.IsNullOrEmpty(ErrorXML))
+                    GetDAMJobAttrib(DAMJobXml, "DAMJOBID", ref DAMJobID);
             }
             return ErrorXML;
         }

@@ -218,7 +218,7 @@ namespace DAMFacade.Tests
             new DAMHelper("3502", UserID, Tenant, Language).GetDamJobErrorDetails(str_JobID, ref str_Details);
             Assert.Contains("999999999", new XmlDocument { InnerXml = str_Details }.SelectSingleNode("DAMJOBCOLLECTION/DAMJOB/ERRORDETAILS").InnerText);
             string str_JobXml = null, str_NewID = "unchanged";
-            Assert.False(string.IsNullOrEmpty(ObjFacade.CreateDAMJob("x", "424242", "<BATCHDOWNLOAD/>", "<CONFIGURATION/>", ref str_JobXml, ref str_NewID)));
+            Assert.Contains("DAMJOB_CREATEFAILED", ObjFacade.CreateDAMJob("x", "424242", "<BATCHDOWNLOAD/>", "<CONFIGURATION/>", ref str_JobXml, ref str_NewID));
             Assert.Equal("unchanged", str_NewID);
         }
 
