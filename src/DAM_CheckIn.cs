@@ -876,7 +876,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             }
             catch (Exception ex)
             {
-                throw ex;
+                return ALSolutionCommon.PrepareErrorXML(ex.Message);
             }
 
             return strAssetInfo;

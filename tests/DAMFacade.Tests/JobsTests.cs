@@ -151,6 +151,14 @@ namespace DAMFacade.Tests
             Assert.Equal("", ObjFresh.PrepareBatchCatalogAssetInfo(str_Section, "", obj_Upload, false));
             obj_Info.Load(str_FreshPath.Replace('\\', '/') + "/AssetInfo");
             Assert.Equal("three.png", obj_Info.SelectSingleNode("ASSETINFO/SECTION/DIGITALASSET/NAME").InnerText);
+
+            // Two assets of one name cannot both go into the job's Originals folder: the worker keeps the error.
+            string str_Twins = CreateAsset("3303", str_SectionID, "twin.png") + "," + CreateAsset("3303", str_SectionID, "twin.png");
+            DAM_CheckIn ObjTwins = new DAM_CheckIn("3303", UserID, Tenant, Language);
+            ObjTwins.CatalogDigitalAssets(str_Twins, str_SectionID, "");
+            for (int i = 0; i < 100 && (ObjTwins.ErrorXML == null || !ObjTwins.ErrorXML.Contains("<ERRORCOLLECTION>")); i++)
+                Thread.Sleep(100);
+            Assert.Contains("twin.png", ObjTwins.ErrorXML);
         }
 
         /// <summary>Sets (null: removes) a value of the machine's registry under HKEY_LOCAL_MACHINE.</summary>
