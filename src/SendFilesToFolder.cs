@@ -70,10 +70,20 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 
                 //get the checkout process id
                 ResultXML = GetCheckoutProcessID(ref CheckoutProcessID);
+                if (string.IsNullOrEmpty(ResultXML) == false)
+                {
+                    ResultXML = DAMWebServiceHandler.PrepareErrorXML(TenantName, SolutionName, "ERR_DAM_WEBSERVICEHANDLER_CREATEDAMJOBFAILED", "", ResultXML, "", "");
+                    return ResultXML;
+                }
                 //prepare the job name 
                 PrepareDAMJobName("DAMCopy", "PublishContent", ref DAMJobName);
                 //validate,fomrat and process the incoming search output xml
                 ErrorXML = ProcessSearchInputXML(ref SearchOutPutXML, ref BatchDownloadInputXML, ref DAIDList);
+                if (string.IsNullOrEmpty(ErrorXML) == false)
+                {
+                    ResultXML = DAMWebServiceHandler.PrepareErrorXML(TenantName, SolutionName, "ERR_DAM_WEBSERVICEHANDLER_SENDFILESTOFOLDEREXCEPTION", "", ErrorXML, "", "");
+                    return ResultXML;
+                }
 
                 //validate input xml format
                 DAM_WebMethodProcessorPlugin _WMProcessor = new DAM_WebMethodProcessorPlugin(SessionID, UserID, TenantName, CurrentLanguage);
@@ -120,10 +130,10 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                     //get the job status
                     CheckoutProcessFacadeObj.GetDAMJobStatus(DAMJobID, ref CurrentStatus, ref CurrentProgressText);
 
-                    // Only "In-Progress" and "Released" add two to the counter and sleep two
+                    // Every status but "Done" and "Error" adds two to the counter and sleeps two
                     // seconds, so PublishContentThreadTimeout is measured in seconds. For example,
                     // a value of 60 allows about 30 status checks.
-                    if (string.Compare(CurrentStatus, "In-Progress", true) == 0 || string.Compare(CurrentStatus, "Released", true) == 0)
+                    if (string.Compare(CurrentStatus, "Done", true) != 0 && string.Compare(CurrentStatus, "Error", true) != 0)
                     {
                         ExitCounter = ExitCounter + 2;
                         System.Threading.Thread.Sleep(2000);
@@ -136,9 +146,8 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                 return ResultXML;
             }
 
-            // On success this returns whatever ProcessSearchInputXML put in ErrorXML. That is the
-            // exception message if the search XML could not be processed, and otherwise the value
-            // left by GetCheckoutProcessID.
+            // On success this returns the empty ErrorXML left by GetCheckoutProcessID and
+            // ProcessSearchInputXML; an error from either has been returned above.
             return ErrorXML;
         }
 
@@ -264,8 +273,8 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             }
             catch (Exception ex)
             {
-                // Only the message text is kept, not error XML. SendFiles still goes on to
-                // validate and create the job.
+                // Only the message text is kept, not error XML. SendFiles wraps it and creates no
+                // job.
                 ErrorXML = ex.Message;
             }
 
