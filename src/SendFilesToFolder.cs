@@ -262,7 +262,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                 DateTimeNav.AppendChildElement("", "YEAR", "", DateTime.Now.Year.ToString());
                 DateTimeNav.AppendChildElement("", "MONTH", "", DateTime.Now.ToString("MM"));
                 DateTimeNav.AppendChildElement("", "DAY", "", DateTime.Now.ToString("dd"));
-                DateTimeNav.AppendChildElement("", "HOUR", "", DateTime.Now.ToString("hh"));
+                DateTimeNav.AppendChildElement("", "HOUR", "", DateTime.Now.ToString("HH"));
                 DateTimeNav.AppendChildElement("", "MINUTE", "", DateTime.Now.ToString("mm"));
                 DateTimeNav.AppendChildElement("", "SECOND", "", DateTime.Now.ToString("ss"));
 
@@ -311,9 +311,11 @@ namespace Welbeza.Solutions.Facade.DAMFacade
         private void PrepareDAMJobName(string PlugInType, string JobName, ref string DAMJobName)
         {
             StringBuilder JobNameTemp = new StringBuilder();
-            // The three-letter month comes from the current UI culture, so the job name differs by
-            // language. For example: "DAMCopy_PublishContent_5Mar2024 9715".
-            JobNameTemp.AppendFormat(@"{0}_{1}_{2}{3}{4} {5}{6}{7}", PlugInType, JobName, System.DateTime.Now.Day, System.Globalization.CultureInfo.CurrentUICulture.DateTimeFormat.GetMonthName(System.DateTime.Now.Month).Substring(0, 3),
+            string MonthName = System.Globalization.CultureInfo.CurrentUICulture.DateTimeFormat.GetMonthName(System.DateTime.Now.Month);
+            // The three-letter month (the whole name when it is shorter) comes from the current UI
+            // culture, so the job name differs by language. For example:
+            // "DAMCopy_PublishContent_5Mar2024 9715".
+            JobNameTemp.AppendFormat(@"{0}_{1}_{2}{3}{4} {5}{6}{7}", PlugInType, JobName, System.DateTime.Now.Day, MonthName.Substring(0, Math.Min(3, MonthName.Length)),
                 System.DateTime.Now.Year, System.DateTime.Now.Hour, System.DateTime.Now.Minute, System.DateTime.Now.Second);
             DAMJobName = JobNameTemp.ToString();
         }

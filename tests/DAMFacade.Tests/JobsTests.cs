@@ -274,7 +274,17 @@ namespace DAMFacade.Tests
 
             string str_ActionBar = Path.Combine(Path.GetTempPath(), Unique("ActionBar") + ".xml");
             File.WriteAllText(str_ActionBar, "<ActionsCommon><ActionControlList><ActionControl Name='Publish' Type='WebService' WebServiceConfigName='AssetPortal' SearchConfigName='Publish_AssetContent' EventName='PUBLISHCONTENT'/></ActionControlList></ActionsCommon>");
-            obj_Reply.InnerXml = new DAMHelper("3701", UserID, Tenant, Language).PrepareAndExecuteWSMethod(str_ActionBar, "Publish", dic_Params);
+            // The job is named after the month in the UI culture; Mono's th-TH month names are empty.
+            System.Globalization.CultureInfo obj_Culture = Thread.CurrentThread.CurrentUICulture;
+            Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo("th-TH");
+            try
+            {
+                obj_Reply.InnerXml = new DAMHelper("3701", UserID, Tenant, Language).PrepareAndExecuteWSMethod(str_ActionBar, "Publish", dic_Params);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentUICulture = obj_Culture;
+            }
             Assert.Equal("SUCCESS", obj_Reply.SelectSingleNode("ERROR/STATUS").InnerText);
             Assert.Contains("<Links>FTP:publish/" + str_First + "/poster.png,FTP:publish/" + str_Second + "/flyer.pdf</Links>", LastRequest());
             Assert.Equal("content of flyer.pdf", File.ReadAllText(Welbeza.Solutions.ALSolutionCommon.GetInstallationDir() + "publish/" + str_Second + "/flyer.pdf"));
