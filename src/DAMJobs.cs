@@ -85,6 +85,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
         {
             StringBuilder InputXML = null;
             string JobID = "";
+            string JobErrorXML = null;
 
             WebServiceUrl = base.GetWebServiceURL("ALDAMWS");
 
@@ -96,9 +97,10 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 
                 if (!String.IsNullOrEmpty(CheckOutJobIDs))
                 {
-                    // Unlike CancelJob, each checkout job is sent in its own UpdateJob call.
-                    // ErrorXML is overwritten every time, so only the last job's result is
+                    // Unlike CancelJob, each checkout job is sent in its own UpdateJob call. The
+                    // remaining jobs are still cancelled after a failure, and the last failure is
                     // returned.
+                    ErrorXML = null;
                     while (!String.IsNullOrEmpty(CheckOutJobIDs))
                     {
                         InputXML = new StringBuilder();
@@ -116,7 +118,11 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                         // The status text here is "Canceled", spelled differently from CancelJob's
                         // "Cancelled"; the service receives it exactly as written.
                         InputXML.AppendFormat("<DAMJOBID>{0}</DAMJOBID><STATUS>Canceled</STATUS></DAMJOB>",System.Security.SecurityElement.Escape(JobID));
-                        ErrorXML = ObjDamWs.UpdateJob(InputXML.ToString());
+                        JobErrorXML = ObjDamWs.UpdateJob(InputXML.ToString());
+                        if (!String.IsNullOrEmpty(JobErrorXML))
+                        {
+                            ErrorXML = JobErrorXML;
+                        }
                     }
                 }               
             }

@@ -238,6 +238,7 @@ namespace DAMFacade.Tests
             DAMJobs ObjJobs = new DAMJobs("3601", UserID, Tenant, Language);
             string str_JobID = CreateCopyJob(ObjFacade, Unique("DAMCopy_Cancel_"), str_AssetID, OriginalRenditionID(str_AssetID), Unique("copies/")), str_Status = null, str_JobPath = null;
             Assert.Null(ObjJobs.CancelCheckOutJob(str_JobID));
+            Assert.Contains("DAMJOB_NOTFOUND", ObjJobs.CancelCheckOutJob("999999999," + str_JobID));
             Thread.Sleep(300);
             Assert.Null(ObjFacade.GetDAMJobStatus(str_JobID, ref str_Status, ref str_JobPath));
             Assert.Equal("Canceled", str_Status);
