@@ -142,9 +142,15 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             }
             catch (Exception ex)
             {
-                // This error XML is neither returned nor written, so a failed update leaves no
-                // status file.
+                // The error XML goes to the status file, unless writing that file is what failed.
                 sRetValue = ALSolutionCommon.PrepareErrorXML(ex.Message);
+                try
+                {
+                    File.WriteAllText(StatusFilePath, sRetValue);
+                }
+                catch (Exception)
+                {
+                }
             }
         }
         private string CreateSecurityPolicy(string InputXML)

@@ -151,6 +151,12 @@ namespace DAMFacade.Tests
             obj_Policy = FindPolicy(str_Name);
             Assert.Equal("second", obj_Policy.SelectSingleNode("DESCRIPTION").InnerText);
             Assert.Equal("WRITE", obj_Policy.SelectSingleNode("ACCESSLIST/ACCESS[USERID='2']/ACCESSRIGHT").InnerText);
+            // A modification that fails (here an unescaped '&') leaves its error in the status file.
+            File.Delete(str_Status);
+            Assert.Null(obj_Facade.ManageSecurityPolicy("<SECURITYPOLICY><SECURITYPOLICYID>" + str_ID + "</SECURITYPOLICYID><DESCRIPTION>R&D</DESCRIPTION></SECURITYPOLICY>", "MODIFYSP"));
+            for (int i = 0; i < 100 && !File.Exists(str_Status); i++)
+                Thread.Sleep(50);
+            Assert.Contains("<ERROR>", File.ReadAllText(str_Status));
             Assert.Null(obj_Facade.DeleteSecurityPolicy("<SECURITYPOLICY><SECURITYPOLICYID>" + str_ID + "</SECURITYPOLICYID></SECURITYPOLICY>"));
             Assert.Null(FindPolicy(str_Name));
             Assert.Contains("SECURITYPOLICY_NOTFOUND", obj_Facade.DeleteSecurityPolicy("<SECURITYPOLICY><SECURITYPOLICYID>" + str_ID + "</SECURITYPOLICYID></SECURITYPOLICY>"));
