@@ -155,10 +155,12 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                     ItemName = strFileName;
                     m_DateTime = string.Format("{0}{1}{2}{3}{4}{5}", DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day,
                                            DateTime.Now.Hour, DateTime.Now.Minute, DateTime.Now.Second);
+                    JobName.Remove(0, JobName.Length);
                     JobName.AppendFormat("{0}_{1}", strFileName, m_DateTime);
                     // Get Installation Directory
                     InstallationDir = ALSolutionCommon.GetInstallationDir();
                     //Temporary Job path
+                    JobNamePath.Remove(0, JobNamePath.Length);
                     JobNamePath.AppendFormat("{0}\\{1}\\{2}\\{3}", ALSolutionCommon.GetTempPath(SessionID), UserID, TempJobFolderName, JobName);
                     //check for length for out of bounds error
                     blnFileNameLengthOK = GetJobNameifLengthyFileName(strFileName, JobName, JobNamePath, m_DateTime, strOrgFileName);
@@ -743,6 +745,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                 o = rkey.GetValue(StringKey);
                 if (o == null)
                 {
+                    rkey.Close();
                     return null;
                 }
                 s = Convert.ToString(o);
@@ -796,6 +799,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                         # region "Prepare Job Folder"
                         string strDateTimePart = null;
                         strDateTimePart = "CatalogJob";
+                        JobName.Remove(0, JobName.Length);
                         JobName.AppendFormat("{0}_{1}{2}{3}{4}{5}{6}", strDateTimePart, DateTime.Now.Year,
                                         DateTime.Now.Month, DateTime.Now.Day,
                                         DateTime.Now.Hour, DateTime.Now.Minute, DateTime.Now.Second);
@@ -803,6 +807,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                         // Get Installation Directory
                         InstallationDir = ALSolutionCommon.GetInstallationDir();
                         //Temporary Job path
+                        JobNamePath.Remove(0, JobNamePath.Length);
                         JobNamePath.AppendFormat("{0}\\{1}\\{2}\\{3}", ALSolutionCommon.GetTempPath(SessionID), UserID, TempJobFolderName, JobName);
                         // Create Directory for Job Folder
                         try
@@ -1094,8 +1099,9 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                 }
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                ErrorXML = ALSolutionCommon.PrepareErrorXML(ex.Message);
                 return null;
             }
 
