@@ -307,13 +307,13 @@ namespace DAMFacade.Tests
             Assert.Contains("No digital asset to publish.", ObjHandler.InvokeWebService("AssetPortal", "Publish_AssetMetadata", "PUBLISHMETADATA", dic_None));
             StringDictionary dic_One = new StringDictionary { { "$AL$DIGITALASSETIDS$AL$", str_AssetID } };
             Assert.Contains("WS_CONFIGNOTFOUND", ObjHandler.InvokeWebService("NoSuchService", "Publish_AssetMetadata", "PUBLISHMETADATA", dic_One));
+            List<ulong> lst_Audits = DamStore.Instance.Find("AUDIT", "OBJECTID", str_AssetID);
+            Assert.Equal("FAILED", DamStore.Instance.Get("AUDIT", lst_Audits[lst_Audits.Count - 1])["STATUS"]);
             // An asset with no file has no original rendition to copy.
             string str_Bare = "<DIGITALASSET><NAME>bare</NAME><SECTIONID>" + str_SectionID + "</SECTIONID></DIGITALASSET>";
             Assert.True(string.IsNullOrEmpty(new AssetWidget("3702", UserID, Tenant, Language).CreateDigitalAsset(false, ref str_Bare)));
             StringDictionary dic_Bare = new StringDictionary { { "$AL$DIGITALASSETIDS$AL$", new XmlDocument { InnerXml = str_Bare }.SelectSingleNode("//DIGITALASSETID").InnerText } };
             Assert.Contains("Copying the files to the folder failed.", ObjHandler.InvokeWebService("AssetPortal", "Publish_AssetContent", "PUBLISHCONTENT", dic_Bare));
-            List<ulong> lst_Audits = DamStore.Instance.Find("AUDIT", "OBJECTID", str_AssetID);
-            Assert.Equal("FAILED", DamStore.Instance.Get("AUDIT", lst_Audits[lst_Audits.Count - 1])["STATUS"]);
             XPathNavigator obj_Bar = new XPathDocument(new StringReader("<ActionsCommon><ActionControlList><ActionControl Name='Mail' Type='Link'/></ActionControlList></ActionsCommon>")).CreateNavigator();
             DAMHelper ObjHelper = new DAMHelper("3702", UserID, Tenant, Language);
             Assert.Contains("Action control is not of WebService type", ObjHelper.PrepareAndExecuteWSMethod(obj_Bar, "Mail", dic_One));
