@@ -70,10 +70,20 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 
                 //get the checkout process id
                 ResultXML = GetCheckoutProcessID(ref CheckoutProcessID);
+                if (string.IsNullOrEmpty(ResultXML) == false)
+                {
+                    ResultXML = DAMWebServiceHandler.PrepareErrorXML(TenantName, SolutionName, "ERR_DAM_WEBSERVICEHANDLER_CREATEDAMJOBFAILED", "", ResultXML, "", "");
+                    return ResultXML;
+                }
                 //prepare the job name 
                 PrepareDAMJobName("DAMCopy", "PublishContent", ref DAMJobName);
                 //validate,fomrat and process the incoming search output xml
                 ErrorXML = ProcessSearchInputXML(ref SearchOutPutXML, ref BatchDownloadInputXML, ref DAIDList);
+                if (string.IsNullOrEmpty(ErrorXML) == false)
+                {
+                    ResultXML = DAMWebServiceHandler.PrepareErrorXML(TenantName, SolutionName, "ERR_DAM_WEBSERVICEHANDLER_SENDFILESTOFOLDEREXCEPTION", "", ErrorXML, "", "");
+                    return ResultXML;
+                }
 
                 //validate input xml format
                 DAM_WebMethodProcessorPlugin _WMProcessor = new DAM_WebMethodProcessorPlugin(SessionID, UserID, TenantName, CurrentLanguage);
@@ -120,10 +130,10 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                     //get the job status
                     CheckoutProcessFacadeObj.GetDAMJobStatus(DAMJobID, ref CurrentStatus, ref CurrentProgressText);
 
-                    // Only "In-Progress" and "Released" add two to the counter and sleep two
+                    // Every status but "Done" and "Error" adds two to the counter and sleeps two
                     // seconds, so PublishContentThreadTimeout is measured in seconds. For example,
                     // a value of 60 allows about 30 status checks.
-                    if (string.Compare(CurrentStatus, "In-Progress", true) == 0 || string.Compare(CurrentStatus, "Released", true) == 0)
+                    if (string.Compare(CurrentStatus, "Done", true) != 0 && string.Compare(CurrentStatus, "Error", true) != 0)
                     {
                         ExitCounter = ExitCounter + 2;
                         System.Threading.Thread.Sleep(2000);
@@ -136,9 +146,8 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                 return ResultXML;
             }
 
-            // On success this returns whatever ProcessSearchInputXML put in ErrorXML. That is the
-            // exception message if the search XML could not be processed, and otherwise the value
-            // left by GetCheckoutProcessID.
+            // On success this returns the empty ErrorXML left by GetCheckoutProcessID and
+            // ProcessSearchInputXML; an error from either has been returned above.
             return ErrorXML;
         }
 
@@ -253,7 +262,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                 DateTimeNav.AppendChildElement("", "YEAR", "", DateTime.Now.Year.ToString());
                 DateTimeNav.AppendChildElement("", "MONTH", "", DateTime.Now.ToString("MM"));
                 DateTimeNav.AppendChildElement("", "DAY", "", DateTime.Now.ToString("dd"));
-                DateTimeNav.AppendChildElement("", "HOUR", "", DateTime.Now.ToString("hh"));
+                DateTimeNav.AppendChildElement("", "HOUR", "", DateTime.Now.ToString("HH"));
                 DateTimeNav.AppendChildElement("", "MINUTE", "", DateTime.Now.ToString("mm"));
                 DateTimeNav.AppendChildElement("", "SECOND", "", DateTime.Now.ToString("ss"));
 
@@ -264,8 +273,8 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             }
             catch (Exception ex)
             {
-                // Only the message text is kept, not error XML. SendFiles still goes on to
-                // validate and create the job.
+                // Only the message text is kept, not error XML. SendFiles wraps it and creates no
+                // job.
                 ErrorXML = ex.Message;
             }
 
@@ -302,9 +311,11 @@ namespace Welbeza.Solutions.Facade.DAMFacade
         private void PrepareDAMJobName(string PlugInType, string JobName, ref string DAMJobName)
         {
             StringBuilder JobNameTemp = new StringBuilder();
-            // The three-letter month comes from the current UI culture, so the job name differs by
-            // language. For example: "DAMCopy_PublishContent_5Mar2024 9715".
-            JobNameTemp.AppendFormat(@"{0}_{1}_{2}{3}{4} {5}{6}{7}", PlugInType, JobName, System.DateTime.Now.Day, System.Globalization.CultureInfo.CurrentUICulture.DateTimeFormat.GetMonthName(System.DateTime.Now.Month).Substring(0, 3),
+            string MonthName = System.Globalization.CultureInfo.CurrentUICulture.DateTimeFormat.GetMonthName(System.DateTime.Now.Month);
+            // The three-letter month (the whole name when it is shorter) comes from the current UI
+            // culture, so the job name differs by language. For example:
+            // "DAMCopy_PublishContent_5Mar2024 9715".
+            JobNameTemp.AppendFormat(@"{0}_{1}_{2}{3}{4} {5}{6}{7}", PlugInType, JobName, System.DateTime.Now.Day, MonthName.Substring(0, Math.Min(3, MonthName.Length)),
                 System.DateTime.Now.Year, System.DateTime.Now.Hour, System.DateTime.Now.Minute, System.DateTime.Now.Second);
             DAMJobName = JobNameTemp.ToString();
         }

@@ -151,6 +151,14 @@ namespace DAMFacade.Tests
             Assert.Equal("", ObjFresh.PrepareBatchCatalogAssetInfo(str_Section, "", obj_Upload, false));
             obj_Info.Load(str_FreshPath.Replace('\\', '/') + "/AssetInfo");
             Assert.Equal("three.png", obj_Info.SelectSingleNode("ASSETINFO/SECTION/DIGITALASSET/NAME").InnerText);
+
+            // Two assets of one name cannot both go into the job's Originals folder: the worker keeps the error.
+            string str_Twins = CreateAsset("3303", str_SectionID, "twin.png") + "," + CreateAsset("3303", str_SectionID, "twin.png");
+            DAM_CheckIn ObjTwins = new DAM_CheckIn("3303", UserID, Tenant, Language);
+            ObjTwins.CatalogDigitalAssets(str_Twins, str_SectionID, "");
+            for (int i = 0; i < 100 && (ObjTwins.ErrorXML == null || !ObjTwins.ErrorXML.Contains("<ERRORCOLLECTION>")); i++)
+                Thread.Sleep(100);
+            Assert.Contains("twin.png", ObjTwins.ErrorXML);
         }
 
         /// <summary>Sets (null: removes) a value of the machine's registry under HKEY_LOCAL_MACHINE.</summary>
@@ -218,7 +226,7 @@ namespace DAMFacade.Tests
             new DAMHelper("3502", UserID, Tenant, Language).GetDamJobErrorDetails(str_JobID, ref str_Details);
             Assert.Contains("999999999", new XmlDocument { InnerXml = str_Details }.SelectSingleNode("DAMJOBCOLLECTION/DAMJOB/ERRORDETAILS").InnerText);
             string str_JobXml = null, str_NewID = "unchanged";
-            Assert.False(string.IsNullOrEmpty(ObjFacade.CreateDAMJob("x", "424242", "<BATCHDOWNLOAD/>", "<CONFIGURATION/>", ref str_JobXml, ref str_NewID)));
+            Assert.Contains("DAMJOB_CREATEFAILED", ObjFacade.CreateDAMJob("x", "424242", "<BATCHDOWNLOAD/>", "<CONFIGURATION/>", ref str_JobXml, ref str_NewID));
             Assert.Equal("unchanged", str_NewID);
         }
 
@@ -230,6 +238,7 @@ namespace DAMFacade.Tests
             DAMJobs ObjJobs = new DAMJobs("3601", UserID, Tenant, Language);
             string str_JobID = CreateCopyJob(ObjFacade, Unique("DAMCopy_Cancel_"), str_AssetID, OriginalRenditionID(str_AssetID), Unique("copies/")), str_Status = null, str_JobPath = null;
             Assert.Null(ObjJobs.CancelCheckOutJob(str_JobID));
+            Assert.Contains("DAMJOB_NOTFOUND", ObjJobs.CancelCheckOutJob("999999999," + str_JobID));
             Thread.Sleep(300);
             Assert.Null(ObjFacade.GetDAMJobStatus(str_JobID, ref str_Status, ref str_JobPath));
             Assert.Equal("Canceled", str_Status);
@@ -266,7 +275,17 @@ namespace DAMFacade.Tests
 
             string str_ActionBar = Path.Combine(Path.GetTempPath(), Unique("ActionBar") + ".xml");
             File.WriteAllText(str_ActionBar, "<ActionsCommon><ActionControlList><ActionControl Name='Publish' Type='WebService' WebServiceConfigName='AssetPortal' SearchConfigName='Publish_AssetContent' EventName='PUBLISHCONTENT'/></ActionControlList></ActionsCommon>");
-            obj_Reply.InnerXml = new DAMHelper("3701", UserID, Tenant, Language).PrepareAndExecuteWSMethod(str_ActionBar, "Publish", dic_Params);
+            // The job is named after the month in the UI culture; Mono's th-TH month names are empty.
+            System.Globalization.CultureInfo obj_Culture = Thread.CurrentThread.CurrentUICulture;
+            Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo("th-TH");
+            try
+            {
+                obj_Reply.InnerXml = new DAMHelper("3701", UserID, Tenant, Language).PrepareAndExecuteWSMethod(str_ActionBar, "Publish", dic_Params);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentUICulture = obj_Culture;
+            }
             Assert.Equal("SUCCESS", obj_Reply.SelectSingleNode("ERROR/STATUS").InnerText);
             Assert.Contains("<Links>FTP:publish/" + str_First + "/poster.png,FTP:publish/" + str_Second + "/flyer.pdf</Links>", LastRequest());
             Assert.Equal("content of flyer.pdf", File.ReadAllText(Welbeza.Solutions.ALSolutionCommon.GetInstallationDir() + "publish/" + str_Second + "/flyer.pdf"));
@@ -281,7 +300,8 @@ namespace DAMFacade.Tests
         [Fact]
         public void PublishingRefusesNothingToPublishAnUnknownServiceAndOtherActions()
         {
-            string str_AssetID = CreateAsset("3702", CreateSection("3702", Unique("PublishError")), "one.png");
+            string str_SectionID = CreateSection("3702", Unique("PublishError"));
+            string str_AssetID = CreateAsset("3702", str_SectionID, "one.png");
             DAMWebServiceHandler ObjHandler = new DAMWebServiceHandler("3702", UserID, Tenant, Language);
             StringDictionary dic_None = new StringDictionary { { "$AL$DIGITALASSETIDS$AL$", "999999999" } };
             Assert.Contains("No digital asset to publish.", ObjHandler.InvokeWebService("AssetPortal", "Publish_AssetMetadata", "PUBLISHMETADATA", dic_None));
@@ -289,6 +309,11 @@ namespace DAMFacade.Tests
             Assert.Contains("WS_CONFIGNOTFOUND", ObjHandler.InvokeWebService("NoSuchService", "Publish_AssetMetadata", "PUBLISHMETADATA", dic_One));
             List<ulong> lst_Audits = DamStore.Instance.Find("AUDIT", "OBJECTID", str_AssetID);
             Assert.Equal("FAILED", DamStore.Instance.Get("AUDIT", lst_Audits[lst_Audits.Count - 1])["STATUS"]);
+            // An asset with no file has no original rendition to copy.
+            string str_Bare = "<DIGITALASSET><NAME>bare</NAME><SECTIONID>" + str_SectionID + "</SECTIONID></DIGITALASSET>";
+            Assert.True(string.IsNullOrEmpty(new AssetWidget("3702", UserID, Tenant, Language).CreateDigitalAsset(false, ref str_Bare)));
+            StringDictionary dic_Bare = new StringDictionary { { "$AL$DIGITALASSETIDS$AL$", new XmlDocument { InnerXml = str_Bare }.SelectSingleNode("//DIGITALASSETID").InnerText } };
+            Assert.Contains("Copying the files to the folder failed.", ObjHandler.InvokeWebService("AssetPortal", "Publish_AssetContent", "PUBLISHCONTENT", dic_Bare));
             XPathNavigator obj_Bar = new XPathDocument(new StringReader("<ActionsCommon><ActionControlList><ActionControl Name='Mail' Type='Link'/></ActionControlList></ActionsCommon>")).CreateNavigator();
             DAMHelper ObjHelper = new DAMHelper("3702", UserID, Tenant, Language);
             Assert.Contains("Action control is not of WebService type", ObjHelper.PrepareAndExecuteWSMethod(obj_Bar, "Mail", dic_One));
