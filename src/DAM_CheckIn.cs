@@ -1179,8 +1179,9 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                ErrorXML = ALSolutionCommon.PrepareErrorXML(ex.Message);
                 return "";
             }
             return "";
