@@ -149,15 +149,8 @@ namespace DAMFacade.Tests
             Assert.Null(ObjCommon.IncrementDownloadCount(Ids(str_Asset)));
             Assert.Equal("2", Listed(str_Section, str_Asset, "DOWNLOADCOUNT"));
             // A widget's search file where another configuration, before this one, has the same filters.
-            XmlDocument obj_Config = new XmlDocument();
-            obj_Config.Load(Welbeza.Solutions.ALSolutionCommon.GetConfigurationXMLPath(TenantName, null, ObjWidget.WidgetName, "SearchConfiguration"));
-            XmlElement obj_Other = (XmlElement)obj_Config.SelectSingleNode("//Configuration[@ID='Get_Asset_Rendition']").CloneNode(true);
-            obj_Other.SetAttribute("ID", "Get_Asset_Preview");
-            obj_Config.DocumentElement.PrependChild(obj_Other);
+            WidgetSearchFile.SaveWithCopyFirst(TenantName, ObjWidget.WidgetName, "Get_Asset_Rendition", "Get_Asset_Preview", "DAM_PreviewWidget");
             ObjWidget.WidgetName = "DAM_PreviewWidget";
-            string str_Widget = Welbeza.Solutions.ALSolutionCommon.GetConfigurationXMLPath(TenantName, null, ObjWidget.WidgetName, "SearchConfiguration");
-            Directory.CreateDirectory(Path.GetDirectoryName(str_Widget));
-            obj_Config.Save(str_Widget);
             Assert.Null(ObjWidget.PrepareAssetReditionFileDownloadURLEx(NewAsset(str_Section, "print.png", "print bytes"), "", "Original", "<Params/>", ref str_Url));
             Assert.Equal("print.png", Param(str_Url, "FileName"));
         }

@@ -313,15 +313,8 @@ namespace DAMFacade.Tests
             Assert.Empty(Values(str_Info, "//USER"));
 
             // A widget's search file where another configuration, before this one, has the same filters.
-            XmlDocument obj_Config = new XmlDocument();
-            obj_Config.Load(Welbeza.Solutions.ALSolutionCommon.GetConfigurationXMLPath(str_Tenant, null, null, "SearchConfiguration"));
-            XmlElement obj_Other = (XmlElement)obj_Config.SelectSingleNode("//Configuration[@ID='Get_Dam_EmailInfo']").CloneNode(true);
-            obj_Other.SetAttribute("ID", "Get_Dam_SentMails");
-            obj_Config.DocumentElement.PrependChild(obj_Other);
+            WidgetSearchFile.SaveWithCopyFirst(str_Tenant, null, "Get_Dam_EmailInfo", "Get_Dam_SentMails", "DAM_MailWidget");
             ObjMail.WidgetName = "DAM_MailWidget";
-            string str_Widget = Welbeza.Solutions.ALSolutionCommon.GetConfigurationXMLPath(str_Tenant, null, ObjMail.WidgetName, "SearchConfiguration");
-            Directory.CreateDirectory(Path.GetDirectoryName(str_Widget));
-            obj_Config.Save(str_Widget);
             Assert.Null(ObjMail.GetDAMEmailInfo(str_User, ul_Mail.ToString(), ref str_Info));
             Assert.Equal(new List<string> { str_Subject }, Values(str_Info, "//USER[USERID='" + str_User + "']/USER_DAMUSER_EMAIL/DAMUSER_EMAIL/SUBJECT"));
         }
