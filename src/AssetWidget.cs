@@ -949,7 +949,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                             }
                             else
                             {
-                                ErrorMessageXml.AppendFormat("<ERROR>Search webservice not found.</ERROR>");
+                                ErrorMessageXml.Append("<ERROR>Search webservice not found.</ERROR>");
                             }
                         }
                         else
