@@ -206,7 +206,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                             try
                             {
                                 // First replace all ',' characters to '<DIGITALASSETID></DIGITALASSETID>' format in the given input xml.
-                                char[] idCols1 = (char[])null;
+                                char[] idCols1 = null;
                                 string[] columns1 = null;
                                 string strSep1 = null;
 
@@ -511,7 +511,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                                 {
                                     // The input is a comma separated string of collection ids. This should be included in <COLLECTION/> nodes.
                                     // First will replace all ',' characters to '<COLLECTIONID></COLLECTIONID>' format in the given input xml.
-                                    char[] idCols1 = (char[])null;
+                                    char[] idCols1 = null;
                                     string[] columns1 = null;
                                     string strSep1 = null;
 
@@ -1998,7 +1998,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
         /// <returns>error/null</returns>
         public string GetIDListXml(string InputXml, string SectionIDListStr, string CollectionIDListStr, string AssetIDListStr, CHECKOUT_ASSETLIST_InputType InputType, ref string IDListXml)
         {
-            char[] idCols = (char[])null;
+            char[] idCols = null;
             string[] columns = null;
             string strSep = null;
             string SearchXml = null;
@@ -2515,7 +2515,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             XmlDocument inputSearchxml = new XmlDocument();
 
             string separator = null;
-            char[] idCols1 = (char[])null;
+            char[] idCols1 = null;
 
             separator = ",";
             idCols1 = separator.ToCharArray();
