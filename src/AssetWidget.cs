@@ -206,17 +206,17 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                             try
                             {
                                 // First replace all ',' characters to '<DIGITALASSETID></DIGITALASSETID>' format in the given input xml.
-                                char[] idCols1 = null;
-                                string[] columns1 = null;
-                                string strSep1 = null;
+                                char[] idCols = null;
+                                string[] columns = null;
+                                string strSep = null;
 
-                                strSep1 = ",";
-                                idCols1 = strSep1.ToCharArray();
+                                strSep = ",";
+                                idCols = strSep.ToCharArray();
 
-                                columns1 = null;
-                                columns1 = Input.Split(idCols1);
+                                columns = null;
+                                columns = Input.Split(idCols);
                                 SearchInputXml.Append("<SEARCHOUTPUTXML><DIGITALASSETCOLLECTION>");
-                                foreach (string strEachAsset in columns1)
+                                foreach (string strEachAsset in columns)
                                 {
                                     if (!string.IsNullOrEmpty(strEachAsset))
                                     {
@@ -511,17 +511,17 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                                 {
                                     // The input is a comma separated string of collection ids. This should be included in <COLLECTION/> nodes.
                                     // First will replace all ',' characters to '<COLLECTIONID></COLLECTIONID>' format in the given input xml.
-                                    char[] idCols1 = null;
-                                    string[] columns1 = null;
-                                    string strSep1 = null;
+                                    char[] idCols = null;
+                                    string[] columns = null;
+                                    string strSep = null;
 
-                                    strSep1 = ",";
-                                    idCols1 = strSep1.ToCharArray();
+                                    strSep = ",";
+                                    idCols = strSep.ToCharArray();
 
-                                    columns1 = null;
-                                    columns1 = Input.Split(idCols1);
+                                    columns = null;
+                                    columns = Input.Split(idCols);
                                     SearchInputXml.Append("<SEARCHOUTPUTXML><COLLECTIONCOLLECTION>");
-                                    foreach (string strEachCollection in columns1)
+                                    foreach (string strEachCollection in columns)
                                     {
                                         if (!string.IsNullOrEmpty(strEachCollection))
                                         {
@@ -2515,10 +2515,10 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             XmlDocument inputSearchxml = new XmlDocument();
 
             string separator = null;
-            char[] idCols1 = null;
+            char[] idCols = null;
 
             separator = ",";
-            idCols1 = separator.ToCharArray();
+            idCols = separator.ToCharArray();
 
             SearchConfiguration searchConfiguration = new SearchConfiguration(SessionID,UserID,TenantName,CurrentLanguage);
             string strConfigFileName = ALSolutionCommon.GetConfigurationXMLPath(TenantName, SolutionName, WidgetName, "SearchConfiguration");
