@@ -3706,7 +3706,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             XPathNavigator xpathNav = null;
             XPathNavigator xpathNode_PreviousSearchString = null;
             string indentity = null;
-            string TempOutputXmlPath = null;
+            string str_SectionIDList = null;
             DAMHelper MyDAMHelperObj = null;
             try
             {
@@ -3731,7 +3731,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 
                         MyDAMHelperObj = new DAMHelper(SessionID, UserID, TenantName, CurrentLanguage);
 
-                        indentity = MyDAMHelperObj.GetCommaSeperatedIDList("", xpathDoc, ref TempOutputXmlPath, ref str_CollectionIDList, ref str_DigitlAssetIDList);
+                        indentity = MyDAMHelperObj.GetCommaSeperatedIDList("", xpathDoc, ref str_SectionIDList, ref str_CollectionIDList, ref str_DigitlAssetIDList);
 
                         if (xpathNav != null)
                         {
