@@ -206,17 +206,17 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                             try
                             {
                                 // First replace all ',' characters to '<DIGITALASSETID></DIGITALASSETID>' format in the given input xml.
-                                char[] idCols1 = (char[])null;
-                                string[] columns1 = null;
-                                string strSep1 = null;
+                                char[] idCols = null;
+                                string[] columns = null;
+                                string strSep = null;
 
-                                strSep1 = ",";
-                                idCols1 = strSep1.ToCharArray();
+                                strSep = ",";
+                                idCols = strSep.ToCharArray();
 
-                                columns1 = null;
-                                columns1 = Input.Split(idCols1);
+                                columns = null;
+                                columns = Input.Split(idCols);
                                 SearchInputXml.Append("<SEARCHOUTPUTXML><DIGITALASSETCOLLECTION>");
-                                foreach (string strEachAsset in columns1)
+                                foreach (string strEachAsset in columns)
                                 {
                                     if (!string.IsNullOrEmpty(strEachAsset))
                                     {
@@ -511,17 +511,17 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                                 {
                                     // The input is a comma separated string of collection ids. This should be included in <COLLECTION/> nodes.
                                     // First will replace all ',' characters to '<COLLECTIONID></COLLECTIONID>' format in the given input xml.
-                                    char[] idCols1 = (char[])null;
-                                    string[] columns1 = null;
-                                    string strSep1 = null;
+                                    char[] idCols = null;
+                                    string[] columns = null;
+                                    string strSep = null;
 
-                                    strSep1 = ",";
-                                    idCols1 = strSep1.ToCharArray();
+                                    strSep = ",";
+                                    idCols = strSep.ToCharArray();
 
-                                    columns1 = null;
-                                    columns1 = Input.Split(idCols1);
+                                    columns = null;
+                                    columns = Input.Split(idCols);
                                     SearchInputXml.Append("<SEARCHOUTPUTXML><COLLECTIONCOLLECTION>");
-                                    foreach (string strEachCollection in columns1)
+                                    foreach (string strEachCollection in columns)
                                     {
                                         if (!string.IsNullOrEmpty(strEachCollection))
                                         {
@@ -1998,7 +1998,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
         /// <returns>error/null</returns>
         public string GetIDListXml(string InputXml, string SectionIDListStr, string CollectionIDListStr, string AssetIDListStr, CHECKOUT_ASSETLIST_InputType InputType, ref string IDListXml)
         {
-            char[] idCols = (char[])null;
+            char[] idCols = null;
             string[] columns = null;
             string strSep = null;
             string SearchXml = null;
@@ -2515,10 +2515,10 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             XmlDocument inputSearchxml = new XmlDocument();
 
             string separator = null;
-            char[] idCols1 = (char[])null;
+            char[] idCols = null;
 
             separator = ",";
-            idCols1 = separator.ToCharArray();
+            idCols = separator.ToCharArray();
 
             SearchConfiguration searchConfiguration = new SearchConfiguration(SessionID,UserID,TenantName,CurrentLanguage);
             string strConfigFileName = ALSolutionCommon.GetConfigurationXMLPath(TenantName, SolutionName, WidgetName, "SearchConfiguration");
@@ -3706,7 +3706,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             XPathNavigator xpathNav = null;
             XPathNavigator xpathNode_PreviousSearchString = null;
             string indentity = null;
-            string TempOutputXmlPath = null;
+            string str_SectionIDList = null;
             DAMHelper MyDAMHelperObj = null;
             try
             {
@@ -3731,7 +3731,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 
                         MyDAMHelperObj = new DAMHelper(SessionID, UserID, TenantName, CurrentLanguage);
 
-                        indentity = MyDAMHelperObj.GetCommaSeperatedIDList("", xpathDoc, ref TempOutputXmlPath, ref str_CollectionIDList, ref str_DigitlAssetIDList);
+                        indentity = MyDAMHelperObj.GetCommaSeperatedIDList("", xpathDoc, ref str_SectionIDList, ref str_CollectionIDList, ref str_DigitlAssetIDList);
 
                         if (xpathNav != null)
                         {
