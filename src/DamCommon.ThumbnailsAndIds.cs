@@ -521,15 +521,15 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             char[] separator = null;
             string[] strIDArray = null;
             string strSeparator = null;
-            StringBuilder stringBuilediIgnd1 = null;
-            StringBuilder stringBuilediIgnd2 = null;
-            StringBuilder stringBuilediIgnd3 = null;
-            int Count1 = 0;
-            int Count2 = 0;
-            int Count3 = 0;
-            stringBuilediIgnd1 = new StringBuilder();
-            stringBuilediIgnd2 = new StringBuilder();
-            stringBuilediIgnd3 = new StringBuilder();
+            StringBuilder sb_DigitalAssetIDList = null;
+            StringBuilder sb_SectionIDList = null;
+            StringBuilder sb_CollectionIDList = null;
+            int DigitalAssetCount = 0;
+            int SectionCount = 0;
+            int CollectionCount = 0;
+            sb_DigitalAssetIDList = new StringBuilder();
+            sb_SectionIDList = new StringBuilder();
+            sb_CollectionIDList = new StringBuilder();
 
             //Spliting selected Content;
             strSeparator = "#";
@@ -552,42 +552,42 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                         // The counters only decide whether a comma goes before the next ID. For
                         // example, "COLLECTION_5#COLLECTION_6" gives "5,6", and a type with no
                         // tokens gives "".
-                        if (Count3 > 0)
+                        if (CollectionCount > 0)
                         {
-                            stringBuilediIgnd3.Append(",");
+                            sb_CollectionIDList.Append(",");
                         }
-                        stringBuilediIgnd3.Append(strNewID.Substring(Firstindex + 1));
-                        Count3 = Count3 + 1;
+                        sb_CollectionIDList.Append(strNewID.Substring(Firstindex + 1));
+                        CollectionCount = CollectionCount + 1;
 
                     }
                     //If selected content is Section
                     if (strNewID.Contains("SECTION_"))
                     {
-                        if (Count2 > 0)
+                        if (SectionCount > 0)
                         {
-                            stringBuilediIgnd2.Append(",");
+                            sb_SectionIDList.Append(",");
                         }
-                        stringBuilediIgnd2.Append(strNewID.Substring(Firstindex + 1));
-                        Count2 = Count2 + 1;
+                        sb_SectionIDList.Append(strNewID.Substring(Firstindex + 1));
+                        SectionCount = SectionCount + 1;
                     }
                     //If selected content is digital asset
                     if (strNewID.Contains("DIGITALASSET_"))
                     {
-                        if (Count1 > 0)
+                        if (DigitalAssetCount > 0)
                         {
-                            stringBuilediIgnd1.Append(",");
+                            sb_DigitalAssetIDList.Append(",");
                         }
-                        stringBuilediIgnd1.Append(strNewID.Substring(Firstindex + 1));
-                        Count1 = Count1 + 1;
+                        sb_DigitalAssetIDList.Append(strNewID.Substring(Firstindex + 1));
+                        DigitalAssetCount = DigitalAssetCount + 1;
 
                     }
 
                 }
 
             }
-            SelDigitalAssetIDList = stringBuilediIgnd1.ToString();
-            SelSectionIDList = stringBuilediIgnd2.ToString();
-            SelCollectionIDList = stringBuilediIgnd3.ToString();
+            SelDigitalAssetIDList = sb_DigitalAssetIDList.ToString();
+            SelSectionIDList = sb_SectionIDList.ToString();
+            SelCollectionIDList = sb_CollectionIDList.ToString();
         }
 
         /// <summary>
