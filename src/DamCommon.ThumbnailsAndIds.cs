@@ -880,10 +880,10 @@ namespace Welbeza.Solutions.Facade.DAMFacade
         {
             int iInitPage = 0;
             int StartCount = 0;
-            int TotalPages = 0;
+            int AllItemsCount = 0;
             int TotalItems = 0;
             System.Xml.XmlNodeList IDCollectionList = null;
-            System.Xml.XmlNodeList SectIDCollectionList = null;
+            System.Xml.XmlNodeList CollIDCollectionList = null;
             System.Xml.XmlNodeList AssetIDCollectionList = null;
 
 
@@ -899,37 +899,37 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                 case (AssetList_ScreenMode.CBMyWorkspace):
                 case (AssetList_ScreenMode.CBOthersWorkspace):
                     IDCollectionList = InputDocument.SelectNodes("/SEARCHOUTPUTXML/SECTIONCOLLECTION/SECTION/SECTIONID");
-                    SectIDCollectionList = InputDocument.SelectNodes("/SEARCHOUTPUTXML/COLLECTIONCOLLECTION/COLLECTION/COLLECTIONID");
+                    CollIDCollectionList = InputDocument.SelectNodes("/SEARCHOUTPUTXML/COLLECTIONCOLLECTION/COLLECTION/COLLECTIONID");
                     AssetIDCollectionList = InputDocument.SelectNodes("/SEARCHOUTPUTXML/DIGITALASSETCOLLECTION/DIGITALASSET/DIGITALASSETID");
                     break;
                 case AssetList_ScreenMode.Recyclebin:
                     IDCollectionList = InputDocument.SelectNodes("/RECYCLEBINCOLLECTION/RECYCLEBIN/RECYCLEBIN_SECTION/SECTION/SECTIONID");
-                    SectIDCollectionList = InputDocument.SelectNodes("/RECYCLEBINCOLLECTION/RECYCLEBIN/RECYCLEBIN_COLLECTION/COLLECTION/COLLECTIONID");
+                    CollIDCollectionList = InputDocument.SelectNodes("/RECYCLEBINCOLLECTION/RECYCLEBIN/RECYCLEBIN_COLLECTION/COLLECTION/COLLECTIONID");
                     AssetIDCollectionList = InputDocument.SelectNodes("/RECYCLEBINCOLLECTION/RECYCLEBIN/RECYCLEBIN_DIGITALASSET/DIGITALASSET/DIGITALASSETID");
                     break;
 
                 case AssetList_ScreenMode.SearchWorkspace:
                     IDCollectionList = InputDocument.SelectNodes("/SEARCHOUTPUTXML/SEARCHCOLLECTION/SECTIONCOLLECTION/SECTION/SECTIONID");
-                    SectIDCollectionList = InputDocument.SelectNodes("/SEARCHOUTPUTXML/SEARCHCOLLECTION/COLLECTIONCOLLECTION/COLLECTION/COLLECTIONID");
+                    CollIDCollectionList = InputDocument.SelectNodes("/SEARCHOUTPUTXML/SEARCHCOLLECTION/COLLECTIONCOLLECTION/COLLECTION/COLLECTIONID");
                     AssetIDCollectionList = InputDocument.SelectNodes("/SEARCHOUTPUTXML/SEARCHCOLLECTION/DIGITALASSETCOLLECTION/DIGITALASSET/DIGITALASSETID");
                     break;
 
                 default:
                     IDCollectionList = InputDocument.SelectNodes("//SECTIONID");
-                    SectIDCollectionList = InputDocument.SelectNodes("//COLLECTIONID");
+                    CollIDCollectionList = InputDocument.SelectNodes("//COLLECTIONID");
                     AssetIDCollectionList = InputDocument.SelectNodes("//DIGITALASSETID");
                     break;
 
             }
 
             // Items are paged as one list in a fixed order: the IDCollectionList nodes first, then
-            // SectIDCollectionList, then AssetIDCollectionList. iInitPage is the 1-based position
+            // CollIDCollectionList, then AssetIDCollectionList. iInitPage is the 1-based position
             // of the first item on the requested page. Example: PageSize 10 and CurrentPage 2 give
             // position 11.
             iInitPage = PageSize * (CurrentPage - 1) + 1;        // current page the first paing page index
             // This holds the total item count of all three lists, not a page count. The last block
             // uses it as the upper bound of valid positions.
-            TotalPages = IDCollectionList.Count + SectIDCollectionList.Count + AssetIDCollectionList.Count;
+            AllItemsCount = IDCollectionList.Count + CollIDCollectionList.Count + AssetIDCollectionList.Count;
             if (iInitPage <= IDCollectionList.Count)
             {
                 StartCount = iInitPage - 1;
@@ -947,27 +947,27 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                     iInitPage = IDCollectionList.Count + 1;
                 }
             }
-            // Example: 4 IDCollectionList items, 8 SectIDCollectionList items, PageSize 10, page
+            // Example: 4 IDCollectionList items, 8 CollIDCollectionList items, PageSize 10, page
             // 2. Position 11 falls here, so StartCount is 6 and two items are taken. The start
             // then moves to 13 for the last list.
-            if ((iInitPage > IDCollectionList.Count) && (iInitPage <= SectIDCollectionList.Count + IDCollectionList.Count))
+            if ((iInitPage > IDCollectionList.Count) && (iInitPage <= CollIDCollectionList.Count + IDCollectionList.Count))
             {
                 StartCount = iInitPage - IDCollectionList.Count - 1;
                 if (StartCount < 0)
                 {
                     StartCount = 0;
                 }
-                GetIDListValue(ref SectIDCollectionList, StartCount, PageSize, ref TotalItems, out strCollectionIDList);
+                GetIDListValue(ref CollIDCollectionList, StartCount, PageSize, ref TotalItems, out strCollectionIDList);
                 if (TotalItems < PageSize)
                 {
-                    iInitPage = IDCollectionList.Count + SectIDCollectionList.Count + 1;
+                    iInitPage = IDCollectionList.Count + CollIDCollectionList.Count + 1;
                 }
             }
-            if ((iInitPage > SectIDCollectionList.Count + IDCollectionList.Count) && (iInitPage <= TotalPages))
+            if ((iInitPage > CollIDCollectionList.Count + IDCollectionList.Count) && (iInitPage <= AllItemsCount))
             {
                 // Continuing the example, StartCount is 0 here and 8 assets are taken, which
                 // brings TotalItems to 10.
-                StartCount = iInitPage - (SectIDCollectionList.Count + IDCollectionList.Count) - 1;
+                StartCount = iInitPage - (CollIDCollectionList.Count + IDCollectionList.Count) - 1;
                 if (StartCount < 0)
                 {
                     StartCount = 0;
