@@ -743,7 +743,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             ulong ul_FileSizeInBytes;
             String returnFileSize;
             String strSuffix;
-            String strThousandSeparator;
+            String strDecimalSeparator;
             string strFileSize = string.Empty;
             try
             {
@@ -792,10 +792,10 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                 // The text is cut two places after the decimal separator of the current UI
                 // culture. This truncates instead of rounding, so 1.430511... becomes "1.43". When
                 // the separator is not found, the full text is kept.
-                strThousandSeparator = Thread.CurrentThread.CurrentUICulture.NumberFormat.NumberDecimalSeparator;
-                if ((returnFileSize.IndexOf(strThousandSeparator) != -1) && (returnFileSize.Length - returnFileSize.IndexOf(strThousandSeparator) >= 3))
+                strDecimalSeparator = Thread.CurrentThread.CurrentUICulture.NumberFormat.NumberDecimalSeparator;
+                if ((returnFileSize.IndexOf(strDecimalSeparator) != -1) && (returnFileSize.Length - returnFileSize.IndexOf(strDecimalSeparator) >= 3))
                 {
-                    returnFileSize = returnFileSize.Substring(0, returnFileSize.IndexOf(strThousandSeparator) + 3);
+                    returnFileSize = returnFileSize.Substring(0, returnFileSize.IndexOf(strDecimalSeparator) + 3);
                 }
             }
             catch (Exception ex)
