@@ -818,7 +818,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             TimeSpan timeSpn;
             StringBuilder strDownloadTime = null;
             // One second is 10,000,000 ticks.
-            timeSpn = new TimeSpan(10000000 * DownloadTime);
+            timeSpn = new TimeSpan(TimeSpan.TicksPerSecond * DownloadTime);
             strDownloadTime = new StringBuilder(100);
             // Whole days are counted in the hours. For example, 90061 seconds gives 25 hours,
             // 1 minute and 1 second.
