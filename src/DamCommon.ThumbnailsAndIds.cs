@@ -335,7 +335,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
         /// <param name="AssetIDList"> comma separated assetid string</param>
         private void GetFileFormat(string AssetIDList)
         {
-            string strErrorXML = "";
+            string strFileFormatXml = "";
             StringBuilder strSearch = null;
 
             System.Xml.XmlDocument xmlDoc = null;
@@ -345,7 +345,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             SearchConfiguration objSearchConfiguration = null;
 
             string strConfigFile = "";
-            string strSearchOutPut = "";
+            string strSearchError = "";
             objSearchConfiguration = new SearchConfiguration(SessionID, UserID, TenantName, CurrentLanguage);
             strConfigFile = objSearchConfiguration.GetConfigurationXMLPath("DAM", "", "SearchConfiguration");
             xmlDoc = new System.Xml.XmlDocument();
@@ -365,18 +365,18 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                 }
                 matchInputXml = new System.Xml.XmlDocument();
                 objSearchConfiguration.PrepareSearchInputXml(SearchFileFormatNode, null, matchInputXml);
-                strErrorXML = "";
+                strFileFormatXml = "";
                 strSearch = new StringBuilder();
                 strSearch.Append(matchInputXml.OuterXml);
-                strSearchOutPut = objSearchConfiguration.DoSearch(strSearch.ToString(), ref strErrorXML);
+                strSearchError = objSearchConfiguration.DoSearch(strSearch.ToString(), ref strFileFormatXml);
                 // DoSearch returns the error and fills its ref argument with the output, so
-                // strSearchOutPut holds the error and strErrorXML the file format list, which is
+                // strSearchError holds the error and strFileFormatXml the file format list, which is
                 // written only when the search succeeds.
-                if (string.IsNullOrEmpty(strSearchOutPut) && !string.IsNullOrEmpty(strErrorXML))
+                if (string.IsNullOrEmpty(strSearchError) && !string.IsNullOrEmpty(strFileFormatXml))
                 {
                     string s = ALSolutionCommon.GetTempPath(base.SessionID) + "\\" + SessionID + "_FileFormats.xml";
                     StreamWriter sw = new StreamWriter(s);
-                    sw.Write(strErrorXML);
+                    sw.Write(strFileFormatXml);
                     sw.Close();
                 }
             }
