@@ -36,7 +36,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             XmlDocument oIndirectionDoc = null;
             XmlNode TargetEntityNode = null;
             XmlNode oNode = null;
-            XmlNode oNode2 = null;
+            XmlNode oHeightNode = null;
             // This one variable holds the section, collection and asset ID lists in turn. Each
             // block overwrites it before use.
             string tmpSectionIdList = null;
@@ -253,13 +253,13 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                     oNode.InnerText = "ACTUALFILE";
                     TargetEntityNode.AppendChild(oNode);
 
-                    oNode2 = oOutPutXmlDoc.CreateElement("FIELD");
-                    oNode2.InnerText = "HEIGHT";
-                    TargetEntityNode.AppendChild(oNode2);
+                    oHeightNode = oOutPutXmlDoc.CreateElement("FIELD");
+                    oHeightNode.InnerText = "HEIGHT";
+                    TargetEntityNode.AppendChild(oHeightNode);
 
-                    XmlNode oNode3 = oOutPutXmlDoc.CreateElement("FIELD");
-                    oNode3.InnerText = "WIDTH";
-                    TargetEntityNode.AppendChild(oNode3);
+                    XmlNode oWidthNode = oOutPutXmlDoc.CreateElement("FIELD");
+                    oWidthNode.InnerText = "WIDTH";
+                    TargetEntityNode.AppendChild(oWidthNode);
 
                     // Appending a node that is already in the document moves it. A reused node
                     // therefore ends up last under FIELDCOLLECTION.
