@@ -298,9 +298,9 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                     TargetEntityNode.AppendChild(oNode);
                     oOutPutXmlDoc.DocumentElement.AppendChild(TargetEntityNode);
                     // Added a new field TOPICNUMBEROFPOSTS
-                    XmlNode MarkedasdeletedNode = oOutPutXmlDoc.CreateElement("FIELD");
-                    MarkedasdeletedNode.InnerText = "TOPICNUMBEROFPOSTS";
-                    TargetEntityNode.AppendChild(MarkedasdeletedNode);
+                    XmlNode TopicNumberOfPostsNode = oOutPutXmlDoc.CreateElement("FIELD");
+                    TopicNumberOfPostsNode.InnerText = "TOPICNUMBEROFPOSTS";
+                    TargetEntityNode.AppendChild(TopicNumberOfPostsNode);
                     // The node is already a child here, so this second append only keeps it in
                     // last position.
                     oOutPutXmlDoc.DocumentElement.AppendChild(TargetEntityNode);
