@@ -39,7 +39,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             XmlNode oHeightNode = null;
             // This one variable holds the section, collection and asset ID lists in turn. Each
             // block overwrites it before use.
-            string tmpSectionIdList = null;
+            string tmpIdList = null;
             _SBQuery = new StringBuilder();
             // Section searches are built only in these three screen modes. Collection and asset
             // searches below run in every mode.
@@ -49,13 +49,13 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                 {
                     // A null builder means the IDs are read from the input document. An empty
                     // builder gives an empty string, and the section search is then skipped.
-                    tmpSectionIdList = GetIDs(InputDocument, "SECTIONID");
+                    tmpIdList = GetIDs(InputDocument, "SECTIONID");
                 }
                 else
                 {
-                    tmpSectionIdList = sb_SectionIDList.ToString();
+                    tmpIdList = sb_SectionIDList.ToString();
                 }                
-                if (!string.IsNullOrEmpty(tmpSectionIdList))
+                if (!string.IsNullOrEmpty(tmpIdList))
                 {
                     oConfigurationXmlDoc = new XmlDocument();
                     string tmpFilePath = ALSolutionCommon.GetConfigurationXMLPath(TenantName, SolutionName, WidgetName, "SearchConfiguration");
@@ -70,7 +70,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                         {
                             // The ID list is wrapped in parentheses as one value, e.g. "12,15"
                             // becomes "(12,15)".
-                            oFilterValueXmlNode.InnerText = "(" + tmpSectionIdList + ")";
+                            oFilterValueXmlNode.InnerText = "(" + tmpIdList + ")";
                         }
 
 
@@ -91,18 +91,18 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             // are found.
             if (sb_CollectionIDList == null)
             {
-                tmpSectionIdList = GetIDs(InputDocument, "COLLECTIONID");
+                tmpIdList = GetIDs(InputDocument, "COLLECTIONID");
             }
             else
             {
-                tmpSectionIdList = sb_CollectionIDList.ToString();
+                tmpIdList = sb_CollectionIDList.ToString();
             }
-            if (!string.IsNullOrEmpty(tmpSectionIdList))
+            if (!string.IsNullOrEmpty(tmpIdList))
             {
                 _SBQuery.Append("<SEARCH>");
                 _SBQuery.Append(PrepareSearchHeader("COLLECTION"));
                 _SBQuery.Append(PrepareFilterList("COLLECTION", "COLLECTIONID",
-                 tmpSectionIdList, "COLLECTION"));
+                 tmpIdList, "COLLECTION"));
                 // A fresh document is passed each time. PrepareFieldCollectionNode leaves it set
                 // only when the type has an INDIRECTRELATION element, and sets it to null
                 // otherwise.
@@ -148,24 +148,24 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                 {
                     // Indirect searches are filtered by the same ID list as the direct search, and
                     // each is emitted as its own sibling SEARCH element.
-                    _SBQuery.Append(PrepareIndirectRelationSearchXML(ref oIndirectionDoc, tmpSectionIdList));
+                    _SBQuery.Append(PrepareIndirectRelationSearchXML(ref oIndirectionDoc, tmpIdList));
                 }
             }
 
             if (sb_DigitalAssetIDList == null)
             {
-                tmpSectionIdList = GetIDs(InputDocument, "DIGITALASSETID");
+                tmpIdList = GetIDs(InputDocument, "DIGITALASSETID");
             }
             else
             {
-                tmpSectionIdList = sb_DigitalAssetIDList.ToString();
+                tmpIdList = sb_DigitalAssetIDList.ToString();
             }
-            if (!string.IsNullOrEmpty(tmpSectionIdList))
+            if (!string.IsNullOrEmpty(tmpIdList))
             {
                 _SBQuery.Append("<SEARCH>");
                 _SBQuery.Append(PrepareSearchHeader("DIGITALASSET"));
                 _SBQuery.Append(PrepareFilterList("DIGITALASSET", "DIGITALASSETID",
-                 tmpSectionIdList, "DIGITALASSET"));
+                 tmpIdList, "DIGITALASSET"));
                 // A new indirection document is used so the collection's indirect relations are
                 // not carried over to the asset search.
                 oIndirectionDoc = new XmlDocument();
@@ -312,7 +312,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 
                 if (oIndirectionDoc != null)
                 {
-                    _SBQuery.Append(PrepareIndirectRelationSearchXML(ref oIndirectionDoc, tmpSectionIdList));
+                    _SBQuery.Append(PrepareIndirectRelationSearchXML(ref oIndirectionDoc, tmpIdList));
                 }
             }
             // The result is a sequence of SEARCH elements with no common root. It is an empty
@@ -336,7 +336,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             XmlNode oConfigurationXmlNode = null;
             XmlNode tmpNode2 = null;
             StringBuilder _SBQuery = null;
-            string tmpSectionIdList = null;
+            string tmpIdList = null;
             string tmpFilePath = null;
             XmlNode SortNode = null;
             _SBQuery = new StringBuilder();
@@ -349,14 +349,14 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             {
                 if (sb_SectionIDList == null)
                 {
-                    tmpSectionIdList = GetIDs(InputDocument, "SECTIONID");
+                    tmpIdList = GetIDs(InputDocument, "SECTIONID");
                 }
                 else
                 {
-                    tmpSectionIdList = sb_SectionIDList.ToString();
+                    tmpIdList = sb_SectionIDList.ToString();
                 }
 
-                if (!string.IsNullOrEmpty(tmpSectionIdList))
+                if (!string.IsNullOrEmpty(tmpIdList))
                 {
 
                     // Section searches use the 'SECTION' configuration, and only the sort order is
@@ -383,7 +383,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                             tmpNode2 = tmpNode2.SelectSingleNode("EXPRESSIONVALUE");
                             // The ID list replaces the EXPRESSIONVALUE next to the matching
                             // EXPRESSION, e.g. "3,7" becomes "(3,7)".
-                            tmpNode2.InnerText = "(" + tmpSectionIdList + ")";
+                            tmpNode2.InnerText = "(" + tmpIdList + ")";
                         }
                         // InnerXml gives the configuration's children, such as the SEARCH element,
                         // without the Configuration wrapper.
@@ -394,13 +394,13 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             }
             if (sb_CollectionIDList == null)
             {
-                tmpSectionIdList = GetIDs(InputDocument, "COLLECTIONID");
+                tmpIdList = GetIDs(InputDocument, "COLLECTIONID");
             }
             else
             {
-                tmpSectionIdList = sb_CollectionIDList.ToString();
+                tmpIdList = sb_CollectionIDList.ToString();
             }
-            if (!string.IsNullOrEmpty(tmpSectionIdList))
+            if (!string.IsNullOrEmpty(tmpIdList))
             {
 
                 // Collection searches override only the sort order. The field list is then
@@ -423,7 +423,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                         tmpNode2 = tmpNode2.ParentNode;
                         //<EXPRESSIONVALUE>1</EXPRESSIONVALUE>
                         tmpNode2 = tmpNode2.SelectSingleNode("EXPRESSIONVALUE");
-                        tmpNode2.InnerText = "(" + tmpSectionIdList + ")";
+                        tmpNode2.InnerText = "(" + tmpIdList + ")";
                     }
                     // Added For CSL-7 changes         
                     PrepareNFieldCollectionNode("COLLECTION", secConfigDoc, ref oConfigurationXmlNode);
@@ -435,13 +435,13 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 
             if (sb_DigitalAssetIDList == null)
             {
-                tmpSectionIdList = GetIDs(InputDocument, "DIGITALASSETID");
+                tmpIdList = GetIDs(InputDocument, "DIGITALASSETID");
             }
             else
             {
-                tmpSectionIdList = sb_DigitalAssetIDList.ToString();
+                tmpIdList = sb_DigitalAssetIDList.ToString();
             }
-            if (!string.IsNullOrEmpty(tmpSectionIdList))
+            if (!string.IsNullOrEmpty(tmpIdList))
             {
 
                 // In the checked-out asset list, a separate 'CHECKOUT_DIGITALASSET' configuration
@@ -495,7 +495,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                         tmpNode2 = tmpNode2.ParentNode;
                         //<EXPRESSIONVALUE>1</EXPRESSIONVALUE>
                         tmpNode2 = tmpNode2.SelectSingleNode("EXPRESSIONVALUE");
-                        tmpNode2.InnerText = "(" + tmpSectionIdList + ")";
+                        tmpNode2.InnerText = "(" + tmpIdList + ")";
                     }
 
                     // Added For CSL-7 changes         
