@@ -334,7 +334,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
         {
             XmlDocument oConfigurationXmlDoc = null;
             XmlNode oConfigurationXmlNode = null;
-            XmlNode tmpNode2 = null;
+            XmlNode tmpNode = null;
             StringBuilder _SBQuery = null;
             string tmpIdList = null;
             string tmpFilePath = null;
@@ -374,16 +374,16 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                             SortNode.InnerText = SortArguments.SortOrder;
                         }
 
-                        tmpNode2 = oConfigurationXmlNode.SelectSingleNode("SEARCH/TARGETENTITY/FILTERLIST/FILTER/EXPRESSION[text()='SECTIONID']");
+                        tmpNode = oConfigurationXmlNode.SelectSingleNode("SEARCH/TARGETENTITY/FILTERLIST/FILTER/EXPRESSION[text()='SECTIONID']");
 
-                        if (tmpNode2 != null)
+                        if (tmpNode != null)
                         {
-                            tmpNode2 = tmpNode2.ParentNode;
+                            tmpNode = tmpNode.ParentNode;
                             //<EXPRESSIONVALUE>1</EXPRESSIONVALUE>
-                            tmpNode2 = tmpNode2.SelectSingleNode("EXPRESSIONVALUE");
+                            tmpNode = tmpNode.SelectSingleNode("EXPRESSIONVALUE");
                             // The ID list replaces the EXPRESSIONVALUE next to the matching
                             // EXPRESSION, e.g. "3,7" becomes "(3,7)".
-                            tmpNode2.InnerText = "(" + tmpIdList + ")";
+                            tmpNode.InnerText = "(" + tmpIdList + ")";
                         }
                         // InnerXml gives the configuration's children, such as the SEARCH element,
                         // without the Configuration wrapper.
@@ -416,14 +416,14 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                         SortNode.InnerText = SortArguments.SortOrder;
                     }
 
-                    tmpNode2 = oConfigurationXmlNode.SelectSingleNode("SEARCH/TARGETENTITY/FILTERLIST/FILTER/EXPRESSION[text()='COLLECTIONID']");
+                    tmpNode = oConfigurationXmlNode.SelectSingleNode("SEARCH/TARGETENTITY/FILTERLIST/FILTER/EXPRESSION[text()='COLLECTIONID']");
 
-                    if (tmpNode2 != null)
+                    if (tmpNode != null)
                     {
-                        tmpNode2 = tmpNode2.ParentNode;
+                        tmpNode = tmpNode.ParentNode;
                         //<EXPRESSIONVALUE>1</EXPRESSIONVALUE>
-                        tmpNode2 = tmpNode2.SelectSingleNode("EXPRESSIONVALUE");
-                        tmpNode2.InnerText = "(" + tmpIdList + ")";
+                        tmpNode = tmpNode.SelectSingleNode("EXPRESSIONVALUE");
+                        tmpNode.InnerText = "(" + tmpIdList + ")";
                     }
                     // Added For CSL-7 changes         
                     PrepareNFieldCollectionNode("COLLECTION", secConfigDoc, ref oConfigurationXmlNode);
@@ -463,10 +463,10 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                     {
                         foreach(string key in RemoveRelationFromNSearch.Keys )
                         {
-                            tmpNode2 = oConfigurationXmlNode.SelectSingleNode("SEARCH/TARGETENTITY/RELATIONSHIP[@NAME='" + key.ToUpper() + "']");
-                            if(tmpNode2 != null)
+                            tmpNode = oConfigurationXmlNode.SelectSingleNode("SEARCH/TARGETENTITY/RELATIONSHIP[@NAME='" + key.ToUpper() + "']");
+                            if(tmpNode != null)
                             {
-                                tmpNode2.ParentNode.RemoveChild(tmpNode2);
+                                tmpNode.ParentNode.RemoveChild(tmpNode);
                             }
                         }
                     }
@@ -488,14 +488,14 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                         SortNode.InnerText = SortArguments.SortOrder;
                     }
 
-                    tmpNode2 = oConfigurationXmlNode.SelectSingleNode("SEARCH/TARGETENTITY/FILTERLIST/FILTER/EXPRESSION[text()='DIGITALASSETID']");
+                    tmpNode = oConfigurationXmlNode.SelectSingleNode("SEARCH/TARGETENTITY/FILTERLIST/FILTER/EXPRESSION[text()='DIGITALASSETID']");
 
-                    if (tmpNode2 != null)
+                    if (tmpNode != null)
                     {
-                        tmpNode2 = tmpNode2.ParentNode;
+                        tmpNode = tmpNode.ParentNode;
                         //<EXPRESSIONVALUE>1</EXPRESSIONVALUE>
-                        tmpNode2 = tmpNode2.SelectSingleNode("EXPRESSIONVALUE");
-                        tmpNode2.InnerText = "(" + tmpIdList + ")";
+                        tmpNode = tmpNode.SelectSingleNode("EXPRESSIONVALUE");
+                        tmpNode.InnerText = "(" + tmpIdList + ")";
                     }
 
                     // Added For CSL-7 changes         
@@ -508,8 +508,8 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                     XmlNode oValuesNode = null;
                     // If a sort column is given and not already selected, it is added to the SELECTLIST as
                     // an EXPRESSION whose FIELDNAME and ALIAS are both the column name.
-                    tmpNode2 = oConfigurationXmlNode.SelectSingleNode("SEARCH/TARGETENTITY/SELECTLIST/EXPRESSION/FIELDNAME[text()='" + SortArguments.SortColumn + "']");
-                    if (tmpNode2 == null && !string.IsNullOrEmpty(SortArguments.SortColumn))
+                    tmpNode = oConfigurationXmlNode.SelectSingleNode("SEARCH/TARGETENTITY/SELECTLIST/EXPRESSION/FIELDNAME[text()='" + SortArguments.SortColumn + "']");
+                    if (tmpNode == null && !string.IsNullOrEmpty(SortArguments.SortColumn))
                     {
                         oParent = oConfigurationXmlNode.SelectSingleNode("SEARCH/TARGETENTITY/SELECTLIST");
                         // The new elements are created from the configuration document itself, so
