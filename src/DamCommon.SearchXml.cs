@@ -504,8 +504,8 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 
                     XmlNode oSelectExpressionNode = null;
                     XmlNode oParent = null;
-                    XmlNode oTargetNode = null;
-                    XmlNode oValuesNode = null;
+                    XmlNode oFieldNameNode = null;
+                    XmlNode oAliasNode = null;
                     // If a sort column is given and not already selected, it is added to the SELECTLIST as
                     // an EXPRESSION whose FIELDNAME and ALIAS are both the column name.
                     tmpNode = oConfigurationXmlNode.SelectSingleNode("SEARCH/TARGETENTITY/SELECTLIST/EXPRESSION/FIELDNAME[text()='" + SortArguments.SortColumn + "']");
@@ -517,13 +517,13 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                         oSelectExpressionNode = oConfigurationXmlDoc.CreateElement("EXPRESSION");
                         oParent.AppendChild(oSelectExpressionNode);
 
-                        oTargetNode = oConfigurationXmlDoc.CreateElement("FIELDNAME");
-                        oTargetNode.InnerText = SortArguments.SortColumn;
-                        oSelectExpressionNode.AppendChild(oTargetNode);
+                        oFieldNameNode = oConfigurationXmlDoc.CreateElement("FIELDNAME");
+                        oFieldNameNode.InnerText = SortArguments.SortColumn;
+                        oSelectExpressionNode.AppendChild(oFieldNameNode);
 
-                        oValuesNode = oConfigurationXmlDoc.CreateElement("ALIAS");
-                        oValuesNode.InnerText = SortArguments.SortColumn;
-                        oSelectExpressionNode.AppendChild(oValuesNode);
+                        oAliasNode = oConfigurationXmlDoc.CreateElement("ALIAS");
+                        oAliasNode.InnerText = SortArguments.SortColumn;
+                        oSelectExpressionNode.AppendChild(oAliasNode);
 
                         // The expression is already a child of the SELECTLIST, so this append
                         // leaves it as the last entry.
