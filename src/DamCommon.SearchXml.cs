@@ -649,7 +649,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
         {
             XmlDocument oFieldDoc = null;
             XmlElement oFieldCollectionNode = null;
-            XPathNavigator oRelationifyFieldNavigator = null;
+            XPathNavigator oTypeNodeNavigator = null;
             XmlNode oFieldNode = null;
             XmlNode oFieldsNode = null;
             XmlNode oFieldCollectionTmp = null;
@@ -667,10 +667,10 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                 // The first element named after the type anywhere in the section configuration
                 // supplies the fields, e.g. TypeName "COLLECTION" selects the first COLLECTION
                 // element.
-                oRelationifyFieldNavigator = SecConfigdoc.SelectSingleNode("descendant::" + TypeName + "");
-                if (oRelationifyFieldNavigator != null)
+                oTypeNodeNavigator = SecConfigdoc.SelectSingleNode("descendant::" + TypeName + "");
+                if (oTypeNodeNavigator != null)
                 {
-                    foreach (XPathNavigator navigator in oRelationifyFieldNavigator.SelectChildren(XPathNodeType.Element))
+                    foreach (XPathNavigator navigator in oTypeNodeNavigator.SelectChildren(XPathNodeType.Element))
                     {
                         // A child element with a non-empty DisplayText attribute is a field of the
                         // entity itself. Its element name is the FIELD value.
