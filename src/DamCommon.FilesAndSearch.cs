@@ -726,7 +726,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             //Namescape ref for the file path and appnd it in the ruturned file
             XmlNode targetPathNode = null;
 
-            string str_ActualFileName = (string)xpNav_FileSystemNode.SelectSingleNode("FILE/OBJECTID").Value + "." + GetFileExtension((string) xpNav_FileSystemNode.SelectSingleNode("FILE/NAME").Value);
+            string str_ActualFileName = xpNav_FileSystemNode.SelectSingleNode("FILE/OBJECTID").Value + "." + GetFileExtension(xpNav_FileSystemNode.SelectSingleNode("FILE/NAME").Value);
             str_ActualFileName = str_ActualFileName.Replace("+", " ");
 
             string str_DownloadedFile = ALSolutionCommon.GetDownloadFilePath(base.TenantName) + "/" + str_ActualFileName;
