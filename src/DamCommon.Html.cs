@@ -113,9 +113,9 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 
 				// At the assumed 7 KB per second, 68 KB gives Math.Ceiling(68/7) = 10 seconds. Any
 				// non-zero size under 7 KB still rounds up to 1 second.
-				double twoDigitToNumberMinute = Math.Ceiling(fileSizeInKb/7);
+				double downloadTimeInSeconds = Math.Ceiling(fileSizeInKb/7);
 				
-				DownLoadTimeElem.InnerText=GetFormattedDownloadedTime(Convert.ToInt64(twoDigitToNumberMinute));
+				DownLoadTimeElem.InnerText=GetFormattedDownloadedTime(Convert.ToInt64(downloadTimeInSeconds));
 
 				XmlDoc_HTMLStructure.DocumentElement.AppendChild(DownLoadTimeElem);
 
@@ -674,7 +674,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 				// downLoadFileSize holds the value from the last FILESIZE row processed, and stays
 				// 0 when there is none. For example, 70000 bytes gives 68 KB and
 				// Math.Ceiling(68/7) = 10.
-				double twoDigitToNumber = Math.Ceiling(downLoadFileSize/7);
+				double downloadTimeInSeconds = Math.Ceiling(downLoadFileSize/7);
 				StrBldr_ToHTML.Append("<tr valign='top'>");
 				StrBldr_ToHTML.Append("<td class=\"Text\" style=\"vertical-align:top;\">");
 
@@ -684,7 +684,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 				}
 				StrBldr_ToHTML.AppendFormat("{0}: ",LocalisedVal_AppDownLoadTime);
 				StrBldr_ToHTML.Append("<span style=\"color:black;vertical-align:top;\" class=\"Text\" >");
-				StrBldr_ToHTML.AppendFormat(GetFormattedDownloadedTime( (long) twoDigitToNumber),new object[]{});
+				StrBldr_ToHTML.AppendFormat(GetFormattedDownloadedTime( (long) downloadTimeInSeconds),new object[]{});
 				StrBldr_ToHTML.Append("</span>");
 				StrBldr_ToHTML.Append("</td>");
 				StrBldr_ToHTML.Append("</tr>");
