@@ -619,12 +619,12 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                                 if (RelatedColNode != null)
                                 {
                                     sbOutPutXML.AppendFormat("<{0}>", RelatedColNode.LocalName);
-                                    foreach (XmlNode sealFieldNode in RelatedColNode.ChildNodes)
+                                    foreach (XmlNode RelatedFieldNode in RelatedColNode.ChildNodes)
                                     {
                                         // The field name is placed inside quotes in the XPath
                                         // without XPathLiteral. Element local names cannot hold
                                         // quote characters, so the literal stays well formed.
-                                        FieldNode = navNode.SelectSingleNode("FIELDCOLLECTION/FIELD/FIELDNAME[text()='" + sealFieldNode.LocalName + "']");
+                                        FieldNode = navNode.SelectSingleNode("FIELDCOLLECTION/FIELD/FIELDNAME[text()='" + RelatedFieldNode.LocalName + "']");
                                         if (FieldNode != null)
                                         {
                                             FieldNode.MoveToParent();
@@ -641,12 +641,12 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                                                     // The DisplayText attribute is written only when a
                                                     // display name exists; without one the field gets
                                                     // a plain opening tag.
-                                                    sbOutPutXML.AppendFormat("<{0} DisplayText='{1}' >", sealFieldNode.LocalName, System.Security.SecurityElement.Escape(FieldNode.Value));
+                                                    sbOutPutXML.AppendFormat("<{0} DisplayText='{1}' >", RelatedFieldNode.LocalName, System.Security.SecurityElement.Escape(FieldNode.Value));
                                                 }
                                                 else
-                                                    sbOutPutXML.AppendFormat("<{0}>", sealFieldNode.LocalName);
-                                                sbOutPutXML.Append(System.Security.SecurityElement.Escape(sealFieldNode.InnerText));
-                                                sbOutPutXML.AppendFormat("</{0}>", sealFieldNode.LocalName);
+                                                    sbOutPutXML.AppendFormat("<{0}>", RelatedFieldNode.LocalName);
+                                                sbOutPutXML.Append(System.Security.SecurityElement.Escape(RelatedFieldNode.InnerText));
+                                                sbOutPutXML.AppendFormat("</{0}>", RelatedFieldNode.LocalName);
                                             }
                                         }
                                     }
