@@ -414,7 +414,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             XPathDocument xmlDoc = null;
             XPathNavigator xpNav = null;
             XPathNodeIterator subNodeIterator = null;
-            XmlNode PrimaryShowEntries = null;
+            XmlNode FieldCollectionNode = null;
             XmlNode FieldColNode = null;
             string SerachResultsXML = "";
             string newRelatedFieldName = "";
@@ -469,8 +469,8 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                         // PreparePDFGeneratorXML later reads.
                         if (string.IsNullOrEmpty(ErrorXML) && !string.IsNullOrEmpty(AssociatedSchemaXML))
                         {
-                            PrimaryShowEntries = inputXmlDoc.SelectSingleNode("descendant::FIELDCOLLECTION");
-                            if (PrimaryShowEntries != null)
+                            FieldCollectionNode = inputXmlDoc.SelectSingleNode("descendant::FIELDCOLLECTION");
+                            if (FieldCollectionNode != null)
                             {
                                 xmlDoc = new XPathDocument(new StringReader(AssociatedSchemaXML));
                                 xpNav = xmlDoc.CreateNavigator();
@@ -480,7 +480,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                                     newRelatedFieldName = navNode.GetAttribute("RelationshipName", "");
                                     FieldColNode = inputXmlDoc.CreateNode(XmlNodeType.Element, "RELATEDFACETFIELDS", "");
                                     ((XmlElement)FieldColNode).SetAttribute("NavigationPath", "DIGITALASSET." + newRelatedFieldName);
-                                    PrimaryShowEntries.AppendChild(FieldColNode);
+                                    FieldCollectionNode.AppendChild(FieldColNode);
                                 }
                             }
                         }
