@@ -309,7 +309,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 
             StringBuilder sb_SearchInputXML = null;
 
-            string FilterXMLStartTag;
+            string FilterValue;
 
             string XMLFilePath;
 
@@ -352,13 +352,13 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                         //Get Section Inforamtions
                         if (sb_SectionIDList == null)
                         {
-                            FilterXMLStartTag = GetIDs(InputDocument, "SECTIONID");
+                            FilterValue = GetIDs(InputDocument, "SECTIONID");
                         }
                         else
                         {
-                            FilterXMLStartTag = sb_SectionIDList.ToString();
+                            FilterValue = sb_SectionIDList.ToString();
                         }
-                        if (!string.IsNullOrEmpty(FilterXMLStartTag))
+                        if (!string.IsNullOrEmpty(FilterValue))
                         {
                             ConfigurationNode = SearchConfiguration.SelectSingleNode("descendant::Configuration[@ID='Get_Section']");
 
@@ -374,7 +374,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 
                                 if (FilterValueNode != null)
                                 {
-                                    FilterValueNode.InnerText = "(" + FilterXMLStartTag + ")";
+                                    FilterValueNode.InnerText = "(" + FilterValue + ")";
                                 }
                                 SearchResultDocumentXml = new XmlDocument();
 
@@ -393,13 +393,13 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                         //Get collection informations
                         if (sb_CollectionIDList == null)
                         {
-                            FilterXMLStartTag = GetIDs(InputDocument, "COLLECTIONID");
+                            FilterValue = GetIDs(InputDocument, "COLLECTIONID");
                         }
                         else
                         {
-                            FilterXMLStartTag = sb_CollectionIDList.ToString();
+                            FilterValue = sb_CollectionIDList.ToString();
                         }
-                        if (!string.IsNullOrEmpty(FilterXMLStartTag))
+                        if (!string.IsNullOrEmpty(FilterValue))
                         {
                             ConfigurationNode = SearchConfiguration.SelectSingleNode("descendant::Configuration[@ID='Get_Collection']");
 
@@ -414,7 +414,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                                 FilterValueNode = ConfigurationNode.SelectSingleNode("descendant::Filter[@Name='COLLECTIONID']/FilterValueList/FilterValue");
                                 if (FilterValueNode != null)
                                 {
-                                    FilterValueNode.InnerText = "(" + FilterXMLStartTag + ")";
+                                    FilterValueNode.InnerText = "(" + FilterValue + ")";
                                 }
 
                                 SearchResultDocumentXml = new XmlDocument();
@@ -433,13 +433,13 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                         //Get DigitalAsset and CollectionAsset Informations
                         if (sb_DigitalAssetIDList == null)
                         {
-                            FilterXMLStartTag = GetIDs(InputDocument, "DIGITALASSETID");
+                            FilterValue = GetIDs(InputDocument, "DIGITALASSETID");
                         }
                         else
                         {
-                            FilterXMLStartTag = sb_DigitalAssetIDList.ToString();
+                            FilterValue = sb_DigitalAssetIDList.ToString();
                         }
-                        if (!string.IsNullOrEmpty(FilterXMLStartTag))
+                        if (!string.IsNullOrEmpty(FilterValue))
                         {
                             ConfigurationNode = SearchConfiguration.SelectSingleNode("descendant::Configuration[@ID='Get_DigitalAssets']");
 
@@ -456,7 +456,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                                 FilterValueNode = ConfigurationNode.SelectSingleNode("descendant::Filter[@Name='DIGITALASSETID']/FilterValueList/FilterValue");
                                 if (FilterValueNode != null)
                                 {
-                                    FilterValueNode.InnerText = "(" + FilterXMLStartTag + ")";
+                                    FilterValueNode.InnerText = "(" + FilterValue + ")";
                                 }
 
                                 SearchResultDocumentXml = new XmlDocument();
