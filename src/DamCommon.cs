@@ -136,7 +136,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
         {
 
             XmlDocument StateXmlDoc = null;
-            Boolean IsReadFromStateFile = false;
+            Boolean IsGetDataRequired = false;
             String FirstTimeFlag = "";
             String StateXMLFilePath = "";
 
@@ -183,11 +183,11 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                         IsGetDataForAssetID = CheckforGetData(DAIDArray, "DIGITALASSETID", StateXmlDoc, ref sbPendingGetDigitalAssetIDs);
                         if (!IsGetDataForSectionID && !IsGetDataForCollectionID && !IsGetDataForAssetID)
                         {
-                            IsReadFromStateFile = false;
+                            IsGetDataRequired = false;
                         }
                         else
                         {
-                            IsReadFromStateFile = true;
+                            IsGetDataRequired = true;
                         }
                     }
                     else
@@ -195,9 +195,9 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                         sbPendingGetSectionIDs = sb_SectionIDList;
                         sbPendingGetCollectionIDs = sb_CollectionIDList;
                         sbPendingGetDigitalAssetIDs = sb_DigitalAssetIDList;
-                        IsReadFromStateFile = true;
+                        IsGetDataRequired = true;
                     }
-                    if (!IsReadFromStateFile)
+                    if (!IsGetDataRequired)
                     {
                         OutputDocument = GetDataFromStateXml(SectionIDArray, CollectionIDArray, DAIDArray, StateXmlDoc);
                     }
@@ -207,9 +207,9 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                     sbPendingGetSectionIDs = sb_SectionIDList;
                     sbPendingGetCollectionIDs = sb_CollectionIDList;
                     sbPendingGetDigitalAssetIDs = sb_DigitalAssetIDList;
-                    IsReadFromStateFile = true;
+                    IsGetDataRequired = true;
                 }
-                if (IsReadFromStateFile)
+                if (IsGetDataRequired)
                 {
 
                     if (string.IsNullOrEmpty(sbPendingGetDigitalAssetIDs.ToString()) && string.IsNullOrEmpty(sbPendingGetCollectionIDs.ToString()) && string.IsNullOrEmpty(sbPendingGetSectionIDs.ToString()))
