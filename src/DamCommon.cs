@@ -930,12 +930,12 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 
             XmlDocument StateXmlDoc = null;
             XmlNode StateXmlNode = null;
-            XmlNode StateXmlNode1 = null;
+            XmlNode StateFlagNode = null;
             XmlNode AttributeXmlNode = null;
 
-            StringBuilder sbMessageLog = null;
+            StringBuilder sbXPathQuery = null;
             XMLFilePath = GetStateXMLPath(ScreenMode, ParentID);
-            sbMessageLog = new StringBuilder();
+            sbXPathQuery = new StringBuilder();
             if (File.Exists(XMLFilePath))
             {
 
@@ -948,9 +948,9 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                     case "SECTION":
                         break;
                     case "DIGITALASSET":
-                        sbMessageLog.Remove(0, sbMessageLog.Length);
-                        sbMessageLog.AppendFormat("SEARCHOUTPUTXML/DIGITALASSETCOLLECTION/DIGITALASSET/DIGITALASSETID[text()='{0}']", ID);
-                        StateXmlNode = StateXmlDoc.SelectSingleNode(sbMessageLog.ToString());
+                        sbXPathQuery.Remove(0, sbXPathQuery.Length);
+                        sbXPathQuery.AppendFormat("SEARCHOUTPUTXML/DIGITALASSETCOLLECTION/DIGITALASSET/DIGITALASSETID[text()='{0}']", ID);
+                        StateXmlNode = StateXmlDoc.SelectSingleNode(sbXPathQuery.ToString());
 
                         switch (Operation)
                         {
@@ -959,10 +959,10 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 
                                 if (StateXmlNode != null)
                                 {
-                                    StateXmlNode1 = StateXmlNode.ParentNode.SelectSingleNode("ISLOCKED");
+                                    StateFlagNode = StateXmlNode.ParentNode.SelectSingleNode("ISLOCKED");
 
-                                    if (StateXmlNode1 != null)
-                                        StateXmlNode1.InnerText = Value;
+                                    if (StateFlagNode != null)
+                                        StateFlagNode.InnerText = Value;
                                 }
 
                                 break;
@@ -972,9 +972,9 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 
                                 if (StateXmlNode != null)
                                 {
-                                    StateXmlNode1 = StateXmlNode.ParentNode.SelectSingleNode("ISFROZEN");
-                                    if (StateXmlNode1 != null)
-                                        StateXmlNode1.InnerText = Value;
+                                    StateFlagNode = StateXmlNode.ParentNode.SelectSingleNode("ISFROZEN");
+                                    if (StateFlagNode != null)
+                                        StateFlagNode.InnerText = Value;
 
 
                                 }
@@ -985,9 +985,9 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                         break;
                     case "COLLECTION":
 
-                        sbMessageLog.Remove(0, sbMessageLog.Length);
-                        sbMessageLog.AppendFormat("SEARCHOUTPUTXML/COLLECTIONCOLLECTION/COLLECTION/COLLECTIONID[text()='{0}']", ID);
-                        StateXmlNode = StateXmlDoc.SelectSingleNode(sbMessageLog.ToString());
+                        sbXPathQuery.Remove(0, sbXPathQuery.Length);
+                        sbXPathQuery.AppendFormat("SEARCHOUTPUTXML/COLLECTIONCOLLECTION/COLLECTION/COLLECTIONID[text()='{0}']", ID);
+                        StateXmlNode = StateXmlDoc.SelectSingleNode(sbXPathQuery.ToString());
                         if (StateXmlNode != null)
                         {
 
