@@ -136,7 +136,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
         {
 
             XmlDocument StateXmlDoc = null;
-            Boolean IsReadFromStateFile = false;
+            Boolean IsGetDataRequired = false;
             String FirstTimeFlag = "";
             String StateXMLFilePath = "";
 
@@ -183,11 +183,11 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                         IsGetDataForAssetID = CheckforGetData(DAIDArray, "DIGITALASSETID", StateXmlDoc, ref sbPendingGetDigitalAssetIDs);
                         if (!IsGetDataForSectionID && !IsGetDataForCollectionID && !IsGetDataForAssetID)
                         {
-                            IsReadFromStateFile = false;
+                            IsGetDataRequired = false;
                         }
                         else
                         {
-                            IsReadFromStateFile = true;
+                            IsGetDataRequired = true;
                         }
                     }
                     else
@@ -195,9 +195,9 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                         sbPendingGetSectionIDs = sb_SectionIDList;
                         sbPendingGetCollectionIDs = sb_CollectionIDList;
                         sbPendingGetDigitalAssetIDs = sb_DigitalAssetIDList;
-                        IsReadFromStateFile = true;
+                        IsGetDataRequired = true;
                     }
-                    if (!IsReadFromStateFile)
+                    if (!IsGetDataRequired)
                     {
                         OutputDocument = GetDataFromStateXml(SectionIDArray, CollectionIDArray, DAIDArray, StateXmlDoc);
                     }
@@ -207,9 +207,9 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                     sbPendingGetSectionIDs = sb_SectionIDList;
                     sbPendingGetCollectionIDs = sb_CollectionIDList;
                     sbPendingGetDigitalAssetIDs = sb_DigitalAssetIDList;
-                    IsReadFromStateFile = true;
+                    IsGetDataRequired = true;
                 }
-                if (IsReadFromStateFile)
+                if (IsGetDataRequired)
                 {
 
                     if (string.IsNullOrEmpty(sbPendingGetDigitalAssetIDs.ToString()) && string.IsNullOrEmpty(sbPendingGetCollectionIDs.ToString()) && string.IsNullOrEmpty(sbPendingGetSectionIDs.ToString()))
@@ -309,7 +309,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 
             StringBuilder sb_SearchInputXML = null;
 
-            string FilterXMLStartTag;
+            string FilterValue;
 
             string XMLFilePath;
 
@@ -352,13 +352,13 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                         //Get Section Inforamtions
                         if (sb_SectionIDList == null)
                         {
-                            FilterXMLStartTag = GetIDs(InputDocument, "SECTIONID");
+                            FilterValue = GetIDs(InputDocument, "SECTIONID");
                         }
                         else
                         {
-                            FilterXMLStartTag = sb_SectionIDList.ToString();
+                            FilterValue = sb_SectionIDList.ToString();
                         }
-                        if (!string.IsNullOrEmpty(FilterXMLStartTag))
+                        if (!string.IsNullOrEmpty(FilterValue))
                         {
                             ConfigurationNode = SearchConfiguration.SelectSingleNode("descendant::Configuration[@ID='Get_Section']");
 
@@ -374,7 +374,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 
                                 if (FilterValueNode != null)
                                 {
-                                    FilterValueNode.InnerText = "(" + FilterXMLStartTag + ")";
+                                    FilterValueNode.InnerText = "(" + FilterValue + ")";
                                 }
                                 SearchResultDocumentXml = new XmlDocument();
 
@@ -393,13 +393,13 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                         //Get collection informations
                         if (sb_CollectionIDList == null)
                         {
-                            FilterXMLStartTag = GetIDs(InputDocument, "COLLECTIONID");
+                            FilterValue = GetIDs(InputDocument, "COLLECTIONID");
                         }
                         else
                         {
-                            FilterXMLStartTag = sb_CollectionIDList.ToString();
+                            FilterValue = sb_CollectionIDList.ToString();
                         }
-                        if (!string.IsNullOrEmpty(FilterXMLStartTag))
+                        if (!string.IsNullOrEmpty(FilterValue))
                         {
                             ConfigurationNode = SearchConfiguration.SelectSingleNode("descendant::Configuration[@ID='Get_Collection']");
 
@@ -414,7 +414,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                                 FilterValueNode = ConfigurationNode.SelectSingleNode("descendant::Filter[@Name='COLLECTIONID']/FilterValueList/FilterValue");
                                 if (FilterValueNode != null)
                                 {
-                                    FilterValueNode.InnerText = "(" + FilterXMLStartTag + ")";
+                                    FilterValueNode.InnerText = "(" + FilterValue + ")";
                                 }
 
                                 SearchResultDocumentXml = new XmlDocument();
@@ -433,13 +433,13 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                         //Get DigitalAsset and CollectionAsset Informations
                         if (sb_DigitalAssetIDList == null)
                         {
-                            FilterXMLStartTag = GetIDs(InputDocument, "DIGITALASSETID");
+                            FilterValue = GetIDs(InputDocument, "DIGITALASSETID");
                         }
                         else
                         {
-                            FilterXMLStartTag = sb_DigitalAssetIDList.ToString();
+                            FilterValue = sb_DigitalAssetIDList.ToString();
                         }
-                        if (!string.IsNullOrEmpty(FilterXMLStartTag))
+                        if (!string.IsNullOrEmpty(FilterValue))
                         {
                             ConfigurationNode = SearchConfiguration.SelectSingleNode("descendant::Configuration[@ID='Get_DigitalAssets']");
 
@@ -456,7 +456,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                                 FilterValueNode = ConfigurationNode.SelectSingleNode("descendant::Filter[@Name='DIGITALASSETID']/FilterValueList/FilterValue");
                                 if (FilterValueNode != null)
                                 {
-                                    FilterValueNode.InnerText = "(" + FilterXMLStartTag + ")";
+                                    FilterValueNode.InnerText = "(" + FilterValue + ")";
                                 }
 
                                 SearchResultDocumentXml = new XmlDocument();
@@ -930,12 +930,12 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 
             XmlDocument StateXmlDoc = null;
             XmlNode StateXmlNode = null;
-            XmlNode StateXmlNode1 = null;
+            XmlNode StateFlagNode = null;
             XmlNode AttributeXmlNode = null;
 
-            StringBuilder sbMessageLog = null;
+            StringBuilder sbXPathQuery = null;
             XMLFilePath = GetStateXMLPath(ScreenMode, ParentID);
-            sbMessageLog = new StringBuilder();
+            sbXPathQuery = new StringBuilder();
             if (File.Exists(XMLFilePath))
             {
 
@@ -948,9 +948,9 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                     case "SECTION":
                         break;
                     case "DIGITALASSET":
-                        sbMessageLog.Remove(0, sbMessageLog.Length);
-                        sbMessageLog.AppendFormat("SEARCHOUTPUTXML/DIGITALASSETCOLLECTION/DIGITALASSET/DIGITALASSETID[text()='{0}']", ID);
-                        StateXmlNode = StateXmlDoc.SelectSingleNode(sbMessageLog.ToString());
+                        sbXPathQuery.Remove(0, sbXPathQuery.Length);
+                        sbXPathQuery.AppendFormat("SEARCHOUTPUTXML/DIGITALASSETCOLLECTION/DIGITALASSET/DIGITALASSETID[text()='{0}']", ID);
+                        StateXmlNode = StateXmlDoc.SelectSingleNode(sbXPathQuery.ToString());
 
                         switch (Operation)
                         {
@@ -959,10 +959,10 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 
                                 if (StateXmlNode != null)
                                 {
-                                    StateXmlNode1 = StateXmlNode.ParentNode.SelectSingleNode("ISLOCKED");
+                                    StateFlagNode = StateXmlNode.ParentNode.SelectSingleNode("ISLOCKED");
 
-                                    if (StateXmlNode1 != null)
-                                        StateXmlNode1.InnerText = Value;
+                                    if (StateFlagNode != null)
+                                        StateFlagNode.InnerText = Value;
                                 }
 
                                 break;
@@ -972,9 +972,9 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 
                                 if (StateXmlNode != null)
                                 {
-                                    StateXmlNode1 = StateXmlNode.ParentNode.SelectSingleNode("ISFROZEN");
-                                    if (StateXmlNode1 != null)
-                                        StateXmlNode1.InnerText = Value;
+                                    StateFlagNode = StateXmlNode.ParentNode.SelectSingleNode("ISFROZEN");
+                                    if (StateFlagNode != null)
+                                        StateFlagNode.InnerText = Value;
 
 
                                 }
@@ -985,9 +985,9 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                         break;
                     case "COLLECTION":
 
-                        sbMessageLog.Remove(0, sbMessageLog.Length);
-                        sbMessageLog.AppendFormat("SEARCHOUTPUTXML/COLLECTIONCOLLECTION/COLLECTION/COLLECTIONID[text()='{0}']", ID);
-                        StateXmlNode = StateXmlDoc.SelectSingleNode(sbMessageLog.ToString());
+                        sbXPathQuery.Remove(0, sbXPathQuery.Length);
+                        sbXPathQuery.AppendFormat("SEARCHOUTPUTXML/COLLECTIONCOLLECTION/COLLECTION/COLLECTIONID[text()='{0}']", ID);
+                        StateXmlNode = StateXmlDoc.SelectSingleNode(sbXPathQuery.ToString());
                         if (StateXmlNode != null)
                         {
 

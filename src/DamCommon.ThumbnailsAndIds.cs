@@ -335,7 +335,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
         /// <param name="AssetIDList"> comma separated assetid string</param>
         private void GetFileFormat(string AssetIDList)
         {
-            string strErrorXML = "";
+            string strFileFormatXml = "";
             StringBuilder strSearch = null;
 
             System.Xml.XmlDocument xmlDoc = null;
@@ -345,7 +345,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             SearchConfiguration objSearchConfiguration = null;
 
             string strConfigFile = "";
-            string strSearchOutPut = "";
+            string strSearchError = "";
             objSearchConfiguration = new SearchConfiguration(SessionID, UserID, TenantName, CurrentLanguage);
             strConfigFile = objSearchConfiguration.GetConfigurationXMLPath("DAM", "", "SearchConfiguration");
             xmlDoc = new System.Xml.XmlDocument();
@@ -365,18 +365,18 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                 }
                 matchInputXml = new System.Xml.XmlDocument();
                 objSearchConfiguration.PrepareSearchInputXml(SearchFileFormatNode, null, matchInputXml);
-                strErrorXML = "";
+                strFileFormatXml = "";
                 strSearch = new StringBuilder();
                 strSearch.Append(matchInputXml.OuterXml);
-                strSearchOutPut = objSearchConfiguration.DoSearch(strSearch.ToString(), ref strErrorXML);
+                strSearchError = objSearchConfiguration.DoSearch(strSearch.ToString(), ref strFileFormatXml);
                 // DoSearch returns the error and fills its ref argument with the output, so
-                // strSearchOutPut holds the error and strErrorXML the file format list, which is
+                // strSearchError holds the error and strFileFormatXml the file format list, which is
                 // written only when the search succeeds.
-                if (string.IsNullOrEmpty(strSearchOutPut) && !string.IsNullOrEmpty(strErrorXML))
+                if (string.IsNullOrEmpty(strSearchError) && !string.IsNullOrEmpty(strFileFormatXml))
                 {
                     string s = ALSolutionCommon.GetTempPath(base.SessionID) + "\\" + SessionID + "_FileFormats.xml";
                     StreamWriter sw = new StreamWriter(s);
-                    sw.Write(strErrorXML);
+                    sw.Write(strFileFormatXml);
                     sw.Close();
                 }
             }
@@ -521,15 +521,15 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             char[] separator = null;
             string[] strIDArray = null;
             string strSeparator = null;
-            StringBuilder stringBuilediIgnd1 = null;
-            StringBuilder stringBuilediIgnd2 = null;
-            StringBuilder stringBuilediIgnd3 = null;
-            int Count1 = 0;
-            int Count2 = 0;
-            int Count3 = 0;
-            stringBuilediIgnd1 = new StringBuilder();
-            stringBuilediIgnd2 = new StringBuilder();
-            stringBuilediIgnd3 = new StringBuilder();
+            StringBuilder sb_DigitalAssetIDList = null;
+            StringBuilder sb_SectionIDList = null;
+            StringBuilder sb_CollectionIDList = null;
+            int DigitalAssetCount = 0;
+            int SectionCount = 0;
+            int CollectionCount = 0;
+            sb_DigitalAssetIDList = new StringBuilder();
+            sb_SectionIDList = new StringBuilder();
+            sb_CollectionIDList = new StringBuilder();
 
             //Spliting selected Content;
             strSeparator = "#";
@@ -552,42 +552,42 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                         // The counters only decide whether a comma goes before the next ID. For
                         // example, "COLLECTION_5#COLLECTION_6" gives "5,6", and a type with no
                         // tokens gives "".
-                        if (Count3 > 0)
+                        if (CollectionCount > 0)
                         {
-                            stringBuilediIgnd3.Append(",");
+                            sb_CollectionIDList.Append(",");
                         }
-                        stringBuilediIgnd3.Append(strNewID.Substring(Firstindex + 1));
-                        Count3 = Count3 + 1;
+                        sb_CollectionIDList.Append(strNewID.Substring(Firstindex + 1));
+                        CollectionCount = CollectionCount + 1;
 
                     }
                     //If selected content is Section
                     if (strNewID.Contains("SECTION_"))
                     {
-                        if (Count2 > 0)
+                        if (SectionCount > 0)
                         {
-                            stringBuilediIgnd2.Append(",");
+                            sb_SectionIDList.Append(",");
                         }
-                        stringBuilediIgnd2.Append(strNewID.Substring(Firstindex + 1));
-                        Count2 = Count2 + 1;
+                        sb_SectionIDList.Append(strNewID.Substring(Firstindex + 1));
+                        SectionCount = SectionCount + 1;
                     }
                     //If selected content is digital asset
                     if (strNewID.Contains("DIGITALASSET_"))
                     {
-                        if (Count1 > 0)
+                        if (DigitalAssetCount > 0)
                         {
-                            stringBuilediIgnd1.Append(",");
+                            sb_DigitalAssetIDList.Append(",");
                         }
-                        stringBuilediIgnd1.Append(strNewID.Substring(Firstindex + 1));
-                        Count1 = Count1 + 1;
+                        sb_DigitalAssetIDList.Append(strNewID.Substring(Firstindex + 1));
+                        DigitalAssetCount = DigitalAssetCount + 1;
 
                     }
 
                 }
 
             }
-            SelDigitalAssetIDList = stringBuilediIgnd1.ToString();
-            SelSectionIDList = stringBuilediIgnd2.ToString();
-            SelCollectionIDList = stringBuilediIgnd3.ToString();
+            SelDigitalAssetIDList = sb_DigitalAssetIDList.ToString();
+            SelSectionIDList = sb_SectionIDList.ToString();
+            SelCollectionIDList = sb_CollectionIDList.ToString();
         }
 
         /// <summary>
@@ -743,7 +743,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             ulong ul_FileSizeInBytes;
             String returnFileSize;
             String strSuffix;
-            String strThousandSeparator;
+            String strDecimalSeparator;
             string strFileSize = string.Empty;
             try
             {
@@ -792,10 +792,10 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                 // The text is cut two places after the decimal separator of the current UI
                 // culture. This truncates instead of rounding, so 1.430511... becomes "1.43". When
                 // the separator is not found, the full text is kept.
-                strThousandSeparator = Thread.CurrentThread.CurrentUICulture.NumberFormat.NumberDecimalSeparator;
-                if ((returnFileSize.IndexOf(strThousandSeparator) != -1) && (returnFileSize.Length - returnFileSize.IndexOf(strThousandSeparator) >= 3))
+                strDecimalSeparator = Thread.CurrentThread.CurrentUICulture.NumberFormat.NumberDecimalSeparator;
+                if ((returnFileSize.IndexOf(strDecimalSeparator) != -1) && (returnFileSize.Length - returnFileSize.IndexOf(strDecimalSeparator) >= 3))
                 {
-                    returnFileSize = returnFileSize.Substring(0, returnFileSize.IndexOf(strThousandSeparator) + 3);
+                    returnFileSize = returnFileSize.Substring(0, returnFileSize.IndexOf(strDecimalSeparator) + 3);
                 }
             }
             catch (Exception ex)
@@ -818,7 +818,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             TimeSpan timeSpn;
             StringBuilder strDownloadTime = null;
             // One second is 10,000,000 ticks.
-            timeSpn = new TimeSpan(10000000 * DownloadTime);
+            timeSpn = new TimeSpan(TimeSpan.TicksPerSecond * DownloadTime);
             strDownloadTime = new StringBuilder(100);
             // Whole days are counted in the hours. For example, 90061 seconds gives 25 hours,
             // 1 minute and 1 second.
@@ -880,10 +880,10 @@ namespace Welbeza.Solutions.Facade.DAMFacade
         {
             int iInitPage = 0;
             int StartCount = 0;
-            int TotalPages = 0;
+            int AllItemsCount = 0;
             int TotalItems = 0;
             System.Xml.XmlNodeList IDCollectionList = null;
-            System.Xml.XmlNodeList SectIDCollectionList = null;
+            System.Xml.XmlNodeList CollIDCollectionList = null;
             System.Xml.XmlNodeList AssetIDCollectionList = null;
 
 
@@ -899,37 +899,37 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                 case (AssetList_ScreenMode.CBMyWorkspace):
                 case (AssetList_ScreenMode.CBOthersWorkspace):
                     IDCollectionList = InputDocument.SelectNodes("/SEARCHOUTPUTXML/SECTIONCOLLECTION/SECTION/SECTIONID");
-                    SectIDCollectionList = InputDocument.SelectNodes("/SEARCHOUTPUTXML/COLLECTIONCOLLECTION/COLLECTION/COLLECTIONID");
+                    CollIDCollectionList = InputDocument.SelectNodes("/SEARCHOUTPUTXML/COLLECTIONCOLLECTION/COLLECTION/COLLECTIONID");
                     AssetIDCollectionList = InputDocument.SelectNodes("/SEARCHOUTPUTXML/DIGITALASSETCOLLECTION/DIGITALASSET/DIGITALASSETID");
                     break;
                 case AssetList_ScreenMode.Recyclebin:
                     IDCollectionList = InputDocument.SelectNodes("/RECYCLEBINCOLLECTION/RECYCLEBIN/RECYCLEBIN_SECTION/SECTION/SECTIONID");
-                    SectIDCollectionList = InputDocument.SelectNodes("/RECYCLEBINCOLLECTION/RECYCLEBIN/RECYCLEBIN_COLLECTION/COLLECTION/COLLECTIONID");
+                    CollIDCollectionList = InputDocument.SelectNodes("/RECYCLEBINCOLLECTION/RECYCLEBIN/RECYCLEBIN_COLLECTION/COLLECTION/COLLECTIONID");
                     AssetIDCollectionList = InputDocument.SelectNodes("/RECYCLEBINCOLLECTION/RECYCLEBIN/RECYCLEBIN_DIGITALASSET/DIGITALASSET/DIGITALASSETID");
                     break;
 
                 case AssetList_ScreenMode.SearchWorkspace:
                     IDCollectionList = InputDocument.SelectNodes("/SEARCHOUTPUTXML/SEARCHCOLLECTION/SECTIONCOLLECTION/SECTION/SECTIONID");
-                    SectIDCollectionList = InputDocument.SelectNodes("/SEARCHOUTPUTXML/SEARCHCOLLECTION/COLLECTIONCOLLECTION/COLLECTION/COLLECTIONID");
+                    CollIDCollectionList = InputDocument.SelectNodes("/SEARCHOUTPUTXML/SEARCHCOLLECTION/COLLECTIONCOLLECTION/COLLECTION/COLLECTIONID");
                     AssetIDCollectionList = InputDocument.SelectNodes("/SEARCHOUTPUTXML/SEARCHCOLLECTION/DIGITALASSETCOLLECTION/DIGITALASSET/DIGITALASSETID");
                     break;
 
                 default:
                     IDCollectionList = InputDocument.SelectNodes("//SECTIONID");
-                    SectIDCollectionList = InputDocument.SelectNodes("//COLLECTIONID");
+                    CollIDCollectionList = InputDocument.SelectNodes("//COLLECTIONID");
                     AssetIDCollectionList = InputDocument.SelectNodes("//DIGITALASSETID");
                     break;
 
             }
 
             // Items are paged as one list in a fixed order: the IDCollectionList nodes first, then
-            // SectIDCollectionList, then AssetIDCollectionList. iInitPage is the 1-based position
+            // CollIDCollectionList, then AssetIDCollectionList. iInitPage is the 1-based position
             // of the first item on the requested page. Example: PageSize 10 and CurrentPage 2 give
             // position 11.
             iInitPage = PageSize * (CurrentPage - 1) + 1;        // current page the first paing page index
             // This holds the total item count of all three lists, not a page count. The last block
             // uses it as the upper bound of valid positions.
-            TotalPages = IDCollectionList.Count + SectIDCollectionList.Count + AssetIDCollectionList.Count;
+            AllItemsCount = IDCollectionList.Count + CollIDCollectionList.Count + AssetIDCollectionList.Count;
             if (iInitPage <= IDCollectionList.Count)
             {
                 StartCount = iInitPage - 1;
@@ -947,27 +947,27 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                     iInitPage = IDCollectionList.Count + 1;
                 }
             }
-            // Example: 4 IDCollectionList items, 8 SectIDCollectionList items, PageSize 10, page
+            // Example: 4 IDCollectionList items, 8 CollIDCollectionList items, PageSize 10, page
             // 2. Position 11 falls here, so StartCount is 6 and two items are taken. The start
             // then moves to 13 for the last list.
-            if ((iInitPage > IDCollectionList.Count) && (iInitPage <= SectIDCollectionList.Count + IDCollectionList.Count))
+            if ((iInitPage > IDCollectionList.Count) && (iInitPage <= CollIDCollectionList.Count + IDCollectionList.Count))
             {
                 StartCount = iInitPage - IDCollectionList.Count - 1;
                 if (StartCount < 0)
                 {
                     StartCount = 0;
                 }
-                GetIDListValue(ref SectIDCollectionList, StartCount, PageSize, ref TotalItems, out strCollectionIDList);
+                GetIDListValue(ref CollIDCollectionList, StartCount, PageSize, ref TotalItems, out strCollectionIDList);
                 if (TotalItems < PageSize)
                 {
-                    iInitPage = IDCollectionList.Count + SectIDCollectionList.Count + 1;
+                    iInitPage = IDCollectionList.Count + CollIDCollectionList.Count + 1;
                 }
             }
-            if ((iInitPage > SectIDCollectionList.Count + IDCollectionList.Count) && (iInitPage <= TotalPages))
+            if ((iInitPage > CollIDCollectionList.Count + IDCollectionList.Count) && (iInitPage <= AllItemsCount))
             {
                 // Continuing the example, StartCount is 0 here and 8 assets are taken, which
                 // brings TotalItems to 10.
-                StartCount = iInitPage - (SectIDCollectionList.Count + IDCollectionList.Count) - 1;
+                StartCount = iInitPage - (CollIDCollectionList.Count + IDCollectionList.Count) - 1;
                 if (StartCount < 0)
                 {
                     StartCount = 0;

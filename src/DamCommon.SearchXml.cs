@@ -36,10 +36,10 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             XmlDocument oIndirectionDoc = null;
             XmlNode TargetEntityNode = null;
             XmlNode oNode = null;
-            XmlNode oNode2 = null;
+            XmlNode oHeightNode = null;
             // This one variable holds the section, collection and asset ID lists in turn. Each
             // block overwrites it before use.
-            string tmpSectionIdList = null;
+            string tmpIdList = null;
             _SBQuery = new StringBuilder();
             // Section searches are built only in these three screen modes. Collection and asset
             // searches below run in every mode.
@@ -49,13 +49,13 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                 {
                     // A null builder means the IDs are read from the input document. An empty
                     // builder gives an empty string, and the section search is then skipped.
-                    tmpSectionIdList = GetIDs(InputDocument, "SECTIONID");
+                    tmpIdList = GetIDs(InputDocument, "SECTIONID");
                 }
                 else
                 {
-                    tmpSectionIdList = sb_SectionIDList.ToString();
+                    tmpIdList = sb_SectionIDList.ToString();
                 }                
-                if (!string.IsNullOrEmpty(tmpSectionIdList))
+                if (!string.IsNullOrEmpty(tmpIdList))
                 {
                     oConfigurationXmlDoc = new XmlDocument();
                     string tmpFilePath = ALSolutionCommon.GetConfigurationXMLPath(TenantName, SolutionName, WidgetName, "SearchConfiguration");
@@ -70,7 +70,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                         {
                             // The ID list is wrapped in parentheses as one value, e.g. "12,15"
                             // becomes "(12,15)".
-                            oFilterValueXmlNode.InnerText = "(" + tmpSectionIdList + ")";
+                            oFilterValueXmlNode.InnerText = "(" + tmpIdList + ")";
                         }
 
 
@@ -91,18 +91,18 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             // are found.
             if (sb_CollectionIDList == null)
             {
-                tmpSectionIdList = GetIDs(InputDocument, "COLLECTIONID");
+                tmpIdList = GetIDs(InputDocument, "COLLECTIONID");
             }
             else
             {
-                tmpSectionIdList = sb_CollectionIDList.ToString();
+                tmpIdList = sb_CollectionIDList.ToString();
             }
-            if (!string.IsNullOrEmpty(tmpSectionIdList))
+            if (!string.IsNullOrEmpty(tmpIdList))
             {
                 _SBQuery.Append("<SEARCH>");
                 _SBQuery.Append(PrepareSearchHeader("COLLECTION"));
                 _SBQuery.Append(PrepareFilterList("COLLECTION", "COLLECTIONID",
-                 tmpSectionIdList, "COLLECTION"));
+                 tmpIdList, "COLLECTION"));
                 // A fresh document is passed each time. PrepareFieldCollectionNode leaves it set
                 // only when the type has an INDIRECTRELATION element, and sets it to null
                 // otherwise.
@@ -148,24 +148,24 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                 {
                     // Indirect searches are filtered by the same ID list as the direct search, and
                     // each is emitted as its own sibling SEARCH element.
-                    _SBQuery.Append(PrepareIndirectRelationSearchXML(ref oIndirectionDoc, tmpSectionIdList));
+                    _SBQuery.Append(PrepareIndirectRelationSearchXML(ref oIndirectionDoc, tmpIdList));
                 }
             }
 
             if (sb_DigitalAssetIDList == null)
             {
-                tmpSectionIdList = GetIDs(InputDocument, "DIGITALASSETID");
+                tmpIdList = GetIDs(InputDocument, "DIGITALASSETID");
             }
             else
             {
-                tmpSectionIdList = sb_DigitalAssetIDList.ToString();
+                tmpIdList = sb_DigitalAssetIDList.ToString();
             }
-            if (!string.IsNullOrEmpty(tmpSectionIdList))
+            if (!string.IsNullOrEmpty(tmpIdList))
             {
                 _SBQuery.Append("<SEARCH>");
                 _SBQuery.Append(PrepareSearchHeader("DIGITALASSET"));
                 _SBQuery.Append(PrepareFilterList("DIGITALASSET", "DIGITALASSETID",
-                 tmpSectionIdList, "DIGITALASSET"));
+                 tmpIdList, "DIGITALASSET"));
                 // A new indirection document is used so the collection's indirect relations are
                 // not carried over to the asset search.
                 oIndirectionDoc = new XmlDocument();
@@ -253,13 +253,13 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                     oNode.InnerText = "ACTUALFILE";
                     TargetEntityNode.AppendChild(oNode);
 
-                    oNode2 = oOutPutXmlDoc.CreateElement("FIELD");
-                    oNode2.InnerText = "HEIGHT";
-                    TargetEntityNode.AppendChild(oNode2);
+                    oHeightNode = oOutPutXmlDoc.CreateElement("FIELD");
+                    oHeightNode.InnerText = "HEIGHT";
+                    TargetEntityNode.AppendChild(oHeightNode);
 
-                    XmlNode oNode3 = oOutPutXmlDoc.CreateElement("FIELD");
-                    oNode3.InnerText = "WIDTH";
-                    TargetEntityNode.AppendChild(oNode3);
+                    XmlNode oWidthNode = oOutPutXmlDoc.CreateElement("FIELD");
+                    oWidthNode.InnerText = "WIDTH";
+                    TargetEntityNode.AppendChild(oWidthNode);
 
                     // Appending a node that is already in the document moves it. A reused node
                     // therefore ends up last under FIELDCOLLECTION.
@@ -298,9 +298,9 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                     TargetEntityNode.AppendChild(oNode);
                     oOutPutXmlDoc.DocumentElement.AppendChild(TargetEntityNode);
                     // Added a new field TOPICNUMBEROFPOSTS
-                    XmlNode MarkedasdeletedNode = oOutPutXmlDoc.CreateElement("FIELD");
-                    MarkedasdeletedNode.InnerText = "TOPICNUMBEROFPOSTS";
-                    TargetEntityNode.AppendChild(MarkedasdeletedNode);
+                    XmlNode TopicNumberOfPostsNode = oOutPutXmlDoc.CreateElement("FIELD");
+                    TopicNumberOfPostsNode.InnerText = "TOPICNUMBEROFPOSTS";
+                    TargetEntityNode.AppendChild(TopicNumberOfPostsNode);
                     // The node is already a child here, so this second append only keeps it in
                     // last position.
                     oOutPutXmlDoc.DocumentElement.AppendChild(TargetEntityNode);
@@ -312,7 +312,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 
                 if (oIndirectionDoc != null)
                 {
-                    _SBQuery.Append(PrepareIndirectRelationSearchXML(ref oIndirectionDoc, tmpSectionIdList));
+                    _SBQuery.Append(PrepareIndirectRelationSearchXML(ref oIndirectionDoc, tmpIdList));
                 }
             }
             // The result is a sequence of SEARCH elements with no common root. It is an empty
@@ -334,9 +334,9 @@ namespace Welbeza.Solutions.Facade.DAMFacade
         {
             XmlDocument oConfigurationXmlDoc = null;
             XmlNode oConfigurationXmlNode = null;
-            XmlNode tmpNode2 = null;
+            XmlNode tmpNode = null;
             StringBuilder _SBQuery = null;
-            string tmpSectionIdList = null;
+            string tmpIdList = null;
             string tmpFilePath = null;
             XmlNode SortNode = null;
             _SBQuery = new StringBuilder();
@@ -349,14 +349,14 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             {
                 if (sb_SectionIDList == null)
                 {
-                    tmpSectionIdList = GetIDs(InputDocument, "SECTIONID");
+                    tmpIdList = GetIDs(InputDocument, "SECTIONID");
                 }
                 else
                 {
-                    tmpSectionIdList = sb_SectionIDList.ToString();
+                    tmpIdList = sb_SectionIDList.ToString();
                 }
 
-                if (!string.IsNullOrEmpty(tmpSectionIdList))
+                if (!string.IsNullOrEmpty(tmpIdList))
                 {
 
                     // Section searches use the 'SECTION' configuration, and only the sort order is
@@ -374,16 +374,16 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                             SortNode.InnerText = SortArguments.SortOrder;
                         }
 
-                        tmpNode2 = oConfigurationXmlNode.SelectSingleNode("SEARCH/TARGETENTITY/FILTERLIST/FILTER/EXPRESSION[text()='SECTIONID']");
+                        tmpNode = oConfigurationXmlNode.SelectSingleNode("SEARCH/TARGETENTITY/FILTERLIST/FILTER/EXPRESSION[text()='SECTIONID']");
 
-                        if (tmpNode2 != null)
+                        if (tmpNode != null)
                         {
-                            tmpNode2 = tmpNode2.ParentNode;
+                            tmpNode = tmpNode.ParentNode;
                             //<EXPRESSIONVALUE>1</EXPRESSIONVALUE>
-                            tmpNode2 = tmpNode2.SelectSingleNode("EXPRESSIONVALUE");
+                            tmpNode = tmpNode.SelectSingleNode("EXPRESSIONVALUE");
                             // The ID list replaces the EXPRESSIONVALUE next to the matching
                             // EXPRESSION, e.g. "3,7" becomes "(3,7)".
-                            tmpNode2.InnerText = "(" + tmpSectionIdList + ")";
+                            tmpNode.InnerText = "(" + tmpIdList + ")";
                         }
                         // InnerXml gives the configuration's children, such as the SEARCH element,
                         // without the Configuration wrapper.
@@ -394,13 +394,13 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             }
             if (sb_CollectionIDList == null)
             {
-                tmpSectionIdList = GetIDs(InputDocument, "COLLECTIONID");
+                tmpIdList = GetIDs(InputDocument, "COLLECTIONID");
             }
             else
             {
-                tmpSectionIdList = sb_CollectionIDList.ToString();
+                tmpIdList = sb_CollectionIDList.ToString();
             }
-            if (!string.IsNullOrEmpty(tmpSectionIdList))
+            if (!string.IsNullOrEmpty(tmpIdList))
             {
 
                 // Collection searches override only the sort order. The field list is then
@@ -416,14 +416,14 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                         SortNode.InnerText = SortArguments.SortOrder;
                     }
 
-                    tmpNode2 = oConfigurationXmlNode.SelectSingleNode("SEARCH/TARGETENTITY/FILTERLIST/FILTER/EXPRESSION[text()='COLLECTIONID']");
+                    tmpNode = oConfigurationXmlNode.SelectSingleNode("SEARCH/TARGETENTITY/FILTERLIST/FILTER/EXPRESSION[text()='COLLECTIONID']");
 
-                    if (tmpNode2 != null)
+                    if (tmpNode != null)
                     {
-                        tmpNode2 = tmpNode2.ParentNode;
+                        tmpNode = tmpNode.ParentNode;
                         //<EXPRESSIONVALUE>1</EXPRESSIONVALUE>
-                        tmpNode2 = tmpNode2.SelectSingleNode("EXPRESSIONVALUE");
-                        tmpNode2.InnerText = "(" + tmpSectionIdList + ")";
+                        tmpNode = tmpNode.SelectSingleNode("EXPRESSIONVALUE");
+                        tmpNode.InnerText = "(" + tmpIdList + ")";
                     }
                     // Added For CSL-7 changes         
                     PrepareNFieldCollectionNode("COLLECTION", secConfigDoc, ref oConfigurationXmlNode);
@@ -435,13 +435,13 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 
             if (sb_DigitalAssetIDList == null)
             {
-                tmpSectionIdList = GetIDs(InputDocument, "DIGITALASSETID");
+                tmpIdList = GetIDs(InputDocument, "DIGITALASSETID");
             }
             else
             {
-                tmpSectionIdList = sb_DigitalAssetIDList.ToString();
+                tmpIdList = sb_DigitalAssetIDList.ToString();
             }
-            if (!string.IsNullOrEmpty(tmpSectionIdList))
+            if (!string.IsNullOrEmpty(tmpIdList))
             {
 
                 // In the checked-out asset list, a separate 'CHECKOUT_DIGITALASSET' configuration
@@ -463,10 +463,10 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                     {
                         foreach(string key in RemoveRelationFromNSearch.Keys )
                         {
-                            tmpNode2 = oConfigurationXmlNode.SelectSingleNode("SEARCH/TARGETENTITY/RELATIONSHIP[@NAME='" + key.ToUpper() + "']");
-                            if(tmpNode2 != null)
+                            tmpNode = oConfigurationXmlNode.SelectSingleNode("SEARCH/TARGETENTITY/RELATIONSHIP[@NAME='" + key.ToUpper() + "']");
+                            if(tmpNode != null)
                             {
-                                tmpNode2.ParentNode.RemoveChild(tmpNode2);
+                                tmpNode.ParentNode.RemoveChild(tmpNode);
                             }
                         }
                     }
@@ -488,14 +488,14 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                         SortNode.InnerText = SortArguments.SortOrder;
                     }
 
-                    tmpNode2 = oConfigurationXmlNode.SelectSingleNode("SEARCH/TARGETENTITY/FILTERLIST/FILTER/EXPRESSION[text()='DIGITALASSETID']");
+                    tmpNode = oConfigurationXmlNode.SelectSingleNode("SEARCH/TARGETENTITY/FILTERLIST/FILTER/EXPRESSION[text()='DIGITALASSETID']");
 
-                    if (tmpNode2 != null)
+                    if (tmpNode != null)
                     {
-                        tmpNode2 = tmpNode2.ParentNode;
+                        tmpNode = tmpNode.ParentNode;
                         //<EXPRESSIONVALUE>1</EXPRESSIONVALUE>
-                        tmpNode2 = tmpNode2.SelectSingleNode("EXPRESSIONVALUE");
-                        tmpNode2.InnerText = "(" + tmpSectionIdList + ")";
+                        tmpNode = tmpNode.SelectSingleNode("EXPRESSIONVALUE");
+                        tmpNode.InnerText = "(" + tmpIdList + ")";
                     }
 
                     // Added For CSL-7 changes         
@@ -504,12 +504,12 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 
                     XmlNode oSelectExpressionNode = null;
                     XmlNode oParent = null;
-                    XmlNode oTargetNode = null;
-                    XmlNode oValuesNode = null;
+                    XmlNode oFieldNameNode = null;
+                    XmlNode oAliasNode = null;
                     // If a sort column is given and not already selected, it is added to the SELECTLIST as
                     // an EXPRESSION whose FIELDNAME and ALIAS are both the column name.
-                    tmpNode2 = oConfigurationXmlNode.SelectSingleNode("SEARCH/TARGETENTITY/SELECTLIST/EXPRESSION/FIELDNAME[text()='" + SortArguments.SortColumn + "']");
-                    if (tmpNode2 == null && !string.IsNullOrEmpty(SortArguments.SortColumn))
+                    tmpNode = oConfigurationXmlNode.SelectSingleNode("SEARCH/TARGETENTITY/SELECTLIST/EXPRESSION/FIELDNAME[text()='" + SortArguments.SortColumn + "']");
+                    if (tmpNode == null && !string.IsNullOrEmpty(SortArguments.SortColumn))
                     {
                         oParent = oConfigurationXmlNode.SelectSingleNode("SEARCH/TARGETENTITY/SELECTLIST");
                         // The new elements are created from the configuration document itself, so
@@ -517,13 +517,13 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                         oSelectExpressionNode = oConfigurationXmlDoc.CreateElement("EXPRESSION");
                         oParent.AppendChild(oSelectExpressionNode);
 
-                        oTargetNode = oConfigurationXmlDoc.CreateElement("FIELDNAME");
-                        oTargetNode.InnerText = SortArguments.SortColumn;
-                        oSelectExpressionNode.AppendChild(oTargetNode);
+                        oFieldNameNode = oConfigurationXmlDoc.CreateElement("FIELDNAME");
+                        oFieldNameNode.InnerText = SortArguments.SortColumn;
+                        oSelectExpressionNode.AppendChild(oFieldNameNode);
 
-                        oValuesNode = oConfigurationXmlDoc.CreateElement("ALIAS");
-                        oValuesNode.InnerText = SortArguments.SortColumn;
-                        oSelectExpressionNode.AppendChild(oValuesNode);
+                        oAliasNode = oConfigurationXmlDoc.CreateElement("ALIAS");
+                        oAliasNode.InnerText = SortArguments.SortColumn;
+                        oSelectExpressionNode.AppendChild(oAliasNode);
 
                         // The expression is already a child of the SELECTLIST, so this append
                         // leaves it as the last entry.
@@ -649,7 +649,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
         {
             XmlDocument oFieldDoc = null;
             XmlElement oFieldCollectionNode = null;
-            XPathNavigator oRelationifyFieldNavigator = null;
+            XPathNavigator oTypeNodeNavigator = null;
             XmlNode oFieldNode = null;
             XmlNode oFieldsNode = null;
             XmlNode oFieldCollectionTmp = null;
@@ -667,10 +667,10 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                 // The first element named after the type anywhere in the section configuration
                 // supplies the fields, e.g. TypeName "COLLECTION" selects the first COLLECTION
                 // element.
-                oRelationifyFieldNavigator = SecConfigdoc.SelectSingleNode("descendant::" + TypeName + "");
-                if (oRelationifyFieldNavigator != null)
+                oTypeNodeNavigator = SecConfigdoc.SelectSingleNode("descendant::" + TypeName + "");
+                if (oTypeNodeNavigator != null)
                 {
-                    foreach (XPathNavigator navigator in oRelationifyFieldNavigator.SelectChildren(XPathNodeType.Element))
+                    foreach (XPathNavigator navigator in oTypeNodeNavigator.SelectChildren(XPathNodeType.Element))
                     {
                         // A child element with a non-empty DisplayText attribute is a field of the
                         // entity itself. Its element name is the FIELD value.
