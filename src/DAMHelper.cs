@@ -101,7 +101,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             string strPersonalCondfigPath = null;
             XPathDocument xpDoc=null;
             XPathNavigator XPathNavObj=null;
-            XPathNavigator XPathNavObj2 = null;
+            XPathNavigator XPathNavNode = null;
             string tempPath=null;
             string ErrorXML=null;
 
@@ -129,23 +129,23 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                 if (xpDoc != null)
                 {
                     XPathNavObj = xpDoc.CreateNavigator();
-                    XPathNavObj2 = XPathNavObj.SelectSingleNode("//DISPLAYLAYOUT/LAYOUT");
-                    string test2 = XPathNavObj2.Value;
-                    XPathNavObj2 = XPathNavObj.SelectSingleNode("//DISPLAYLAYOUT/LISTROWCOUNT");
-                    string test3 = XPathNavObj2.Value;
-                    XPathNavObj2 = XPathNavObj.SelectSingleNode("//DISPLAYLAYOUT/LISTCOLUMNCOUNT");
-                    string test4 = XPathNavObj2.Value;
-                    XPathNavObj2 = XPathNavObj.SelectSingleNode("//DISPLAYLAYOUT/GRIDROWCOUNT");
-                    string test5 = XPathNavObj2.Value;
-                    XPathNavObj2 = XPathNavObj.SelectSingleNode("//DISPLAYLAYOUT/GRIDCOLUMNCOUNT");
-                    string test6 = XPathNavObj2.Value;
-                    XPathNavObj2 = XPathNavObj.SelectSingleNode("//SORTCONFIGURATION/SORTON");
+                    XPathNavNode = XPathNavObj.SelectSingleNode("//DISPLAYLAYOUT/LAYOUT");
+                    string str_Layout = XPathNavNode.Value;
+                    XPathNavNode = XPathNavObj.SelectSingleNode("//DISPLAYLAYOUT/LISTROWCOUNT");
+                    string str_ListRowCount = XPathNavNode.Value;
+                    XPathNavNode = XPathNavObj.SelectSingleNode("//DISPLAYLAYOUT/LISTCOLUMNCOUNT");
+                    string str_ListColumnCount = XPathNavNode.Value;
+                    XPathNavNode = XPathNavObj.SelectSingleNode("//DISPLAYLAYOUT/GRIDROWCOUNT");
+                    string str_GridRowCount = XPathNavNode.Value;
+                    XPathNavNode = XPathNavObj.SelectSingleNode("//DISPLAYLAYOUT/GRIDCOLUMNCOUNT");
+                    string str_GridColumnCount = XPathNavNode.Value;
+                    XPathNavNode = XPathNavObj.SelectSingleNode("//SORTCONFIGURATION/SORTON");
                    
-                    SortOn  = XPathNavObj2.Value;
-                    XPathNavObj2 = XPathNavObj.SelectSingleNode("//SORTCONFIGURATION/SORTORDER");
-                    SortOrder = XPathNavObj2.Value;
-                    XPathNavObj2 = XPathNavObj.SelectSingleNode("//SORTCONFIGURATION/SORTDATATYPE");
-                    SortDataType = XPathNavObj2.Value;
+                    SortOn  = XPathNavNode.Value;
+                    XPathNavNode = XPathNavObj.SelectSingleNode("//SORTCONFIGURATION/SORTORDER");
+                    SortOrder = XPathNavNode.Value;
+                    XPathNavNode = XPathNavObj.SelectSingleNode("//SORTCONFIGURATION/SORTDATATYPE");
+                    SortDataType = XPathNavNode.Value;
 
 
 
