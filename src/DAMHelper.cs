@@ -113,13 +113,13 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             try
             {
 
-                if (!File.Exists(strFile.ToString()))
+                if (!File.Exists(strFile))
                 {
                     GetUserPersonalization();
                 }
-                if (File.Exists(strFile.ToString()))
+                if (File.Exists(strFile))
                 {
-                    xpDoc = new XPathDocument(strFile.ToString());
+                    xpDoc = new XPathDocument(strFile);
                 }
 
                 else if (File.Exists(strPersonalCondfigPath.ToString()))
@@ -1658,7 +1658,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                             sectionID = hash[i].ToString();
                             ALCommon.WriteLog(TenantName, "DAM", "DAMmainpage.cs", SessionID,
                                       "Begin GetSubsectionList ");
-                            GetSubsectionList(nodeInputConfig, sectionID.ToString(), GetSectionID, ObjDAMSection, xpnav2, ref SectionDetails);
+                            GetSubsectionList(nodeInputConfig, sectionID, GetSectionID, ObjDAMSection, xpnav2, ref SectionDetails);
                              ALCommon.WriteLog(TenantName, "DAM", "DAMmainpage.cs", SessionID,
                                       "End GetSubsectionList ");
                             xmlnode = xmlDoc_SectionTree.SelectSingleNode("descendant::TreeNode[@NodeData='" + sectionID + "']");
