@@ -1499,10 +1499,10 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             StringBuilder sb_Search = null;
             string strInputConfigPath =null;
             string SectionDetails = "";
-            string Output1 = "";
-            string SectionList=null;
-            XPathDocument xpDoc2 = null;
-            XPathNavigator xpnav2 = null;
+            string SectionSearchOutput = "";
+            string SectionSearchError=null;
+            XPathDocument xpDoc_SubSectionTree = null;
+            XPathNavigator xpnav_SubSectionTree = null;
 
 
             Hashtable hash = null;
@@ -1573,12 +1573,12 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                     sb_Search.AppendFormat("</SEARCHCOLLECTION>");
                     sb_Search.AppendFormat("</INPUTXML>");
 
-                    SectionList = ObjSearchConfiguration.DoSearch(sb_Search.ToString(), ref Output1);
+                    SectionSearchError = ObjSearchConfiguration.DoSearch(sb_Search.ToString(), ref SectionSearchOutput);
 
-                    if (string.IsNullOrEmpty(SectionList) && !string.IsNullOrEmpty(Output1))
+                    if (string.IsNullOrEmpty(SectionSearchError) && !string.IsNullOrEmpty(SectionSearchOutput))
                     {
                         outdoc = new XmlDocument();
-                        outdoc.LoadXml(Output1);
+                        outdoc.LoadXml(SectionSearchOutput);
 
                         xmlnode = outdoc.SelectSingleNode("descendant::SECTION_VAULT/VAULT/VAULTID");
                         if (xmlnode != null)
@@ -1650,15 +1650,15 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                     
                     if (nodeInputConfig != null)
                     {
-                        xpDoc2 = new XPathDocument(new StringReader(str_EndSectionSubTree));
-                        xpnav2 = xpDoc2.CreateNavigator();
+                        xpDoc_SubSectionTree = new XPathDocument(new StringReader(str_EndSectionSubTree));
+                        xpnav_SubSectionTree = xpDoc_SubSectionTree.CreateNavigator();
                         for (int i = 1; i <= hash.Count; i++)
                         {
                             SectionDetails = "";
                             sectionID = hash[i].ToString();
                             ALCommon.WriteLog(TenantName, "DAM", "DAMmainpage.cs", SessionID,
                                       "Begin GetSubsectionList ");
-                            GetSubsectionList(nodeInputConfig, sectionID, GetSectionID, ObjDAMSection, xpnav2, ref SectionDetails);
+                            GetSubsectionList(nodeInputConfig, sectionID, GetSectionID, ObjDAMSection, xpnav_SubSectionTree, ref SectionDetails);
                              ALCommon.WriteLog(TenantName, "DAM", "DAMmainpage.cs", SessionID,
                                       "End GetSubsectionList ");
                             xmlnode = xmlDoc_SectionTree.SelectSingleNode("descendant::TreeNode[@NodeData='" + sectionID + "']");
