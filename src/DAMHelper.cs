@@ -1936,8 +1936,8 @@ namespace Welbeza.Solutions.Facade.DAMFacade
         public string CheckAccessOnParentSectionHierarchy(Welbeza.Widgets.WidgetCommon.SectionContentType contentType, string ObjectID, string ParentSectionPath, out bool IsAllowed)
         {
             string ColumnName = null;
-            string SearchInput = null;
             string SearchOutput = null;
+            string SearchError = null;
             string FilterName = null;
             XPathDocument xPathDoc = null;
             XPathNavigator xPathNav =null;
@@ -1994,18 +1994,18 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                        , FilterName, ObjectID, ColumnName);
 
                     sb_ParentSearchInput.AppendFormat("{0}{1}{2}", sbRootSearch, sb_ParentFilterList, "</TARGETENTITY></SEARCH>");
-                    SearchOutput = obj_Search.GetHierarchialData(sb_ParentSearchInput.ToString(), ref SearchInput);
+                    SearchError = obj_Search.GetHierarchialData(sb_ParentSearchInput.ToString(), ref SearchOutput);
 
-                    if (!string.IsNullOrEmpty(SearchOutput))
+                    if (!string.IsNullOrEmpty(SearchError))
                     {
                         ObjErrorCommon.AppendError("DAMFACADE_DAMHELPER_PARENTSECTIONPATHREADFAILED",
                                                               this.GetType().ToString(),
                                                               "CheckAccessOnParentSectionHierarchy",
-                                                              null, SearchOutput);
+                                                              null, SearchError);
                         return ObjErrorCommon.ErrorCollectionXML;
                     }
 
-                    xPathDoc = new XPathDocument(new StringReader(SearchInput));
+                    xPathDoc = new XPathDocument(new StringReader(SearchOutput));
                     xPathNav = xPathDoc.CreateNavigator();
 
                     xPathNav_PathNode = xPathNav.SelectSingleNode("SECTIONCOLLECTION/SECTION/PATH");
@@ -2033,22 +2033,22 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                 }
                 sb_ParentFilterList.Append("</FILTERLIST>");
 
-                SearchInput = string.Empty;
+                SearchOutput = string.Empty;
                 sb_ParentSearchInput.Remove(0, sb_ParentSearchInput.Length);
                 sb_ParentSearchInput.AppendFormat("{0}{1}{2}", sbRootSearch, sb_ParentFilterList, "</TARGETENTITY></SEARCH>");
 
-                SearchOutput = obj_Search.GetHierarchialData(sb_ParentSearchInput.ToString(), ref SearchInput);
+                SearchError = obj_Search.GetHierarchialData(sb_ParentSearchInput.ToString(), ref SearchOutput);
 
-                if (!string.IsNullOrEmpty(SearchOutput))
+                if (!string.IsNullOrEmpty(SearchError))
                 {
                     ObjErrorCommon.AppendError("DAMFACADE_DAMHELPER_PARENTSECTIONHIERARCHYREADFAILED",
                                                               this.GetType().ToString(),
                                                               "CheckAccessOnParentSectionHierarchy",
-                                                              null, SearchOutput);
+                                                              null, SearchError);
                     return ObjErrorCommon.ErrorCollectionXML;
                 }
 
-                xPathDoc = new XPathDocument(new StringReader(SearchInput));
+                xPathDoc = new XPathDocument(new StringReader(SearchOutput));
                 xPathNav = xPathDoc.CreateNavigator();
                 xPathNodeIter_Section = xPathNav.Select("SECTIONCOLLECTION/SECTION");
 
