@@ -49,7 +49,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             XmlNode xN_Node = null;
             XPathDocument objDocument=null;
             XPathNavigator objNavigator=null;
-            string ErrorXML=null; 
+            string str_SearchOutput=null; 
             try
             {
 
@@ -65,14 +65,14 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 
                 obj_Search.PrepareSearchInputXml(xN_Node, null, outputdoc);
 
-                string str_SearchError = obj_Search.DoSearch(outputdoc.OuterXml, ref ErrorXML);
+                string str_SearchError = obj_Search.DoSearch(outputdoc.OuterXml, ref str_SearchOutput);
                 if (!string.IsNullOrEmpty(str_SearchError))
                     throw new Exception(str_SearchError);
 
 
-                if (!string.IsNullOrEmpty(ErrorXML))
+                if (!string.IsNullOrEmpty(str_SearchOutput))
                 {
-                    objDocument = new XPathDocument(new StringReader(ErrorXML));
+                    objDocument = new XPathDocument(new StringReader(str_SearchOutput));
                     objNavigator = objDocument.CreateNavigator();
 
 
