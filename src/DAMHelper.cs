@@ -255,12 +255,12 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             Hashtable hashSection = null;
             Hashtable hashSubsection = null;
             string tempSectionPath = "";
-            string arr_SectionName = "";
+            string str_SectionPath = "";
             int Count = 1;
             
             StringBuilder xmlData = null;
             StringBuilder sb_SectionName = null;
-            string DetailsList = null;
+            string separator = null;
             string str_SectionNameTemp=null;
             XmlNode xmlNd_DirectSection = null;
             XPathNavigator xPN_SectionNav = null;
@@ -281,32 +281,32 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                 if (tempSectionPath.IndexOf("\\") != -1)
                 {
                     if (Count == 1)
-                        arr_SectionName = tempSectionPath.Substring(0, tempSectionPath.IndexOf("\\"));
+                        str_SectionPath = tempSectionPath.Substring(0, tempSectionPath.IndexOf("\\"));
                     else
-                        arr_SectionName = arr_SectionName + "\\" + tempSectionPath.Substring(0, tempSectionPath.IndexOf("\\"));
+                        str_SectionPath = str_SectionPath + "\\" + tempSectionPath.Substring(0, tempSectionPath.IndexOf("\\"));
                     tempSectionPath = tempSectionPath.Substring(tempSectionPath.IndexOf("\\") + 1);
                 }
                 else
                 {
                     if (Count == 1)
-                        arr_SectionName = tempSectionPath;
+                        str_SectionPath = tempSectionPath;
                     else
-                        arr_SectionName = arr_SectionName + "\\" + tempSectionPath;
+                        str_SectionPath = str_SectionPath + "\\" + tempSectionPath;
                     tempSectionPath = "";
                 }
                 
-                hashSection.Add(Count, arr_SectionName);
+                hashSection.Add(Count, str_SectionPath);
                 Count++;
             }
 
-            DetailsList = "";
+            separator = "";
 
             for (int i = 1; i <= hashSection.Count; i++)
             {
                 str_SectionNameTemp = hashSection[i].ToString();
                 str_SectionNameTemp = str_SectionNameTemp.Replace("'", "''");
-                sb_SectionName.AppendFormat("{0}'{1}'", DetailsList, ALCommon.TrimAndReplaceSpecialChars(str_SectionNameTemp)); 
-                DetailsList = ",";
+                sb_SectionName.AppendFormat("{0}'{1}'", separator, ALCommon.TrimAndReplaceSpecialChars(str_SectionNameTemp)); 
+                separator = ",";
                 
             }
 
