@@ -2764,11 +2764,9 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 
         public string GetDownloadFileName(string str_FileFomat, string str_AssetName, string str_FileName, string str_RenditionType)
         {
-            string str_FileExtension = null ;
             
 
-            str_FileExtension = Welbeza.ALCommon.GetDigitalAssetDownloadFileName(str_AssetName, str_FileFomat, 1, str_RenditionType, TenantName);
-            return str_FileExtension;
+            return Welbeza.ALCommon.GetDigitalAssetDownloadFileName(str_AssetName, str_FileFomat, 1, str_RenditionType, TenantName);
 
         }
 
