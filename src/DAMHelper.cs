@@ -2717,7 +2717,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 
         public static string ApplyXSLT(string XSLTPath, XPathNavigator xpNav, string SourceXML, ref string OutputXML)
         {
-            System.Xml.Xsl.XslCompiledTransform xEx_Program = null;
+            System.Xml.Xsl.XslCompiledTransform xsl_Transform = null;
             Stream objStream = null;
             XPathNavigator XPNav_Input;
             XPathDocument XPDoc_Doc;
@@ -2733,14 +2733,14 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                     XPNav_Input = xpNav;
                 }
 
-                xEx_Program = new System.Xml.Xsl.XslCompiledTransform();
+                xsl_Transform = new System.Xml.Xsl.XslCompiledTransform();
 
 
-                xEx_Program.Load(XSLTPath);
+                xsl_Transform.Load(XSLTPath);
                 objStream = new MemoryStream();
 
-                xEx_Program.Transform(XPNav_Input, null, objStream);
-                xEx_Program = null;
+                xsl_Transform.Transform(XPNav_Input, null, objStream);
+                xsl_Transform = null;
                 objStream.Position = 0;
                 StreamReader objReader = new StreamReader(objStream);
 
