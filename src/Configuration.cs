@@ -322,17 +322,17 @@ namespace Welbeza.Solutions.Facade.DAMFacade
         {
             SearchConfiguration oSearchConfiguration = null;
             XmlDocument iDocument = null;
-            string sOutputXML1 = "";
-            string sOutputXML2 = "";
+            string sServiceURL = "";
+            string sOutputXML = "";
             string sRetVal = "";
             Search objSearch = null;
 
 
-            sOutputXML1 = this.GetWebServiceURL("ALSearchWS");
-            if (!string.IsNullOrEmpty(sOutputXML1))
+            sServiceURL = this.GetWebServiceURL("ALSearchWS");
+            if (!string.IsNullOrEmpty(sServiceURL))
             {
                 objSearch = new Search();
-                objSearch.Url = sOutputXML1;
+                objSearch.Url = sServiceURL;
                 oSearchConfiguration = new SearchConfiguration(this.SessionID, this.UserID, this.TenantName, this.CurrentLanguage);
                 iDocument = new XmlDocument();
                 oSearchConfiguration.PrepareSearchInputXml(ConfigTreeNode, null, iDocument);
@@ -340,11 +340,11 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                 // appended.
                 if (!string.IsNullOrEmpty(iDocument.OuterXml))
                 {
-                    sRetVal = objSearch.DoSearch(iDocument.OuterXml, ref sOutputXML2);
-                    if (string.IsNullOrEmpty(sRetVal) && !string.IsNullOrEmpty(sOutputXML2))
+                    sRetVal = objSearch.DoSearch(iDocument.OuterXml, ref sOutputXML);
+                    if (string.IsNullOrEmpty(sRetVal) && !string.IsNullOrEmpty(sOutputXML))
                     {
                         // oSecurityPolicyList must be non-null on entry, otherwise this throws.
-                        oSecurityPolicyList.InnerXml = sOutputXML2;
+                        oSecurityPolicyList.InnerXml = sOutputXML;
                     }
                     else
                     {
