@@ -1450,9 +1450,9 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                     str_XPath.Remove(0, str_XPath.Length);
                     str_XPath.Append("SEARCHOUTPUTXML/SECTIONCOLLECTION/SECTION/SECTIONID");
                     xpNodeIterator = xpNav_Search.Select(str_XPath.ToString());
-                    foreach (XPathNavigator xpNav_CollectionID in xpNodeIterator)
+                    foreach (XPathNavigator xpNav_SectionID in xpNodeIterator)
                     {
-                        sb_SectionIDList.AppendFormat("{0}{1}", separator, xpNav_CollectionID.Value);
+                        sb_SectionIDList.AppendFormat("{0}{1}", separator, xpNav_SectionID.Value);
                         separator = ",";
                     }
 
