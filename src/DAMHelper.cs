@@ -49,7 +49,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             XmlNode xN_Node = null;
             XPathDocument objDocument=null;
             XPathNavigator objNavigator=null;
-            string ErrorXML=null; 
+            string str_SearchOutput=null; 
             try
             {
 
@@ -65,14 +65,14 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 
                 obj_Search.PrepareSearchInputXml(xN_Node, null, outputdoc);
 
-                string str_SearchError = obj_Search.DoSearch(outputdoc.OuterXml, ref ErrorXML);
+                string str_SearchError = obj_Search.DoSearch(outputdoc.OuterXml, ref str_SearchOutput);
                 if (!string.IsNullOrEmpty(str_SearchError))
                     throw new Exception(str_SearchError);
 
 
-                if (!string.IsNullOrEmpty(ErrorXML))
+                if (!string.IsNullOrEmpty(str_SearchOutput))
                 {
-                    objDocument = new XPathDocument(new StringReader(ErrorXML));
+                    objDocument = new XPathDocument(new StringReader(str_SearchOutput));
                     objNavigator = objDocument.CreateNavigator();
 
 
@@ -101,7 +101,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             string strPersonalCondfigPath = null;
             XPathDocument xpDoc=null;
             XPathNavigator XPathNavObj=null;
-            XPathNavigator XPathNavObj2 = null;
+            XPathNavigator XPathNavNode = null;
             string tempPath=null;
             string ErrorXML=null;
 
@@ -113,13 +113,13 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             try
             {
 
-                if (!File.Exists(strFile.ToString()))
+                if (!File.Exists(strFile))
                 {
                     GetUserPersonalization();
                 }
-                if (File.Exists(strFile.ToString()))
+                if (File.Exists(strFile))
                 {
-                    xpDoc = new XPathDocument(strFile.ToString());
+                    xpDoc = new XPathDocument(strFile);
                 }
 
                 else if (File.Exists(strPersonalCondfigPath.ToString()))
@@ -129,23 +129,23 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                 if (xpDoc != null)
                 {
                     XPathNavObj = xpDoc.CreateNavigator();
-                    XPathNavObj2 = XPathNavObj.SelectSingleNode("//DISPLAYLAYOUT/LAYOUT");
-                    string test2 = XPathNavObj2.Value;
-                    XPathNavObj2 = XPathNavObj.SelectSingleNode("//DISPLAYLAYOUT/LISTROWCOUNT");
-                    string test3 = XPathNavObj2.Value;
-                    XPathNavObj2 = XPathNavObj.SelectSingleNode("//DISPLAYLAYOUT/LISTCOLUMNCOUNT");
-                    string test4 = XPathNavObj2.Value;
-                    XPathNavObj2 = XPathNavObj.SelectSingleNode("//DISPLAYLAYOUT/GRIDROWCOUNT");
-                    string test5 = XPathNavObj2.Value;
-                    XPathNavObj2 = XPathNavObj.SelectSingleNode("//DISPLAYLAYOUT/GRIDCOLUMNCOUNT");
-                    string test6 = XPathNavObj2.Value;
-                    XPathNavObj2 = XPathNavObj.SelectSingleNode("//SORTCONFIGURATION/SORTON");
+                    XPathNavNode = XPathNavObj.SelectSingleNode("//DISPLAYLAYOUT/LAYOUT");
+                    string str_Layout = XPathNavNode.Value;
+                    XPathNavNode = XPathNavObj.SelectSingleNode("//DISPLAYLAYOUT/LISTROWCOUNT");
+                    string str_ListRowCount = XPathNavNode.Value;
+                    XPathNavNode = XPathNavObj.SelectSingleNode("//DISPLAYLAYOUT/LISTCOLUMNCOUNT");
+                    string str_ListColumnCount = XPathNavNode.Value;
+                    XPathNavNode = XPathNavObj.SelectSingleNode("//DISPLAYLAYOUT/GRIDROWCOUNT");
+                    string str_GridRowCount = XPathNavNode.Value;
+                    XPathNavNode = XPathNavObj.SelectSingleNode("//DISPLAYLAYOUT/GRIDCOLUMNCOUNT");
+                    string str_GridColumnCount = XPathNavNode.Value;
+                    XPathNavNode = XPathNavObj.SelectSingleNode("//SORTCONFIGURATION/SORTON");
                    
-                    SortOn  = XPathNavObj2.Value;
-                    XPathNavObj2 = XPathNavObj.SelectSingleNode("//SORTCONFIGURATION/SORTORDER");
-                    SortOrder = XPathNavObj2.Value;
-                    XPathNavObj2 = XPathNavObj.SelectSingleNode("//SORTCONFIGURATION/SORTDATATYPE");
-                    SortDataType = XPathNavObj2.Value;
+                    SortOn  = XPathNavNode.Value;
+                    XPathNavNode = XPathNavObj.SelectSingleNode("//SORTCONFIGURATION/SORTORDER");
+                    SortOrder = XPathNavNode.Value;
+                    XPathNavNode = XPathNavObj.SelectSingleNode("//SORTCONFIGURATION/SORTDATATYPE");
+                    SortDataType = XPathNavNode.Value;
 
 
 
@@ -255,12 +255,12 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             Hashtable hashSection = null;
             Hashtable hashSubsection = null;
             string tempSectionPath = "";
-            string arr_SectionName = "";
+            string str_SectionPath = "";
             int Count = 1;
             
             StringBuilder xmlData = null;
             StringBuilder sb_SectionName = null;
-            string DetailsList = null;
+            string separator = null;
             string str_SectionNameTemp=null;
             XmlNode xmlNd_DirectSection = null;
             XPathNavigator xPN_SectionNav = null;
@@ -281,32 +281,32 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                 if (tempSectionPath.IndexOf("\\") != -1)
                 {
                     if (Count == 1)
-                        arr_SectionName = tempSectionPath.Substring(0, tempSectionPath.IndexOf("\\"));
+                        str_SectionPath = tempSectionPath.Substring(0, tempSectionPath.IndexOf("\\"));
                     else
-                        arr_SectionName = arr_SectionName + "\\" + tempSectionPath.Substring(0, tempSectionPath.IndexOf("\\"));
+                        str_SectionPath = str_SectionPath + "\\" + tempSectionPath.Substring(0, tempSectionPath.IndexOf("\\"));
                     tempSectionPath = tempSectionPath.Substring(tempSectionPath.IndexOf("\\") + 1);
                 }
                 else
                 {
                     if (Count == 1)
-                        arr_SectionName = tempSectionPath;
+                        str_SectionPath = tempSectionPath;
                     else
-                        arr_SectionName = arr_SectionName + "\\" + tempSectionPath;
+                        str_SectionPath = str_SectionPath + "\\" + tempSectionPath;
                     tempSectionPath = "";
                 }
                 
-                hashSection.Add(Count, arr_SectionName);
+                hashSection.Add(Count, str_SectionPath);
                 Count++;
             }
 
-            DetailsList = "";
+            separator = "";
 
             for (int i = 1; i <= hashSection.Count; i++)
             {
                 str_SectionNameTemp = hashSection[i].ToString();
                 str_SectionNameTemp = str_SectionNameTemp.Replace("'", "''");
-                sb_SectionName.AppendFormat("{0}'{1}'", DetailsList, ALCommon.TrimAndReplaceSpecialChars(str_SectionNameTemp)); 
-                DetailsList = ",";
+                sb_SectionName.AppendFormat("{0}'{1}'", separator, ALCommon.TrimAndReplaceSpecialChars(str_SectionNameTemp)); 
+                separator = ",";
                 
             }
 
@@ -1450,9 +1450,9 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                     str_XPath.Remove(0, str_XPath.Length);
                     str_XPath.Append("SEARCHOUTPUTXML/SECTIONCOLLECTION/SECTION/SECTIONID");
                     xpNodeIterator = xpNav_Search.Select(str_XPath.ToString());
-                    foreach (XPathNavigator xpNav_CollectionID in xpNodeIterator)
+                    foreach (XPathNavigator xpNav_SectionID in xpNodeIterator)
                     {
-                        sb_SectionIDList.AppendFormat("{0}{1}", separator, xpNav_CollectionID.Value);
+                        sb_SectionIDList.AppendFormat("{0}{1}", separator, xpNav_SectionID.Value);
                         separator = ",";
                     }
 
@@ -1499,10 +1499,10 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             StringBuilder sb_Search = null;
             string strInputConfigPath =null;
             string SectionDetails = "";
-            string Output1 = "";
-            string SectionList=null;
-            XPathDocument xpDoc2 = null;
-            XPathNavigator xpnav2 = null;
+            string SectionSearchOutput = "";
+            string SectionSearchError=null;
+            XPathDocument xpDoc_SubSectionTree = null;
+            XPathNavigator xpnav_SubSectionTree = null;
 
 
             Hashtable hash = null;
@@ -1573,12 +1573,12 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                     sb_Search.AppendFormat("</SEARCHCOLLECTION>");
                     sb_Search.AppendFormat("</INPUTXML>");
 
-                    SectionList = ObjSearchConfiguration.DoSearch(sb_Search.ToString(), ref Output1);
+                    SectionSearchError = ObjSearchConfiguration.DoSearch(sb_Search.ToString(), ref SectionSearchOutput);
 
-                    if (string.IsNullOrEmpty(SectionList) && !string.IsNullOrEmpty(Output1))
+                    if (string.IsNullOrEmpty(SectionSearchError) && !string.IsNullOrEmpty(SectionSearchOutput))
                     {
                         outdoc = new XmlDocument();
-                        outdoc.LoadXml(Output1);
+                        outdoc.LoadXml(SectionSearchOutput);
 
                         xmlnode = outdoc.SelectSingleNode("descendant::SECTION_VAULT/VAULT/VAULTID");
                         if (xmlnode != null)
@@ -1650,15 +1650,15 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                     
                     if (nodeInputConfig != null)
                     {
-                        xpDoc2 = new XPathDocument(new StringReader(str_EndSectionSubTree));
-                        xpnav2 = xpDoc2.CreateNavigator();
+                        xpDoc_SubSectionTree = new XPathDocument(new StringReader(str_EndSectionSubTree));
+                        xpnav_SubSectionTree = xpDoc_SubSectionTree.CreateNavigator();
                         for (int i = 1; i <= hash.Count; i++)
                         {
                             SectionDetails = "";
                             sectionID = hash[i].ToString();
                             ALCommon.WriteLog(TenantName, "DAM", "DAMmainpage.cs", SessionID,
                                       "Begin GetSubsectionList ");
-                            GetSubsectionList(nodeInputConfig, sectionID.ToString(), GetSectionID, ObjDAMSection, xpnav2, ref SectionDetails);
+                            GetSubsectionList(nodeInputConfig, sectionID, GetSectionID, ObjDAMSection, xpnav_SubSectionTree, ref SectionDetails);
                              ALCommon.WriteLog(TenantName, "DAM", "DAMmainpage.cs", SessionID,
                                       "End GetSubsectionList ");
                             xmlnode = xmlDoc_SectionTree.SelectSingleNode("descendant::TreeNode[@NodeData='" + sectionID + "']");
@@ -1936,8 +1936,8 @@ namespace Welbeza.Solutions.Facade.DAMFacade
         public string CheckAccessOnParentSectionHierarchy(Welbeza.Widgets.WidgetCommon.SectionContentType contentType, string ObjectID, string ParentSectionPath, out bool IsAllowed)
         {
             string ColumnName = null;
-            string SearchInput = null;
             string SearchOutput = null;
+            string SearchError = null;
             string FilterName = null;
             XPathDocument xPathDoc = null;
             XPathNavigator xPathNav =null;
@@ -1994,18 +1994,18 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                        , FilterName, ObjectID, ColumnName);
 
                     sb_ParentSearchInput.AppendFormat("{0}{1}{2}", sbRootSearch, sb_ParentFilterList, "</TARGETENTITY></SEARCH>");
-                    SearchOutput = obj_Search.GetHierarchialData(sb_ParentSearchInput.ToString(), ref SearchInput);
+                    SearchError = obj_Search.GetHierarchialData(sb_ParentSearchInput.ToString(), ref SearchOutput);
 
-                    if (!string.IsNullOrEmpty(SearchOutput))
+                    if (!string.IsNullOrEmpty(SearchError))
                     {
                         ObjErrorCommon.AppendError("DAMFACADE_DAMHELPER_PARENTSECTIONPATHREADFAILED",
                                                               this.GetType().ToString(),
                                                               "CheckAccessOnParentSectionHierarchy",
-                                                              null, SearchOutput);
+                                                              null, SearchError);
                         return ObjErrorCommon.ErrorCollectionXML;
                     }
 
-                    xPathDoc = new XPathDocument(new StringReader(SearchInput));
+                    xPathDoc = new XPathDocument(new StringReader(SearchOutput));
                     xPathNav = xPathDoc.CreateNavigator();
 
                     xPathNav_PathNode = xPathNav.SelectSingleNode("SECTIONCOLLECTION/SECTION/PATH");
@@ -2033,22 +2033,22 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                 }
                 sb_ParentFilterList.Append("</FILTERLIST>");
 
-                SearchInput = string.Empty;
+                SearchOutput = string.Empty;
                 sb_ParentSearchInput.Remove(0, sb_ParentSearchInput.Length);
                 sb_ParentSearchInput.AppendFormat("{0}{1}{2}", sbRootSearch, sb_ParentFilterList, "</TARGETENTITY></SEARCH>");
 
-                SearchOutput = obj_Search.GetHierarchialData(sb_ParentSearchInput.ToString(), ref SearchInput);
+                SearchError = obj_Search.GetHierarchialData(sb_ParentSearchInput.ToString(), ref SearchOutput);
 
-                if (!string.IsNullOrEmpty(SearchOutput))
+                if (!string.IsNullOrEmpty(SearchError))
                 {
                     ObjErrorCommon.AppendError("DAMFACADE_DAMHELPER_PARENTSECTIONHIERARCHYREADFAILED",
                                                               this.GetType().ToString(),
                                                               "CheckAccessOnParentSectionHierarchy",
-                                                              null, SearchOutput);
+                                                              null, SearchError);
                     return ObjErrorCommon.ErrorCollectionXML;
                 }
 
-                xPathDoc = new XPathDocument(new StringReader(SearchInput));
+                xPathDoc = new XPathDocument(new StringReader(SearchOutput));
                 xPathNav = xPathDoc.CreateNavigator();
                 xPathNodeIter_Section = xPathNav.Select("SECTIONCOLLECTION/SECTION");
 
@@ -2717,7 +2717,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 
         public static string ApplyXSLT(string XSLTPath, XPathNavigator xpNav, string SourceXML, ref string OutputXML)
         {
-            System.Xml.Xsl.XslCompiledTransform xEx_Program = null;
+            System.Xml.Xsl.XslCompiledTransform xsl_Transform = null;
             Stream objStream = null;
             XPathNavigator XPNav_Input;
             XPathDocument XPDoc_Doc;
@@ -2733,14 +2733,14 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                     XPNav_Input = xpNav;
                 }
 
-                xEx_Program = new System.Xml.Xsl.XslCompiledTransform();
+                xsl_Transform = new System.Xml.Xsl.XslCompiledTransform();
 
 
-                xEx_Program.Load(XSLTPath);
+                xsl_Transform.Load(XSLTPath);
                 objStream = new MemoryStream();
 
-                xEx_Program.Transform(XPNav_Input, null, objStream);
-                xEx_Program = null;
+                xsl_Transform.Transform(XPNav_Input, null, objStream);
+                xsl_Transform = null;
                 objStream.Position = 0;
                 StreamReader objReader = new StreamReader(objStream);
 
@@ -2764,11 +2764,9 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 
         public string GetDownloadFileName(string str_FileFomat, string str_AssetName, string str_FileName, string str_RenditionType)
         {
-            string str_FileExtension = null ;
             
 
-            str_FileExtension = Welbeza.ALCommon.GetDigitalAssetDownloadFileName(str_AssetName, str_FileFomat, 1, str_RenditionType, TenantName);
-            return str_FileExtension;
+            return Welbeza.ALCommon.GetDigitalAssetDownloadFileName(str_AssetName, str_FileFomat, 1, str_RenditionType, TenantName);
 
         }
 
