@@ -364,7 +364,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 						ref string strListConfigXml)
 		{
 			string strErrorXML = null;
-			string filename;
+			string strSeparator;
 			XmlNode nodeConfiguration;
 			XmlNode tmpXmlNode = null;
 			XmlAttribute newAttribute;
@@ -462,29 +462,29 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 						}
 						if (!string.IsNullOrEmpty(VaultIDList))
 						{
-							filename = ",";
-							char[] splitter = filename.ToCharArray();
-							string[] userarr = null;
-							userarr = VaultIDList.Split(splitter);
+							strSeparator = ",";
+							char[] splitter = strSeparator.ToCharArray();
+							string[] vaultIDArray = null;
+							vaultIDArray = VaultIDList.Split(splitter);
 							configVaultIDs = searchconfigXml.SelectSingleNode("Configuration/SearchTarget/SearchFilters/TargetObject[@ObjectName='VAULT']/Filter[@Name='VAULTID']/FilterValueList");
-							foreach (string rootnode1 in userarr)
+							foreach (string strVaultID in vaultIDArray)
 							{
 								refConfigNode = searchconfigXml.CreateElement("FilterValue");
-								refConfigNode.InnerText = rootnode1;
+								refConfigNode.InnerText = strVaultID;
 								configVaultIDs.AppendChild(refConfigNode);
 							}
 						}
 						if (!string.IsNullOrEmpty(VaultNameList))
 						{
-							filename = ",";
-							char[] splitter = filename.ToCharArray();
-							string[] userarr = null;
-							userarr = VaultNameList.Split(splitter);
+							strSeparator = ",";
+							char[] splitter = strSeparator.ToCharArray();
+							string[] vaultNameArray = null;
+							vaultNameArray = VaultNameList.Split(splitter);
 							configVaultNames = searchconfigXml.SelectSingleNode("Configuration/SearchTarget/SearchFilters/TargetObject[@ObjectName='VAULT']/Filter[@Name='NAME']/FilterValueList");
-							foreach (string rootnode2 in userarr)
+							foreach (string strVaultName in vaultNameArray)
 							{
 								nameRefConfigNode = searchconfigXml.CreateElement("FilterValue");
-								nameRefConfigNode.InnerText = rootnode2;
+								nameRefConfigNode.InnerText = strVaultName;
 								configVaultNames.AppendChild(nameRefConfigNode);
 							}
 						}
