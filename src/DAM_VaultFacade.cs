@@ -519,7 +519,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 			StringBuilder str = null;
 			XmlDocument resultDocument = new XmlDocument();
 			str = new StringBuilder();
-			string vaultURL = "height= 600,width=900,status= no, resizable= no, scrollbars=yes, toolbar=no,location=no,menubar=no, dependent=no ,alwaysRaised=yes, titlebar=no";
+			string windowFeatures = "height= 600,width=900,status= no, resizable= no, scrollbars=yes, toolbar=no,location=no,menubar=no, dependent=no ,alwaysRaised=yes, titlebar=no";
 
 			if (!string.IsNullOrEmpty(ListInputxml))
 			{
@@ -531,7 +531,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 					strName = nameNode.InnerText;
 					strVaultID = node.SelectSingleNode("Column[@Name='VAULTID']").InnerText;
 					str = new StringBuilder();
-					str.AppendFormat("javascript:ModifyVault('{0}','{1}');", GetUpdateVaultUrl(strVaultID), vaultURL);
+					str.AppendFormat("javascript:ModifyVault('{0}','{1}');", GetUpdateVaultUrl(strVaultID), windowFeatures);
 
 					((XmlElement)nameNode).SetAttribute("Url", str.ToString());
 					deleteNode = node.SelectSingleNode("Column[@Name='DELETEVAULT']");
@@ -599,7 +599,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 		private string PrepareUrl(string VaultName, string SearchResult)
 		{
 			XmlDocument resultDocument = new XmlDocument();
-			XmlNode docNode, docDetailNode, securityNode, tmpXmlNode, dateNode;
+			XmlNode docNode, docDetailNode, securityNode, tmpXmlNode, sectionNode;
 
 			string strURL = "../../Widgets/DAM_VaultWidget/ASPX/Vault_VaultAdd_Edit.aspx?mode=Edit";
 			if (!string.IsNullOrEmpty(SearchResult))
@@ -645,8 +645,8 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 					securityNode = resultDocument.SelectSingleNode("SEARCHOUTPUTXML/SECTIONCOLLECTION/SECTION/NAME[text()='" + VaultName + "']");
 					if (securityNode != null)
 					{
-						dateNode = securityNode.ParentNode;
-						securityNode = dateNode.SelectSingleNode("SECTION_SECURITYPOLICY/SECURITYPOLICY");
+						sectionNode = securityNode.ParentNode;
+						securityNode = sectionNode.SelectSingleNode("SECTION_SECURITYPOLICY/SECURITYPOLICY");
 						if (securityNode != null)
 						{
 							tmpXmlNode = securityNode.SelectSingleNode("SECURITYPOLICYID");
@@ -681,7 +681,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 		{
 			XmlDocument resultDocument = new XmlDocument();
 			XmlNode mainNode, detailNode;
-			XmlNode tmpXmlNode, searchDetailNode, searchDateNode, securityPolicyNode;
+			XmlNode tmpXmlNode, searchDetailNode, searchSectionNode, securityPolicyNode;
 			StringBuilder strbuilder = new StringBuilder();
 			try
 			{
@@ -755,8 +755,8 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 						searchDetailNode = resultDocument.SelectSingleNode("SEARCHOUTPUTXML/SECTIONCOLLECTION/SECTION/NAME[text()=" + ALXmlUtil.GetXpathValueString(VaultName) + "]");
 						if (searchDetailNode != null)
 						{
-							searchDateNode = searchDetailNode.ParentNode;
-							securityPolicyNode = searchDateNode.SelectSingleNode("SECTION_SECURITYPOLICY/SECURITYPOLICY");
+							searchSectionNode = searchDetailNode.ParentNode;
+							securityPolicyNode = searchSectionNode.SelectSingleNode("SECTION_SECURITYPOLICY/SECURITYPOLICY");
 							if (securityPolicyNode != null)
 							{
 								strbuilder.Append("<SECURITYPOLICYID>");
@@ -859,14 +859,14 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 		/// <returns>service request header </returns>
 		private Welbeza.WebServices.ALDAMWS.ALServiceHeader GetRequestHeader()
 		{
-			Welbeza.WebServices.ALDAMWS.ALServiceHeader strRequestHeader = null;
+			Welbeza.WebServices.ALDAMWS.ALServiceHeader objRequestHeader = null;
 
-			strRequestHeader = new Welbeza.WebServices.ALDAMWS.ALServiceHeader();
-			strRequestHeader.SessionID = Convert.ToUInt64(base.SessionID);
-			strRequestHeader.UserID = Convert.ToUInt64(base.UserID);
-			strRequestHeader.Language = base.CurrentLanguage;
-			strRequestHeader.TenantName = base.TenantName;
-			return strRequestHeader;
+			objRequestHeader = new Welbeza.WebServices.ALDAMWS.ALServiceHeader();
+			objRequestHeader.SessionID = Convert.ToUInt64(base.SessionID);
+			objRequestHeader.UserID = Convert.ToUInt64(base.UserID);
+			objRequestHeader.Language = base.CurrentLanguage;
+			objRequestHeader.TenantName = base.TenantName;
+			return objRequestHeader;
 		}
 
 		/// <summary>
