@@ -798,14 +798,14 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                     expr.AddSort("@SORTORDER", XmlSortOrder.Ascending, XmlCaseOrder.None, System.Threading.Thread.CurrentThread.CurrentUICulture.ToString(), XmlDataType.Number);
                     expr.AddSort("@Text", XmlSortOrder.Ascending, XmlCaseOrder.None, System.Threading.Thread.CurrentThread.CurrentUICulture.ToString(), XmlDataType.Text);
                     XPathNodeIterator iterator = nav.Select(expr);
-                    string sasd = "<TreeNodes>";
+                    string sSortedTree = "<TreeNodes>";
 
                     foreach (XPathNavigator cnav in iterator)
-                        sasd += cnav.OuterXml;
+                        sSortedTree += cnav.OuterXml;
 
-                    sasd += "</TreeNodes>";
+                    sSortedTree += "</TreeNodes>";
 
-                    oSubSectionTree = sasd;
+                    oSubSectionTree = sSortedTree;
                 }
                 else
                 {
