@@ -1001,7 +1001,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             XPathNavigator doc;
             XPathNavigator CollectionNode;
 
-            StringBuilder builder,builder2=null;
+            StringBuilder builder,sbSortedTree=null;
 
             XPathNavigator oSectionNode;
 
@@ -1155,7 +1155,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                                     // top-level nodes.
                                     oSubSectionTree = "<TreeNodes>" + tmpOutputDom.DocumentElement.InnerXml + "</TreeNodes>";
 
-                                    builder2 = new StringBuilder(1000);
+                                    sbSortedTree = new StringBuilder(1000);
                     XPathDocument docNav = new XPathDocument(new System.IO.StringReader(oSubSectionTree));
                     XPathNavigator nav = docNav.CreateNavigator();
                     XPathExpression expr = XPathExpression.Compile("TreeNodes/TreeNode");
@@ -1165,10 +1165,10 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                     expr.AddSort("@SORTORDER", XmlSortOrder.Ascending, XmlCaseOrder.None, System.Threading.Thread.CurrentThread.CurrentUICulture.ToString(), XmlDataType.Number);
                     expr.AddSort("@Text", XmlSortOrder.Ascending, XmlCaseOrder.None, System.Threading.Thread.CurrentThread.CurrentUICulture.ToString(), XmlDataType.Text);
                     XPathNodeIterator iterator = nav.Select(expr);
-                                    builder2.Append("<TreeNodes>");
+                                    sbSortedTree.Append("<TreeNodes>");
 
                     foreach (XPathNavigator cnav in iterator)
-                                        builder2.Append(cnav.OuterXml);
+                                        sbSortedTree.Append(cnav.OuterXml);
 
                                     // This part is for the PrepareParentDetailsNode
                                     oSectionNode = CollectionNode.SelectSingleNode("SECTION");
@@ -1178,12 +1178,12 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                                         XmlNode selectedSection = tmpOutputDom.CreateElement("SECTION");
                                         selectedSection.InnerXml = oSectionNode.InnerXml;
 
-                                        builder2.Append(PrepareParentDetailsNode(ConfigTreeNode, selectedSection));
+                                        sbSortedTree.Append(PrepareParentDetailsNode(ConfigTreeNode, selectedSection));
                         
                                     }
-                                    builder2.Append("</TreeNodes>");
+                                    sbSortedTree.Append("</TreeNodes>");
 
-                                    oSubSectionTree = builder2.ToString();
+                                    oSubSectionTree = sbSortedTree.ToString();
 
                                     Welbeza.ALCommon.WriteLog(TenantName, "DAM", "DAMmainpage.cs", SessionID, "end Sort TreeXml");
                 }
@@ -1211,9 +1211,9 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                             {
                                 XmlNode selectedSection = tmpOutputDom.CreateElement("SECTION");
                                 selectedSection.InnerXml = oSectionNode.InnerXml;
-                                StringBuilder builder3 = new StringBuilder(100);
-                                builder3.AppendFormat("<TreeNodes>{0}</TreeNodes>", PrepareParentDetailsNode(ConfigTreeNode, selectedSection));
-                                ParentDetails = builder3.ToString();
+                                StringBuilder sbParentDetails = new StringBuilder(100);
+                                sbParentDetails.AppendFormat("<TreeNodes>{0}</TreeNodes>", PrepareParentDetailsNode(ConfigTreeNode, selectedSection));
+                                ParentDetails = sbParentDetails.ToString();
                             }
                         }
                 }
