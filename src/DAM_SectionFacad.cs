@@ -1231,15 +1231,15 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             
             string sSubSectionList = null;
 
-            System.Diagnostics.Stopwatch  m_oStopWatch = new System.Diagnostics.Stopwatch();
+            System.Diagnostics.Stopwatch  oTotalStopWatch = new System.Diagnostics.Stopwatch();
             System.Diagnostics.Stopwatch oStopWatch = new System.Diagnostics.Stopwatch();
 
 
             if (!string.IsNullOrEmpty(SearchOutput))
             {
 
-                m_oStopWatch.Reset();
-                m_oStopWatch.Start();
+                oTotalStopWatch.Reset();
+                oTotalStopWatch.Start();
                 sSubSectionList = GetSubSectionList(SearchOutput);
                 if (!string.IsNullOrEmpty(sSubSectionList))
                 {
@@ -1293,8 +1293,8 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                 // elapsed time.
                 if (!string.IsNullOrEmpty(oSubSectionTree))
                 {
-                    m_oStopWatch.Stop();
-                    Welbeza.ALCommon.WriteLog(TenantName, "DAM", "DAMmainpage.cs", SessionID, "Total Time: " + m_oStopWatch.ElapsedMilliseconds);
+                    oTotalStopWatch.Stop();
+                    Welbeza.ALCommon.WriteLog(TenantName, "DAM", "DAMmainpage.cs", SessionID, "Total Time: " + oTotalStopWatch.ElapsedMilliseconds);
                 }
                 else
                 {
