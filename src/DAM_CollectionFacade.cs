@@ -328,8 +328,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                     }
                     catch (Exception ExObj)
                     {
-                        string sExceptionXML = ALSolutionCommon.PrepareErrorXML(ExObj.Message);
-                        return sExceptionXML;
+                        return ALSolutionCommon.PrepareErrorXML(ExObj.Message);
                     }
                     break;
                 
