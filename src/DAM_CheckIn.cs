@@ -1358,15 +1358,15 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                         string ProcessedAdditionalInfoNode = "";
                         XmlDocument temp = new XmlDocument();
                         temp.LoadXml(assetInfo.ToString() + "</DIGITALASSET></SECTION></ASSETINFO>");
-                        XPathNodeIterator xNI1 = temp.CreateNavigator().Select("ASSETINFO/SECTION/DIGITALASSET");
+                        XPathNodeIterator xAssetIterator = temp.CreateNavigator().Select("ASSETINFO/SECTION/DIGITALASSET");
                         bool blnFound = false;
-                        while (xNI1.MoveNext())
+                        while (xAssetIterator.MoveNext())
                         {
-                            if (xNI1.Current.SelectSingleNode("NAME").Value == strOriginalFileName)
+                            if (xAssetIterator.Current.SelectSingleNode("NAME").Value == strOriginalFileName)
                             {
-                                ProcessedAdditionalInfoNode = ProcessAdditionalInfoNode(xNI1.Current.OuterXml, "<ADDITIONALINFO>" + AdditionalInfoXml + "</ADDITIONALINFO>");
+                                ProcessedAdditionalInfoNode = ProcessAdditionalInfoNode(xAssetIterator.Current.OuterXml, "<ADDITIONALINFO>" + AdditionalInfoXml + "</ADDITIONALINFO>");
 
-                                xNI1.Current.InnerXml = ProcessedAdditionalInfoNode;
+                                xAssetIterator.Current.InnerXml = ProcessedAdditionalInfoNode;
                                 blnFound = true;
                                 break;
                             }
@@ -1484,8 +1484,8 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                 XPathNodeIterator xFacetNodeIt = xNewNav.Select("descendant::TYPE");
                 foreach (XPathNavigator node in xFacetNodeIt)
                 {
-                    string strZNplNo = node.GetAttribute("RelationshipName", "");
-                    inputXmlBldr.Append("<RELATEDFACETFIELDS NavigationPath=\"DIGITALASSET." + strZNplNo + "\"/>");
+                    string strRelationshipName = node.GetAttribute("RelationshipName", "");
+                    inputXmlBldr.Append("<RELATEDFACETFIELDS NavigationPath=\"DIGITALASSET." + strRelationshipName + "\"/>");
 
                 }
             }
