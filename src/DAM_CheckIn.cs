@@ -1196,7 +1196,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             XPathNavigator xNavigateRelFacets = null;
             XPathNodeIterator xNodeIterator = null;
             XmlNode FacetNode3 = null;
-            XmlNode FacetNode4 = null;
+            XmlNode DigitalAssetNode = null;
             XmlNode FacetNode5 = null;
             XmlNode TargetFacetNode = null;
             XPathNodeIterator xNodeList = null;
@@ -1282,10 +1282,10 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                         FacetNode3 = DACollectionNode.SelectSingleNode("descendant::DIGITALASSETID[text()='" + strDAssetID + "']");
                         if (FacetNode3 != null)
                         {
-                            FacetNode4 = FacetNode3.ParentNode;
+                            DigitalAssetNode = FacetNode3.ParentNode;
 
-                            assetInfo.AppendFormat("<DESCRIPTION>{0}</DESCRIPTION>", ALSolutionCommon.TrimAndReplaceSpecialChars(FacetNode4.SelectSingleNode("DESCRIPTION").InnerText));
-                            assetInfo.AppendFormat("<EXPIRYDATE>{0}</EXPIRYDATE>", FacetNode4.SelectSingleNode("EXPIRYDATE").InnerXml);
+                            assetInfo.AppendFormat("<DESCRIPTION>{0}</DESCRIPTION>", ALSolutionCommon.TrimAndReplaceSpecialChars(DigitalAssetNode.SelectSingleNode("DESCRIPTION").InnerText));
+                            assetInfo.AppendFormat("<EXPIRYDATE>{0}</EXPIRYDATE>", DigitalAssetNode.SelectSingleNode("EXPIRYDATE").InnerXml);
                             if (xNavigateRelFacets != null)
                             {
                                 xdoc1.LoadXml(strBuilder.ToString());
@@ -1298,7 +1298,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                                     FacetNode5 = xdoc1.SelectSingleNode("ADDITIONALINFO/" + strRelation);
                                     if (FacetNode5 != null)
                                     {
-                                        TargetFacetNode = FacetNode4.SelectSingleNode(strRelation);
+                                        TargetFacetNode = DigitalAssetNode.SelectSingleNode(strRelation);
                                         if (TargetFacetNode != null)
                                         {
                                             foreach (XmlNode FacetFieldNode in FacetNode5.ChildNodes[0].ChildNodes)//FacetFieldNode :named ColumnNames in AddInfoXMl
@@ -1334,7 +1334,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                                     else
                                     {
 
-                                        FacetNode5 = FacetNode4.SelectSingleNode(strRelation + "/" + strTypeName + "/" + strPrimaryKey);//checking whether existing facet information has primary key.
+                                        FacetNode5 = DigitalAssetNode.SelectSingleNode(strRelation + "/" + strTypeName + "/" + strPrimaryKey);//checking whether existing facet information has primary key.
                                         if (FacetNode5 != null)
                                         {
 
