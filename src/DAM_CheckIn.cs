@@ -341,7 +341,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                     XmlNode node;
                     foreach (XmlNode childNode in xdoc1.SelectNodes("/ADDITIONALINFO/*[@TYPE]"))
                     {
-                        node = (XmlNode)childNode;
+                        node = childNode;
                         if (xdoc.DocumentElement.SelectSingleNode(node.Name) != null)
                         {
                             XmlNode dummyNode = node.ChildNodes[0];
@@ -797,10 +797,8 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                         ALSolutionCommon.DecodeSpecialCharacters (ref strOrgFileName);
 
                         # region "Prepare Job Folder"
-                        string strDateTimePart = null;
-                        strDateTimePart = "CatalogJob";
                         JobName.Remove(0, JobName.Length);
-                        JobName.AppendFormat("{0}_{1}{2}{3}{4}{5}{6}", strDateTimePart, DateTime.Now.Year,
+                        JobName.AppendFormat("{0}_{1}{2}{3}{4}{5}{6}", "CatalogJob", DateTime.Now.Year,
                                         DateTime.Now.Month, DateTime.Now.Day,
                                         DateTime.Now.Hour, DateTime.Now.Minute, DateTime.Now.Second);
 
