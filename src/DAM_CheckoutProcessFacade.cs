@@ -234,7 +234,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                 // If the configuration node is missing, a null node is passed on and the search
                 // proceeds with no filter changes here.
                 ObjSearchConfiguration.PrepareSearchInputXml(SearchConfigNode, null, SearchInputXmlDoc);
-                ErrorXML = ObjSearchConfiguration.DoSearch(SearchInputXmlDoc.OuterXml.ToString(), ref DAMCheckoutProcessXml);
+                ErrorXML = ObjSearchConfiguration.DoSearch(SearchInputXmlDoc.OuterXml, ref DAMCheckoutProcessXml);
             }
             catch (Exception objEx)
             {
@@ -313,7 +313,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
 
                 ObjSearchConfiguration = new SearchConfiguration(this.SessionID, this.UserID, this.TenantName, this.CurrentLanguage);
                 ObjSearchConfiguration.PrepareSearchInputXml(SearchConfigNode, null, SearchInputXmlDoc);
-                ErrorXML = ObjSearchConfiguration.DoSearch(SearchInputXmlDoc.OuterXml.ToString(), ref SearchOutPutXml);
+                ErrorXML = ObjSearchConfiguration.DoSearch(SearchInputXmlDoc.OuterXml, ref SearchOutPutXml);
             }
             catch (Exception objEx)
             {
@@ -361,7 +361,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             ref string HTTPPath, ref string FileXML)
         {
             string ErrorXml = null;
-            XmlDocument VCardXMLDoc = null;
+            XmlDocument FileXMLDoc = null;
             XmlNode FileNode = null;
             XmlNode FileDestinationPath = null;
             string HTTPStagingFilePath = null;
@@ -414,9 +414,9 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                 else
                 {
 
-                    VCardXMLDoc = new XmlDocument();
-                    VCardXMLDoc.LoadXml(FileXML);
-                    FileNode = VCardXMLDoc.SelectSingleNode("descendant::FILE");
+                    FileXMLDoc = new XmlDocument();
+                    FileXMLDoc.LoadXml(FileXML);
+                    FileNode = FileXMLDoc.SelectSingleNode("descendant::FILE");
                     if (FileNode != null)
                     {
                         FileDestinationPath = FileNode.SelectSingleNode("DESTINATIONPATH");
