@@ -341,7 +341,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                     XmlNode node;
                     foreach (XmlNode childNode in xdoc1.SelectNodes("/ADDITIONALINFO/*[@TYPE]"))
                     {
-                        node = (XmlNode)childNode;
+                        node = childNode;
                         if (xdoc.DocumentElement.SelectSingleNode(node.Name) != null)
                         {
                             XmlNode dummyNode = node.ChildNodes[0];
@@ -797,10 +797,8 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                         ALSolutionCommon.DecodeSpecialCharacters (ref strOrgFileName);
 
                         # region "Prepare Job Folder"
-                        string strDateTimePart = null;
-                        strDateTimePart = "CatalogJob";
                         JobName.Remove(0, JobName.Length);
-                        JobName.AppendFormat("{0}_{1}{2}{3}{4}{5}{6}", strDateTimePart, DateTime.Now.Year,
+                        JobName.AppendFormat("{0}_{1}{2}{3}{4}{5}{6}", "CatalogJob", DateTime.Now.Year,
                                         DateTime.Now.Month, DateTime.Now.Day,
                                         DateTime.Now.Hour, DateTime.Now.Minute, DateTime.Now.Second);
 
@@ -1196,7 +1194,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
             XPathNavigator xNavigateRelFacets = null;
             XPathNodeIterator xNodeIterator = null;
             XmlNode FacetNode3 = null;
-            XmlNode FacetNode4 = null;
+            XmlNode DigitalAssetNode = null;
             XmlNode FacetNode5 = null;
             XmlNode TargetFacetNode = null;
             XPathNodeIterator xNodeList = null;
@@ -1282,10 +1280,10 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                         FacetNode3 = DACollectionNode.SelectSingleNode("descendant::DIGITALASSETID[text()='" + strDAssetID + "']");
                         if (FacetNode3 != null)
                         {
-                            FacetNode4 = FacetNode3.ParentNode;
+                            DigitalAssetNode = FacetNode3.ParentNode;
 
-                            assetInfo.AppendFormat("<DESCRIPTION>{0}</DESCRIPTION>", ALSolutionCommon.TrimAndReplaceSpecialChars(FacetNode4.SelectSingleNode("DESCRIPTION").InnerText));
-                            assetInfo.AppendFormat("<EXPIRYDATE>{0}</EXPIRYDATE>", FacetNode4.SelectSingleNode("EXPIRYDATE").InnerXml);
+                            assetInfo.AppendFormat("<DESCRIPTION>{0}</DESCRIPTION>", ALSolutionCommon.TrimAndReplaceSpecialChars(DigitalAssetNode.SelectSingleNode("DESCRIPTION").InnerText));
+                            assetInfo.AppendFormat("<EXPIRYDATE>{0}</EXPIRYDATE>", DigitalAssetNode.SelectSingleNode("EXPIRYDATE").InnerXml);
                             if (xNavigateRelFacets != null)
                             {
                                 xdoc1.LoadXml(strBuilder.ToString());
@@ -1298,7 +1296,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                                     FacetNode5 = xdoc1.SelectSingleNode("ADDITIONALINFO/" + strRelation);
                                     if (FacetNode5 != null)
                                     {
-                                        TargetFacetNode = FacetNode4.SelectSingleNode(strRelation);
+                                        TargetFacetNode = DigitalAssetNode.SelectSingleNode(strRelation);
                                         if (TargetFacetNode != null)
                                         {
                                             foreach (XmlNode FacetFieldNode in FacetNode5.ChildNodes[0].ChildNodes)//FacetFieldNode :named ColumnNames in AddInfoXMl
@@ -1334,7 +1332,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                                     else
                                     {
 
-                                        FacetNode5 = FacetNode4.SelectSingleNode(strRelation + "/" + strTypeName + "/" + strPrimaryKey);//checking whether existing facet information has primary key.
+                                        FacetNode5 = DigitalAssetNode.SelectSingleNode(strRelation + "/" + strTypeName + "/" + strPrimaryKey);//checking whether existing facet information has primary key.
                                         if (FacetNode5 != null)
                                         {
 
@@ -1358,15 +1356,15 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                         string ProcessedAdditionalInfoNode = "";
                         XmlDocument temp = new XmlDocument();
                         temp.LoadXml(assetInfo.ToString() + "</DIGITALASSET></SECTION></ASSETINFO>");
-                        XPathNodeIterator xNI1 = temp.CreateNavigator().Select("ASSETINFO/SECTION/DIGITALASSET");
+                        XPathNodeIterator xAssetIterator = temp.CreateNavigator().Select("ASSETINFO/SECTION/DIGITALASSET");
                         bool blnFound = false;
-                        while (xNI1.MoveNext())
+                        while (xAssetIterator.MoveNext())
                         {
-                            if (xNI1.Current.SelectSingleNode("NAME").Value == strOriginalFileName)
+                            if (xAssetIterator.Current.SelectSingleNode("NAME").Value == strOriginalFileName)
                             {
-                                ProcessedAdditionalInfoNode = ProcessAdditionalInfoNode(xNI1.Current.OuterXml, "<ADDITIONALINFO>" + AdditionalInfoXml + "</ADDITIONALINFO>");
+                                ProcessedAdditionalInfoNode = ProcessAdditionalInfoNode(xAssetIterator.Current.OuterXml, "<ADDITIONALINFO>" + AdditionalInfoXml + "</ADDITIONALINFO>");
 
-                                xNI1.Current.InnerXml = ProcessedAdditionalInfoNode;
+                                xAssetIterator.Current.InnerXml = ProcessedAdditionalInfoNode;
                                 blnFound = true;
                                 break;
                             }
@@ -1484,8 +1482,8 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                 XPathNodeIterator xFacetNodeIt = xNewNav.Select("descendant::TYPE");
                 foreach (XPathNavigator node in xFacetNodeIt)
                 {
-                    string strZNplNo = node.GetAttribute("RelationshipName", "");
-                    inputXmlBldr.Append("<RELATEDFACETFIELDS NavigationPath=\"DIGITALASSET." + strZNplNo + "\"/>");
+                    string strRelationshipName = node.GetAttribute("RelationshipName", "");
+                    inputXmlBldr.Append("<RELATEDFACETFIELDS NavigationPath=\"DIGITALASSET." + strRelationshipName + "\"/>");
 
                 }
             }
