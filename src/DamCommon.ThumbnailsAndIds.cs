@@ -369,9 +369,7 @@ namespace Welbeza.Solutions.Facade.DAMFacade
                 strSearch = new StringBuilder();
                 strSearch.Append(matchInputXml.OuterXml);
                 strSearchError = objSearchConfiguration.DoSearch(strSearch.ToString(), ref strFileFormatXml);
-                // DoSearch returns the error and fills its ref argument with the output, so
-                // strSearchError holds the error and strFileFormatXml the file format list, which is
-                // written only when the search succeeds.
+                // The file format list is written only when the search succeeds.
                 if (string.IsNullOrEmpty(strSearchError) && !string.IsNullOrEmpty(strFileFormatXml))
                 {
                     string s = ALSolutionCommon.GetTempPath(base.SessionID) + "\\" + SessionID + "_FileFormats.xml";
